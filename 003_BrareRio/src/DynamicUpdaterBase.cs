@@ -1,7 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BrareRio.DBUtils.ExtensionMethods;
 using System.Text;
 using Debug = BrareRio.Debug;
 

@@ -59,74 +59,66 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     public unsafe static extern void* EncodePointer(void* _Ptr);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static extern unsafe bool th(std.ao* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int ti(std.ap* p0, int p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* memmove(void* p0, void* p1, ulong p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void tj(Override_Pstop* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void tl(Override_Pexit* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void tn(Override_Print* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void tq(Override_Message* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void ts(Override_Protokoll* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern bool ExecuteLicenseUpdate();
+    internal static bool ExecuteLicenseUpdate() => NativeCdb.LicenceService.ExecuteLicenseUpdate();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void elbenor_hl_get_expire_date(sbyte* p0);
+    internal static unsafe void elbenor_hl_get_expire_date(sbyte* p0) => NativeCdb.LicenceService.elbenor_hl_get_expire_date(p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void elbenor_put_cstr(int p0, sbyte* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int elbenor_hl_exist(sbyte* p0);
+    internal static unsafe int elbenor_hl_exist(sbyte* p0) => NativeCdb.LicenceService.elbenor_hl_exist(p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int elbenor_hl_login(sbyte* p0);
+    internal static unsafe int elbenor_hl_login(sbyte* p0) => NativeCdb.LicenceService.elbenor_hl_login(p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void tu(sbyte* p0);
@@ -135,17 +127,17 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void tv(void* p0, ulong p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __std_exception_destroy(__std_exception_data* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __std_exception_copy(__std_exception_data* p0, __std_exception_data* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
@@ -154,7 +146,7 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* @new(ulong p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void _invalid_parameter_noinfo_noreturn();
@@ -163,92 +155,84 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void delete(void* p0, ulong p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void elbenor_put_ctrl(int p0, int p1);
+    internal static void elbenor_put_ctrl(int p0, int p1) => NativeCdb.ControlTable.elbenor_put_ctrl(p0, p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern int __CxxQueryExceptionSize();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __CxxDetectRethrow(void* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int elbenor_hl_logout(sbyte* p0);
+    internal static unsafe int elbenor_hl_logout(sbyte* p0) => NativeCdb.LicenceService.elbenor_hl_logout(p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe ushort* tw(QString* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe QString* elbenor_t_getExecutionRunString(QString* p0, QString* p1, QString* p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe QString* tx(QString* p0, QString.Null* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe QString* ty(QString* p0, ushort* p1, int p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void tz(QString* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int PostMessageW(HWND__* p0, uint p1, ulong p2, long p3);
+    internal static unsafe int PostMessageW(HWND__* p0, uint p1, ulong p2, long p3) => NativeCdb.User32.PostMessageW(p0, p1, p2, p3);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std.ao* elbenor_lib_convtext(std.ao* p0, int p1, int p2, int p3);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern int elbenor_get_ctrl(int p0);
+    internal static int elbenor_get_ctrl(int p0) => NativeCdb.ControlTable.elbenor_get_ctrl(p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe QString* tx(QString* p0, sbyte* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe QString* tx(QString* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int WideCharToMultiByte(uint p0, uint p1, char* p2, int p3, sbyte* p4, int p5, sbyte* p6, int* p7);
@@ -261,209 +245,179 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void tv(void* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void elbenor_lib_ps2qs(uint* p0, QString* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe sbyte* strchr(sbyte* p0, int p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern bool elbenor_lc_create_default_action(int p0, int p1);
+    internal static bool elbenor_lc_create_default_action(int p0, int p1) => NativeCdb.CdbLibrary.elbenor_lc_create_default_action(p0, p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int elbenor_lc_get_default_action(int p0, [MarshalAs(UnmanagedType.U1)] bool p1, tagCDB_LC_ACT* p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int elbenor_dlib_lcact_info(int p0, tagCDB_LC_ACT* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern cd_error_t elbenor_cdb_use(int p0, int p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe elbenor.smartassert.SmartAssert* ub(elbenor.smartassert.SmartAssert* p0, std.ao* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern int elbenor_cdb_kexist_ex(int p0, int p1, int p2);
+    internal static int elbenor_cdb_kexist_ex(int p0, int p1, int p2) => NativeCdb.CdbLibrary.elbenor_cdb_kexist_ex(p0, p1, p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern int elbenor_cdb_setpos_ex(int p0, int p1, int p2, int p3, int p4);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern cd_error_t elbenor_cdb_rewind_ex(int p0, int p1, int p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int elbenor_cdb_getpos_ex(int p0, int p1, int p2, int* p3, int* p4);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static extern bool elbenor_cdb_end_of_data(int p0, int p1, int p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern cd_error_t elbenor_cdb_advance(int p0, int p1, int p2, int p3);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int atoi(sbyte* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void uc(sbyte* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static extern unsafe bool ud(std.bk* p0, short p1, sbyte p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std._Lockit* ue(std._Lockit* p0, int p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void uf(std._Lockit* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe ulong ug(std.locale.id* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std.locale._Locimp* uh();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe ulong ui(std.locale.facet** p0, std.locale* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int strncpy_s(sbyte* p0, ulong p1, sbyte* p2, ulong p3);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void elbenor_cdb_free_ex(int p0, int p1, int p2);
+    internal static void elbenor_cdb_free_ex(int p0, int p1, int p2) => NativeCdb.CdbLibrary.elbenor_cdb_free_ex(p0, p1, p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern cd_error_t elbenor_cdb_readlock_release(int p0, int p1, int p2);
+    internal static cd_error_t elbenor_cdb_readlock_release(int p0, int p1, int p2) => NativeCdb.CdbLibrary.elbenor_cdb_readlock_release(p0, p1, p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern cd_error_t elbenor_cdb_lock_ex(int p0, int p1, int p2);
+    internal static cd_error_t elbenor_cdb_lock_ex(int p0, int p1, int p2) => NativeCdb.CdbLibrary.elbenor_cdb_lock_ex(p0, p1, p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern cd_error_t elbenor_cdb_readlock_acquire(int p0, int p1, int p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe elbenor.smartassert.SmartAssert* uj(elbenor.smartassert.SmartAssert* p0, std.ao* p1, int p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe cd_error_t elbenor_cdb_get(int p0, int p1, int p2, void* p3, int* p4, int p5);
+    internal static unsafe cd_error_t elbenor_cdb_get(int p0, int p1, int p2, void* p3, int* p4, int p5) => NativeCdb.CdbLibrary.elbenor_cdb_get(p0, p1, p2, p3, p4, p5);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void uk(elbenor.smartassert.SmartAssert* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe std.locale._Locimp* ul([MarshalAs(UnmanagedType.U1)] bool p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe cd_error_t elbenor_cdb_put(int p0, int p1, int p2, void* p3, int* p4, int p5);
+    internal static unsafe cd_error_t elbenor_cdb_put(int p0, int p1, int p2, void* p3, int* p4, int p5) => NativeCdb.CdbLibrary.elbenor_cdb_put(p0, p1, p2, p3, p4, p5);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void elbenor_cdb_flush(int p0);
+    internal static void elbenor_cdb_flush(int p0) => NativeCdb.CdbLibrary.elbenor_cdb_flush(p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void elbenor_cdb_close(int p0);
+    internal static void elbenor_cdb_close(int p0) => NativeCdb.CdbLibrary.elbenor_cdb_close(p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void elbenor_lib_update_0_99(int p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe int elbenor_cdb_init_wstring(std.bl* p0, int p1);
+    internal static unsafe int elbenor_cdb_init_wstring(std.bl* p0, int p1) => NativeCdb.CdbLibrary.elbenor_cdb_init_wstring(p0, p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern int elbenor_cdb_status(int p0);
+    internal static int elbenor_cdb_status(int p0) => NativeCdb.CdbLibrary.elbenor_cdb_status(p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern cd_error_t elbenor_cdb_del(int p0, int p1, int p2);
+    internal static cd_error_t elbenor_cdb_del(int p0, int p1, int p2) => NativeCdb.CdbLibrary.elbenor_cdb_del(p0, p1, p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern unsafe void elbenor_cdb_kenq_ex(int p0, int* p1, int* p2, int p3);
+    internal static unsafe void elbenor_cdb_kenq_ex(int p0, int* p1, int* p2, int p3) => NativeCdb.CdbLibrary.elbenor_cdb_kenq_ex(p0, p1, p2, p3);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern int elbenor_cdb_getupdate_ex(int p0, int p1, int p2);
+    internal static int elbenor_cdb_getupdate_ex(int p0, int p1, int p2) => NativeCdb.CdbLibrary.elbenor_cdb_getupdate_ex(p0, p1, p2);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static extern unsafe bool elbenor_test_and_upgrade_cdb(int p0, ELBENOR_H_ProjectFile* p1, QWidget* p2);
+    internal static unsafe bool elbenor_test_and_upgrade_cdb(int p0, ELBENOR_H_ProjectFile* p1, QWidget* p2) => NativeCdb.CdbLibrary.elbenor_test_and_upgrade_cdb(p0, p1, p2);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -473,12 +427,12 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe elbenor.units.v1.Context* aam(elbenor.units.v1.Context* p0, elbenor.units.v1.Context* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void un(elbenor.units.v1.Context* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void uo(int p0, elbenor.units.v1.Context* p1);
@@ -487,72 +441,68 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe elbenor.units.v1.Context* um(elbenor.units.v1.Context* p0, elbenor.units._bond_enumerators.UnitsetId.UnitsetId p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void up();
+    internal static void up() => NativeCdb.Services.up();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void uq(std.ao* p0, [MarshalAs(UnmanagedType.U1)] bool p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void ur(std.ao* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
-    [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void us();
+    internal static void us() => NativeCdb.Services.us();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void ut(QByteArray* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe QByteArray* uu(QString* p0, QByteArray* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe sbyte* uv(QByteArray* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void uw(ELBENOR_T_Brarerio* p0, QString* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe ELBENOR_T_Brarerio* GetBrarerio();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern int elbenor_cdb_msglevel(int p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void elbenor_lib_pexit(int p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int ux(ELBENOR_RevitSystem* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe QString* uy(QString* p0, QString* p1);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void uz(ELBENOR_RevitSystem* p0);
@@ -561,17 +511,17 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void* _getFiberPtrId();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void _cexit();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void Sleep(uint p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void abort();
@@ -580,22 +530,22 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern void __security_init_cookie();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void** __current_exception_context();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern void terminate();
 
-    [DllImport("", EntryPoint = "", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
+    [DllImport(NativeLib, CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.None, ExactSpelling = false, PreserveSig = true, SetLastError = true, BestFitMapping = false, ThrowOnUnmappableChar = false)]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void** __current_exception();

@@ -1,5 +1,4 @@
 using BrareRio.Analysis.Data;
-using BrareRio.Analysis.Interface;
 using System;
 using System.ComponentModel;
 using System.Linq;

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using BrareRio.Analysis.Data;
 using BrareRio.WPF.Math.Geo;
+using Point = System.Windows.Point;
 
 namespace BrareRio.Analysis.UI;
 

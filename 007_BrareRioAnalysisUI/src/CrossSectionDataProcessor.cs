@@ -251,23 +251,23 @@ namespace BrareRio.Analysis.UI
             switch (csData)
             {
                 case BrareRio.Analysis.Data.CrossSectionRectangularColumn csRectColumn:
-                    return new RectangularColumnCrossSectionDataProcessor(crossSectionId, csRectColumn);
+                    return new RectangularColumnCrossSectionDataProcessor(crossSectionId, csRectColumn, null);
 
                 case BrareRio.Analysis.Data.CrossSectionRectangularTBeam csRectTBeam:
-                    return new TBeamCrossSectionDataProcessor(crossSectionId, csRectTBeam);
+                    return new TBeamCrossSectionDataProcessor(crossSectionId, csRectTBeam, null);
 
                 case BrareRio.Analysis.Data.CrossSectionRectangularBeam csRectBeam:
-                    return new RectangularBeamCrossSectionDataProcessor(crossSectionId, csRectBeam);
+                    return new RectangularBeamCrossSectionDataProcessor(crossSectionId, csRectBeam, null);
 
                 case BrareRio.Analysis.Data.CrossSectionCircular cs:
-                    return new CircularCrossSectionDataProcessor(crossSectionId, cs);
+                    return new CircularCrossSectionDataProcessor(crossSectionId, cs, null);
 
                 case BrareRio.Analysis.Data.CrossSectionSteelProfile cs:
                     return new SteelProfileDataProcessor(crossSectionId, csData);
 
                 case BrareRio.Analysis.Data.CrossSectionPolygonal cs:
                     if (cs.HasReinforcementAbility)
-                        return new ConcretePolygonalCrossSectionDataProcessor(crossSectionId, cs);
+                        return new ConcretePolygonalCrossSectionDataProcessor(crossSectionId, cs, null);
                     else
                         return new PolygonalCrossSectionDataProcessor(crossSectionId, cs);
 

@@ -26,7 +26,7 @@ namespace BrareRio.Analysis.UI
                 var y = pt.Y;
                 // Rounding to seven decimals keeps tiny float noise in the diameter out of the
                 // spots and the bounding box.
-                var diameter = Math.Round(data.BarDiameter, decimals: 7);
+                var diameter = Math.Round(data.BarDiameter, 7);
                 AddRebarSpot(x, y, diameter);
             }
         }
@@ -45,7 +45,7 @@ namespace BrareRio.Analysis.UI
                 var pt = YzToXY(data.Y, data.Z);
                 var x = pt.X;
                 var y = pt.Y;
-                var diameter = Math.Round(data.BarDiameter, decimals: 7);
+                var diameter = Math.Round(data.BarDiameter, 7);
                 AddRebarSpot(x, y, diameter);
             }
         }
@@ -167,7 +167,7 @@ namespace BrareRio.Analysis.UI
         /// dx and dy are subtracted from every centre, which shifts the whole bar group by the same
         /// offset.
         /// </summary>
-        public override Geometry GetGeometry(double dx = 0.0, double dy = 0.0)
+        public override System.Windows.Media.Geometry GetGeometry(double dx = 0.0, double dy = 0.0)
         {
             var gg = new GeometryGroup();
             foreach (var spot in _rebarSpots)
@@ -183,7 +183,7 @@ namespace BrareRio.Analysis.UI
         }
 
 
-        public override Geometry GetGeometry (Transform2D tf2D)
+        public override System.Windows.Media.Geometry GetGeometry (Transform2D tf2D)
         {
             var gg = new GeometryGroup();
             foreach (var spot in _rebarSpots)
@@ -210,7 +210,7 @@ namespace BrareRio.Analysis.UI
             CrossSectionDataProcessor.GetBoundingBoxYzToXYCenterTranslation (_csData, ref xoff, ref yoff);
         }
 
-        public static Geometry CreateRebarGeometry(IEnumerable<RebarSpot> rebarSpots)
+        public static System.Windows.Media.Geometry CreateRebarGeometry(IEnumerable<RebarSpot> rebarSpots)
         {
             var gg = new GeometryGroup();
             foreach (var spot in rebarSpots)

@@ -76,7 +76,7 @@ namespace BrareRio.Analysis.UI
 
             // The test compares absolute values of UA, but the signed UA is stored, so
             // closest_dist can be negative.
-            void SetClosest(Extensions.IntersectionResult res, Line2D closest)
+            void SetClosest(BrareRio.WPF.Math.Geo.Extensions.IntersectionResult res, Line2D closest)
             {
                 if (res.Result && Math.Abs(res.UA) < Math.Abs(closest_dist))
                 {
@@ -146,7 +146,7 @@ namespace BrareRio.Analysis.UI
                 var pt =  (new Vector2D(ptCenter) + closest.Direction.Orthogonal()).ToPoint2D();
 
                 var pgon = Polygon2D.Create(_edges.Select(e  => e.Start));
-                if(Extensions.Encloses(pgon, pt, false))
+                if(BrareRio.WPF.Math.Geo.Extensions.Encloses(pgon, pt, false))
                     return (
                     new Line2D(ptCenter, closest.Direction.Orthogonal(), closest_dist),
                     closest);

@@ -21,7 +21,7 @@ namespace BrareRio.Analysis.UI
                 var ccp = cb.Template.FindName("templateRoot", cb) as Grid;
                 if (ccp != null)
                 {
-                    var ct = ccp.GetVisualChild<TextBlock>();
+                    var ct = VisualHelper.GetVisualChild<TextBlock>(ccp);
                     if (ct != null)
                     {
                         ct.Margin = new Thickness(0, 1, 0, 1);

@@ -73,7 +73,7 @@ namespace BrareRio.Rvt2pdf
         public static Transform getDisplacement(Element elem, View workView)
         {
             var dispId = DisplacementElement.GetDisplacementElementId(workView, elem.Id);
-            var dispElem = elem.Document.getElement<DisplacementElement>(dispId);
+            var dispElem = DocumentHelper.getElement<DisplacementElement>(elem.Document, dispId);
             // With no displacement element for the id, the identity transform leaves the element
             // in place.
             if (dispElem == null)
@@ -96,7 +96,7 @@ namespace BrareRio.Rvt2pdf
             var res = new List<DisplacementElement>();
             foreach (var diplaceId in displacementIds)
             {
-                var disElement = m_revitDocument.getElement<DisplacementElement>(diplaceId);
+                var disElement = DocumentHelper.getElement<DisplacementElement>(m_revitDocument, diplaceId);
                 if (disElement == null)
                     continue;
 
@@ -128,7 +128,7 @@ namespace BrareRio.Rvt2pdf
 
             foreach (var id in displacedElementIds)
             {
-                var element = m_revitDocument.getElement(id);
+                var element = DocumentHelper.getElement(m_revitDocument, id);
                 if (element == null)
                     continue;
 

@@ -130,7 +130,7 @@ namespace BrareRio.Rvt2pdf
 
          foreach (var id in selectedIds)
          {
-            var e = m_doc.getElement(id);
+            var e = DocumentHelper.getElement(m_doc, id);
 
             // A selected group is replaced by its members, so the group element itself is not
             // inserted.
@@ -140,7 +140,7 @@ namespace BrareRio.Rvt2pdf
 
                foreach (var subId in g.GetMemberIds())
                {
-                  var sub = m_doc.getElement(subId);
+                  var sub = DocumentHelper.getElement(m_doc, subId);
 
                   Debug.rvt_assert(sub != null);
 

@@ -5,6 +5,7 @@ namespace BrareRio.Rvt2pdf
     using System.Linq;
     using System.Windows;
     using Autodesk.Revit.DB;
+    using Autodesk.Revit.DB.Structure;
     using Autodesk.Revit.DB.Visual;    // Appearance asset definitions
     using Autodesk.Revit.UI;
     using BrareRio.DBUtils;
@@ -23,7 +24,7 @@ namespace BrareRio.Rvt2pdf
         /// linked model, into host coordinates.
         /// </summary>
         private List<Transform> m_elemXform;
-        private quatavio.wrapper.U3DManager m_objModel = null;
+        private elbenor.pdf3d.wrapper.U3DManager m_objModel = null;
         private string m_modelName;
         private double m_LoD_overall;
         private double m_LoD_reinforcement;
@@ -34,8 +35,8 @@ namespace BrareRio.Rvt2pdf
         private string m_JSpath;
         private int[] m_backgoundColor;
         private bool m_useAcvtiveView;
-        private quatavio.wrapper.PDFpageSize m_pdfPageCode;
-        private quatavio.wrapper.PDFpageOrientation m_pdfOrientation;
+        private elbenor.pdf3d.wrapper.PDFpageSize m_pdfPageCode;
+        private elbenor.pdf3d.wrapper.PDFpageOrientation m_pdfOrientation;
         private string m_pathLogo;
         private bool m_optiFileSz;
         private Dictionary<int, List<string>> m_exportParameters;
@@ -76,7 +77,7 @@ namespace BrareRio.Rvt2pdf
         {
             get 
             {
-                if (m_format == PdfFormat.u3d)
+                if (m_format == PdfFormat.U3D)
                     return 1.0; // U3d always in mm
                 else
                 {
@@ -113,7 +114,7 @@ namespace BrareRio.Rvt2pdf
             m_pdfPageCode = settings.SelectedPaperSize;
             m_incHeader = settings.IncludeHeader;
 
-            m_pdfOrientation = settings.PageOrientation == BrareRio.Rvt2pdf.Dialog.PageOrientation.Landscape ? quatavio.wrapper.PDFpageOrientation.Landscape : quatavio.wrapper.PDFpageOrientation.Portrait;
+            m_pdfOrientation = settings.PageOrientation == BrareRio.Rvt2pdf.Dialog.PageOrientation.Landscape ? elbenor.pdf3d.wrapper.PDFpageOrientation.Landscape : elbenor.pdf3d.wrapper.PDFpageOrientation.Portrait;
             m_useAcvtiveView = settings.UseActiveViewSettings;
             m_pathLogo = settings.LogoFileLocation;
             m_optiFileSz = settings.OptimizeFileSize;
@@ -221,7 +222,7 @@ namespace BrareRio.Rvt2pdf
 
             // Creates the model base path from the target folder and file name, without the
             // extension.
-            m_objModel = quatavio.wrapper.U3DManager.create(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(m_modelName), System.IO.Path.GetFileNameWithoutExtension(m_modelName)));
+            m_objModel = elbenor.pdf3d.wrapper.U3DManager.create(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(m_modelName), System.IO.Path.GetFileNameWithoutExtension(m_modelName)));
 
             List<Tuple<Element, Transform>> createdElements = new List<Tuple<Element, Transform>>();
 
@@ -254,7 +255,7 @@ namespace BrareRio.Rvt2pdf
                 catch (Exception ex)
                 {
                     Debug.rvt_assert(false, "Transaction failed: ElementID_" + elemObj.Id.ToString() + "\n" + ex.Message + "\n" + ex.StackTrace);
-                    Application.Instance.logError("PDF Export: Transaction failed: ElementID_" + elemObj.Id.ToString() + "\n" + ex.Message + "\n" + ex.StackTrace);
+                    BrareRio.Application.Instance.logError("PDF Export: Transaction failed: ElementID_" + elemObj.Id.ToString() + "\n" + ex.Message + "\n" + ex.StackTrace);
                 }
             }
 
@@ -290,7 +291,7 @@ namespace BrareRio.Rvt2pdf
             }
 
             // U3D output is always in millimetres. PRC output is scaled by ModelUnitsFactor.
-            if (m_format == PdfFormat.u3d)
+            if (m_format == PdfFormat.U3D)
                 m_objModel.createU3D(boundingBox, m_optiFileSz);
             else
                 m_objModel.createPRC(boundingBox, m_optiFileSz, ModelUnitsFactor);
@@ -313,7 +314,7 @@ namespace BrareRio.Rvt2pdf
                     foundJS = true;
                     if (m_writeInternJs)
                     {
-                        dispHandler.wrriteDisplacementJS(mJsFile: false);
+                        dispHandler.wrriteDisplacementJS(append: false);
                     }
                 }
                 XYZ viewDirection = m_revitDocument.ActiveView.ViewDirection;
@@ -329,12 +330,12 @@ namespace BrareRio.Rvt2pdf
                 {
                     // Only the first script block carries the init message. If the displacement
                     // script was already added, the hyperlink script leaves its init message out.
-                    string hyperlinkJS = hyperlinksHandler.getHyperlinksJS(useInitMess: !foundJS);
+                    string hyperlinkJS = hyperlinksHandler.getHyperlinksJS(closeScript: !foundJS);
                     addJsFct += hyperlinkJS;
                     foundJS = true;
                     if (m_writeInternJs)
                     {
-                        hyperlinksHandler.writeHyperlinksJS(mJsFile: false);
+                        hyperlinksHandler.writeHyperlinksJS(append: false);
                     }
                 }
             }

@@ -7,5 +7,6 @@ namespace BrareRio.Rvt2pdf
     {
         U3D,
         PRC,
+        MODEL_WITH_TOOLTIP,
     }
 }

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using BrareRio.Analysis;
 using BrareRio.DBUtils;
 using BrareRio.Rvt2pdf.Dialog;
 
@@ -51,7 +52,14 @@ namespace BrareRio.Rvt2pdf
                 ProjectDictionaryAccess prjAccess = new ProjectDictionaryAccess( RevitDocument );
                 // The key under which the settings live in the project; a different key starts
                 // from defaults.
-                prjAccess.serializeToDictionary<Rvt2pdfSettingsData>( "BrareRio_Rvt2pdf_SettingsData", m_dlgData );
+                // Writing to the project dictionary changes the document, so it needs an open
+                // transaction.
+                using ( var transaction = new Autodesk.Revit.DB.Transaction( RevitDocument ) )
+                {
+                    transaction.Start( "Storing 3D PDF export settings" );
+                    prjAccess.serializeToDictionary<Rvt2pdfSettingsData>( "BrareRio_Rvt2pdf_SettingsData", m_dlgData );
+                    transaction.Commit();
+                }
             }
             catch ( Autodesk.Revit.Exceptions.OperationCanceledException )
             {

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 
 using Autodesk.Revit.DB;
-using DB = Autodesk.Revit.DB;
 
 using DBB = BrareRio.DBUtils;
 using DBU = BrareRio.Utils;
@@ -20,6 +19,7 @@ using rui = Autodesk.Revit.UI;
 
 namespace BrareRio.Rvt2pdf
 {
+    using DB = Autodesk.Revit.DB;
     class SolidMaker
     {
         private Element m_baseElem;
@@ -1249,7 +1249,7 @@ namespace BrareRio.Rvt2pdf
                 Material material = DBB.DocumentHelper.getElement<Material>(m_revitDocument, mElementId);
 
                 DBB.MaterialProperties mProperties = new DBB.MaterialProperties();
-                bool hasMatProps = DBB.MaterialHelper.getMaterialProperties(material, ref mProperties);
+                bool hasMatProps = DBB.MaterialHelper.getMaterialProperties(material, out mProperties);
 
                 info.Write(str_02, "Material Name", material.Name);
                 break;
@@ -1413,7 +1413,7 @@ namespace BrareRio.Rvt2pdf
                 Material material = DBB.DocumentHelper.getElement<Material>(m_revitDocument, mElementId);
 
                 DBB.MaterialProperties mProperties = new DBB.MaterialProperties();
-                bool hasMatProps = DBB.MaterialHelper.getMaterialProperties(material, ref mProperties);
+                bool hasMatProps = DBB.MaterialHelper.getMaterialProperties(material, out mProperties);
 
                 info.Write(str_02, "Material Name", material.Name);
 

@@ -2,9 +2,10 @@ using System;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using BrareRio.Analysis;
 using BrareRio.Revit;
 using BrareRio.Revit.Entitlement;
-using static ExternalCommandBase;
+using static BrareRio.ExternalCommandBase;
 
 namespace BrareRio.Rvt2pdf {
 	[Transaction(TransactionMode.Manual), Regeneration(RegenerationOption.Manual)]

@@ -144,7 +144,7 @@ namespace BrareRio.WPF
                     // The DPI correction is only the square root of 96/DPI, so icons shrink less
                     // than full DIP scaling would make them. Example: 1920 px over 344 mm at 144
                     // dpi gives 5.58 * 0.816, about 4.56 px per mm.
-                    pixPerMM = (horizontalSize / HorizontalWidth) * Math.Sqrt(96 / HorizontalDPI);
+                    pixPerMM = (horizontalSize / HorizontalWidth) * System.Math.Sqrt(96 / HorizontalDPI);
                 }
                 // Adding 0.5 before the int cast rounds to the nearest pixel for non-negative
                 // input. Negative sizes are truncated toward zero instead.

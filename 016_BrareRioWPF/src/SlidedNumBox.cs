@@ -87,12 +87,12 @@ namespace BrareRio.WPF
             get { return (double)this.GetValue(CurrentValueProperty); }
             set
             {
-                double validatedVal = Math.Max(MinValue, Math.Min(MaxValue, (double)value));
+                double validatedVal = System.Math.Max(MinValue, System.Math.Min(MaxValue, (double)value));
                 // Math.Round rounds halves to even: with SnapValue 1, 2.5 becomes 2 and 3.5
                 // becomes 4; with SnapValue 0.5, 1.3 becomes 1.5. The result can land past
                 // MaxValue (range 0..1, snap 0.6: 1 becomes 1.2), and the coerce callback clamps
                 // it back to 1.
-                if (SnapValue.HasValue) validatedVal = Math.Round(validatedVal / (double)SnapValue) * (double)SnapValue;
+                if (SnapValue.HasValue) validatedVal = System.Math.Round(validatedVal / (double)SnapValue) * (double)SnapValue;
 
                 // The first call stores the new value itself, so the first event reports old and
                 // new as equal. Later calls store the value held before this set. Changes made
@@ -113,6 +113,21 @@ namespace BrareRio.WPF
             // The new value is read after coercion, so it is the stored, clamped value.
             double oldValue = slidedNumBoxBox._oldCurrentValue.HasValue ? (double)slidedNumBoxBox._oldCurrentValue : slidedNumBoxBox.CurrentValue;
             slidedNumBoxBox.RaiseOnCurrentValueChanged(new CurrentValueChanged(oldValue, slidedNumBoxBox.CurrentValue));
+            slidedNumBoxBox.Value = slidedNumBoxBox.CurrentValue;
+        }
+
+        /// <summary>
+        /// The value under the name the dialogs bind to (two-way by default); it follows CurrentValue
+        /// and sets it.
+        /// </summary>
+        public static readonly DependencyProperty ValueProperty =
+            DependencyProperty.Register("Value", typeof(double), typeof(SlidedNumBox),
+            new FrameworkPropertyMetadata((double)0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                (obj, args) => ((SlidedNumBox)obj).CurrentValue = (double)args.NewValue));
+        public double Value
+        {
+            get { return (double)this.GetValue(ValueProperty); }
+            set { this.SetValue(ValueProperty, value); }
         }
         private static object CurrentValuePropertyCoerceValue(DependencyObject obj, object value)
         {
@@ -178,7 +193,7 @@ namespace BrareRio.WPF
             // range: to go from 0..10 to 20..30, set MaxValue first, or MinValue ends at 10.
             // Neither range change re-coerces CurrentValue; a value outside the new range stays
             // until it is next set.
-            return Math.Min((double)value, slidedNumBoxBox.MaxValue);
+            return System.Math.Min((double)value, slidedNumBoxBox.MaxValue);
         }
         private static bool ValidateMinValueProperty(object data)
         {
@@ -201,7 +216,7 @@ namespace BrareRio.WPF
         {
             SlidedNumBox slidedNumBoxBox = obj as SlidedNumBox;
             // A MaxValue below MinValue is raised to MinValue.
-            return Math.Max((double)value, slidedNumBoxBox.MinValue);
+            return System.Math.Max((double)value, slidedNumBoxBox.MinValue);
         }
         private static bool ValidateMaxValueProperty(object data)
         {
@@ -228,7 +243,7 @@ namespace BrareRio.WPF
             // Caps a step at half the range, e.g. range 0..5 allows at most 2.5. With the default
             // range, MaxValue - MinValue overflows to +Infinity, so no step is capped. This is not
             // re-run when MinValue or MaxValue change.
-            return Math.Min((double)value, (slidedNumBoxBox.MaxValue - slidedNumBoxBox.MinValue) * 0.5);
+            return System.Math.Min((double)value, (slidedNumBoxBox.MaxValue - slidedNumBoxBox.MinValue) * 0.5);
         }
         private static bool ValidateStepValueProperty(object data)
         {
@@ -256,7 +271,7 @@ namespace BrareRio.WPF
             // the range is cut to the range width, e.g. 25 on 0..10 becomes 10.
             if ((value as double?).Value == 0)
                 return null;
-            return Math.Min(Math.Abs((value as double?).Value), slidedNumBoxBox.MaxValue - slidedNumBoxBox.MinValue);
+            return System.Math.Min(System.Math.Abs((value as double?).Value), slidedNumBoxBox.MaxValue - slidedNumBoxBox.MinValue);
         }
         private static bool ValidateSnapValueProperty(object data)
         {
@@ -478,13 +493,13 @@ namespace BrareRio.WPF
             // The value is first moved to the nearest multiple of StepValue, then stepped: with
             // step 10, 23 becomes 30. A StepValue of 0 yields NaN, which the coerce callback turns
             // into MinValue.
-            CurrentValue = Math.Round(CurrentValue / StepValue) * StepValue + StepValue;
+            CurrentValue = System.Math.Round(CurrentValue / StepValue) * StepValue + StepValue;
             Keyboard.Focus(_partTextBox);
         }
         private void DecrementBtn_Click(object sender, RoutedEventArgs e)
         {
             // With step 10, 23 becomes 10.
-            CurrentValue = Math.Round(CurrentValue / StepValue) * StepValue - StepValue;
+            CurrentValue = System.Math.Round(CurrentValue / StepValue) * StepValue - StepValue;
             Keyboard.Focus(_partTextBox);
         }
 

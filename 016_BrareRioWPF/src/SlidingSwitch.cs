@@ -82,7 +82,7 @@ namespace BrareRio.WPF
         private static object StepsPropertyCoerceValue(DependencyObject obj, object value)
         {
             // Keeps Steps within 1..20.
-            return Math.Max(1, Math.Min(20, (int)value));
+            return System.Math.Max(1, System.Math.Min(20, (int)value));
         }
         private static bool ValidateStepsProperty(object data)
         {
@@ -119,7 +119,7 @@ namespace BrareRio.WPF
         {
             SlidingSwitch ssw = obj as SlidingSwitch;
             // Keeps the setting within 0..Steps for the current Steps.
-            return Math.Max(0, Math.Min(ssw.Steps, (int)value));
+            return System.Math.Max(0, System.Math.Min(ssw.Steps, (int)value));
         }
         private static bool ValidateSwitchSettingProperty(object data)
         {
@@ -254,7 +254,7 @@ namespace BrareRio.WPF
             }
 
             if (_stepReverse)
-                SwitchSetting = Math.Max(SwitchSetting - 1, 0); //just so you notice it slide
+                SwitchSetting = System.Math.Max(SwitchSetting - 1, 0); //just so you notice it slide
             else
                 SwitchSetting = (SwitchSetting + 1) % (Steps + 1);
         }

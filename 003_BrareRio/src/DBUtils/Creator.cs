@@ -17,7 +17,7 @@ namespace BrareRio.DBUtils
     /// </summary>
     /// <param name="uiApp">The target application</param>
     /// <param name="trans">The target Transaction. If null, one will be created and then it is the callers responsibility to commit the transaction.</param>
-    public Creator(UIApplication uiApp, Transaction trans)
+    public Creator(UIApplication uiApp, Autodesk.Revit.DB.Transaction trans)
     {
       if (uiApp == null)
         throw new ArgumentNullException();
@@ -28,7 +28,7 @@ namespace BrareRio.DBUtils
       if (trans != null)
         this.m_trans = trans;
       else
-        m_trans = new Transaction(this.m_document);
+        m_trans = new Autodesk.Revit.DB.Transaction(this.m_document);
       // A passed transaction that is already running is reused as is; otherwise it is started here
       // and the caller must commit it.
       if (!m_trans.HasStarted())

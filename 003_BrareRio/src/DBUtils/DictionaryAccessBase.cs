@@ -237,7 +237,7 @@ namespace BrareRio.DBUtils
             
         }
 
-        private SerializationBinder m_serializationBinder = new SerializationBinder();
+        private SerializationTypeNameBinder m_serializationBinder = new SerializationTypeNameBinder();
 
         /******************************************************************************/
         /* Utility functions                                                          */

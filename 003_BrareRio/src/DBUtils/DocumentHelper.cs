@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
 using BrareRio.Utils;
+using Units = BrareRio.Utils.Units;
 
 namespace BrareRio.DBUtils
 {
@@ -15,7 +16,7 @@ namespace BrareRio.DBUtils
          * @throws ArgumentNullException if Document is null
          * @return The Element with the specified id in the specified Document
          */
-        public static Element getElement(Document doc, String uniqueId)
+        public static Element getElement(this Document doc, String uniqueId)
         {
             if (doc == null)
             {
@@ -45,7 +46,7 @@ namespace BrareRio.DBUtils
          * @throws ArgumentNullException if Document is null
          * @return The Element with the specified id in the specified Document
          */
-        public static Element getElement(Document doc, ElementId id)
+        public static Element getElement(this Document doc, ElementId id)
         {
             if (doc == null)
             {
@@ -73,7 +74,7 @@ namespace BrareRio.DBUtils
          * @throws ArgumentNullException if Document is null
          * @return the Element or null
          */
-        public static Element getElement(Document doc, Reference reference)
+        public static Element getElement(this Document doc, Reference reference)
         {
             if (doc == null)
             {
@@ -338,7 +339,7 @@ namespace BrareRio.DBUtils
             }
         }
 
-        public static Category getCategoryForBuiltIn(Document doc, BuiltInCategory builtIn)
+        public static Category getCategoryForBuiltIn(this Document doc, BuiltInCategory builtIn)
         {
             if (doc == null) throw new ArgumentNullException();
             // INVALID is rejected early so it never reaches the category lookup or the collector.
@@ -386,7 +387,7 @@ namespace BrareRio.DBUtils
          * There is exactly one of these in the model.
          * @return The ProjectInfo Element
          */
-        public static Element getProjectInfoElement(Document doc)
+        public static Element getProjectInfoElement(this Document doc)
         {
             // doc is not checked; a null document throws NullReferenceException, not
             // ArgumentNullException.

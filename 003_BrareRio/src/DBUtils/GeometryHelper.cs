@@ -253,7 +253,7 @@ namespace BrareRio.DBUtils
 
     #region Vector Comparison
 
-    public static bool isParallel(XYZ a, XYZ b)
+    public static bool isParallel(this XYZ a, XYZ b)
     {
       return isParallel(a, b, GEO_EPS);
     }

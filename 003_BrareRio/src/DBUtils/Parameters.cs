@@ -14,7 +14,7 @@ namespace BrareRio.DBUtils
   /// </summary>
   public static class Parameters
   {
-    public static Boolean hasParameter(Element elem, BuiltInParameter param)
+    public static Boolean hasParameter(this Element elem, BuiltInParameter param)
     {
       if (elem == null)
         return false;
@@ -23,7 +23,7 @@ namespace BrareRio.DBUtils
     }
 
 
-    public static Boolean hasParameter(Element elem, String paramName)
+    public static Boolean hasParameter(this Element elem, String paramName)
     {
       if (elem == null)
         return false;
@@ -296,7 +296,7 @@ namespace BrareRio.DBUtils
     }
 
 
-    public static Boolean readParameter(Element elem, BuiltInParameter param, out Boolean value)
+    public static Boolean readParameter(this Element elem, BuiltInParameter param, out Boolean value)
     {
       value = false;
       if (elem == null)
@@ -307,7 +307,7 @@ namespace BrareRio.DBUtils
     }
 
 
-    public static Boolean readParameter(Element elem, BuiltInParameter param, out Double value)
+    public static Boolean readParameter(this Element elem, BuiltInParameter param, out Double value)
     {
       value = 0;
       if (elem == null)
@@ -318,7 +318,7 @@ namespace BrareRio.DBUtils
     }
 
 
-    public static Boolean readParameter(Element elem, BuiltInParameter param, out String value)
+    public static Boolean readParameter(this Element elem, BuiltInParameter param, out String value)
     {
       value = "";
       if (elem == null)
@@ -329,7 +329,7 @@ namespace BrareRio.DBUtils
     }
 
 
-    public static Boolean readParameter(Element elem, BuiltInParameter param, out ElementId value)
+    public static Boolean readParameter(this Element elem, BuiltInParameter param, out ElementId value)
     {
       value = ElementId.InvalidElementId;
       if (elem == null)
@@ -340,7 +340,7 @@ namespace BrareRio.DBUtils
     }
 
 
-    public static Boolean readParameter(Element elem, BuiltInParameter param, out Int32 value)
+    public static Boolean readParameter(this Element elem, BuiltInParameter param, out Int32 value)
     {
       value = 0;
       if (elem == null)
@@ -351,7 +351,7 @@ namespace BrareRio.DBUtils
     }
 
 
-    public static Boolean readParameter(Element elem, String parameterName, out Boolean value)
+    public static Boolean readParameter(this Element elem, String parameterName, out Boolean value)
     {
       value = false;
       if (elem == null)
@@ -362,7 +362,7 @@ namespace BrareRio.DBUtils
     }
 
 
-    public static Boolean readParameter(Element elem, String parameterName, out String value)
+    public static Boolean readParameter(this Element elem, String parameterName, out String value)
     {
       value = "";
       if (elem == null)
@@ -373,7 +373,7 @@ namespace BrareRio.DBUtils
     }
 
 
-    public static Boolean readParameter(Element elem, String parameterName, out Int32 value)
+    public static Boolean readParameter(this Element elem, String parameterName, out Int32 value)
     {
       value = 0;
       if (elem == null)
@@ -384,7 +384,7 @@ namespace BrareRio.DBUtils
     }
 
 
-    public static Boolean readParameter(Element elem, String parameterName, out Double value)
+    public static Boolean readParameter(this Element elem, String parameterName, out Double value)
     {
       value = 0;
       if (elem == null)
@@ -395,7 +395,7 @@ namespace BrareRio.DBUtils
     }
 
 
-    public static Boolean readParameter(Element elem, String parameterName, out ElementId value)
+    public static Boolean readParameter(this Element elem, String parameterName, out ElementId value)
     {
       value = ElementId.InvalidElementId;
       if (elem == null)

@@ -42,7 +42,7 @@ namespace BrareRio.DBUtils
                     }
                     string storage_name = assembly_qualified_name.Replace('.', '_');
 
-                    using (Transaction trans = new Transaction(doc, "Create Schema for class " + storage_name))
+                    using (Autodesk.Revit.DB.Transaction trans = new Autodesk.Revit.DB.Transaction(doc, "Create Schema for class " + storage_name))
                     {
                         if (trans.Start() == TransactionStatus.Started)
                         {
@@ -135,7 +135,7 @@ namespace BrareRio.DBUtils
                 if (schema != null)
                 {
                     string name = typeof(T).ToString();
-                    using (Transaction trans = new Transaction(doc, "Store " + name))
+                    using (Autodesk.Revit.DB.Transaction trans = new Autodesk.Revit.DB.Transaction(doc, "Store " + name))
                     {
                         if (trans.Start() == TransactionStatus.Started)
                         {
@@ -206,7 +206,7 @@ namespace BrareRio.DBUtils
                 if (schema != null)
                 {
                     string name = typeof(T).ToString();
-                    using (Transaction trans = new Transaction(doc, "Store " + name))
+                    using (Autodesk.Revit.DB.Transaction trans = new Autodesk.Revit.DB.Transaction(doc, "Store " + name))
                     {
                         if (trans.Start() == TransactionStatus.Started)
                         {
@@ -497,7 +497,7 @@ namespace BrareRio.DBUtils
         {
             try
             {
-                using (Transaction trans = new Transaction(doc, "Delete " + typeof(T).ToString()))
+                using (Autodesk.Revit.DB.Transaction trans = new Autodesk.Revit.DB.Transaction(doc, "Delete " + typeof(T).ToString()))
                 {
                     if (trans.Start() == TransactionStatus.Started)
                     {

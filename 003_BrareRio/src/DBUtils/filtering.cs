@@ -499,7 +499,7 @@ namespace BrareRio.DBUtils
                     //test whether we have created the specified category name for the view line
                     if (!line_category.SubCategories.Contains(lineCategoryName))
                     {
-                        using (Transaction trans = new Transaction(doc, "Create LineStyle SubCategory"))
+                        using (Autodesk.Revit.DB.Transaction trans = new Autodesk.Revit.DB.Transaction(doc, "Create LineStyle SubCategory"))
                         {
                             // Opens its own transaction, so it must be called when no other
                             // transaction is open on doc. If Start does not succeed, null is

@@ -2,7 +2,7 @@ using System;
 
 namespace BrareRio
 {
-    public class SystemDialog : IDisposable
+    public partial class SystemDialog : IDisposable
     {
         public SystemDialog()
         {

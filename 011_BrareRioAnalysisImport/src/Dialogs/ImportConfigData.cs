@@ -59,7 +59,7 @@ namespace BrareRio.Analysis.Import.Dialogs
             }
         }
 
-        public static ImportConfigData getConfigParameters(DB.Document rvtDoc)
+        public static ImportConfigData getConfigParameters(Autodesk.Revit.DB.Document rvtDoc)
         {
             ImportConfigData configData = null;
             ProjectDictionaryAccess pda = new ProjectDictionaryAccess(rvtDoc);

@@ -60,7 +60,7 @@ namespace BrareRio.Analysis.Import.Loader
             // Loaders
             var loaderBtn = panel.AddItem(new PushButtonData("ResImp", "Import\ncdb results", 
                                                             Path.Combine(assemblyPath), 
-                                                            "BrareRio.Analysis.Import.ResulstImportCommand")) as PushButton;
+                                                            "BrareRio.Analysis.Import.ResultsImportAllCommand")) as PushButton;
             // This is a literal string, not a resource lookup, so it is shown as written.
             loaderBtn.ToolTip = "ResulstImportToolTip";
             loaderBtn.Image = ResourceHelper.GetEmbeddedPng(asm, "BrareRio.Analysis.Import.Images.brarerio_16.png");

@@ -20,7 +20,7 @@ namespace BrareRio.WPF.Sketch
             // beyond an end point, so the line reports MaxValue and never wins a nearest search.
             double value = p.DropPerpendicular(_line);
             if (value < 0.0 || value > _line.Length) return double.MaxValue;
-            return Extensions.Distance(p, _line.GetPoint(value));
+            return Math.Geo.Extensions.Distance(p, _line.GetPoint(value));
         }
     }
 }

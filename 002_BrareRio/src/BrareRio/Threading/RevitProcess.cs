@@ -144,7 +144,7 @@ namespace BrareRio.Threading
 
     public unsafe void minimizeProperties2()
     {
-      HWND__* hWnd = getPropertiesWindowHandle();
+      HWND__* hWnd = getPropertiesWindowHandle2();
       int nCmdShow;
 
       // This toggle has its own flag, so it is independent of the panel pair above.

@@ -5,7 +5,7 @@ namespace BrareRio.DB
   /// <summary>
   /// Container class that stores multiple BrareRio link errors.
   /// </summary>
-  public class CdbErrorMessages
+  public partial class CdbErrorMessages
   {
     /// <summary>
     /// Gets the list of error messages

@@ -45,7 +45,7 @@ public CdbErrorData()
 }
 };
 
-public abstract class ICdb : System.IDisposable
+public abstract partial class ICdb : System.IDisposable
 {
 /// <summary>
 /// Defaults to -1 for implementations without an index. This is the value upgradeCdb and

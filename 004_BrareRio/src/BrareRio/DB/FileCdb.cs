@@ -58,8 +58,8 @@ namespace BrareRio.DB
       System.Collections.Generic.HashSet<int> hashSet = new System.Collections.Generic.HashSet<int>();
       // On any code other than Ok the partly filled set is cleared, so callers cannot tell a
       // failure from a group with no keys.
-      FuncErrorCode errorCode = this.getKeysForKwh(kwh, hashSet);
-      if (errorCode != FuncErrorCode.Ok)
+      CdbError errorCode = this.getKeysForKwh(kwh, hashSet);
+      if (errorCode != CdbError.Ok)
       {
         hashSet.Clear();
       }

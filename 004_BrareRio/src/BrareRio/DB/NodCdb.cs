@@ -46,7 +46,7 @@ namespace BrareRio.DB
             try
             {
                 SchemaProvider schemaProvider = SchemaProvider.instance();
-                Schema revitSchema = schemaProvider.getSchema(SchemaProvider.Schema.NOD_CDB);
+                Schema revitSchema = schemaProvider.getSchema(SchemaProvider.Schema.NOD);
 
                 Element dbElement = getEntityElement();
                 Entity entity = dbElement.GetEntity(revitSchema);
@@ -102,7 +102,7 @@ namespace BrareRio.DB
             try
             {
                 SchemaProvider schemaProvider = SchemaProvider.instance();
-                Schema revitSchema = schemaProvider.getSchema(SchemaProvider.Schema.NOD_CDB);
+                Schema revitSchema = schemaProvider.getSchema(SchemaProvider.Schema.NOD);
                 Element dbElement = getEntityElement();
                 dbElement.DeleteEntity(revitSchema);
             }
@@ -389,7 +389,7 @@ namespace BrareRio.DB
                 if (recordList.Count > 0)
                 {
                     SchemaProvider schemaProvider = SchemaProvider.instance();
-                    Schema revitSchema = schemaProvider.getSchema(SchemaProvider.Schema.NOD_CDB);
+                    Schema revitSchema = schemaProvider.getSchema(SchemaProvider.Schema.NOD);
                     Entity entity = new Entity(revitSchema);
                     entity.Set<IList<string>>("RecordList", recordList);
 

@@ -27,6 +27,10 @@ namespace BrareRio.Revit
         {
             Success                 = 0,
             NoEntitilement          = 10,
+            LICENSE_OK              = Success,
+            LOGIN_OK                = Success,
+            Ok                      = Success,
+            VALID                   = Success,
         }
 
         /// <summary>

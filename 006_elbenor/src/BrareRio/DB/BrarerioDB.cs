@@ -1,6 +1,6 @@
 namespace BrareRio.DB
 {
-    public sealed class BrarerioDB : System.IDisposable
+    public sealed partial class BrarerioDB : System.IDisposable
     {
         private int m_document_hash;
         private ICdb m_cdb;

@@ -381,10 +381,10 @@ namespace BrareRio.WPF.Math.Geo
             if (pZ == null)
                 return null;
 
-            if (System.Math.Abs((double)(pX - pZ)) > 1e-07)
+            if (System.Math.Abs(line.Direction.X) > 1e-07 && System.Math.Abs(line.Direction.Y) > 1e-07 && System.Math.Abs((double)(pX - pZ)) > 1e-07)
                 return null; // not belonging to the line
 
-            return pX;
+            return System.Math.Abs(line.Direction.X) > 1e-07 ? pX : pZ;
         }
 
         /// <summary>

@@ -188,7 +188,7 @@ namespace BrareRio.Analysis.Data
 		}
 	}
 
-	public class CrossSectionReader : IDisposable
+	public partial class CrossSectionReader : IDisposable
 	{
 		private unsafe fea.CrossSectionReader *_pData;
 		public unsafe CrossSectionReader(int cdb_index)
@@ -259,7 +259,7 @@ namespace BrareRio.Analysis.Data
 		}
 	}
 
-	public class MaterialReader : IDisposable
+	public partial class MaterialReader : IDisposable
 	{
 		private unsafe fea.MaterialReader *_pData;
 		public unsafe MaterialReader(int cdb_index)

@@ -6,7 +6,7 @@ using elbenor.geo;
 
 namespace BrareRio.Analysis.Data
 {
-    public class AnalysisModel : IDisposable
+    public partial class AnalysisModel : IDisposable
     {
         private AnalysisResultReader _resultReader = null;
         private AnalysisDataReader _dataReader = null;

@@ -89,7 +89,7 @@ namespace BrareRio.Analysis.Import
                         // without pinning. PtrToStringUni reads UTF-16 up to the first zero
                         // character.
                         var tdat = dat.Value.mat_0;
-                        var title = System.Runtime.InteropServices.Marshal.PtrToStringUni(new IntPtr(tdat.m_title));
+                        var title = System.Runtime.InteropServices.Marshal.PtrToStringUni(new IntPtr(&tdat.m_title.FixedElementField));
                         cln.m_name = title;
                         break;
                     case 1: // MaterialData.id = 1

@@ -6,7 +6,7 @@ namespace BrareRio.Analysis.Import
 	/// <summary>
 	/// Required beam reinforcement at position X for one design case.
 	/// </summary>
-	public class CdbBeamRFC
+	public partial class CdbBeamRFC
 	{
 		private int m_nr;
 		private int m_dc;

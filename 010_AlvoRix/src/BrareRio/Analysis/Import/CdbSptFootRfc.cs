@@ -114,14 +114,15 @@ namespace BrareRio.Analysis.Import
         }
 
         /// <summary>
-        /// Reads the buffer length from FixedBufferAttribute so it follows the struct's declared
-        /// size. If the field is not found it returns 0, and getAs is then empty.
+        /// Reads the buffer length from FixedBufferAttribute, or else from the size of the buffer
+        /// struct, so it follows the struct's declared size. If the field is not found it returns
+        /// 0, and getAs is then empty.
         /// </summary>
         private static int asCapacity()
         {
             FieldInfo field = typeof(AlvoRix.cs_gpt_frr).GetField("m_as", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             FixedBufferAttribute attr = field?.GetCustomAttribute<FixedBufferAttribute>();
-            return attr != null ? attr.Length : 0;
+            return attr != null ? attr.Length : (field != null ? System.Runtime.InteropServices.Marshal.SizeOf(field.FieldType) / sizeof(float) : 0);
         }
 
         /// <summary>

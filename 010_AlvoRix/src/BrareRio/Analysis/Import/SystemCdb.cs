@@ -1030,7 +1030,7 @@ namespace BrareRio.Analysis.Import
 			if (m_quads.Count < 1)
 				return;
 
-			var QuadRFC = m_cdb.readData<cs_quad_nri>((int)ElementCode.quad + 61, dc);
+			var QuadRFC = m_cdb.readData<cs_quad_rfc>((int)ElementCode.quad + 61, dc);
 			while (QuadRFC != null)
 			{
 				// Records numbered 0 are skipped here. readMaximunReinforcementQuad reads exactly
@@ -1045,7 +1045,7 @@ namespace BrareRio.Analysis.Import
 					// Keyed by design case and then by node number, as with quad forces.
 					m_quadReinforcement[dc][QuadRFC.Value.m_nr] = retVal;
 				}
-				QuadRFC = m_cdb.readData<cs_quad_nri>((int)ElementCode.quad + 61, dc, CdbReadWriteMode.Open);
+				QuadRFC = m_cdb.readData<cs_quad_rfc>((int)ElementCode.quad + 61, dc, CdbReadWriteMode.Open);
 			}
 			foreach (CdbQuad quad in m_quads)
 			{
@@ -1693,7 +1693,7 @@ namespace BrareRio.Analysis.Import
             int kwl = dc;
             try
             {
-                cs_quad_nri? qua_rei = m_cdb.readData<cs_quad_nri>(kwh, kwl);
+                cs_quad_rfc? qua_rei = m_cdb.readData<cs_quad_rfc>(kwh, kwl);
                 while(qua_rei != null)
                 {
                     // The record numbered 0 holds the overall quad reinforcement. The key is freed
@@ -1705,7 +1705,7 @@ namespace BrareRio.Analysis.Import
                         retVal.setData(qua_rei.Value);
                         return retVal;
                     }
-                    qua_rei = m_cdb.readData<cs_quad_nri>(kwh, kwl, CdbReadWriteMode.Open);
+                    qua_rei = m_cdb.readData<cs_quad_rfc>(kwh, kwl, CdbReadWriteMode.Open);
                 }
             }
             finally

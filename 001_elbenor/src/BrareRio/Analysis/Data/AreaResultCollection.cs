@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace BrareRio.Analysis.Data
+{
+    public class AreaResultCollection : List<AreaResults>
+    {
+    }
+}

@@ -1,0 +1,33 @@
+namespace BrareRio.Analysis.Data.Info
+{
+    /// <summary>A load case of the analysis results.</summary>
+    public class LoadCase
+    {
+        public int Id;
+        public string Name;
+        public TypeEnum Type;
+        public DesignTargetEnum DesignTarget;
+        /// <summary>Factor of the dead load (self weight) in this load case; 0 if it has none.</summary>
+        public double FactorDeadLoad;
+
+        /// <summary>
+        /// How the load case was computed. The callers name a standard linear case STANDARD,
+        /// Standard, LINEAR and Linear.
+        /// </summary>
+        public enum TypeEnum
+        {
+            STANDARD = 0,
+            Standard = STANDARD,
+            LINEAR = STANDARD,
+            Linear = STANDARD,
+            Combination = 1,
+        }
+
+        /// <summary>The design the load case is made for; none is named DESIGIN_NONE and Standard.</summary>
+        public enum DesignTargetEnum
+        {
+            DESIGIN_NONE = 0,
+            Standard = DESIGIN_NONE,
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrareRio.Analysis.Data.Info
+{
+    public class StructuralPoint : StructuralMember
+    {
+        public BoundingBox BoundingBox;
+    }
+}

@@ -1,0 +1,6 @@
+namespace BrareRio.Analysis.Data.Info
+{
+    public class StructuralWall : StructuralArea
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrareRio.Analysis.Data.Info
+{
+    public enum TendonKind
+    {
+        TendonQuad = 0,
+    }
+}

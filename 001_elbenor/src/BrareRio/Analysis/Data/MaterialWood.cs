@@ -1,0 +1,6 @@
+namespace BrareRio.Analysis.Data
+{
+    public class MaterialWood : Material
+    {
+    }
+}

@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests call the internal commands and helpers of this assembly.
+[assembly: InternalsVisibleTo("BrareRio.Tests")]

@@ -1,0 +1,27 @@
+// Stand-in for the native CDB cross section record read by elbenor::fea: not the maker's layout, the stand-in's own.
+using System.Runtime.InteropServices;
+
+namespace elbenor.fea
+{
+    /// <summary>
+    /// A cross section's values at (FeaKeys.CrossSection, id): materials, section values [m, m2,
+    /// m4], material values E, G [MPa] and gam [kN/m3], and the extent in y and z [m].
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+    public unsafe struct CrossSectionRecord
+    {
+        public int id;
+        public int id_material;
+        public int id_reinforcement_material;
+        public int id_shear_reinforcement_material;
+        public double A, Ay, Az, It, Iy, Iz, Iyz, ys, zs, ysc, zsc, E, G, gam;
+        public double ymin, ymax, zmin, zmax;
+        public fixed char designation[64];
+
+        public string Designation
+        {
+            get { fixed (char* t = designation) return new string(t); }
+            set { fixed (char* t = designation) RecordText.Put(t, 64, value); }
+        }
+    }
+}

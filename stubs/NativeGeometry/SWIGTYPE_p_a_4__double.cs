@@ -1,0 +1,29 @@
+// Stand-in for the maker's native geometry library (BrareRio.Geometry.SWIGTYPE_p_a_4__double, a SWIG proxy): not the maker's code, written from the callers.
+using System;
+using System.Runtime.InteropServices;
+
+namespace BrareRio.Geometry
+{
+  /// <summary>
+  /// Pointer to a native 4x4 double matrix (row-major).
+  /// </summary>
+  public class SWIGTYPE_p_a_4__double
+  {
+    private HandleRef swigCPtr;
+
+    internal SWIGTYPE_p_a_4__double(IntPtr cPtr, bool futureUse)
+    {
+      swigCPtr = new HandleRef(this, cPtr);
+    }
+
+    protected SWIGTYPE_p_a_4__double()
+    {
+      swigCPtr = new HandleRef(null, IntPtr.Zero);
+    }
+
+    internal static HandleRef getCPtr(SWIGTYPE_p_a_4__double obj)
+    {
+      return (obj == null) ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
+    }
+  }
+}

@@ -1,0 +1,59 @@
+// Stand-in for the maker's native geometry library (BrareRio.Geometry.SplineSegment_Vector, a SWIG proxy): not the maker's code, written from the callers.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using BrareRio.Geometry.Native;
+
+namespace BrareRio.Geometry
+{
+  /// <summary>
+  /// A list of spline segments (SegmentalBezierFunction.SplineSegment).
+  /// </summary>
+  public class SplineSegment_Vector : IDisposable
+  {
+    private HandleRef swigCPtr;
+    protected bool swigCMemOwn;
+
+    internal SplineSegment_Vector(IntPtr cPtr, bool cMemoryOwn)
+    {
+      swigCMemOwn = cMemoryOwn;
+      swigCPtr = new HandleRef(this, cPtr);
+    }
+
+    internal static HandleRef getCPtr(SplineSegment_Vector obj)
+    {
+      return (obj == null) ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
+    }
+
+    ~SplineSegment_Vector()
+    {
+      Dispose();
+    }
+
+    public virtual void Dispose()
+    {
+      lock (this)
+      {
+        if (swigCPtr.Handle != IntPtr.Zero)
+        {
+          if (swigCMemOwn)
+          {
+            swigCMemOwn = false;
+            NativeHeap.Free(swigCPtr);
+          }
+          swigCPtr = new HandleRef(null, IntPtr.Zero);
+        }
+        GC.SuppressFinalize(this);
+      }
+    }
+
+    public SplineSegment_Vector() : this(NativeHeap.Alloc(new List<object>()), true) { }
+
+    private List<object> Items => NativeHeap.Get<List<object>>(swigCPtr);
+
+    public int Count => Items.Count;
+
+    public void Clear() => Items.Clear();
+  }
+}

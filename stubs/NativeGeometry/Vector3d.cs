@@ -1,0 +1,61 @@
+// Stand-in for the maker's native geometry library (BrareRio.Geometry.Vector3d, a SWIG proxy): not the maker's code, written from the callers.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using BrareRio.Geometry.Native;
+
+namespace BrareRio.Geometry
+{
+  /// <summary>
+  /// A vector in space.
+  /// </summary>
+  public class Vector3d : IDisposable
+  {
+    private HandleRef swigCPtr;
+    protected bool swigCMemOwn;
+
+    internal Vector3d(IntPtr cPtr, bool cMemoryOwn)
+    {
+      swigCMemOwn = cMemoryOwn;
+      swigCPtr = new HandleRef(this, cPtr);
+    }
+
+    internal static HandleRef getCPtr(Vector3d obj)
+    {
+      return (obj == null) ? new HandleRef(null, IntPtr.Zero) : obj.swigCPtr;
+    }
+
+    ~Vector3d()
+    {
+      Dispose();
+    }
+
+    public virtual void Dispose()
+    {
+      lock (this)
+      {
+        if (swigCPtr.Handle != IntPtr.Zero)
+        {
+          if (swigCMemOwn)
+          {
+            swigCMemOwn = false;
+            NativeHeap.Free(swigCPtr);
+          }
+          swigCPtr = new HandleRef(null, IntPtr.Zero);
+        }
+        GC.SuppressFinalize(this);
+      }
+    }
+
+    public Vector3d() : this(NativeHeap.Alloc(new V3()), true) { }
+
+    public Vector3d(double x, double y, double z) : this(NativeHeap.Alloc(new V3(x, y, z)), true) { }
+
+    public double x() => NativeHeap.Get<V3>(swigCPtr).x;
+
+    public double y() => NativeHeap.Get<V3>(swigCPtr).y;
+
+    public double z() => NativeHeap.Get<V3>(swigCPtr).z;
+  }
+}

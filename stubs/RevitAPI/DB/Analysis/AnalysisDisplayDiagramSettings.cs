@@ -1,0 +1,14 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.Analysis.AnalysisDisplayDiagramSettings): not Revit's code, written from the add-ins' calls.
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.DB.Analysis
+{
+  public class AnalysisDisplayDiagramSettings
+  {
+    public Color OutlineColor { get; set; } = new Color(0, 0, 0);
+    public int Transparency { get; set; }
+    public int OutlineLineWeight { get; set; } = 1;
+    public AnalysisDisplayStyleDiagramFenceType FenceType { get; set; }
+    public AnalysisDisplayStyleDiagramTextLabelType TextLabelType { get; set; }
+  }
+}

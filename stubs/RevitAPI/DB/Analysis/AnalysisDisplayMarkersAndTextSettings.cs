@@ -1,0 +1,13 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.Analysis.AnalysisDisplayMarkersAndTextSettings): not Revit's code, written from the add-ins' calls.
+
+namespace Autodesk.Revit.DB.Analysis
+{
+  public class AnalysisDisplayMarkersAndTextSettings
+  {
+    public bool ShowText { get; set; }
+    public AnalysisDisplayStyleMarkerTextLabelType TextLabelType { get; set; }
+    public AnalysisDisplayStyleMarkerType MarkerType { get; set; }
+    public double MarkerSize { get; set; }
+    public double Rounding { get; set; }
+  }
+}

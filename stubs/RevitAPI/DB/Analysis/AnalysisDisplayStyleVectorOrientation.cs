@@ -1,0 +1,10 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.Analysis.AnalysisDisplayStyleVectorOrientation): not Revit's code, written from the add-ins' calls.
+
+namespace Autodesk.Revit.DB.Analysis
+{
+  public enum AnalysisDisplayStyleVectorOrientation
+  {
+    Linear,
+    Rotational
+  }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.Analysis.AnalysisDisplayStyleVectorTextType): not Revit's code, written from the add-ins' calls.
+
+namespace Autodesk.Revit.DB.Analysis
+{
+  public enum AnalysisDisplayStyleVectorTextType
+  {
+    ShowNone,
+    ShowAll,
+    ShowOnlyMinMax
+  }
+}

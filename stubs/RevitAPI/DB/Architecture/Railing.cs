@@ -1,0 +1,8 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.Architecture.Railing): not Revit's code, written from the add-ins' calls.
+
+namespace Autodesk.Revit.DB.Architecture
+{
+  public class Railing : Element
+  {
+  }
+}

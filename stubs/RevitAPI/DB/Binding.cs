@@ -1,0 +1,11 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.Binding): not Revit's code, written from the add-ins' calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+  public abstract class Binding
+  {
+  }
+}

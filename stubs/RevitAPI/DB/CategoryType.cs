@@ -1,0 +1,16 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.CategoryType): not Revit's code, written from the add-ins' calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+  public enum CategoryType
+  {
+    Invalid,
+    Model,
+    Annotation,
+    Internal,
+    AnalyticalModel
+  }
+}

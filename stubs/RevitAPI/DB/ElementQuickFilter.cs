@@ -1,0 +1,12 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.ElementQuickFilter): not Revit's code, written from the add-ins' calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+  public abstract class ElementQuickFilter : ElementFilter
+  {
+    protected ElementQuickFilter(bool inverted = false) : base(inverted) { }
+  }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.FindReferenceTarget): not Revit's code, written from the add-ins' calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+  public enum FindReferenceTarget
+  {
+    Element,
+    Mesh,
+    Edge,
+    Curve,
+    Face,
+    All
+  }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.FormatOptions): not Revit's code, written from the add-ins' calls.
+namespace Autodesk.Revit.DB
+{
+    /// <summary>How values of one spec are shown: the unit.</summary>
+    public class FormatOptions
+    {
+        public FormatOptions(ForgeTypeId unitTypeId)
+        {
+            m_unitTypeId = unitTypeId;
+        }
+
+        private ForgeTypeId m_unitTypeId;
+
+        public ForgeTypeId GetUnitTypeId() => m_unitTypeId;
+
+        public void SetUnitTypeId(ForgeTypeId unitTypeId) => m_unitTypeId = unitTypeId;
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.SpacingRuleJustification): not Revit's code, written from the add-ins' calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+  public enum SpacingRuleJustification
+  {
+    Beginning,
+    Center,
+    End
+  }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.TransactionStatus): not Revit's code, written from the add-ins' calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+  public enum TransactionStatus
+  {
+    Uninitialized,
+    Started,
+    RolledBack,
+    Committed,
+    Pending,
+    Error,
+    Proceed
+  }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.UnitSystem): not Revit's code, written from the add-ins' calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+  public enum UnitSystem
+  {
+    Imperial,
+    Metric
+  }
+}

@@ -1,0 +1,19 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.View3D): not Revit's code, written from the add-ins' calls.
+namespace Autodesk.Revit.DB
+{
+    public class View3D : View
+    {
+        public bool IsLocked { get; set; }
+
+        /// <summary>A new isometric 3D view of the given 3D view family type, added to the document.</summary>
+        public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
+        {
+            if (!(document.GetElement(viewFamilyTypeId) is ViewFamilyType type) || type.ViewFamily != ViewFamily.ThreeDimensional)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("viewFamilyTypeId is not a 3D view family type.");
+            document.CheckModifiable();
+            var view = new View3D { TypeId = viewFamilyTypeId, Name = "{3D}", ViewDirection = new XYZ(1, 1, 1).Normalize() };
+            document.AddElement(view);
+            return view;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.ViewFamilyType): not Revit's code, written from the add-ins' calls.
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A type of views of one view family.</summary>
+    public class ViewFamilyType : ElementType
+    {
+        public ViewFamily ViewFamily { get; set; } = ViewFamily.Invalid;
+    }
+}

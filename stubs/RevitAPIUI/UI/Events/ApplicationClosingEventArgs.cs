@@ -1,0 +1,9 @@
+// Stand-in for the Revit API (Autodesk.Revit.UI.Events.ApplicationClosingEventArgs): not Revit's code, written from the add-ins' calls.
+using System;
+
+namespace Autodesk.Revit.UI.Events
+{
+    public class ApplicationClosingEventArgs : EventArgs
+    {
+    }
+}

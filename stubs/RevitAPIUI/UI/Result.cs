@@ -1,0 +1,10 @@
+// Stand-in for the Revit API (Autodesk.Revit.UI.Result): not Revit's code, written from the add-ins' calls.
+namespace Autodesk.Revit.UI
+{
+    public enum Result
+    {
+        Failed = -1,
+        Succeeded = 0,
+        Cancelled = 1,
+    }
+}

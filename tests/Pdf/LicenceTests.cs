@@ -1,0 +1,24 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BrareRio.Revit;
+using BrareRio.Revit.Entitlement;
+using Xunit;
+
+namespace BrareRio.Tests.Pdf
+{
+    public class LicenceTests
+    {
+        [Fact]
+        public void TheExportsAppStoreLicenceIsRefused()
+        {
+            var app = new UIApplication();
+            app.ActiveUIDocument = new UIDocument(new Document()) { Application = app };
+            BrareRio.Application.Instance.RevitUIApplication = app;
+
+            string message = "";
+            LicenseManager lm = LicenseManagerRvt2pdf.createFor3dPdfExport2017();
+            Assert.NotEqual(LicenseManager.LicenseStatus.Success, lm.checkAppStore(ref message));
+            Assert.False(string.IsNullOrEmpty(message));
+        }
+    }
+}

@@ -1,0 +1,102 @@
+using System.Linq;
+using BrareRio.Analysis.UI;
+using BrareRio.WPF.Math.Geo;
+using Xunit;
+
+namespace BrareRio.Tests.UI
+{
+    public class RebarPlacementTests
+    {
+        private static IReinforcementPolicies Policies => ReinforcementDefaultPolicy.Instance;
+
+        private static CdbLineReinforcementSpec Line(CdbLineReinforcementSpec.DistributionType distribution,
+            CdbLineReinforcementSpec.FullDistributionConstraints constraints = CdbLineReinforcementSpec.FullDistributionConstraints.None)
+            => new CdbLineReinforcementSpec
+            {
+                Line = new Line2D(0, 0, 1.0, 0),
+                Spacing = 0.3,
+                Diameter = 0.016,
+                Distribution = distribution,
+                DistributionConstraints = constraints
+            };
+
+        [Fact]
+        public void LineBarsSitOnTheEndsOrInEqualSharesAndOmittedEndsAreLeftOut()
+        {
+            // 1.0 m at most 0.3 m apart: four equal intervals of 0.25 m, five bars.
+            Assert.Equal(new[] { 0.0, 0.25, 0.5, 0.75, 1.0 }, Line(CdbLineReinforcementSpec.DistributionType.Full).CalculateRebarSpots(Policies).Select(s => s.x));
+            Assert.Equal(new[] { 0.25, 0.5, 0.75 },
+                Line(CdbLineReinforcementSpec.DistributionType.Full, CdbLineReinforcementSpec.FullDistributionConstraints.OmitStartEnd).CalculateRebarSpots(Policies).Select(s => s.x));
+            // Even: round(1.0 / 0.3) = 3 bars, each in the middle of a third.
+            double[] even = Line(CdbLineReinforcementSpec.DistributionType.Even).CalculateRebarSpots(Policies).Select(s => s.x).ToArray();
+            Assert.Equal(3, even.Length);
+            Assert.Equal(1.0 / 6.0, even[0], 9);
+            Assert.Equal(5.0 / 6.0, even[2], 9);
+        }
+
+        [Fact]
+        public void TotalAreaCountsTheBarsOfAKnownSizeAndAnUnknownSizeIsInvalid()
+        {
+            var spec = Line(CdbLineReinforcementSpec.DistributionType.Full);
+            // Five bars of 16 mm: 5 * 2.0106 cm2.
+            Assert.Equal(5 * System.Math.PI * 0.64, spec.GetRebarTotalArea(Policies), 9);
+            Assert.True(spec.ValidateProperties(Policies));
+            spec.Diameter = 0.017;
+            Assert.False(spec.ValidateProperties(Policies));
+            Assert.Equal(0.0, spec.GetRebarTotalArea(Policies));
+        }
+
+        private static CdbBoundaryReinforcementSpec Square(bool clockwise)
+        {
+            var pts = new[] { new Point2D(0, 0), new Point2D(1, 0), new Point2D(1, 1), new Point2D(0, 1) };
+            if (clockwise)
+                pts = pts.Reverse().ToArray();
+            return new CdbBoundaryReinforcementSpec
+            {
+                BoundaryPoints = pts.Select(p => new CdbBoundaryReinforcementSpec.BoundaryPoint { Point = p, BoundaryDistance = 0.1 }).ToArray(),
+                Spacing = 0.5,
+                Diameter = 0.012,
+                Distribution = CdbBoundaryReinforcementSpec.DistributionType.Full
+            };
+        }
+
+        [Fact]
+        public void BoundaryBarsLieAtTheDistanceInsideWhateverTheLoopSense()
+        {
+            foreach (bool clockwise in new[] { false, true })
+            {
+                var spots = Square(clockwise).CalculateRebarSpots(Policies);
+                // The bar path is the square 0.1..0.9; 0.8 m edges at most 0.5 m apart: corners and one bar between.
+                Assert.Equal(8, spots.Length);
+                Assert.All(spots, s => Assert.InRange(s.x, 0.1 - 1e-9, 0.9 + 1e-9));
+                Assert.All(spots, s => Assert.InRange(s.y, 0.1 - 1e-9, 0.9 + 1e-9));
+            }
+
+            // A hole keeps its bars outside the loop.
+            var hole = Square(false);
+            hole.ReverseBoundary = true;
+            Assert.Contains(hole.CalculateRebarSpots(Policies), s => System.Math.Abs(s.x + 0.1) < 1e-9 && System.Math.Abs(s.y + 0.1) < 1e-9);
+
+            var corners = Square(false);
+            corners.DropIntermediateRebars = true;
+            Assert.Equal(4, corners.CalculateRebarSpots(Policies).Length);
+            corners.DropIntermediateRebars = false;
+            corners.Distribution = CdbBoundaryReinforcementSpec.DistributionType.Ins;
+            Assert.Equal(4, corners.CalculateRebarSpots(Policies).Length);
+        }
+
+        [Fact]
+        public void MirroredBoundaryKeepsItsBarsInsideAndEachEdgeItsDistance()
+        {
+            var spec = Square(false);
+            // The bottom edge (from the first point) lies 0.2 from its bars, the others 0.1.
+            spec.BoundaryPoints[0].BoundaryDistance = 0.2;
+            spec.Mirror(new Line2D(0, 0, 0, 1));
+            var spots = spec.CalculateRebarSpots(Policies);
+            Assert.Equal(8, spots.Length);
+            Assert.All(spots, s => Assert.InRange(s.x, -0.9 - 1e-9, -0.1 + 1e-9));
+            Assert.Equal(0.2, spots.Min(s => s.y), 9);
+            Assert.Equal(0.9, spots.Max(s => s.y), 9);
+        }
+    }
+}
