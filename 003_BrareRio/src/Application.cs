@@ -262,6 +262,22 @@ namespace BrareRio
       app.DocumentClosing += onDocumentClosing;
       app.DocumentSynchronizingWithCentral += (s, e) => DocumentSynchronizingWithCentral?.Invoke(s, e);
       app.DocumentSynchronizedWithCentral += (s, e) => DocumentSynchronizedWithCentral?.Invoke(s, e);
+      // The analysis plugin keeps its data format version in each project it sees.
+      Plugin plugin = Plugin.instance();
+      app.DocumentOpened += plugin.OnDocumentOpened;
+      app.DocumentCreating += plugin.OnDocumentCreating;
+      app.DocumentChanged += plugin.OnDocumentChanged;
+      app.DocumentSaving += plugin.OnDocumentSaving;
+      app.DocumentSaved += plugin.OnDocumentSaved;
+      app.DocumentSavingAs += plugin.OnDocumentSavingAs;
+      app.DocumentSavedAs += plugin.OnDocumentSavedAs;
+      app.DocumentClosing += plugin.OnDocumentClosing;
+      app.DocumentClosed += plugin.OnDocumentClosed;
+      app.DocumentOpening += plugin.OnDocumentOpening;
+      app.DocumentSynchronizingWithCentral += plugin.OnDocumentSynchronizingWithCentral;
+      app.DocumentSynchronizedWithCentral += plugin.OnDocumentSynchronizedWithCentral;
+      DocumentSwitched += plugin.OnDocumentSwitched;
+
       RevitUiApplication.ViewActivated += onViewActivated;
       RevitUiApplication.ApplicationClosing += (s, e) => ApplicationClosing?.Invoke(s, e);
       RevitUiApplication.Idling += onIdling;

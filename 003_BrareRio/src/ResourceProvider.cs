@@ -22,7 +22,8 @@ namespace BrareRio
       Analysis,
       AnalysisAndDesign,
       analysis_design,
-      IL_FEA_INT,
+      // The analysis add-in's help root is added under analysis_design and read under IL_FEA_INT.
+      IL_FEA_INT = analysis_design,
       RXA,
       COLUMN_CALC,
       BrareRio_RevitAddin_Import_ResultPackages,

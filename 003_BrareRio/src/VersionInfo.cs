@@ -4,9 +4,9 @@ namespace BrareRio
 {
   /// <summary>The add-in and data format version stored in a project by ApplicationPlugin.</summary>
   [Serializable]
-  public class VersionInfo
+  public struct VersionInfo
   {
-    public string AssemblyVersionString { get; set; } = string.Empty;
+    public string AssemblyVersionString { get; set; }
     public int FormatVersion { get; set; }
   }
 }

@@ -93,7 +93,7 @@ namespace BrareRio.Analysis.UI
             // fire again after Unloaded.
             if (_sketcharea == null)
             {
-                _sketcharea = this.GetVisualParent<InteractiveSketchArea>();
+                _sketcharea = VisualHelper.GetVisualParent<InteractiveSketchArea>(this);
             }
 
             var spec = this.DataContext as RebarPlacingSpecification;
@@ -167,7 +167,7 @@ namespace BrareRio.Analysis.UI
                         // thickness on high-DPI screens.
                         _sketcharea.CurrentDrawingStrokeThickness = 1.0 * ResolutionAdapter.Instance.DpiFactor;
                         _sketcharea.CurrentDrawingStroke = System.Windows.Media.Brushes.Magenta;
-                        _sketcharea.CurrentDrawingStrokeDashArray = SketchArea.GetStrokeDashArrayPreset(SketchArea.StrokeDashArrayPreset.Dot);
+                        _sketcharea.CurrentDrawingStrokeDashArray = SketchArea.GetStrokeDashArrayPreset(SketchArea.StrokeDashArrayPreset.Dotted);
                         foreach (var e in edges)
                         {
                             _sketcharea.DrawPreviewGeometry(new LineGeometry(e.GetEndPoint(0).ToPoint(), e.GetEndPoint(1).ToPoint()));

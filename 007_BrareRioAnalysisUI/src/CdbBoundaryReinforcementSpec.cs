@@ -32,6 +32,7 @@ namespace BrareRio.Analysis.UI
         private double _boundaryDistance;
         private bool _reverseBoundary;
         private bool _dropIntermediateRebars;
+        private bool _isBoundaryDistancePerEdge;
         private DistributionType _distribution;
 
         public BoundaryPoint[] BoundaryPoints
@@ -52,6 +53,16 @@ namespace BrareRio.Analysis.UI
         {
             get => _reverseBoundary;
             set { if (_reverseBoundary != value) { _reverseBoundary = value; NotifyPropertyChanged(nameof(ReverseBoundary)); } }
+        }
+
+        /// <summary>
+        /// Each edge keeps the distance of the boundary point it starts at; otherwise every edge
+        /// takes BoundaryDistance.
+        /// </summary>
+        public bool IsBoundaryDistancePerEdge
+        {
+            get => _isBoundaryDistancePerEdge;
+            set { if (_isBoundaryDistancePerEdge != value) { _isBoundaryDistancePerEdge = value; NotifyPropertyChanged(nameof(IsBoundaryDistancePerEdge)); } }
         }
 
         /// <summary>Only the corner bars are placed.</summary>
@@ -83,6 +94,7 @@ namespace BrareRio.Analysis.UI
                 BoundaryDistance = s.BoundaryDistance;
                 ReverseBoundary = s.ReverseBoundary;
                 DropIntermediateRebars = s.DropIntermediateRebars;
+                IsBoundaryDistancePerEdge = s.IsBoundaryDistancePerEdge;
                 Distribution = s.Distribution;
             }
         }
@@ -92,6 +104,7 @@ namespace BrareRio.Analysis.UI
             int h = valueHash(Boundary);
             foreach (BoundaryPoint p in BoundaryPoints)
                 h = h * 31 + Math.Round(p.BoundaryDistance, 7).GetHashCode();
+            h = (h * 31 + Math.Round(BoundaryDistance, 7).GetHashCode()) * 31 + (IsBoundaryDistancePerEdge ? 1 : 0);
             return ((h * 31 + (int)Distribution) * 31 + (ReverseBoundary ? 1 : 0)) * 31 + (DropIntermediateRebars ? 1 : 0);
         }
 
@@ -123,7 +136,7 @@ namespace BrareRio.Analysis.UI
             {
                 Point2D a = BoundaryPoints[i].Point, b = BoundaryPoints[(i + 1) % n].Point;
                 Vector2D u = new Vector2D(a, b).Normalized();
-                double off = side * BoundaryPoints[i].BoundaryDistance;
+                double off = side * (IsBoundaryDistancePerEdge ? BoundaryPoints[i].BoundaryDistance : BoundaryDistance);
                 starts[i] = new Point2D(a.X - u.Y * off, a.Y + u.X * off);
                 dirs[i] = u;
             }
@@ -142,6 +155,14 @@ namespace BrareRio.Analysis.UI
                 corners.Add(new Point2D(starts[prev].X + u.X * t, starts[prev].Y + u.Y * t));
             }
             return corners;
+        }
+
+        /// <summary>The bars, and the edges of the path they lie on.</summary>
+        public RebarSpot[] CalculateRebarSpots(IReinforcementPolicies policies, out IEnumerable<Line2D> edges)
+        {
+            List<Point2D> path = GetBarPath();
+            edges = Enumerable.Range(0, path.Count).Select(i => new Line2D(path[i], path[(i + 1) % path.Count])).ToList();
+            return CalculateRebarSpots(policies);
         }
 
         public override RebarSpot[] CalculateRebarSpots(IReinforcementPolicies policies)

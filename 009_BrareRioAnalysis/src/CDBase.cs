@@ -6,7 +6,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using BrareRio.DB;
 using BrareRio.DBUtils;
-using BrareRio.Util;
+using System.Runtime.Serialization;
 using BrareRio.Analysis.Data;
 
 namespace BrareRio.Analysis

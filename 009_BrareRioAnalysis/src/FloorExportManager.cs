@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrareRio.Utils;
-using BrareRio.Analysis.Mapping;
 using Math = BrareRio.Utils.Math;
 using Units = BrareRio.Utils.Units;
 

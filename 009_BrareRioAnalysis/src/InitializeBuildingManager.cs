@@ -1,5 +1,4 @@
 using BrareRio.Analysis.Data;
-using BrareRio.Analysis.Data.Write;
 using BrareRio.DB;
 using System;
 using System.Collections.Generic;

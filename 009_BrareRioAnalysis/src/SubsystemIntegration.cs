@@ -312,7 +312,7 @@ namespace BrareRio.Analysis
                 return new System.Windows.Media.Imaging.BitmapImage(BrarerioLargeIconUri);
             }
         }
-        static Uri BrarerioLargeIconUri { get; } = new Uri("pack://application:,,,/zenneria;component/Images/BrareRio_Logo_64_96dpi.png");
+        static Uri BrarerioLargeIconUri { get; } = new Uri("pack://application:,,,/elbenor_wpf_resources_fea;component/Images/BrareRio_Logo_64_96dpi.png");
 
         public static string GetCurrentSystemFullname(UIApplication uiApp)
         {

@@ -27,7 +27,7 @@ using System.Linq.Expressions;
 
 	namespace BrareRio.Analysis.Import
 	{
-    [ExternalCommandBase.HelpResource(c_defaultHelpRoot + "en/analysis_and_design/cmdref/interfaces/fea_import.html", "en", true, ExternalCommandBase.HelpResourceAttribute.HelpResourceType.Command)]
+    [ExternalCommandBase.HelpResource(c_defaultHelpRoot + "en/analysis_and_design/cmdref/interfaces/fea_import.html", "en", true, ExternalCommandBase.HelpResourceAttribute.HelpResourceType.Link)]
     [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         public class ResultsImportAllCommand : FeaxCommand
@@ -227,7 +227,7 @@ using System.Linq.Expressions;
     // An external command for Revit to import results
     // design and analysis results from cdb file.
     [Transaction(TransactionMode.Manual)]
-    public class ResultsImportSilent : FeaxCommand
+    public abstract class ResultsImportSilent : FeaxCommand
     {
     }
 }

@@ -14,9 +14,11 @@ using BrareRio.Analysis;
 using BrareRio.Analysis.Import.Dialogs;
 using BrareRio.DB;
 using BrareRio.DBUtils;
+using BrareRio.Integration;
 using BrareRio.Revit;
 using BrareRio.Utils;
 using Units = BrareRio.Utils.Units;
+using Math = System.Math;
 
 
 namespace BrareRio.Analysis.Import
@@ -278,7 +280,7 @@ namespace BrareRio.Analysis.Import
         {
             if( !File.Exists(cdbPath))
             {
-                Common.showErrorMsg( m_rp.GetString("SAI_PROJECT_NOT_SAVED"),
+                Revit.Common.showErrorMsg( m_rp.GetString("SAI_PROJECT_NOT_SAVED"),
                     m_rp.GetString("SAI_DLG_CMD_IMPORT"),
                     m_rp.GetString("SAI_PROJECT_NOT_SAVED_CONTENT"), "");
                 return false;
@@ -289,15 +291,15 @@ namespace BrareRio.Analysis.Import
             CdbError err = m_cdb.open(cdbPath);
             if (err != CdbError.NONE)
             {
-                Common.showErrorMsg( m_rp.GetString("SAI_DLG_CMD_IMPORT"),
+                Revit.Common.showErrorMsg( m_rp.GetString("SAI_DLG_CMD_IMPORT"),
                     m_rp.GetString("SAI_DLG_CMD_IMPORT"),
                     m_rp.GetString("SAI_DLG_CMD_IMPORT"),
-                    string.Format("Error = {0}\n{1}", err, Common.getCdbErrorMessage(err)));
+                    string.Format("Error = {0}\n{1}", err, Revit.Common.getCdbErrorMessage(err)));
                 return false;
             }
             if (!CdbHelper.upgradeCdb(m_cdb))
             {
-                Common.showErrorMsg(m_rp.GetString("SAI_INIT_CDB_ERR"),
+                Revit.Common.showErrorMsg(m_rp.GetString("SAI_INIT_CDB_ERR"),
                     m_rp.GetString("SAI_DLG_CMD_IMPORT"),
                     m_rp.GetString("SAI_INIT_CDB_ERR_CONTENT"), "");
                 return false;
@@ -330,21 +332,21 @@ namespace BrareRio.Analysis.Import
                 switch (des)
                 {
                     case ResultsPackageCreator.StructuralDesignation.Bar:
-                        modelType = modelType | SystemCdb.ModelItems.Nodes | SystemCdb.ModelItems.Beams;
+                        modelType = modelType | SystemCdb.ModelItems.StructuralNodes | SystemCdb.ModelItems.StructuralLines;
                         break;
 
                     case ResultsPackageCreator.StructuralDesignation.Surface:
-                        modelType = modelType | SystemCdb.ModelItems.Nodes | SystemCdb.ModelItems.Quads;
+                        modelType = modelType | SystemCdb.ModelItems.StructuralNodes | SystemCdb.ModelItems.StructuralAreas;
                         break;
                     default:
                         continue;
                 }
-                if ((modelType & (SystemCdb.ModelItems.Nodes |
-                        SystemCdb.ModelItems.Beams |
-                        SystemCdb.ModelItems.Quads)) ==
-                            (SystemCdb.ModelItems.Nodes |
-                            SystemCdb.ModelItems.Beams |
-                            SystemCdb.ModelItems.Quads))
+                if ((modelType & (SystemCdb.ModelItems.StructuralNodes |
+                        SystemCdb.ModelItems.StructuralLines |
+                        SystemCdb.ModelItems.StructuralAreas)) ==
+                            (SystemCdb.ModelItems.StructuralNodes |
+                            SystemCdb.ModelItems.StructuralLines |
+                            SystemCdb.ModelItems.StructuralAreas))
                 {
                     break;
                 }
@@ -379,8 +381,8 @@ namespace BrareRio.Analysis.Import
                 ResourceProvider rp = ResourceProvider.create(
                     "BrareRio.Analysis.Import.Properties.Resources",
                     GetType().Assembly,
-                    ResourceProvider.RevitAddin.Feax);
-                Common.showWarningMsg(
+                    ResourceProvider.RevitAddin.FEAX);
+                Revit.Common.showWarningMsg(
                       rp.GetString("SAI_NOT_ALL_RES_FOUND"),
                       rp.GetString("SAI_DLG_CMD_IMPORT"),
                       rp.GetString("SAI_NOT_ALL_RES_FOUND_CONTENT") + m_packageName,
@@ -403,16 +405,16 @@ namespace BrareRio.Analysis.Import
             switch (type)
             {
                 case ResultsPackageTypes.Results:
-                    return SystemCdb.CdbResults.All;
+                    return SystemCdb.CdbResults.AnalysisResults;
 
                 case ResultsPackageTypes.Reinforcement:
-                    return SystemCdb.CdbResults.Ysd;
+                    return SystemCdb.CdbResults.Reinforcement;
 
                 case ResultsPackageTypes.All:
-                    return SystemCdb.CdbResults.All | SystemCdb.CdbResults.Ysd;
+                    return SystemCdb.CdbResults.AnalysisResults | SystemCdb.CdbResults.Reinforcement;
 
                 case ResultsPackageTypes.Modal:
-                    return SystemCdb.CdbResults.All;
+                    return SystemCdb.CdbResults.AnalysisResults;
 
                 case ResultsPackageTypes.None:
                     return SystemCdb.CdbResults.None;

@@ -740,7 +740,7 @@ namespace BrareRio.Analysis
       catch (Exception ex)
       {
         if (ResultsVisualiser.DEBUGMODE)
-          MessageBox.Show(ex.InnerException?.ToString() + "\n" + ex.Message + "\n" + ex.StackTrace, "exception while processing cutline domain");
+          System.Windows.MessageBox.Show(ex.InnerException?.ToString() + "\n" + ex.Message + "\n" + ex.StackTrace, "exception while processing cutline domain");
       }
     }
     /// <summary>
@@ -907,7 +907,7 @@ namespace BrareRio.Analysis
                     {
                       nonExistingNodeIds += "No Area Result for Node " + area_intersection.NodeId1.ToString();
                     }
-                    MessageBox.Show(nonExistingNodeIds);
+                    System.Windows.MessageBox.Show(nonExistingNodeIds);
                   }
                 }
               }
@@ -918,7 +918,7 @@ namespace BrareRio.Analysis
       catch (Exception ex)
       {
         if (ResultsVisualiser.DEBUGMODE)
-          MessageBox.Show(ex.InnerException?.ToString() + "\n" + ex.Message + "\n" + ex.StackTrace, "exception while processing cutline values");
+          System.Windows.MessageBox.Show(ex.InnerException?.ToString() + "\n" + ex.Message + "\n" + ex.StackTrace, "exception while processing cutline values");
       }
     }
     /// <summary>
@@ -1092,7 +1092,7 @@ namespace BrareRio.Analysis
                 {
                   nonExistingNodeIds += "No AreaReinforcement Result for Node " + area_intersection.NodeId1.ToString();
                 }
-                MessageBox.Show(nonExistingNodeIds);
+                System.Windows.MessageBox.Show(nonExistingNodeIds);
               }
             }
           }

@@ -10,6 +10,7 @@ using BrareRio.Analysis.Data.Info;
 using BrareRio.Analysis.Texts;
 using BrareRio.DB;
 using BrareRio.Revit;
+using AreaReinforcement = BrareRio.Analysis.Data.AreaReinforcement;
 
 namespace BrareRio.Analysis
 {
@@ -854,19 +855,19 @@ namespace BrareRio.Analysis
                             newLine.SetDomainPoints(newFilterDomainPoints);
                             newLine.SetValues(DisplayValue.member_N,
                                 getFieldValues(NValues, true, getDirMember(DisplayValue.member_N, localTransform),
-                                    beamResults ? ScaleType.member_beam_N : ScaleType.member_column_N, lcRes));
+                                    beamResults ? ScaleType.beam_N : ScaleType.column_N, lcRes));
                             newLine.SetValues(DisplayValue.member_MY,
                                 getFieldValues(MyValues, true, getDirMember(DisplayValue.member_MY, localTransform),
-                                    beamResults ? ScaleType.member_beam_MY : ScaleType.member_column_MY, lcRes));
+                                    beamResults ? ScaleType.beam_MY : ScaleType.column_MY, lcRes));
                             newLine.SetValues(DisplayValue.member_MZ,
                                 getFieldValues(MzValues, true, getDirMember(DisplayValue.member_MZ, localTransform),
-                                    beamResults ? ScaleType.member_beam_MZ : ScaleType.member_column_MZ, lcRes));
+                                    beamResults ? ScaleType.beam_MZ : ScaleType.column_MZ, lcRes));
                             newLine.SetValues(DisplayValue.member_VY,
                                 getFieldValues(VyValues, true, getDirMember(DisplayValue.member_VY, localTransform),
-                                    beamResults ? ScaleType.member_beam_VY : ScaleType.member_column_VY, lcRes));
+                                    beamResults ? ScaleType.beam_VY : ScaleType.column_VY, lcRes));
                             newLine.SetValues(DisplayValue.member_VZ,
                                 getFieldValues(VzValues, true, getDirMember(DisplayValue.member_VZ, localTransform),
-                                    beamResults ? ScaleType.member_beam_VZ : ScaleType.member_column_VZ, lcRes));
+                                    beamResults ? ScaleType.beam_VZ : ScaleType.column_VZ, lcRes));
 
                             // smoothed bending moments
                             List<double> pos_MYsmoothed, MYsmoothed, pos_MZsmoothed, MZsmoothed;
@@ -882,14 +883,14 @@ namespace BrareRio.Analysis
                             newLine.SetSmoothedValues(DisplayValue.member_MY,
                                 getFieldValues(MYsmoothed, true,
                                     getDirMember(DisplayValue.member_MY, localTransform),
-                                    beamResults ? ScaleType.member_beam_MY : ScaleType.member_column_MY, lcRes));
+                                    beamResults ? ScaleType.beam_MY : ScaleType.column_MY, lcRes));
 
                             newLine.SetSmoothedDomainPoints(DisplayValue.member_MZ,
                                 getFieldDomainPoints(newCurve, pos_MZsmoothed));
                             newLine.SetSmoothedValues(DisplayValue.member_MZ,
                                 getFieldValues(MZsmoothed, true,
                                     getDirMember(DisplayValue.member_MZ, localTransform),
-                                    beamResults ? ScaleType.member_beam_MZ : ScaleType.member_column_MZ, lcRes));
+                                    beamResults ? ScaleType.beam_MZ : ScaleType.column_MZ, lcRes));
 
                             lcRes.AddElementResult(memberRef, beamResults ? CategoryType.beam : CategoryType.column,
                                 resultType,

@@ -29,7 +29,7 @@ namespace BrareRio.Analysis
             }
             else if (Value == cw.Value)
             {
-                if (Type == CaseType.Designcase && cw.Type == CaseType.GZ1)
+                if (Type == CaseType.Designcase && cw.Type == CaseType.Loadcase)
                 {
                     return -1;
                 }

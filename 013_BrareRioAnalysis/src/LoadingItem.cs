@@ -55,7 +55,7 @@ namespace BrareRio.Analysis
             }
             // For modelsettings the CaseId is ignored, so such items for the same source count as
             // duplicates.
-            if (Type == GlobalResultType.modelsettings)
+            if (Type == GlobalResultType.Mesh)
             {
                 return 0;
             }

@@ -243,7 +243,7 @@ namespace BrareRio.Analysis
                 // Exceptions are swallowed, and the message box appears only in debug mode.
                 // Reading continues with whatever was built before the failure.
                 if(ResultsVisualiser.DEBUGMODE)
-                    MessageBox.Show(e.InnerException + "\n" + e.Message + "\n" + e.StackTrace, "exception while processing queueItem resultPackResult");
+                    System.Windows.MessageBox.Show(e.InnerException + "\n" + e.Message + "\n" + e.StackTrace, "exception while processing queueItem resultPackResult");
             }
 
             // The signal is set after the try/catch so it fires even when reading throws,
@@ -331,7 +331,7 @@ namespace BrareRio.Analysis
             catch (Exception e)
             {
                 if (ResultsVisualiser.DEBUGMODE)
-                    MessageBox.Show(e.InnerException + "\n" + e.Message + "\n" + e.StackTrace, "exception while reading/processing mesh information");
+                    System.Windows.MessageBox.Show(e.InnerException + "\n" + e.Message + "\n" + e.StackTrace, "exception while reading/processing mesh information");
             }
 
             // Assigned even when reading threw, so a failed mesh read is never retried and stays
@@ -458,7 +458,7 @@ namespace BrareRio.Analysis
                     catch (Exception e)
                     {
                         if (ResultsVisualiser.DEBUGMODE)
-                            MessageBox.Show(e.InnerException + "\n" + e.Message + "\n" + e.StackTrace, "exception while reading/processing results");
+                            System.Windows.MessageBox.Show(e.InnerException + "\n" + e.Message + "\n" + e.StackTrace, "exception while reading/processing results");
                     }
                 }
                
@@ -600,7 +600,7 @@ namespace BrareRio.Analysis
                     catch (Exception e)
                     {
                         if (ResultsVisualiser.DEBUGMODE)
-                            MessageBox.Show(e.InnerException + "\n" + e.Message + "\n" + e.StackTrace, "exception while reading/processing reinforcement results");
+                            System.Windows.MessageBox.Show(e.InnerException + "\n" + e.Message + "\n" + e.StackTrace, "exception while reading/processing reinforcement results");
                     }
                 }
 
@@ -856,8 +856,8 @@ namespace BrareRio.Analysis
                     resultLine.SetSmoothedValues(DisplayValue.member_MZ, getFieldValues(smoothedMZ, true, getDirMember(DisplayValue.member_MZ, memberOrientation), isBeam ? ScaleType.beam_MZ : ScaleType.column_MZ, lcRes));
 
                     lcRes.AddElementResult(lineGuid, isBeam
-                            ? CategoryType.beamForce
-                            : CategoryType.columnForce, resultType, DisplayType.scalar, resultLine);
+                            ? CategoryType.beam
+                            : CategoryType.column, resultType, DisplayType.scalar, resultLine);
                 }
 
             }
@@ -955,8 +955,8 @@ namespace BrareRio.Analysis
                             }
 
                             createAreaResult(areaForces, surfaceGuid, face, resultType, caseResult, surface is Wall
-                                ? CategoryType.wallStresses
-                                : CategoryType.slabStresses);
+                                ? CategoryType.wall
+                                : CategoryType.slab);
 
                             // Cut line results are buffered here and are resolved only once all
                             // surfaces are done.
@@ -1300,8 +1300,8 @@ namespace BrareRio.Analysis
                             }
 
                             createAreaReinforcementResult(areaReinforcements, surfaceGuid, face, dcRes, resultType,   surface is Wall
-                                ? CategoryType.wallReinforcement
-                                : CategoryType.slabReinforcement);
+                                ? CategoryType.reinforcement_wall
+                                : CategoryType.reinforcement_slab);
 
                             processCutLineReinforcementResult(areaReinforcements, surfaceGuid);
                         }

@@ -167,7 +167,7 @@ namespace BrareRio.Analysis
 						}
 						else
 						{
-							MessageBox.Show("Category: " + pair.Key.CategoryType + " ResultType: " + pair.Key.ResultType + " DisplayType: " + pair.Key.DisplayType + " DisplayValue: " + pair.Key.DisplayValue + " Name: " + schema.Name, "Multiple AnalysisResultSchemas with same name");
+							System.Windows.MessageBox.Show("Category: " + pair.Key.CategoryType + " ResultType: " + pair.Key.ResultType + " DisplayType: " + pair.Key.DisplayType + " DisplayValue: " + pair.Key.DisplayValue + " Name: " + schema.Name, "Multiple AnalysisResultSchemas with same name");
 						}
 					}
 				}
@@ -223,7 +223,7 @@ namespace BrareRio.Analysis
 		private void assignLegendVisibility(AnalysisResultSchema schema, (CategoryType CategoryType, ResultType ResultType, DisplayType DisplayType, DisplayValue DisplayValue) path)
 		{
 			// Sizing results keep their legend setting as it is.
-			if (path.CategoryType != CategoryType.SIZING)
+			if (path.CategoryType != CategoryType.mesh)
 			{
 				if ( _viewVisualiser.View.Document.GetElement(schema.AnalysisDisplayStyleId) is AnalysisDisplayStyle ads )
 				{
@@ -429,7 +429,7 @@ namespace BrareRio.Analysis
 			// documents use 1.0.
 			double smallerFactor = _viewVisualiser.View.Document.DisplayUnitSystem == DisplayUnit.IMPERIAL ? 1.0 : 0.0393701;
 			ScaleType xxx = ResultsProvider.MapPathToScaleType(path);
-			if( xxx != ScaleType.ST_NONE )
+			if( xxx != ScaleType.noScale )
 			{
 				if (caseResults != null)
 				{

@@ -192,7 +192,7 @@ namespace BrareRio.Analysis
             {
                 if (ResultsVisualiser.DEBUGMODE)
                 {
-                    MessageBox.Show(e.InnerException?.ToString() + "\n" + e.Message + "\n" + e.StackTrace, "exception while updating all opened result views");
+                    System.Windows.MessageBox.Show(e.InnerException?.ToString() + "\n" + e.Message + "\n" + e.StackTrace, "exception while updating all opened result views");
                 }
             }
         }
@@ -232,7 +232,7 @@ namespace BrareRio.Analysis
             {
                 if (ResultsVisualiser.DEBUGMODE)
                 {
-                    MessageBox.Show(e.InnerException?.ToString() + "\n" + e.Message + "\n" + e.StackTrace, "exception while updating one result view");
+                    System.Windows.MessageBox.Show(e.InnerException?.ToString() + "\n" + e.Message + "\n" + e.StackTrace, "exception while updating one result view");
                 }
             }
         }
@@ -273,7 +273,7 @@ namespace BrareRio.Analysis
             {
                 if (ResultsVisualiser.DEBUGMODE)
                 {
-                    MessageBox.Show(e.InnerException?.ToString() + "\n" + e.Message + "\n" + e.StackTrace, "exception in result visualisation");
+                    System.Windows.MessageBox.Show(e.InnerException?.ToString() + "\n" + e.Message + "\n" + e.StackTrace, "exception in result visualisation");
                 }
             }
         }
@@ -551,7 +551,7 @@ namespace BrareRio.Analysis
         public void CallBackCaseLoadingStart(ResultSource resultSource, string cdbPathResPackGuid, GlobalResultType type, int caseId)
         {
             // Nodal results belong to no single case, so only the source dot changes.
-            if (type != GlobalResultType.Nodal)
+            if (type != GlobalResultType.Mesh)
             {
                 Ellipse dotLC = null;
                 _caseDots?.TryGetValue((cdbPathResPackGuid, ResultsProvider.MapGlobalResultTypeToCaseType(type), caseId), out dotLC);
@@ -570,7 +570,7 @@ namespace BrareRio.Analysis
 
         public void CallBackCaseLoadingEnd(ResultSource resultSource, string cdbPathResPackGuid, GlobalResultType type, int caseId)
         {
-            if (type != GlobalResultType.Nodal)
+            if (type != GlobalResultType.Mesh)
             {
                 Ellipse dotLC = null;
                 _caseDots?.TryGetValue((cdbPathResPackGuid, ResultsProvider.MapGlobalResultTypeToCaseType(type), caseId), out dotLC);

@@ -647,7 +647,7 @@ namespace BrareRio.Analysis
         // A CDB entry is only created when the file exists. Only non-null results are cached, so a
         // missing file is checked again on every call, and any other ResultSource value always
         // returns null.
-        if (resultSource == ResultSource.CDB)
+        if (resultSource == ResultSource.Cdb)
         {
           if (File.Exists(cdbPathResPackGuid))
             result = new CDBResults(doc, cdbPathResPackGuid);
@@ -949,7 +949,7 @@ namespace BrareRio.Analysis
       {
         // Outside debug mode, a failure here is silent and only closes the dialog.
         if (ResultsVisualiser.DEBUGMODE)
-          MessageBox.Show(ex.InnerException + "\n" + ex.Message + "\n" + ex.StackTrace, "while loading results async");
+          System.Windows.MessageBox.Show(ex.InnerException + "\n" + ex.Message + "\n" + ex.StackTrace, "while loading results async");
       }
       finally
       {

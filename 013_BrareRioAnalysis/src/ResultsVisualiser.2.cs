@@ -1,10 +1,7 @@
 namespace BrareRio.Analysis {
   using Autodesk.Revit.DB;
   using Autodesk.Revit.DB.Analysis;
-  using Autodesk.ResultsBuilder.DBApplication;
-  using RevitConvert;
   using BrareRio.Analysis.Data;
-  using BrareRio.Analysis.FEM;
   using System.Windows;
   
   /// <summary>

@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ResultsBuilder;
-using BrareRio.SharedParameter;
+using Parameter = BrareRio.SharedParameter.Parameter;
 using BrareRio.WPF;
 using System;
 using System.Collections.Generic;
@@ -572,8 +572,8 @@ namespace BrareRio.Analysis
             if (view.AreAnalyticalModelCategoriesHidden == true)
                 return false;
 
-            if ((view.DisplayStyle == DisplayStyle.Realistic) ||
-                (view.DisplayStyle == DisplayStyle.Wireframe))
+            if ((view.DisplayStyle == Autodesk.Revit.DB.DisplayStyle.Realistic) ||
+                (view.DisplayStyle == Autodesk.Revit.DB.DisplayStyle.Wireframe))
                 return false;
 
             if ((view is ViewPlan) &&

@@ -73,6 +73,9 @@ namespace BrareRio.Revit.Supplements
       HostedPointLoadsNotOnCableOrTruss   = LoadApplicationError + 1,       // hosted point loads are not allowed on cable or truss
       LoadApplicationNoLoadCaseGiven      = LoadApplicationWarning + 1,     // some load could not be assigned to a given loadcase by mapping, so a statLoadCase with lim unknown was created on which the load were assinged
       Load3DAppliedOnPlanarSystem         = LoadApplicationWarning + 2,     // point load with 3d support where applied at a 2d structural system. load has to be projected
+      wrong_exported_lineload             = LoadApplicationWarning + 3,
+      wrong_exported_lineload_maybe_pzz   = LoadApplicationWarning + 4,
+      wrong_point_load_set                = LoadApplicationWarning + 5,
       StabilityCheckCannotBeExecuted      = Error + 0x8000,
       KinematicInstabilityDetected        = Error + 0x8001,
       /// <summary>

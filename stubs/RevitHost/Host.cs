@@ -106,7 +106,23 @@ namespace RevitHost
             }
             m_out.WriteLine("Commands:");
             foreach (AddInEntry entry in Entries.Where(e => e.IsCommand))
-                m_out.WriteLine("  {0} \"{1}\" [{2}]", entry.FullClassName, entry.Text, Path.GetFileName(entry.Assembly));
+                m_out.WriteLine("  {0} \"{1}\" [{2}]{3}", entry.FullClassName, entry.Text, Path.GetFileName(entry.Assembly),
+                    commandType(entry.AssemblyPath, entry.FullClassName) == null ? " (not built)" : "");
+        }
+
+        /// <summary>The command class, or null when its assembly does not hold it (yet).</summary>
+        private Type commandType(string assemblyPath, string className)
+        {
+            try
+            {
+                string path = Path.IsPathRooted(assemblyPath) ? assemblyPath
+                    : m_folders.Select(f => Path.Combine(f, assemblyPath)).FirstOrDefault(File.Exists) ?? assemblyPath;
+                return load(path).GetType(className, false);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         private void listItem(RibbonItem item, string indent)
@@ -115,7 +131,8 @@ namespace RevitHost
             switch (item)
             {
                 case PushButton button:
-                    m_out.WriteLine("{0}Button {1} \"{2}\" -> {3} [{4}]", indent, button.Name, text, button.ClassName, Path.GetFileName(button.AssemblyName));
+                    m_out.WriteLine("{0}Button {1} \"{2}\" -> {3} [{4}]{5}", indent, button.Name, text, button.ClassName, Path.GetFileName(button.AssemblyName),
+                        commandType(button.AssemblyName, button.ClassName) == null ? " (no such class)" : "");
                     break;
                 case PulldownButton pulldown:
                     m_out.WriteLine("{0}Pulldown {1} \"{2}\"", indent, pulldown.Name, text);
@@ -150,14 +167,13 @@ namespace RevitHost
             }
             else if (button != null)
             {
-                assemblyPath = Path.IsPathRooted(button.AssemblyName) ? button.AssemblyName
-                    : m_folders.Select(f => Path.Combine(f, button.AssemblyName)).FirstOrDefault(File.Exists) ?? button.AssemblyName;
+                assemblyPath = button.AssemblyName;
                 fullName = button.ClassName;
             }
             else
                 throw new ArgumentException("No manifest entry or ribbon button names the command " + className + ".");
 
-            Type type = load(assemblyPath).GetType(fullName, false);
+            Type type = commandType(assemblyPath, fullName);
             if (type == null)
                 throw new ArgumentException(string.Format("{0} holds no class {1}.", Path.GetFileName(assemblyPath), fullName));
             var command = Activator.CreateInstance(type, true) as IExternalCommand;

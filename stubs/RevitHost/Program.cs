@@ -41,13 +41,16 @@ namespace RevitHost
                     host.List();
                 else
                     code = host.Run(args[2]) == Result.Succeeded ? 0 : 1;
-                host.Close();
                 return code;
             }
             catch (Exception e) when (e is ArgumentException || e is FormatException || e is IOException || e is UnauthorizedAccessException || e is System.Xml.XmlException)
             {
                 Console.Error.WriteLine("RevitHost: " + e.Message);
                 return 2;
+            }
+            finally
+            {
+                host.Close();
             }
         }
 

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Events;
+using BrareRio.DBUtils;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Xunit;
@@ -27,6 +29,7 @@ namespace BrareRio.Tests.Core
             var app = new Application();
             var switched = new List<Document>();
             var activated = 0;
+            int runsBefore = CoreTestInitializer.Runs;
 
             Assert.Equal(Result.Succeeded, app.OnStartup(controlled));
             app.DocumentSwitched += doc => switched.Add(doc);
@@ -43,11 +46,33 @@ namespace BrareRio.Tests.Core
             uiApp.RaiseViewActivated(new ViewActivatedEventArgs(second, firstView, secondView));
             app.OnShutdown(controlled);
 
-            Assert.Equal(1, CoreTestInitializer.Runs);
+            Assert.Equal(runsBefore + 1, CoreTestInitializer.Runs);
             Assert.Same(app, Application.Instance);
             Assert.Same(uiApp, app.RevitUIApplication);
             Assert.Equal(3, activated);
             Assert.Equal(new[] { first, second }, switched);
+        }
+
+        [Fact]
+        public void OpenedProjectGetsThePluginsFormatVersionOnce()
+        {
+            var uiApp = new UIApplication();
+            var controlled = new UIControlledApplication(uiApp);
+            var app = new Application();
+            app.OnStartup(controlled);
+            Document doc = CoreModel.NewDocument();
+            string key = Plugin.instance().Id.GetGUID() + "_VersionInfo";
+
+            uiApp.ControlledApplication.RaiseDocumentOpened(new DocumentOpenedEventArgs(doc));
+            int storages = new FilteredElementCollector(doc).OfClass(typeof(DataStorage)).GetElementCount();
+            uiApp.ControlledApplication.RaiseDocumentOpened(new DocumentOpenedEventArgs(doc));
+            app.OnShutdown(controlled);
+
+            Assert.True(new ProjectDictionaryAccess(doc).deserializeFromDictionary(key, out VersionInfo info));
+            Assert.Equal(1, info.FormatVersion);
+            Assert.False(string.IsNullOrEmpty(info.AssemblyVersionString));
+            Assert.Equal(storages, new FilteredElementCollector(doc).OfClass(typeof(DataStorage)).GetElementCount());
+            Assert.False(doc.IsModifiable);
         }
 
         [Fact]

@@ -20,14 +20,15 @@ namespace BrareRio.Tests.Core004
         [Fact]
         public void TheNativeServicesStartedAtStartUpAreStoppedAtClosing()
         {
-            Assert.True(BrareRio.DllInitializer.InitElbenorDll());
+            Assert.True(BrareRio.DllInitializer.InitElbenorDll("elbenor.log"));
             BrareRio.DllInitializer.InitMetrics("revit_rxa");
             Assert.Equal("revit_rxa", NativeCdb.Services.MetricsProduct);
 
             BrareRio.DllInitializer.StopMetrics();
-            BrareRio.DllInitializer.StopLogging();
-
             Assert.Null(NativeCdb.Services.MetricsProduct);
+            Assert.Equal("elbenor.log", NativeCdb.Services.LogFile);
+
+            BrareRio.DllInitializer.StopLogging();
             Assert.Null(NativeCdb.Services.LogFile);
         }
     }

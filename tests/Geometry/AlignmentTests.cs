@@ -28,7 +28,12 @@ namespace BrareRio.Tests.Geometry
             Assert.Equal(11.0, p.z(), 6);
             Assert.True(curve.eval(1100, p, null));
             Assert.Equal(12.0 - 0.02 * 20 / 4, p.z(), 6);
-            Assert.Equal(2, maker.create().getQuavotraRecords().Count);
+
+            // the records the curve keeps rebuild it, and the profile splits into grade, rounding, grade
+            var copy = AlignmentCurve3d.create(curve.getQuavotraRecords(), curve.getVtbRecords(), 1);
+            Assert.True(copy.eval(1100, p, null));
+            Assert.Equal(12.0 - 0.02 * 20 / 4, p.z(), 6);
+            Assert.Equal(3, AlignmentCurve3d.calculateVtbSegments(curve.getVtbRecords()).Count);
         }
 
         [Fact]

@@ -95,5 +95,13 @@ namespace BrareRio.Tests.Geometry
             Assert.Equal(10.0, pts[pts.Count - 1].y(), 9);
             Assert.False(arc.getPolygonalApproximation(pts, new Interval(100, 200), 0.01));
         }
+
+        [Fact]
+        public void BadInputSurfacesAsAnExceptionAndSingularTransformsDoNotInvert()
+        {
+            Assert.Throws<ArgumentException>(() => new Arc2d(new Point2d(0, 0), new Point2d(10, 0), 1.0));
+            Assert.False(Xform.scaling(new Vector3d(1, 1, 0)).invert());
+            Assert.True(Xform.translation(1, 2, 3).translate(-1, -2, -3).isIdentity());
+        }
     }
 }

@@ -77,7 +77,7 @@ namespace BrareRio.Tests.Import
         public static FileCdb Model()
         {
             var cdb = Create();
-            var sys = new cs_syst();
+            var sys = new cs_syst { m_ngrp = 1000, m_grav = 1 };
             Text(sys.m_txt, "Frame");
             Put(cdb, 10, 0, sys);
             Put(cdb, 20, 0, Node(1, 0, 0, 0), Node(2, 2, 0, 0), Node(3, 2, 3, 0), Node(4, 0, 3, 0));

@@ -14,7 +14,7 @@ namespace BrareRio.Tests.UI
             => new CdbLineReinforcementSpec
             {
                 Line = new Line2D(0, 0, 1.0, 0),
-                Spacing = 0.3,
+                Spacing = 0.25,
                 Diameter = 0.016,
                 Distribution = distribution,
                 DistributionConstraints = constraints
@@ -23,15 +23,16 @@ namespace BrareRio.Tests.UI
         [Fact]
         public void LineBarsSitOnTheEndsOrInEqualSharesAndOmittedEndsAreLeftOut()
         {
-            // 1.0 m at most 0.3 m apart: four equal intervals of 0.25 m, five bars.
+            // Four spacings of 0.25 m fit in 1.0 m: four parts, five bars on their ends.
             Assert.Equal(new[] { 0.0, 0.25, 0.5, 0.75, 1.0 }, Line(CdbLineReinforcementSpec.DistributionType.Full).CalculateRebarSpots(Policies).Select(s => s.x));
             Assert.Equal(new[] { 0.25, 0.5, 0.75 },
                 Line(CdbLineReinforcementSpec.DistributionType.Full, CdbLineReinforcementSpec.FullDistributionConstraints.OmitStartEnd).CalculateRebarSpots(Policies).Select(s => s.x));
-            // Even: round(1.0 / 0.3) = 3 bars, each in the middle of a third.
-            double[] even = Line(CdbLineReinforcementSpec.DistributionType.Even).CalculateRebarSpots(Policies).Select(s => s.x).ToArray();
-            Assert.Equal(3, even.Length);
-            Assert.Equal(1.0 / 6.0, even[0], 9);
-            Assert.Equal(5.0 / 6.0, even[2], 9);
+            // Even: one bar in the middle of each part.
+            Assert.Equal(new[] { 0.125, 0.375, 0.625, 0.875 }, Line(CdbLineReinforcementSpec.DistributionType.Even).CalculateRebarSpots(Policies).Select(s => s.x));
+            // A spacing not fitting a whole number of times gives fewer, wider parts: 1.0 / 0.3 -> three.
+            var wide = Line(CdbLineReinforcementSpec.DistributionType.Full);
+            wide.Spacing = 0.3;
+            Assert.Equal(4, wide.CalculateRebarSpots(Policies).Length);
         }
 
         [Fact]
@@ -54,7 +55,8 @@ namespace BrareRio.Tests.UI
             return new CdbBoundaryReinforcementSpec
             {
                 BoundaryPoints = pts.Select(p => new CdbBoundaryReinforcementSpec.BoundaryPoint { Point = p, BoundaryDistance = 0.1 }).ToArray(),
-                Spacing = 0.5,
+                BoundaryDistance = 0.1,
+                Spacing = 0.4,
                 Diameter = 0.012,
                 Distribution = CdbBoundaryReinforcementSpec.DistributionType.Full
             };
@@ -66,7 +68,7 @@ namespace BrareRio.Tests.UI
             foreach (bool clockwise in new[] { false, true })
             {
                 var spots = Square(clockwise).CalculateRebarSpots(Policies);
-                // The bar path is the square 0.1..0.9; 0.8 m edges at most 0.5 m apart: corners and one bar between.
+                // The bar path is the square 0.1..0.9; two 0.4 m parts per 0.8 m edge: corners and one bar between.
                 Assert.Equal(8, spots.Length);
                 Assert.All(spots, s => Assert.InRange(s.x, 0.1 - 1e-9, 0.9 + 1e-9));
                 Assert.All(spots, s => Assert.InRange(s.y, 0.1 - 1e-9, 0.9 + 1e-9));
@@ -89,11 +91,13 @@ namespace BrareRio.Tests.UI
         public void MirroredBoundaryKeepsItsBarsInsideAndEachEdgeItsDistance()
         {
             var spec = Square(false);
-            // The bottom edge (from the first point) lies 0.2 from its bars, the others 0.1.
+            // Per edge: the bottom edge (from the first point) lies 0.2 from its bars, the others 0.1.
             spec.BoundaryPoints[0].BoundaryDistance = 0.2;
+            spec.IsBoundaryDistancePerEdge = true;
             spec.Mirror(new Line2D(0, 0, 0, 1));
             var spots = spec.CalculateRebarSpots(Policies);
-            Assert.Equal(8, spots.Length);
+            // 0.8 m wide, 0.7 m high: one bar between the corners of each horizontal edge only.
+            Assert.Equal(6, spots.Length);
             Assert.All(spots, s => Assert.InRange(s.x, -0.9 - 1e-9, -0.1 + 1e-9));
             Assert.Equal(0.2, spots.Min(s => s.y), 9);
             Assert.Equal(0.9, spots.Max(s => s.y), 9);

@@ -7,6 +7,7 @@ using Autodesk.Revit.DB.Structure;
 using BrareRio.DB;
 using BrareRio.DBUtils;
 using BrareRio.Utils;
+using Units = BrareRio.Utils.Units;
 
 namespace BrareRio.Analysis.Export
 {

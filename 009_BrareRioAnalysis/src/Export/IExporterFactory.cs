@@ -1,9 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Analysis;
-using Autodesk.Revit.DB.Structure.StructuralSections;
-using BrareRio.Analysis.Setups.Accidentals;
-using BrareRio.Analysis.Setups.Restraints;
-using BrareRio.Analysis.Setups.Results;
 
 namespace BrareRio.Analysis.Export
 {

@@ -9,6 +9,7 @@ using BrareRio.Utils;
 using Application = BrareRio.Application;
 using ES = BrareRio.Analysis.Properties;
 using FailureHandler = BrareRio.Revit.Supplements.FailureHandler;
+using Math = System.Math;
 #endregion
 
 #pragma warning disable 1591

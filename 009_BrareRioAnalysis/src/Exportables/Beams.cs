@@ -6,7 +6,6 @@ using System.IO;
 using System.Text;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using DesignStudio = BrareRio.Analysis.ElbenorDesignStudio.DesignUIData;
 using System.Windows;
 using System.Windows.Controls;
 using BrareRio.DBUtils;

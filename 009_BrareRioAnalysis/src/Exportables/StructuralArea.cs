@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using DesignStudio = BrareRio.Analysis.ElbenorDesignStudio.DesignUIData;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

@@ -4,13 +4,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
-using DesignStudio = BrareRio.Analysis.ElbenorDesignStudio.DesignUIData;
 using BrareRio.Analysis.Data;
 using BrareRio.DBUtils;
 using BrareRio.Analysis.Properties;
 using Application = BrareRio.Application;
 using ISystemConverter = BrareRio.DB.ISystemConverter;
-using static BrareRio.Analysis.Exportables.FoundationExportManager;
+using static BrareRio.Analysis.FoundationExportManager;
 
 namespace BrareRio.Analysis.Exportables
 {

@@ -8,7 +8,6 @@ using BrareRio.Analysis.Properties;
 using BrareRio.DB;
 using BrareRio.DBUtils;
 using BrareRio.Utils;
-using BrareRio.Start;
 
 namespace BrareRio.Analysis.Exportables
 {

@@ -297,6 +297,7 @@ namespace BrareRio.Analysis.Import.Dialogs
 		Displacements = 4,
 		Rotations = 8,
 		DispRot = Displacements | Rotations,
+		DispAll = DispRot | SupportRotations,
 		ElementResults = SectionForces | DispRot,
 		SupportForces = 16,
 		SupportMoments = 32,
@@ -306,6 +307,7 @@ namespace BrareRio.Analysis.Import.Dialogs
 		/// 3 | 16 | 32 = 51. SupportRotations (64) is left out.
 		/// </summary>
 		SectionForcesWithReactions = SectionForces | SupportForces | SupportMoments,
+		SectionForcesAll = SectionForces | SupportResults,
 		ElementResultsWithReactions = ElementResults | SupportForces | SupportMoments,
 		/// <summary>
 		/// 51 | 12 = 63, the same value as ElementResultsWithReactions.

@@ -23,7 +23,6 @@ namespace BrareRio.WPF.Sketch
         private static Style _selectableShapeStyle;
         private readonly SnapPointPool _snapPoints = new SnapPointPool(new BoundingBox2D(-1e7, -1e7, 1e7, 1e7));
         private readonly SnapPointPool _auxiliarySnapPoints = new SnapPointPool(new BoundingBox2D(-1e7, -1e7, 1e7, 1e7));
-        private readonly List<UIElement> _previewElements = new List<UIElement>();
         private Ellipse _snapMarker;
         private Point2D? _snapMarkerPos;
 
@@ -135,7 +134,7 @@ namespace BrareRio.WPF.Sketch
             if (_layer2Area == null)
                 return;
             _layer2Area.Children.Clear();
-            _previewElements.Clear();
+            var layer2 = CurrentDrawingLayer2;
             CurrentDrawingLayer2 = true;
             try
             {
@@ -148,7 +147,7 @@ namespace BrareRio.WPF.Sketch
             }
             finally
             {
-                CurrentDrawingLayer2 = false;
+                CurrentDrawingLayer2 = layer2;
             }
             foreach (var t in ThumbScene)
             {
@@ -165,7 +164,6 @@ namespace BrareRio.WPF.Sketch
         public void CleanPreview()
         {
             PreviewScene.Clear();
-            _previewElements.Clear();
             _layer2Area?.Children.Clear();
         }
 
@@ -189,7 +187,6 @@ namespace BrareRio.WPF.Sketch
                 old.Children.Remove(shape);
             if (shape.Parent == null)
                 _layer2Area.Children.Add(shape);
-            _previewElements.Add(shape);
         }
 
         public void AddSceneThumb(SceneThumb thumb)

@@ -120,6 +120,38 @@ namespace Autodesk.Revit.DB
 
         public double Distance(XYZ point) => Project(point).Distance;
 
+        /// <summary>The raw parameter of a normalized one (0 at the start, 1 at the end).</summary>
+        public double ComputeRawParameter(double normalizedParameter) => _start + normalizedParameter * (_end - _start);
+
+        /// <summary>The normalized parameter (0 at the start, 1 at the end) of a raw one.</summary>
+        public double ComputeNormalizedParameter(double rawParameter) => Math.Abs(_end - _start) < 1.0e-12 ? 0.0 : (rawParameter - _start) / (_end - _start);
+
+        /// <summary>The pair of nearest points of the two curves (one pair; the bounds flags are honoured as the curves are bound).</summary>
+        public void ComputeClosestPoints(Curve otherCurve, bool withinThisCurveBounds, bool withinOtherCurveBounds, bool returnAllGlobalMaxima, out IList<ClosestPointsPairBetweenTwoCurves> resultList)
+        {
+            IList<XYZ> a = Tessellate(), c = otherCurve.Tessellate();
+            XYZ best = null;
+            double bestGap = double.MaxValue;
+            for (int i = 0; i + 1 < a.Count; i++)
+                for (int j = 0; j + 1 < c.Count; j++)
+                {
+                    XYZ q = closestBetweenSegments(a[i], a[i + 1], c[j], c[j + 1], out double gap);
+                    if (gap < bestGap)
+                    {
+                        bestGap = gap;
+                        best = q;
+                    }
+                }
+            resultList = new List<ClosestPointsPairBetweenTwoCurves>();
+            if (best == null)
+                return;
+            double u = closestParameter(best), v = otherCurve.closestParameter(best);
+            XYZ pu = pointAt(u), pv = otherCurve.pointAt(v);
+            u = closestParameter(pv);
+            pu = pointAt(u);
+            resultList.Add(new ClosestPointsPairBetweenTwoCurves { XYZPointOnFirstCurve = pu, XYZPointOnSecondCurve = pv, ParameterOnFirstCurve = u, ParameterOnSecondCurve = v, Distance = pu.DistanceTo(pv) });
+        }
+
         public SetComparisonResult Intersect(Curve curve) => Intersect(curve, out IntersectionResultArray _);
 
         /// <summary>

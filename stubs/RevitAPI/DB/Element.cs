@@ -32,6 +32,9 @@ namespace Autodesk.Revit.DB
 
         public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
 
+        /// <summary>The design option the element belongs to; null for the main model.</summary>
+        public DesignOption DesignOption { get; set; }
+
         /// <summary>The id of the element's type (an ElementType), or InvalidElementId.</summary>
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
 

@@ -152,6 +152,21 @@ namespace Autodesk.Revit.DB
         /// The curve two planar faces share: the part of their planes' line of intersection that
         /// lies on both triangulations. Other faces give Failure.
         /// </summary>
+        /// <summary>Overlap when the curve touches the face's triangulation (within 1e-6 ft), else Disjoint.</summary>
+        public SetComparisonResult Intersect(Curve curve)
+        {
+            IList<XYZ> points = curve.Tessellate();
+            for (int i = 0; i + 1 < points.Count; i++)
+                for (int k = 0; k <= 50; k++)
+                {
+                    XYZ p = points[i] + (points[i + 1] - points[i]) * (k / 50.0);
+                    IntersectionResult r = Project(p);
+                    if (r != null && r.Distance < 1.0e-6)
+                        return SetComparisonResult.Overlap;
+                }
+            return SetComparisonResult.Disjoint;
+        }
+
         public FaceIntersectionFaceResult Intersect(Face face, out Curve result)
         {
             result = null;

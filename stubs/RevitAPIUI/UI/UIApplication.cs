@@ -14,6 +14,9 @@ namespace Autodesk.Revit.UI
         /// <summary>No host window stands behind the stand-in.</summary>
         public IntPtr MainWindowHandle => IntPtr.Zero;
 
+        /// <summary>The extents of the host's main window on screen: the stand-in has no window, so an empty rectangle at the origin.</summary>
+        public Autodesk.Revit.DB.Rectangle MainWindowExtents => new Autodesk.Revit.DB.Rectangle(0, 0, 0, 0);
+
         // The session, its ribbon and its events: the host sets them up and raises the events.
         // Every UIApplication made over the same Application shares them, as UI objects of one
         // running session do.

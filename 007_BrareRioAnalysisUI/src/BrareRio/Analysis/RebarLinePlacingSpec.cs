@@ -36,7 +36,7 @@ namespace BrareRio.Analysis
             set { if (_layerNumber != value) { _layerNumber = value; NotifyPropertyChanged(nameof(LayerNumber)); } }
         }
 
-        /// <summary>Largest distance between two bars. Unit: m.</summary>
+        /// <summary>Distance between two bars. Unit: m.</summary>
         public double Spacing
         {
             get => _spacing;
@@ -81,23 +81,23 @@ namespace BrareRio.Analysis
         }
 
         /// <summary>
-        /// Positions (distances from the start) of bars over a length: with corner bars the length is
-        /// cut into the fewest equal intervals not longer than the spacing, and the bars sit at
-        /// their ends; otherwise each bar sits in the middle of an equal share of the length.
+        /// Positions (distances from the start) of bars over a length cut into as many equal parts
+        /// as whole spacings fit in it (at least one): in a full distribution the bars sit at the
+        /// ends of the parts, in an even one in their middles. A stored spacing is a little
+        /// shorter than the parts it was taken from, so it gives the same parts back.
         /// </summary>
         protected static List<double> distribute(double length, double spacing, bool even, bool omitStart, bool omitEnd)
         {
             var positions = new List<double>();
             if (length <= 0.0 || spacing <= 0.0)
                 return positions;
+            int intervals = Math.Max(1, (int)Math.Floor(length / spacing + 1e-9));
             if (even)
             {
-                int n = Math.Max(1, (int)Math.Round(length / spacing));
-                for (int i = 0; i < n; i++)
-                    positions.Add((i + 0.5) * length / n);
+                for (int i = 0; i < intervals; i++)
+                    positions.Add((i + 0.5) * length / intervals);
                 return positions;
             }
-            int intervals = Math.Max(1, (int)Math.Ceiling(length / spacing - 1e-9));
             for (int i = 0; i <= intervals; i++)
             {
                 if ((i == 0 && omitStart) || (i == intervals && omitEnd))

@@ -4,13 +4,26 @@ using elbenor.fea;
 
 namespace elbenor.desi
 {
-    /// <summary>A design element as stored at (FeaKeys.DesignElement, id).</summary>
+    /// <summary>
+    /// A design element as stored at (FeaKeys.DesignElement, id): its section, length [m] and local
+    /// z direction; its sections (stations) are at (FeaKeys.DesignSections, id), the Guids of the
+    /// members it is made of at (FeaKeys.DesignMembers, id).
+    /// </summary>
     [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     public unsafe struct DesignElement
     {
         public int id;
         public int section_id;
+        public double length;
+        public double zx, zy, zz;
         public fixed char guid[48];
+        public fixed char title[64];
+
+        public string Title
+        {
+            get { fixed (char* t = title) return new string(t); }
+            set { fixed (char* t = title) RecordText.Put(t, 64, value); }
+        }
 
         public string Guid
         {

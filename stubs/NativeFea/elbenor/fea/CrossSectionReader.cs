@@ -27,6 +27,11 @@ namespace elbenor.fea
             return rows.Length > 0;
         }
 
+        public static unsafe CrossSectionLoopPointRecord[] ReadOutline(CrossSectionReader* p, int id)
+        {
+            return CdbRecords.ReadRows<CrossSectionLoopPointRecord>(p->cdb_index, FeaKeys.CrossSectionLoops, id);
+        }
+
         public static unsafe System.Collections.Generic.List<int> GetIds(CrossSectionReader* p)
         {
             return CdbRecords.Keys(p->cdb_index, FeaKeys.CrossSection);

@@ -9,6 +9,7 @@ namespace elbenor.fea
     public static class FeaKeys
     {
         public const int Material = 1;
+        public const int PrestressingSystem = 4;
         public const int CrossSection = 9;
         public const int LoadCase = 12;
         public const int DesignCase = 13;
@@ -18,6 +19,8 @@ namespace elbenor.fea
         public const int AreaNodes = 336;
         /// <summary>FE quads of a structural area (kwl = member number).</summary>
         public const int AreaQuads = 337;
+        /// <summary>Outline points of a cross section (kwl = section number).</summary>
+        public const int CrossSectionLoops = 338;
         /// <summary>Support forces of one load case (kwl = load case number).</summary>
         public const int SupportForces = 330;
         /// <summary>Member (beam, column, wall resultant, design element) internal forces of one load case (kwl = load case number).</summary>
@@ -28,5 +31,11 @@ namespace elbenor.fea
         public const int Reinforcement = 332;
         /// <summary>Design elements (kwl = design element number).</summary>
         public const int DesignElement = 340;
+        /// <summary>Sections (stations) of a design element (kwl = design element number).</summary>
+        public const int DesignSections = 341;
+        /// <summary>Guids of the members a design element is made of (kwl = design element number).</summary>
+        public const int DesignMembers = 342;
+        /// <summary>Tendon geometry, its definition points and its stressing data (kwl = tendon number).</summary>
+        public const int Tendon = 350, TendonPoints = 351, TendonData = 352;
     }
 }

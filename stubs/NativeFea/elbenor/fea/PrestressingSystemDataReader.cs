@@ -1,4 +1,4 @@
-// Stand-in for the native elbenor::fea::PrestressingSystemDataReader: not the maker's code, written from the callers; it keeps the database index it reads from.
+// Stand-in for the native elbenor::fea::PrestressingSystemDataReader: not the maker's code, written from the callers; reads the prestressing systems of a CDB.
 using System.Runtime.InteropServices;
 
 namespace elbenor.fea
@@ -17,6 +17,19 @@ namespace elbenor.fea
         public static unsafe void Release(PrestressingSystemDataReader* p)
         {
             p->cdb_index = 0;
+        }
+
+        public static unsafe PrestressingSystemRecord[] ReadAll(PrestressingSystemDataReader* p)
+        {
+            return ReadAll(p->cdb_index);
+        }
+
+        public static PrestressingSystemRecord[] ReadAll(int cdb_index)
+        {
+            var list = new System.Collections.Generic.List<PrestressingSystemRecord>();
+            foreach (int kwl in CdbRecords.Keys(cdb_index, FeaKeys.PrestressingSystem))
+                list.AddRange(CdbRecords.ReadRows<PrestressingSystemRecord>(cdb_index, FeaKeys.PrestressingSystem, kwl));
+            return list.ToArray();
         }
     }
 }

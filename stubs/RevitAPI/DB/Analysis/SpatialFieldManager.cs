@@ -70,6 +70,7 @@ namespace Autodesk.Revit.DB.Analysis
 
     public int AddSpatialFieldPrimitive(Face face, Transform trf) => addPrimitive(face);
     public int AddSpatialFieldPrimitive(Reference reference) => addPrimitive(reference);
+    public int AddSpatialFieldPrimitive(Reference reference, SpatialFieldPrimitiveHideMode hideMode) => addPrimitive(reference);
     public int AddSpatialFieldPrimitive(Curve curve, Transform trf) => addPrimitive(curve);
     public int AddSpatialFieldPrimitive() => addPrimitive(null);
 

@@ -6,7 +6,7 @@ using System.Linq;
 namespace Autodesk.Revit.DB.Analysis
 {
   /// <summary>The measurements at one domain point.</summary>
-  public class ValueAtPoint
+  public class ValueAtPoint : ValueAtPointBase
   {
     public ValueAtPoint(IList<double> values) { Values = values.ToList(); }
     public IList<double> Values { get; }

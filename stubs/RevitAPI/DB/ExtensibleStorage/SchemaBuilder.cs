@@ -39,13 +39,14 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
       return field;
     }
 
-    /// <summary>Registers the schema; a schema with the same GUID must not exist yet.</summary>
+    /// <summary>Registers the schema; a schema already registered under the GUID is returned as it is.</summary>
     public Schema Finish()
     {
       if (!Ready())
         throw new Autodesk.Revit.Exceptions.InvalidOperationException("The schema has no name.");
-      if (Schema.Lookup(m_guid) != null)
-        throw new Autodesk.Revit.Exceptions.ArgumentException("A schema with this GUID already exists.");
+      Schema existing = Schema.Lookup(m_guid);
+      if (existing != null)
+        return existing;
       var schema = new Schema(m_guid, m_name, m_vendorId, m_documentation, m_applicationGuid, m_readAccess, m_writeAccess);
       foreach (FieldBuilder f in m_fields)
         schema.AddField(new Field(schema, f.Name, f.ContainerType, f.ValueType, f.KeyType, f.SubSchemaGuid, f.Documentation, f.Spec));

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Autodesk.Revit.DB.ResultsBuilder.Storage;
 
 namespace Autodesk.Revit.DB.ResultsBuilder
 {

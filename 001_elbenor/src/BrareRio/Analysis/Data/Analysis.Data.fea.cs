@@ -121,7 +121,7 @@ namespace BrareRio.Analysis.Data
 		}
 	}
 
-	public class CrossSectionWriter : IDisposable
+	public partial class CrossSectionWriter : IDisposable
 	{
 		private unsafe fea.CrossSectionWriter *_pData;
 		/// <summary>
@@ -322,7 +322,7 @@ namespace BrareRio.Analysis.Data
 		}
 	}
 
-	public class PrestressingSystemReader : IDisposable
+	public partial class PrestressingSystemReader : IDisposable
 	{
 		private unsafe fea.PrestressingSystemDataReader *_pReader;
 		public unsafe PrestressingSystemReader(int cdb_index)

@@ -35,6 +35,65 @@ namespace BrareRio.Analysis.Data
 
         public List<StructuralSlab> GetSlabInfos() => Read(r => r.type == StructuralMemberRecord.Slab).Cast<StructuralSlab>().ToList();
 
+        /// <summary>The design elements with their stations and members; positions in the model's transformation.</summary>
+        public unsafe List<DesignElement> GetDesignElements()
+        {
+            var result = new List<DesignElement>();
+            foreach (elbenor.desi.DesignElement r in StructuralUserModel.GetDesignElements(_model.GetStructuralUserModel()))
+            {
+                result.Add(new DesignElement
+                {
+                    Id = r.id,
+                    Guid = r.Guid,
+                    Title = r.Title,
+                    SectionId = r.section_id,
+                    Length = r.length,
+                    LocalZ = _model.Rotate(r.zx, r.zy, r.zz),
+                    AssociatedMembers = StructuralUserModel.GetDesignMembers(_model.GetStructuralUserModel(), r.id).Select(g => g.Guid).ToList(),
+                    Sections = StructuralUserModel.GetDesignSections(_model.GetStructuralUserModel(), r.id)
+                        .Select(d => new DesignSections { Xi = d.xi, Position = _model.Transform(d.x, d.y, d.z) }).ToList()
+                });
+            }
+            return result;
+        }
+
+        public unsafe List<PrestressingSystem> GetPrestressingSystems()
+        {
+            return StructuralUserModel.GetPrestressingSystems(_model.GetStructuralUserModel()).Select(PrestressingSystem.FromRecord).ToList();
+        }
+
+        /// <summary>The tendons with their definition points; positions in the model's transformation.</summary>
+        public unsafe List<TendonGeometry> GetTendonsGeometry()
+        {
+            var result = new List<TendonGeometry>();
+            foreach (TendonRecord r in StructuralUserModel.GetTendons(_model.GetStructuralUserModel()))
+            {
+                result.Add(new TendonGeometry
+                {
+                    Id = r.id,
+                    Name = r.Name,
+                    PrestressingSystemId = r.prestressing_system_id,
+                    ReferenceAxisId = r.reference_axis_id,
+                    TendonType = (TendonKind)r.type,
+                    DefinitionPoints = StructuralUserModel.GetTendonPoints(_model.GetStructuralUserModel(), r.id)
+                        .Select(d => new TendonDefinitionPoints
+                        {
+                            S = d.s, U = d.u, V = d.v, DUS = d.dus, DVS = d.dvs, DL = d.dl, DR = d.dr,
+                            Position = _model.Transform(d.x, d.y, d.z),
+                            TendonStationType = d.station_type
+                        }).ToList()
+                });
+            }
+            return result;
+        }
+
+        public unsafe List<TendonData> GetTendonsData()
+        {
+            return StructuralUserModel.GetTendonData(_model.GetStructuralUserModel())
+                .Select(r => new TendonData { Id = r.id, Name = r.Name, GeometryId = r.geometry_id, ElongationAtStart = r.elongation_start, ElongationAtEnd = r.elongation_end })
+                .ToList();
+        }
+
         private unsafe IEnumerable<StructuralMember> Read(System.Func<StructuralMemberRecord, bool> which)
         {
             var result = new List<StructuralMember>();

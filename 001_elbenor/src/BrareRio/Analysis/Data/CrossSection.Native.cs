@@ -7,8 +7,8 @@ namespace BrareRio.Analysis.Data
     {
         public int Id;
 
-        /// <summary>A cross section as read from the database; it keeps its native counterpart until disposed.</summary>
-        internal unsafe CrossSection(int cdb_index, fea.CrossSectionRecord r) : this()
+        /// <summary>Takes the values read from the database; the section keeps its native counterpart until disposed.</summary>
+        internal unsafe void Load(int cdb_index, fea.CrossSectionRecord r)
         {
             _data = (fea.CrossSection*)std.@new.Invoke((ulong)sizeof(fea.CrossSection));
             _data->cdb_index = cdb_index;

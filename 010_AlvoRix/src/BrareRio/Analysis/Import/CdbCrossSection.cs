@@ -25,6 +25,14 @@ namespace BrareRio.Analysis.Import
         }
 
         /// <summary>
+        /// Number of layers with reinforcement.
+        /// </summary>
+        public int nRfcLayers
+        {
+            get { return m_asl.Count; }
+        }
+
+        /// <summary>
         /// Reads all records of the section; null when the key holds none.
         /// </summary>
         public static CdbCrossSection newFromCdb(DB.ICdb icdb, int kwh, int kwl)

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Autodesk.Revit.DB;
+using BrareRio.Analysis.Import;
+using BrareRio.DB;
 
 namespace BrareRio.Revit.Reinforcement
 {
@@ -20,10 +23,56 @@ namespace BrareRio.Revit.Reinforcement
         }
 
         private readonly Document m_document;
+        private string m_selectedCdb;
 
         public CdbSelectionManager(Document doc)
         {
             m_document = doc;
+        }
+
+        /// <summary>
+        /// The database getLoadCases and getDesignCases read.
+        /// </summary>
+        public void setSelectedCdb(string cdbPath)
+        {
+            m_selectedCdb = cdbPath;
+        }
+
+        /// <summary>
+        /// The load cases of the selected database; empty when it cannot be opened.
+        /// </summary>
+        public List<CdbLoadCase> getLoadCases()
+        {
+            var loadCases = new List<CdbLoadCase>();
+            read(sys => loadCases.AddRange(sys.readLoadCases().Where(lc => lc != null)));
+            return loadCases;
+        }
+
+        /// <summary>
+        /// The design cases (number and name) of the selected database, of all element kinds.
+        /// </summary>
+        public List<(int, string)> getDesignCases()
+        {
+            var designCases = new List<(int, string)>();
+            read(sys =>
+            {
+                foreach (var kind in sys.readDesignCases().Values)
+                    foreach (var dc in kind)
+                        if (!designCases.Any(d => d.Item1 == dc.Id))
+                            designCases.Add((dc.Id, dc.Name));
+            });
+            return designCases;
+        }
+
+        private void read(Action<SystemCdb> reader)
+        {
+            if (string.IsNullOrEmpty(m_selectedCdb) || !File.Exists(m_selectedCdb))
+                return;
+            using (var cdb = new FileCdb())
+            {
+                if (cdb.open(m_selectedCdb) == CdbError.NONE)
+                    reader(new SystemCdb(cdb));
+            }
         }
 
         /// <summary>

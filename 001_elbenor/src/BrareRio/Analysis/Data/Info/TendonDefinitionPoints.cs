@@ -11,5 +11,6 @@ namespace BrareRio.Analysis.Data.Info
         public double DL;
         public double DR;
         public Point Position;
+        public int TendonStationType;
     }
 }

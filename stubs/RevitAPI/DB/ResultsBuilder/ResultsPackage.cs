@@ -1,9 +1,9 @@
-// Stand-in for the Revit API (Autodesk.Revit.DB.ResultsBuilder.Storage.ResultsPackage): not Revit's code, written from the add-ins' calls.
+// Stand-in for the Revit API (Autodesk.Revit.DB.ResultsBuilder.ResultsPackage): not Revit's code, written from the add-ins' calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Autodesk.Revit.DB.ResultsBuilder.Storage
+namespace Autodesk.Revit.DB.ResultsBuilder
 {
     /// <summary>A finished results package: its values per element, load case (none for -1) and result kind.</summary>
     public class ResultsPackage
@@ -20,6 +20,8 @@ namespace Autodesk.Revit.DB.ResultsBuilder.Storage
         public string Name { get; }
         public UnitsSystem UnitsSystem { get; }
         public ResultsPackageTypes Type { get; }
+
+        public ResultsPackageTypes ResultsPackageType => Type;
 
         public string AnalysisName { get; internal set; }
         public string AnalysisInfo { get; internal set; }

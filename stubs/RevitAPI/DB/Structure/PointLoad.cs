@@ -1,0 +1,8 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.Structure.PointLoad): not Revit's code, written from the add-ins' calls.
+namespace Autodesk.Revit.DB.Structure
+{
+    /// <summary>A point load element: force and moment at a point.</summary>
+    public class PointLoad : LoadBase
+    {
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AlvoRix;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ResultsBuilder;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
+using BrareRio.Analysis.Import;
+using BrareRio.Analysis.Import.Dialogs;
+using BrareRio.DB;
+using Xunit;
+
+namespace BrareRio.Tests.Import
+{
+    public unsafe class ResultsImportTests
+    {
+        /// <summary>
+        /// A saved project with one beam (2 m along X, analytical line) whose structural line 7 in
+        /// the CDB (written through the CDB replacement) carries the beam's GUID.
+        /// </summary>
+        private static Document BeamProject(out Element beam, out string cdbPath)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "import_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var doc = new Document { PathName = Path.Combine(dir, "frame.rvt") };
+            beam = new Element { Name = "Beam 1", Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_StructuralFraming) };
+            doc.AddElement(beam);
+            var model = new AnalyticalModel(beam.Id);
+            model.Curves.Add(Line.CreateBound(XYZ.Zero, new XYZ(2 / 0.3048, 0, 0)));
+            doc.AddElement(model);
+
+            using (FileCdb cdb = TestCdb.Model())
+            {
+                TestCdb.Put(cdb, 31, 7, new cs_gln { m_id = 0 });
+                var slnBeam = new cs_sln_beam { m_id = 101 };
+                slnBeam.m_nq[0] = 5;
+                TestCdb.Append(cdb, 31, 7, slnBeam);
+                var guid = new cs_sln_guid { m_id = 999 };
+                TestCdb.Pack(guid.m_idbim, beam.UniqueId);
+                TestCdb.Append(cdb, 31, 7, guid);
+                cdbPath = cdb.getPath();
+            }
+            return doc;
+        }
+
+        [Fact]
+        public void AnalysisResultsOfTheCdbAreImportedIntoAResultsPackage()
+        {
+            Document doc = BeamProject(out Element beam, out string cdbPath);
+            BrareRio.Application.Instance.RevitUIApplication = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            var config = new ImportConfigData(ImportResultsWindow.ImportType.Analysis) { m_lc = new List<int> { 1 }, m_target = "FEA" };
+
+            ResultsPackage package;
+            using (var t = new Transaction(doc, "import"))
+            {
+                t.Start();
+                using (var resCdb = new ResultsPackageCdb(doc, new List<Element> { beam }, ResultsPackageTypes.Results, UnitsSystem.Metric, config))
+                {
+                    Assert.True(resCdb.IsValid);
+                    Assert.True(resCdb.InitCdb(cdbPath, CoordinateSystemType.Internal));
+                    package = resCdb.CreateResultsPackage();
+                }
+                t.Commit();
+            }
+
+            // the CDB's load case is now a Revit load case, and the package holds the beam's moments at both ends
+            LoadCase lc = doc.Elements.OfType<LoadCase>().Single();
+            Assert.Equal("Dead load", lc.Name);
+            Assert.Same(package, Autodesk.Revit.DB.ResultsBuilder.Storage.ResultsAccess.CreateResultsAccess(doc).GetResultsPackage("FEA"));
+            Assert.Equal(new[] { 0.0, 2.0 }, package.GetValues(beam.Id, lc.Id, "ParameterPoints").Select(v => Math.Round(v, 6)));
+            // kNm in the CDB, Nm in the package
+            Assert.Equal(new[] { 10000.0, -5000.0 }, package.GetValues(beam.Id, lc.Id, "BendingMomentYAtEnd").Select(v => Math.Round(v, 6)));
+        }
+
+        [Fact]
+        public void TheImportCommandRefusesWithoutALicence()
+        {
+            var doc = new Document();
+            var data = new ExternalCommandData(new UIApplication { ActiveUIDocument = new UIDocument(doc) });
+            string message = string.Empty;
+            Assert.Equal(Result.Failed, new ResultsImportAllCommand().Execute(data, ref message, new ElementSet()));
+            Assert.Contains("Licensing", message);
+        }
+    }
+}
