@@ -41,6 +41,7 @@ namespace BrareRio
 			BrareRio_LoadHostingSubsystem = 17,
 			BrareRio_CreateDesignElementForResultants = 18,
 			BrareRio_DesignReinforcementRatio = 19,
+			ViewTimeStampUpdateNumberSystem = 20,
 
 			// Reinforcement
 			Reinforcement_ELBENOR_Sheet = 100,
@@ -151,6 +152,7 @@ namespace BrareRio
 			s_parameter2GuidMap[Parameter.BrareRio_DesignMomentMz] = new Guid("dede284d-d423-42ab-8f43-287a1787424d");
 			s_parameter2GuidMap[Parameter.BrareRio_DesignAsLongitudinal] = new Guid("0e1493f5-057d-4118-ac08-8560476ac1b5");
 			s_parameter2GuidMap[Parameter.BrareRio_DesignReinforcementRatio] = new Guid("c4bfebb6-e561-4875-8f36-d7af637f658e");
+			s_parameter2GuidMap[Parameter.ViewTimeStampUpdateNumberSystem] = new Guid("5e2d9b41-7c3a-4f08-b6d2-81e4a0c7f935");
 			s_parameter2GuidMap[Parameter.BrareRio_DesignCombination] = new Guid("4630a28c-1351-43d1-b7d7-cb88ab73b67d");
 			s_parameter2GuidMap[Parameter.BrareRio_LoadHostingSubsystem] = new Guid("36dce95a-6a78-4e50-8b88-9a27d2e3a344");
 			s_parameter2GuidMap[Parameter.BrareRio_CreateDesignElementForResultants] = new Guid("23bf1bf7-762e-4109-bc85-e5e0b324f035");

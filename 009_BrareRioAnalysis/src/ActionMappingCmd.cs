@@ -12,7 +12,6 @@ using BrareRio;
 using BrareRio.Threading;
 using BrareRio.WPF;
 using BrareRio.DBUtils;
-using BrareRio.BIM;
 using BrareRio.DB;
 
 namespace BrareRio.Analysis

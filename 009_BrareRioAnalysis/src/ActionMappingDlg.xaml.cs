@@ -11,7 +11,6 @@ using Autodesk.Revit.DB.Structure;
 using BrareRio;
 using BrareRio.WPF;
 using BrareRio.DB;
-using BrareRio.BIM;
 
 namespace BrareRio.Analysis
 {

@@ -212,18 +212,18 @@ namespace BrareRio.Analysis
   [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
   public class AlignAnalyticalModelColumns : AnalysisCommand
   {
-    protected override UI.Result subExecute(UI.ExternalCommandData cmdData, ref string message, Autodesk.Revit.DB.ElementSet element_set)
+    protected override Autodesk.Revit.UI.Result subExecute(Autodesk.Revit.UI.ExternalCommandData cmdData, ref string message, Autodesk.Revit.DB.ElementSet element_set)
     {
       // An empty selection cancels the command without opening any transaction.
       var columns = SelectionHelper.GetSelectedColumns(cmdData.Application.ActiveUIDocument);
 
       if (columns.Count == 0)
       {
-        return UI.Result.Cancelled;
+        return Autodesk.Revit.UI.Result.Cancelled;
       }
 
       ColumnRepair.AlignAnalyticalModelColumns(columns, cmdData.Application.ActiveUIDocument.Document);
-      return UI.Result.Succeeded;
+      return Autodesk.Revit.UI.Result.Succeeded;
     }
   }
 }

@@ -9,7 +9,6 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 
-using BrareRio.Tools;
 
 
 

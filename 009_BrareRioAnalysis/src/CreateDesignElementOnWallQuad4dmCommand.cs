@@ -12,7 +12,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 
 using BrareRio.Geometry;
-using BrareRio.Analysis.Export.FEM;
 using BrareRio.Analysis.Export;
 using System.Diagnostics;
 

@@ -3,8 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using BrareRio.Analysis.UI;
-using BrareRio.Analysis.Data.LoadCombinations;
-using BrareRio.Analysis.Export.Database;
 using BrareRio.DBUtils;
 using System;
 using System.Collections.Generic;

@@ -116,7 +116,7 @@ namespace BrareRio.Analysis
         {
             try
             {
-                using (var datWriter = new Export.DatStreamWriter(sr, nfi))
+                using (var datWriter = new Export.DatStreamWriter(sr, nfi, true))
                 {
                     var factory = new Export.DatExporterFactory(Application.Instance.RevitDocument, datWriter);
                     var manager = new Export.ExportManager(factory);

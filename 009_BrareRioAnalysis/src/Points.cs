@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using Autodesk.Revit.DB;
-using BrareRio.SharedParameter;
 
 namespace BrareRio.Analysis
 {

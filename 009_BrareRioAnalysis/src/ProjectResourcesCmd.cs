@@ -7,15 +7,11 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-using BrareRio.AnalysisModel;
 using BrareRio.Analysis.Data;
-using BrareRio.Construction;
 using BrareRio.DB;
 using BrareRio.DBUtils;
 using BrareRio.ExtensionMethods;
 using BrareRio.Threading;
-using BrareRio.RVT;
-using BrareRio.WPF.Data;
 using BrareRio.WPF;
 
 

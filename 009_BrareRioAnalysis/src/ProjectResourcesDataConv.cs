@@ -5,9 +5,6 @@ using System.Windows.Data;
 using Autodesk.Revit.DB;
 
 using BrareRio.Analysis;
-using BrareRio.AnalysisModel;
-using BrareRio.Construction;
-using BrareRio.RVT;
 
 using Text = System.Text;
 

@@ -7,9 +7,7 @@ using System.Windows.Controls;
 
 using BrareRio.DB;
 using BrareRio.ExtensionMethods;
-using BrareRio.WPF.Data;
 
-using Res = BrareRio.LocalResources;
 
 
 namespace BrareRio.Analysis

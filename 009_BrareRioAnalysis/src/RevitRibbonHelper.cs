@@ -11,7 +11,6 @@ using Autodesk.Revit.UI;
 using BrareRio.DBUtils;
 using BrareRio.Threading;
 using BrareRio.WPF;
-using ssd_prop = BrareRio.Analysis.StructuralSectionData.StructuralSectionData;
 using directions_x_y = System.ValueTuple<double, double>;
 
 namespace BrareRio.Analysis

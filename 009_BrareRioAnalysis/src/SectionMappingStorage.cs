@@ -8,7 +8,6 @@ using Autodesk.Revit.DB;
 
 using Microsoft.Win32;
 
-using BrareRio.ExtendedGeometry;
 using BrareRio.DBUtils;
 
 namespace BrareRio.Analysis

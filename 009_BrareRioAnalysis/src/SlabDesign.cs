@@ -1,6 +1,5 @@
 using BrareRio.DBUtils;
 using BrareRio.Analysis.UI;
-using BrareRio.DataModel;
 
 using System;
 using System.Collections.Generic;

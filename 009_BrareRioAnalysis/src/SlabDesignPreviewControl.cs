@@ -542,7 +542,7 @@ namespace BrareRio.Analysis
             var symbols = filteredElementCollector.OfClass(typeof(FamilySymbol)).ToElements();
             var genericAnot = filteredElementCollector.OfClass(typeof(FamilySymbol)).OfCategory(BuiltInCategory.OST_SpanDirectionSymbol).ToElements();
 
-            var elements2 = symbols.Where(e => e.Category.CategoryType == CategoryType.Annotation && e.Name.Contains("zweiachsig")).Cast<FamilySymbol>().ToList();
+            var elements2 = symbols.Where(e => e.Category.CategoryType == Autodesk.Revit.DB.CategoryType.Annotation && e.Name.Contains("zweiachsig")).Cast<FamilySymbol>().ToList();
 
             return elements2.FirstOrDefault();
         }

@@ -14,8 +14,6 @@ namespace BrareRio.Analysis
   using static BrareRio.Debug;
   using BrareRio.Utils;
   using System.Diagnostics;
-  using BrareRio.UI.Development;
-  using BrareRio.UI.Common.Helpers;
   using Units = BrareRio.Utils.Units;
   using Material = BrareRio.Analysis.Data.Material;
   using CrossSection = BrareRio.Analysis.Data.CrossSection;

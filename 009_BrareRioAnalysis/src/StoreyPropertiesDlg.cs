@@ -18,7 +18,6 @@ using Autodesk.Revit.DB.Analysis;
 using BrareRio.WPF;
 using BrareRio.DBUtils;
 using BrareRio.Threading;
-using fp = BrareRio.Analysis.StructuralSectionData.StructuralSectionData.SSDSectionProperties;
 
 namespace BrareRio.Analysis
 {

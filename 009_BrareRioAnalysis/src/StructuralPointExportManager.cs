@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using BrareRio.DBUtils;
-using BrareRio.DBUtils.Matching;
 using BrareRio.Analysis.Exportables;
 
 namespace BrareRio.Analysis

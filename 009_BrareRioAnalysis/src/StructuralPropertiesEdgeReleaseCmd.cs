@@ -8,10 +8,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using System.Windows.Media;
 using BrareRio.WPF;
-using BrareRio.DatabaseCommunication;
-using BrareRio.DatabaseCommunication.JSON;
-using BrareRio.Exceptions;
-using BrareRio.JSON_Schemas;
 using Autodesk.Revit.UI.Events;
 using BrareRio.Analysis.Properties;
 using BrareRio.DBUtils;
@@ -182,7 +178,7 @@ namespace BrareRio.Analysis
                         //Copy all the cathegories to a list, so we are able to remove elements without altering the enumerator
                         while (catEnumerator.MoveNext())
                         {
-                            if ((catEnumerator.Current as Category).CategoryType == CategoryType.Model)
+                            if ((catEnumerator.Current as Category).CategoryType == Autodesk.Revit.DB.CategoryType.Model)
                             {
                                 modelCatList.Add(catEnumerator.Current as Category);
                             }

@@ -121,7 +121,7 @@ namespace BrareRio.Analysis
                 main_item.Enabled = worked;
                 
                 View activeView = uiApp.ActiveUIDocument.ActiveGraphicalView;
-                DBUtils.Parameters.readParameter(activeView, SharedParameter.Parameter.SYSTEM_NAME, out string current_system);
+                DBUtils.Parameters.readParameter(activeView, SharedParameter.Parameter.BrareRio_SubsystemName, out string current_system);
 
                 //Is there a active system set, then use this,
                 //Else if we are currently in the systems analysis view, then set this as so
@@ -216,10 +216,10 @@ namespace BrareRio.Analysis
 
             foreach (View3D temp_view in temp_views)
             {
-                DBUtils.Parameters.readParameter(temp_view, SharedParameter.Parameter.SYSTEM_NAME, out string systemName);
+                DBUtils.Parameters.readParameter(temp_view, SharedParameter.Parameter.BrareRio_SubsystemName, out string systemName);
                 if (!string.IsNullOrWhiteSpace(systemName))
                 {
-                    bool worked = DBUtils.Parameters.readParameter(temp_view, SharedParameter.Parameter.SYSTEM_SUBDIR, out string subdirectory);
+                    bool worked = DBUtils.Parameters.readParameter(temp_view, SharedParameter.Parameter.BrareRio_SubsystemPath, out string subdirectory);
                     if (!worked || string.IsNullOrWhiteSpace(subdirectory))
                     {
                         subdirectory = defaultSubdirectory;
@@ -263,7 +263,7 @@ namespace BrareRio.Analysis
             }
             else if (!Path.IsPathRooted(subSystemPath))
             {
-                subSystemPath = Utils.makeAbsolutePath(subSystemPath, directory);
+                subSystemPath = FileSystem.Utils.makeAbsolutePath(subSystemPath, directory);
             }
 
             return Path.Combine(subSystemPath, subSystemName) + ".cdb";
@@ -415,7 +415,7 @@ namespace BrareRio.Analysis
 
             foreach (View3D temp_view in temp_views)
             {
-                DBUtils.Parameters.readParameter(temp_view, SharedParameter.Parameter.SYSTEM_NAME, out string systemName);
+                DBUtils.Parameters.readParameter(temp_view, SharedParameter.Parameter.BrareRio_SubsystemName, out string systemName);
 
                 if (!string.IsNullOrWhiteSpace(systemName))
                 {

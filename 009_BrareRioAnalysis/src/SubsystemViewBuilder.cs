@@ -7,7 +7,6 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using BrareRio.Analysis.UI;
 using BrareRio.DBUtils;
-using BrareRio.SharedParameter;
 
 namespace BrareRio.Analysis
 {

@@ -75,7 +75,7 @@ namespace BrareRio.Analysis
 
                         foreach (var cat in _doc.Settings.Categories)
                         {
-                            if (!(cat is Category) || (cat as Category).CategoryType != CategoryType.AnalyticalModel)
+                            if (!(cat is Category) || (cat as Category).CategoryType != Autodesk.Revit.DB.CategoryType.AnalyticalModel)
                             {
                                 continue;
                             }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.UI;
-using BrareRio.BaseData.Model;
 using BrareRio.DBUtils;
 using BrareRio.DB;
 

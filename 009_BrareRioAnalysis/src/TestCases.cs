@@ -13,15 +13,6 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.Attributes;
 
 using BrareRio.Analysis.Context3d;
-using BrareRio.Analysis.ResultsVisualisation;
-using BrareRio.FfsBase;
-using BrareRio.Supplements.DataI;
-using BrareRio.Utils;
-using BrareRio.Analysis.ResultsImport;
-using BrareRio.Analysis.ResultsImport.DataMapping;
-using BrareRio.Analysis.ApplicationLink;
-using BrareRio.CPp.Items.Bst4c;
-using BrareRio.CPp.Items.Base.Containers.Readonly;
 
 namespace BrareRio.Analysis
 {
@@ -109,7 +100,7 @@ namespace BrareRio.Analysis
 			var shape2 = BasicShapes.Cube8();
 			var shape3 = BasicShapes.Sphere();
 			var shape4 = BasicShapes.Combined1();
-			var font = FontServer.Instance.Get(BuildInFonts.Loaded_OpenSans_Regular);
+			var font = FontServer.Instance.Get(BuildInFonts.Arial);
 
 			// 10 × 10 × 10 gives 1000 drawables on a 5 ft grid, spanning 45 ft per axis.
 			int n = 10;
@@ -195,7 +186,7 @@ namespace BrareRio.Analysis
 			txt += "\n";
 			txt += "Wie sieht dieser Text denn aus?\n";
 			txt += "dieser enthält auch Sonderzeichen wie: !\"§$%&/()=? und ²³{[]}\\";
-			var dr4 = new DrawableLabel(txt, BuildInFonts.Loaded_OpenSans_Bold);
+			var dr4 = new DrawableLabel(txt, BuildInFonts.Arial);
 			dr4.Colors = new PhongColors(new Color(255, 0, 0), 0);
 			dr4.Plane = Plane.CreateByOriginAndBasis(new XYZ(5, 5, 5), new XYZ(1, -1, 0).Normalize(), new XYZ(0, 0, 1).Normalize());
 
@@ -215,7 +206,7 @@ namespace BrareRio.Analysis
 			dr6.Position = new XYZ(0, 0, 5);
 
 			txt = "ABC";
-			var dr7 = new DrawableLabel(txt, BuildInFonts.Loaded_OpenSans_Bold);
+			var dr7 = new DrawableLabel(txt, BuildInFonts.Arial);
 			dr7.Colors = new PhongColors(new Color(0, 0, 255), 0.7);
 			dr7.Position = new XYZ(0, 0, 10);
 			dr7.PointToCamera = true;

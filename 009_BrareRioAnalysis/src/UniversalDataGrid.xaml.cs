@@ -67,10 +67,10 @@ namespace BrareRio.Analysis
               var column = datagrid.Columns.FirstOrDefault(c => string.Compare(c.Header as string ?? string.Empty, prop.Name) == 0) as Ctrl.DataGridTextColumn;
               if (column != null)
               {
-                var binding = column.Binding as Data.Binding;
+                var binding = column.Binding as System.Windows.Data.Binding;
                 if (binding != null)
                 {
-                  binding.Converter = (Data.IValueConverter)Converter;
+                  binding.Converter = (System.Windows.Data.IValueConverter)Converter;
                   // A unit type takes precedence over a format string. Either one gets the numeric
                   // style if that resource exists.
                   if (!info.UnitType.Empty())

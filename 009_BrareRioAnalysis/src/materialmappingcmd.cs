@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using RevitProcess = BrareRio.Threading.RevitProcess;
-using BrareRio.Revit.CDBase;
 using BrareRio.DB;
 using System;
 using System.Collections.Generic;
@@ -11,7 +10,6 @@ using System.Linq;
 using System.Windows.Interop;
 using BrareRio.Analysis.Data;
 using BrareRio.Analysis.Exportables;
-using BrareRio.Analysis.Subsystem.Driven;
 using BrareRio.DBUtils;
 using BrareRio.Revit.Supplements;
 

@@ -5,8 +5,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using BrareRio.Analysis.Data;
-using BrareRio.Collections;
-using BrareRio.Forms;
 using WPF = BrareRio.WPF;
 
 namespace BrareRio.Analysis

@@ -11,6 +11,7 @@ using BrareRio.Analysis.Texts;
 using BrareRio.DB;
 using BrareRio.Revit;
 using AreaReinforcement = BrareRio.Analysis.Data.AreaReinforcement;
+using LoadCase = BrareRio.Analysis.Data.Info.LoadCase;
 
 namespace BrareRio.Analysis
 {
@@ -62,10 +63,10 @@ namespace BrareRio.Analysis
                 string title = "";
                 // The title is taken from the first entry in the group with a non-blank title. If
                 // there is none, an empty string is used.
-                IEnumerable<DesignCase> designCases = pair.Value.Where(e => !string.IsNullOrWhiteSpace(e.Title));
+                IEnumerable<DesignCase> designCases = pair.Value.Where(e => !string.IsNullOrWhiteSpace(e.Name));
                 if (designCases.Any())
                 {
-                    title = designCases.First().Title;
+                    title = designCases.First().Name;
                 }
 
                 newLC2Title.Add(pair.Key, title);

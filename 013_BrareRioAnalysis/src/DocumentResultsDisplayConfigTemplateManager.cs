@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BrareRio.AssetRepository.Abstract;
 using BrareRio.DBUtils;
 using System.Collections.Generic;
 using System.Linq;

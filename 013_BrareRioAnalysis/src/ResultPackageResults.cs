@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ResultsBuilder;
+using Autodesk.Revit.DB.ResultsBuilder.Storage;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB.Structure;
@@ -11,6 +12,7 @@ using BrareRio.Analysis.Data.Info;
 using BrareRio.Analysis.Texts;
 using System.Windows;
 using BrareRio.Analysis.Data;
+using AreaReinforcement = BrareRio.Analysis.Data.AreaReinforcement;
 
 namespace BrareRio.Analysis
 {

@@ -54,7 +54,7 @@ namespace BrareRio.Analysis
         /// </summary>
         /// <param name="cat">The category.</param>
         /// <returns>List of results to display.</returns>
-        public List<(ResultType, DisplayType, DisplayValue, ResultTypeStyle)> GetDisplayConfig(CategoryType cat)
+        public List<(ResultType ResultType, DisplayType DisplayType, DisplayValue DisplayValue, ResultTypeStyle Style)> GetDisplayConfig(CategoryType cat)
         {
             // The live list is returned, so changes made by the caller change this configuration.
             return _toDisplay[cat];

@@ -167,7 +167,7 @@ namespace BrareRio.Analysis
                                     loadcases.Add(lc.Id);
                             foreach (var dc in dcInfo)
                                 if (!designcaseDict.ContainsKey(dc.Id))
-                                    designcaseDict.Add(dc.Id, codeDesignCase(dc.Id, ResultsDisplayWorker.GetDesignCaseTitle(dc.Id, dc.Title)));
+                                    designcaseDict.Add(dc.Id, codeDesignCase(dc.Id, ResultsDisplayWorker.GetDesignCaseTitle(dc.Id, dc.Name)));
                         }
                     }
                     else

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ResultsBuilder;
+using Autodesk.Revit.DB.ResultsBuilder.Storage;
 using Parameter = BrareRio.SharedParameter.Parameter;
 using BrareRio.WPF;
 using System;
@@ -237,7 +238,7 @@ namespace BrareRio.Analysis
                 ResultsDisplayConfigContentDlgData config = new ResultsDisplayConfigContentDlgData();
 
                 string viewSystemName;
-                readParameter(view, Parameter.ViewSystemName, out viewSystemName);
+                readParameter(view, Parameter.BrareRio_SubsystemName, out viewSystemName);
                 if (!string.IsNullOrWhiteSpace(viewSystemName))
                 {
                     var system = GetNamePathMapOfExistingCdbs(view.Document).Keys.ToList();
@@ -299,7 +300,7 @@ namespace BrareRio.Analysis
             Dictionary<string, string> nameCdbPathMap = GetNamePathMapOfExistingCdbs(view.Document);
             dlgData.Systems = nameCdbPathMap.Keys.ToList();
             string viewSystemName;
-            readParameter(view, Parameter.ViewSystemName, out viewSystemName);
+            readParameter(view, Parameter.BrareRio_SubsystemName, out viewSystemName);
             if (!string.IsNullOrWhiteSpace(viewSystemName))
             {
                 int i = 0;
@@ -407,14 +408,14 @@ namespace BrareRio.Analysis
                                 newView.TemporaryViewModes.DeactivateAllModes();
 
                                 // remove the reference for system
-                                setParameter(newView, Parameter.ViewSystemName, string.Empty);
+                                setParameter(newView, Parameter.BrareRio_SubsystemName, string.Empty);
 
                                 // set no timestamp!!!
                                 setParameter(newView, Parameter.ViewTimeStampUpdateNumberSystem, 0);
 
                                 // remove the reference for the sub system directory
-                                if (hasParameter(view.Document, Parameter.ViewSubSystemDir))
-                                    setParameter(newView, Parameter.ViewSubSystemDir, string.Empty);
+                                if (hasParameter(view.Document, Parameter.BrareRio_SubsystemPath))
+                                    setParameter(newView, Parameter.BrareRio_SubsystemPath, string.Empty);
 
                                 string selectedViewName = dlgData.ViewName.Trim();
                                 // An empty name keeps the name the duplicate got from Revit.
@@ -605,10 +606,10 @@ namespace BrareRio.Analysis
             {
                 string viewSystemName;
 
-                readParameter(view, Parameter.ViewSystemName, out viewSystemName);
+                readParameter(view, Parameter.BrareRio_SubsystemName, out viewSystemName);
                 if (!string.IsNullOrWhiteSpace(viewSystemName))
                 {
-                    bool dirSuccess = readParameter(view, Parameter.ViewSubSystemDir, out string subPath);
+                    bool dirSuccess = readParameter(view, Parameter.BrareRio_SubsystemPath, out string subPath);
                     if (!dirSuccess || string.IsNullOrWhiteSpace(subPath))
                         subPath = subSystemSubfilePath;
                     // Example: main system "D:\p\model.cdb", system name "S1" and no sub-system

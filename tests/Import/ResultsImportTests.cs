@@ -17,10 +17,11 @@ namespace BrareRio.Tests.Import
     public unsafe class ResultsImportTests
     {
         /// <summary>
-        /// A saved project with one beam (2 m along X, analytical line) whose structural line 7 in
-        /// the CDB (written through the CDB replacement) carries the beam's GUID.
+        /// A saved project with one beam (2 m along X, analytical line) and one floor; in the CDB
+        /// (written through the CDB replacement) structural line 7 carries the beam's GUID and
+        /// structural region 2 (the quad's) the floor's.
         /// </summary>
-        private static Document BeamProject(out Element beam, out string cdbPath)
+        private static Document BeamProject(out Element beam, out Element floor, out string cdbPath)
         {
             string dir = Path.Combine(Path.GetTempPath(), "import_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -30,6 +31,8 @@ namespace BrareRio.Tests.Import
             var model = new AnalyticalModel(beam.Id);
             model.Curves.Add(Line.CreateBound(XYZ.Zero, new XYZ(2 / 0.3048, 0, 0)));
             doc.AddElement(model);
+            floor = new Element { Name = "Floor 1", Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Floors) };
+            doc.AddElement(floor);
 
             using (FileCdb cdb = TestCdb.Model())
             {
@@ -40,6 +43,10 @@ namespace BrareRio.Tests.Import
                 var guid = new cs_sln_guid { m_id = 999 };
                 TestCdb.Pack(guid.m_idbim, beam.UniqueId);
                 TestCdb.Append(cdb, 31, 7, guid);
+                TestCdb.Put(cdb, 32, 2, new cs_gar { m_id = 0 });
+                var areaGuid = new cs_sar_guid { m_id = 999 };
+                TestCdb.Pack(areaGuid.m_idbim, floor.UniqueId);
+                TestCdb.Append(cdb, 32, 2, areaGuid);
                 cdbPath = cdb.getPath();
             }
             return doc;
@@ -48,7 +55,7 @@ namespace BrareRio.Tests.Import
         [Fact]
         public void AnalysisResultsOfTheCdbAreImportedIntoAResultsPackage()
         {
-            Document doc = BeamProject(out Element beam, out string cdbPath);
+            Document doc = BeamProject(out Element beam, out Element floor, out string cdbPath);
             BrareRio.Application.Instance.RevitUIApplication = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
             var config = new ImportConfigData(ImportResultsWindow.ImportType.Analysis) { m_lc = new List<int> { 1 }, m_target = "FEA" };
 
@@ -56,7 +63,7 @@ namespace BrareRio.Tests.Import
             using (var t = new Transaction(doc, "import"))
             {
                 t.Start();
-                using (var resCdb = new ResultsPackageCdb(doc, new List<Element> { beam }, ResultsPackageTypes.Results, UnitsSystem.Metric, config))
+                using (var resCdb = new ResultsPackageCdb(doc, new List<Element> { beam, floor }, ResultsPackageTypes.Results, UnitsSystem.Metric, config))
                 {
                     Assert.True(resCdb.IsValid);
                     Assert.True(resCdb.InitCdb(cdbPath, CoordinateSystemType.Internal));
@@ -72,6 +79,12 @@ namespace BrareRio.Tests.Import
             Assert.Equal(new[] { 0.0, 2.0 }, package.GetValues(beam.Id, lc.Id, "ParameterPoints").Select(v => Math.Round(v, 6)));
             // kNm in the CDB, Nm in the package
             Assert.Equal(new[] { 10000.0, -5000.0 }, package.GetValues(beam.Id, lc.Id, "BendingMomentYAtEnd").Select(v => Math.Round(v, 6)));
+            // one result point per node of the floor's quad, in metres in Revit's axes (the CDB's
+            // gravity is +Z, so its y turns round)
+            var points = package.GetSurfaceResults(floor.Id, lc.Id).Points;
+            Assert.Equal("0,0,0;2,0,0;2,-3,0;0,-3,0", string.Join(";", points.Select(p => p.X + "," + p.Y + "," + p.Z)));
+            Directory.Delete(Path.GetDirectoryName(doc.PathName), true);
+            File.Delete(cdbPath);
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace BrareRio.Analysis
                     return view3B;
                 // if failed, try with Elbenor_Syst_Name program parameter
                 string subsystemNameFromParameter;
-                BrareRio.DBUtils.Parameters.readParameter(view3B, SharedParameter.Parameter.ELBENOR_Syst_Name, out subsystemNameFromParameter);
+                BrareRio.DBUtils.Parameters.readParameter(view3B, SharedParameter.Parameter.BrareRio_SubsystemName, out subsystemNameFromParameter);
                 // Called on the requested name rather than the parameter value, so an unset
                 // parameter cannot cause a null reference; a blank requested name never matches
                 // here.
@@ -136,7 +136,7 @@ namespace BrareRio.Analysis
                     }
                     else
                     {
-                        bool ok = BrareRio.DBUtils.Parameters.readParameter(subsystem, SharedParameter.Parameter.ELBENOR_Syst_Directory, out dirSubsystem);
+                        bool ok = BrareRio.DBUtils.Parameters.readParameter(subsystem, SharedParameter.Parameter.BrareRio_SubsystemPath, out dirSubsystem);
                         // A failed read and a blank parameter are treated alike, so output always
                         // has a target directory.
                         if (!ok || string.IsNullOrWhiteSpace(dirSubsystem))
@@ -144,7 +144,7 @@ namespace BrareRio.Analysis
                             // if there is no path stored, save to 'regular' path anyway
                             dirSubsystem = outputDirMainFile;
                         }
-                        ok = BrareRio.DBUtils.Parameters.readParameter(subsystem, SharedParameter.Parameter.ELBENOR_Syst_Name, out subSystemName);
+                        ok = BrareRio.DBUtils.Parameters.readParameter(subsystem, SharedParameter.Parameter.BrareRio_SubsystemName, out subSystemName);
                     }
 
                     var of = new BrareRio.DBUtils.ElementDictionaryAccess(subsystem);
@@ -252,14 +252,14 @@ namespace BrareRio.Analysis
                     return "Could not find any Autodesk.Revit.DB.View for " + viewName;
                 }
                 string dirSubsystem;
-                bool ok = BrareRio.DBUtils.Parameters.readParameter(subsystem, SharedParameter.Parameter.ELBENOR_Syst_Directory, out dirSubsystem);
+                bool ok = BrareRio.DBUtils.Parameters.readParameter(subsystem, SharedParameter.Parameter.BrareRio_SubsystemPath, out dirSubsystem);
                 if (!ok || string.IsNullOrWhiteSpace(dirSubsystem))
                 {
                     // if there is no valid path stored, save to main analysis path anyway
                     dirSubsystem = outputDirMainFile;
                 }
                 string subSystemName;
-                BrareRio.DBUtils.Parameters.readParameter(subsystem, SharedParameter.Parameter.ELBENOR_Syst_Name, out subSystemName);
+                BrareRio.DBUtils.Parameters.readParameter(subsystem, SharedParameter.Parameter.BrareRio_SubsystemName, out subSystemName);
                 var of = new BrareRio.DBUtils.ElementDictionaryAccess(subsystem);
                 bool s1 = of.deserializeFromDictionary(SystemGenerateData.ViewDependentData.Key, out SystemGenerateData.ViewDependentData viewData);
                 if (!s1 || viewData == null)

@@ -41,7 +41,7 @@ namespace BrareRio.Analysis
                             // rather than the enum value.
                             List<object> entry = new List<object>();
                             entry.Add(d.Id);
-                            entry.Add(d.Title);
+                            entry.Add(d.Name);
                             entry.Add(d.Type.ToString());
                             res.Add(entry);
                         }

@@ -12,14 +12,11 @@ using Autodesk.Revit.UI;
 using System.Runtime.InteropServices;
 
 using RevitUtils = BrareRio.DBUtils.Parameters;
-using PUIu = BrareRio.DBUtils.SharedParameterPanels.AddinUtil.User;
 
 using DP = BrareRio.DBUtils.Parameters;
 using SP = BrareRio.SharedParameter;
 
 using BrareRio.Analysis.Data;
-using BrareRio.Analysis.Data.Evaluate;
-using BrareRio.Analysis.Establish;
 using BrareRio.Analysis.Data.Info;
 using BrareRio.DB;
 
@@ -103,7 +100,7 @@ namespace BrareRio.Analysis
 
                 Autodesk.Revit.DB.View activeView = doc.ActiveView;
                 // If the active view has no subsystem name, the main system path is kept.
-                RevitUtils.readParameter(activeView, SP.Parameter.SubSystemName, out string value);
+                RevitUtils.readParameter(activeView, SP.Parameter.BrareRio_SubsystemName, out string value);
                 if (!string.IsNullOrWhiteSpace(value))
                 {
                     // The subsystem database lives next to the main system, in a folder named
@@ -751,7 +748,7 @@ namespace BrareRio.Analysis
                                 var ptn0 = boundary.Points.ElementAt(i);
                                 var ptn1 = boundary.Points.ElementAt(j);
 
-                                if (boundary.Type == CrossSectionBoundaryLoop.LoopType.Contour)
+                                if (boundary.Type == CrossSectionBoundaryLoop.LoopType.Boundary)
                                     OB.Add(CreateLine(ptn0, ptn1));
                                 else if (boundary.Type == CrossSectionBoundaryLoop.LoopType.Hole)
                                     IB.Add(CreateLine(ptn0, ptn1));
@@ -763,7 +760,7 @@ namespace BrareRio.Analysis
                             // A loop with no points throws here, because ElementAt(0) is out of
                             // range.
                             var ptn00 = boundary.Points.ElementAt(0);
-                            if (boundary.Type == CrossSectionBoundaryLoop.LoopType.Contour)
+                            if (boundary.Type == CrossSectionBoundaryLoop.LoopType.Boundary)
                                 OB.Add(CreateLine(ptnN, ptn00));
                             else if (boundary.Type == CrossSectionBoundaryLoop.LoopType.Hole)
                                 IB.Add(CreateLine(ptnN, ptn00));

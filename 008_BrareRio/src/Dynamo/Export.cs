@@ -104,14 +104,14 @@ namespace BrareRio.Dynamo
                                     // The value read here is used as the level key for the view,
                                     // despite its variable name. Views where it is empty or
                                     // whitespace are skipped.
-                                    Parameters.readParameter(v3, SharedParameter.Parameter.REFSYSTEM, out viewLevelAttributeReadSuccess);
+                                    Parameters.readParameter(v3, SharedParameter.Parameter.BrareRio_SubsystemName, out viewLevelAttributeReadSuccess);
 
                                     string revitToSofistLevel;
                                     bool success;
                                     // A failed read or a blank value falls back to the main
                                     // sub-system name, so every mapped view always gets a
                                     // non-empty value.
-                                    success = Parameters.readParameter(v3, SharedParameter.Parameter.REUSED_IN_ANALYSIS, out revitToSofistLevel);
+                                    success = Parameters.readParameter(v3, SharedParameter.Parameter.BrareRio_SubsystemPath, out revitToSofistLevel);
                                     if (!success || String.IsNullOrWhiteSpace(revitToSofistLevel))
                                     {
                                         revitToSofistLevel = mainSubSystemName;

@@ -83,7 +83,7 @@ namespace BrareRio
                 PropertyPalettePage.InitializeStructuralPalettePane(application);
                 AnalysisDesignBrowser.InitializeDesignBrowserPane(application);
 
-                AQS.elbenor_rvt_aqs = Environment.GetEnvironmentVariable("ELBENOR_RVT_AQS");
+                AQS.melvoza_aqs = Environment.GetEnvironmentVariable("ELBENOR_RVT_AQS");
             }
 
             private void OnDocumentCreating(object sender, Autodesk.Revit.DB.Events.DocumentCreatingEventArgs e)

@@ -8,8 +8,6 @@ using BrareRio.Analysis;
 using BrareRio.Analysis.Data;
 using BrareRio.DB;
 using BrareRio.DBUtils;
-using BrareRio.UI.Controls;
-using BrareRio.UI.Forms;
 using BrareRio.Util;
 
 namespace BrareRio

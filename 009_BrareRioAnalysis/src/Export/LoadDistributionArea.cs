@@ -19,7 +19,7 @@ namespace BrareRio.Analysis.Export
         private int m_nr;
 
         /// <exception cref="ArgumentNullException">if load is null</exception>
-        public static LoadDistributionArea createFromAreaLoad(AreaLoad load, int nr)
+        public static LoadDistributionArea createFromAreaLoad(Autodesk.Revit.DB.Structure.AreaLoad load, int nr)
         {
             if (load == null)
             {
@@ -72,7 +72,7 @@ namespace BrareRio.Analysis.Export
         /// <exception cref="ArgumentNullException">throw if load = null</exception>
         /// <exception cref="ArgumentOutOfRangeException">throw if Count &lt; 2 or Count &gt; 4</exception>
         /// <exception cref="ArgumentException">throw if one of the points is null</exception>
-        private LoadDistributionArea(AreaLoad load, IList<XYZ> points, int nr)
+        private LoadDistributionArea(Autodesk.Revit.DB.Structure.AreaLoad load, IList<XYZ> points, int nr)
             : base(load)
         {
             m_nr = nr;

@@ -549,7 +549,7 @@ namespace BrareRio.Analysis.Export
           if (propertyBase is ES.ESLineProperties)
           {
             ES.ESLineProperties lineProperty = (propertyBase as ES.ESLineProperties);
-            if (lineProperty.AnalysisElementType == ES.ELineAnalysisElementType.eLANCrossSection)
+            if (lineProperty.AnalysisElementType == ES.ESLineProperties.ElementStiffnessType.Beam)
             {
               var analysisElementId = sIdProvider.GetStructuralLineId(load.HostElementId);
               if (analysisElementId > 0)

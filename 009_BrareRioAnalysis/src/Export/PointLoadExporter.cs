@@ -77,7 +77,7 @@ namespace BrareRio.Analysis.Export
                 m_o.Writer.Write(" POIN TYPE {0} P {1} ", m_type, value);
 
                 // A reference is written only for a real element with a positive number.
-                if (m_o.m_load.Reference.TypeOfElement != TypeOfElement.None && (m_o.m_load.Reference.ReferencedElementNumber > 0))
+                if (m_o.m_load.Reference.TypeOfElement != LoadReference.ElementType.AUTO && (m_o.m_load.Reference.ReferencedElementNumber > 0))
                 {
                     m_o.Writer.Write(
                         "REF {0} NO {1} ",

@@ -138,7 +138,7 @@ namespace BrareRio.Analysis.Exportables
             // A missing value returns 0 and is not cached.
             if (SoilProfileId == 0)
             {
-                var param = new SharedParameter(m_element.Document, SharedParameter.Parameter.BRARERIO_SOILPROFILE);
+                var param = new SharedParameter(m_element.Document, SharedParameter.Parameter.BrareRio_SoilProfile);
                 var p = param.getElementParameter(m_element);
                 if (p == null || !p.HasValue)
                     return 0;

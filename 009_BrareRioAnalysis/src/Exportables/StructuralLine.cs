@@ -8,6 +8,8 @@ using BrareRio.Analysis.Properties;
 using BrareRio.DB;
 using BrareRio.DBUtils;
 using BrareRio.Utils;
+using Units = BrareRio.Utils.Units;
+using Math = System.Math;
 
 namespace BrareRio.Analysis.Exportables
 {

@@ -158,7 +158,7 @@ namespace BrareRio.Analysis.Properties
 	[Serializable]
 	public class ESLineSubsystemSupportProperties
 	{
-		public ESSubsystemSupport.StiffnessType BendingStiffness = ESSubsystemSupport.StiffnessType.None;
+		public ESSubsystemSupport.StiffnessType BendingStiffness = ESSubsystemSupport.StiffnessType.Free;
 		public ESSubsystemSupport.StiffnessType AxialStiffness = ESSubsystemSupport.StiffnessType.Spring;
 		public ESSubsystemSupport.StiffnessType LateralStiffness = ESSubsystemSupport.StiffnessType.Spring;
 		public double AxialStiffnessFactor = 1.0;
@@ -169,7 +169,7 @@ namespace BrareRio.Analysis.Properties
 	[Serializable]
 	public class ESAreaSubsystemSupportProperties
 	{
-		public ESSubsystemSupport.StiffnessType BendingStiffness = ESSubsystemSupport.StiffnessType.None;
+		public ESSubsystemSupport.StiffnessType BendingStiffness = ESSubsystemSupport.StiffnessType.Free;
 		public ESSubsystemSupport.StiffnessType InplaneStiffness = ESSubsystemSupport.StiffnessType.Spring;
 		public ESSubsystemSupport.StiffnessType ShearStiffness = ESSubsystemSupport.StiffnessType.Spring;
 		public ESSubsystemSupport.StiffnessType LateralStiffness = ESSubsystemSupport.StiffnessType.Spring;

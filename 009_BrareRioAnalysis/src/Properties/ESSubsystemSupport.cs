@@ -1,11 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Analysis;
-using Autodesk.Revit.DB.Structure.StructuralSections;
 using Autodesk.Revit.DB.Structure;
-using CaeModel;
-using BrareRio.Analysis.Setups.Accidentals;
-using BrareRio.Analysis.Setups.Restraints;
-using BrareRio.Analysis.Setups.Results;
 namespace BrareRio.Analysis.Properties
 {
     public static class ESSubsystemSupport

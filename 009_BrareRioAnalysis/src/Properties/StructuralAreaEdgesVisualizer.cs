@@ -6,7 +6,6 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 
 using BrareRio.DBUtils;
-using BrareRio.Document;
 
 
 namespace BrareRio.Analysis.Properties

@@ -1,12 +1,7 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
-using BrareRio.Analysis.Common;
-using BrareRio.Analysis.Loadcase;
-using BrareRio.Structural.Reinforcement;
-using BrareRio.Units;
 using BrareRio.WPF;
-using ItemObject = BrareRio.Analysis.Common.LoadObject;
 
 
 namespace BrareRio.Analysis.Properties

@@ -1,10 +1,4 @@
 using BrareRio.Analysis.UI;
-using BrareRio.BaseRevit.Model;
-using BrareRio.BaseRevit.Model.Extensions;
-using BrareRio.BaseRevit.UI.Text;
-using BrareRio.RevitUnitConversion;
-using BrareRio.RevitUnitConversion.Library;
-using BrareRio.ElbenorImplicitConstraints;
 using BrareRio.WPF;
 using System;
 using System.Collections.Generic;

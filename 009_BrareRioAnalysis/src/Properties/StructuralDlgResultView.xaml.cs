@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using BrareRio.Analysis.Manager;
 using BrareRio.Analysis.Texts;
 using BrareRio.Analysis.UI;
 using BrareRio.WPF;

@@ -1,6 +1,4 @@
 using Autodesk.Revit.DB;
-using BrareRio.Structural;
-using BrareRio.Structural.Reinforcement;
 using BrareRio.ExtensionMethods;
 
 

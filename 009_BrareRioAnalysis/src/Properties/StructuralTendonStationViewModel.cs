@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 
-using BrareRio.Structural.Reinforcement;
 using BrareRio.ExtensionMethods;
 
 using BrareRio.WPF;
@@ -219,7 +218,7 @@ namespace BrareRio.Analysis.Properties
             
             // Index 0 only when the inclination is set and equals zero within 1e-7. An unset or
             // nonzero inclination gives 1.
-            int inclination = stationProps.InclinationHasValue && stationProps.Inclination.Equals(0.0, 1.0e-07) ? 0 : 1;
+            int inclination = stationProps.InclinationHasValue && BrareRio.Utils.Math.isEqual(stationProps.Inclination, 0.0, 1.0e-07) ? 0 : 1;
 
             // Either Int32 extreme in MarkingElementId marks a supplementary station.
             bool is_marker = (stationProps.MarkingElementId == Int32.MinValue) || (stationProps.MarkingElementId == Int32.MaxValue);

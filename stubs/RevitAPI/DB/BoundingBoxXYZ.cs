@@ -11,5 +11,21 @@ namespace Autodesk.Revit.DB
         public Transform Transform { get; set; } = Transform.Identity;
 
         public bool Enabled { get; set; } = true;
+
+        /// <summary>The corner of the given index: 0 is Min, 1 is Max.</summary>
+        public XYZ get_Bounds(int bound)
+        {
+            if (bound == 0) return Min;
+            if (bound == 1) return Max;
+            throw new Autodesk.Revit.Exceptions.ArgumentOutOfRangeException("bound");
+        }
+
+        /// <summary>Sets the corner of the given index: 0 is Min, 1 is Max.</summary>
+        public void set_Bounds(int bound, XYZ xyz)
+        {
+            if (bound == 0) Min = xyz;
+            else if (bound == 1) Max = xyz;
+            else throw new Autodesk.Revit.Exceptions.ArgumentOutOfRangeException("bound");
+        }
     }
 }

@@ -39,9 +39,14 @@ namespace Autodesk.Revit.DB
 
     /// <summary>Whether the category is shown in the view.</summary>
     public bool get_Visible(View view) => !m_hiddenInViews.Contains(view.Id.IntegerValue);
+    /// <summary>Whether the category's visibility can be switched in the view.</summary>
+    public bool get_AllowsVisibilityControl(View view) => true;
+    public bool IsReadOnly => false;
     public void set_Visible(View view, bool visible) { if (visible) m_hiddenInViews.Remove(view.Id.IntegerValue); else m_hiddenInViews.Add(view.Id.IntegerValue); }
 
     public static Category GetCategory(Document document, BuiltInCategory categoryId) => document.Settings.Categories.get_Item(categoryId);
+    /// <summary>False for INVALID and for values outside the enumeration.</summary>
+    public static bool IsBuiltInCategoryValid(BuiltInCategory categoryId) => categoryId != BuiltInCategory.INVALID && System.Enum.IsDefined(typeof(BuiltInCategory), categoryId);
     public static Category GetCategory(Document document, ElementId categoryId) => document.Settings.Categories.get_Item(categoryId);
   }
 }

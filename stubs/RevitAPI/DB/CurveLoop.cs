@@ -21,6 +21,53 @@ namespace Autodesk.Revit.DB
             _curves = flipped;
         }
 
+        /// <summary>Open unless each curve ends where the next (the last: the first) starts.</summary>
+        public bool IsOpen()
+        {
+            if (_curves.Count == 0) return true;
+            for (int i = 0; i < _curves.Count; i++)
+                if (!_curves[i].GetEndPoint(1).IsAlmostEqualTo(_curves[(i + 1) % _curves.Count].GetEndPoint(0), 1.0e-6)) return true;
+            return false;
+        }
+
+        /// <summary>Counterclockwise seen from the tip of the normal: the loop's signed area along it is positive.</summary>
+        public bool IsCounterclockwise(XYZ normal) => newellNormal().DotProduct(normal) > 0.0;
+
+        /// <summary>The plane of a planar loop; throws for a loop that is not planar.</summary>
+        public Plane GetPlane()
+        {
+            List<XYZ> points = tessellation();
+            XYZ n = newellNormal();
+            if (points.Count < 3 || n.GetLength() < 1.0e-12)
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The curve loop is not planar.");
+            n = n.Normalize();
+            foreach (XYZ p in points)
+                if (System.Math.Abs((p - points[0]).DotProduct(n)) > 1.0e-6)
+                    throw new Autodesk.Revit.Exceptions.InvalidOperationException("The curve loop is not planar.");
+            return Plane.CreateByNormalAndOrigin(n, points[0]);
+        }
+
+        private List<XYZ> tessellation()
+        {
+            List<XYZ> points = new List<XYZ>();
+            foreach (Curve c in _curves)
+            {
+                IList<XYZ> t = c.Tessellate();
+                for (int i = 0; i < t.Count - 1; i++) points.Add(t[i]);
+            }
+            return points;
+        }
+
+        /// <summary>Twice the loop's vector area (Newell's method).</summary>
+        private XYZ newellNormal()
+        {
+            List<XYZ> pts = tessellation();
+            XYZ sum = XYZ.Zero;
+            for (int i = 0; i < pts.Count; i++)
+                sum = sum + pts[i].CrossProduct(pts[(i + 1) % pts.Count]);
+            return sum;
+        }
+
         public IEnumerator<Curve> GetEnumerator() => _curves.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

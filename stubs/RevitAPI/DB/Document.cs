@@ -69,6 +69,9 @@ namespace Autodesk.Revit.DB
 
         public IEnumerable<Element> Elements => _elements.Values;
 
+        /// <summary>Metric unless the document's lengths are shown in feet.</summary>
+        public DisplayUnit DisplayUnitSystem => GetUnits().GetFormatOptions(SpecTypeId.Length).GetUnitTypeId() == UnitTypeId.Feet ? DisplayUnit.IMPERIAL : DisplayUnit.METRIC;
+
         internal int UndoMark => _undoLog.Count;
 
         /// <summary>Changes made while a transaction is open can be rolled back.</summary>

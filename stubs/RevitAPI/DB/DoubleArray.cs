@@ -12,6 +12,9 @@ namespace Autodesk.Revit.DB
 
         public double get_Item(int index) => _values[index];
 
+        [System.Runtime.CompilerServices.IndexerName("ItemOf")]
+        public double this[int index] => _values[index];
+
         public void Append(double value) => _values.Add(value);
 
         public IEnumerator<double> GetEnumerator() => _values.GetEnumerator();

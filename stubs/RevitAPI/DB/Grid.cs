@@ -4,5 +4,6 @@ namespace Autodesk.Revit.DB
     /// <summary>A grid line element: its name and curve.</summary>
     public class Grid : Element
     {
+        public Curve Curve { get; set; }
     }
 }

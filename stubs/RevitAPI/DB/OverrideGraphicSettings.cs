@@ -12,6 +12,14 @@ namespace Autodesk.Revit.DB
 
         public int Transparency { get; private set; }
 
+        public bool Halftone { get; private set; }
+
+        public OverrideGraphicSettings SetHalftone(bool halftone)
+        {
+            Halftone = halftone;
+            return this;
+        }
+
         public OverrideGraphicSettings SetSurfaceForegroundPatternColor(Color color)
         {
             SurfaceForegroundPatternColor = color;

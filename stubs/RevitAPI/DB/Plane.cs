@@ -17,6 +17,14 @@ namespace Autodesk.Revit.DB
         public XYZ YVec { get; }
         public XYZ Normal => XVec.CrossProduct(YVec).Normalize();
 
+        /// <summary>The point's coordinates in the plane's basis and its distance from the plane.</summary>
+        public void Project(XYZ point, out UV uv, out double distance)
+        {
+            XYZ d = point - Origin;
+            uv = new UV(d.DotProduct(XVec), d.DotProduct(YVec));
+            distance = Math.Abs(d.DotProduct(Normal));
+        }
+
         public static Plane CreateByOriginAndBasis(XYZ origin, XYZ basisX, XYZ basisY) => new Plane(origin, basisX, basisY);
 
         /// <summary>The plane through origin with the normal; its X axis is any unit vector normal to it.</summary>

@@ -12,7 +12,17 @@ namespace Autodesk.Revit.DB
   public class ReferenceIntersector
   {
     private readonly ElementId m_targetId;
+    private readonly ElementFilter m_filter;
     private readonly View3D m_view;
+
+    /// <summary>Casts against every element of the view's document that passes the filter.</summary>
+    public ReferenceIntersector(ElementFilter filter, FindReferenceTarget targetType, View3D view3d)
+    {
+      m_targetId = ElementId.InvalidElementId;
+      m_filter = filter;
+      TargetType = targetType;
+      m_view = view3d;
+    }
 
     public ReferenceIntersector(ElementId targetElementId, FindReferenceTarget targetType, View3D view3d)
     {
@@ -27,11 +37,16 @@ namespace Autodesk.Revit.DB
     public IList<ReferenceWithContext> Find(XYZ origin, XYZ direction)
     {
       var hits = new List<ReferenceWithContext>();
-      Element element = m_view?.Document?.GetElement(m_targetId);
+      Document document = m_view?.Document;
+      IEnumerable<Element> targets = document == null ? new Element[0]
+        : m_filter != null ? new FilteredElementCollector(document).WherePasses(m_filter).ToElements()
+        : new[] { document.GetElement(m_targetId) };
+      XYZ d = direction.Normalize();
+      foreach (Element element in targets)
+      {
       GeometryElement geometry = element?.get_Geometry(new Options { ComputeReferences = true });
       if (geometry == null)
-        return hits;
-      XYZ d = direction.Normalize();
+        continue;
       foreach (Face face in faces(geometry))
       {
         Mesh mesh = face.Triangulate();
@@ -47,6 +62,7 @@ namespace Autodesk.Revit.DB
           hits.Add(new ReferenceWithContext(reference, distance.Value));
           break;
         }
+      }
       }
       return hits.OrderBy(h => h.Proximity).ToList();
     }

@@ -15,6 +15,10 @@ namespace Autodesk.Revit.DB
     public static ForgeTypeId Number => new ForgeTypeId("spec:number");
     public static ForgeTypeId Force => new ForgeTypeId("spec:force");
     public static ForgeTypeId Moment => new ForgeTypeId("spec:moment");
+    public static ForgeTypeId LinearForce => new ForgeTypeId("spec:linearForce");
+    public static ForgeTypeId LinearMoment => new ForgeTypeId("spec:linearMoment");
+    public static ForgeTypeId ReinforcementArea => new ForgeTypeId("spec:reinforcementArea");
+    public static ForgeTypeId ReinforcementAreaPerUnitLength => new ForgeTypeId("spec:reinforcementAreaPerUnitLength");
 
     public static class String
     {

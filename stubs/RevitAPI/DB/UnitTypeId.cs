@@ -21,5 +21,8 @@ namespace Autodesk.Revit.DB
     public static ForgeTypeId KilogramsPerCubicMeter => new ForgeTypeId("unit:kilogramsPerCubicMeter");
     public static ForgeTypeId KilonewtonMeters => new ForgeTypeId("unit:kilonewtonMeters");
     public static ForgeTypeId General => new ForgeTypeId("unit:general");
+    public static ForgeTypeId KilonewtonsPerMeter => new ForgeTypeId("unit:kilonewtonsPerMeter");
+    public static ForgeTypeId KilonewtonMetersPerMeter => new ForgeTypeId("unit:kilonewtonMetersPerMeter");
+    public static ForgeTypeId SquareMetersPerMeter => new ForgeTypeId("unit:squareMetersPerMeter");
   }
 }

@@ -29,6 +29,9 @@ namespace Autodesk.Revit.DB
       { UnitTypeId.NewtonsPerSquareMillimeter.TypeId, 1.0e6 * FootInMeters },
       { UnitTypeId.KilogramsPerCubicMeter.TypeId, FootInMeters * FootInMeters * FootInMeters },
       { UnitTypeId.Custom.TypeId, 1.0 },
+      { UnitTypeId.KilonewtonsPerMeter.TypeId, 1000.0 },
+      { UnitTypeId.KilonewtonMetersPerMeter.TypeId, 1000.0 / FootInMeters },
+      { UnitTypeId.SquareMetersPerMeter.TypeId, 1.0 / FootInMeters },
     };
 
     private static double factor(ForgeTypeId unitTypeId)

@@ -90,5 +90,131 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The template controlling the view, or InvalidElementId.</summary>
         public ElementId ViewTemplateId { get; set; } = ElementId.InvalidElementId;
+
+        // Duplicates, templates, temporary view modes and analysis display.
+
+        public ViewDiscipline Discipline { get; set; } = ViewDiscipline.Coordination;
+
+        /// <summary>The view's work plane, or null.</summary>
+        public SketchPlane SketchPlane { get; set; }
+
+        public bool AreModelCategoriesHidden { get; set; }
+
+        public bool AreAnalyticalModelCategoriesHidden { get; set; }
+
+        private ViewDisplayBackground _background;
+
+        public ViewDisplayBackground GetBackground() => _background;
+
+        public void SetBackground(ViewDisplayBackground background) => _background = background;
+
+        public bool CanCategoryBeHidden(ElementId categoryId) => categoryId != null && categoryId != ElementId.InvalidElementId;
+
+        /// <summary>Templates show no analysis results.</summary>
+        public bool AllowsAnalysisDisplay() => !IsTemplate;
+
+        public bool CanViewBeDuplicated(ViewDuplicateOption duplicateOption) => !IsTemplate && Document != null;
+
+        /// <summary>A copy of the view (same kind, display settings and parameter values) added to the document.</summary>
+        public ElementId Duplicate(ViewDuplicateOption duplicateOption)
+        {
+            if (!CanViewBeDuplicated(duplicateOption))
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The view cannot be duplicated.");
+            return copy(false, Name + " Copy 1").Id;
+        }
+
+        /// <summary>A template made from the view's settings, added to the document.</summary>
+        public View CreateViewTemplate()
+        {
+            Document.CheckModifiable();
+            return copy(true, Name);
+        }
+
+        private View copy(bool asTemplate, string name)
+        {
+            Document.CheckModifiable();
+            var view = (View)System.Activator.CreateInstance(GetType(), true);
+            view.Name = name;
+            view.Category = Category;
+            view.TypeId = TypeId;
+            view.LevelId = LevelId;
+            view.DetailLevel = DetailLevel;
+            view.ViewDirection = ViewDirection;
+            view.DisplayStyle = DisplayStyle;
+            view.Origin = Origin;
+            view.CropBox = CropBox;
+            view.CropBoxActive = CropBoxActive;
+            view.IsTemplate = asTemplate;
+            view.ViewTemplateId = asTemplate ? ElementId.InvalidElementId : ViewTemplateId;
+            view.Discipline = Discipline;
+            view.AreModelCategoriesHidden = AreModelCategoriesHidden;
+            view.AreAnalyticalModelCategoriesHidden = AreAnalyticalModelCategoriesHidden;
+            view._background = _background;
+            foreach (int id in _hiddenCategoryIds)
+                view._hiddenCategoryIds.Add(id);
+            Document.AddElement(view);
+            foreach (Parameter parameter in GetOrderedParameters())
+            {
+                if (!parameter.HasValue)
+                    continue;
+                var p = view.LookupParameter(parameter.Definition.Name) ?? view.AddParameter(parameter.Definition);
+                switch (parameter.StorageType)
+                {
+                    case StorageType.String: p.Set(parameter.AsString()); break;
+                    case StorageType.Integer: p.Set(parameter.AsInteger()); break;
+                    case StorageType.Double: p.Set(parameter.AsDouble()); break;
+                    case StorageType.ElementId: p.Set(parameter.AsElementId()); break;
+                }
+            }
+            return view;
+        }
+
+        /// <summary>Takes over the display settings of a template once (the view does not stay bound to it).</summary>
+        public void ApplyViewTemplateParameters(View template)
+        {
+            DetailLevel = template.DetailLevel;
+            DisplayStyle = template.DisplayStyle;
+            Discipline = template.Discipline;
+            AreModelCategoriesHidden = template.AreModelCategoriesHidden;
+            AreAnalyticalModelCategoriesHidden = template.AreAnalyticalModelCategoriesHidden;
+            _background = template._background;
+            _hiddenCategoryIds.Clear();
+            foreach (int id in template._hiddenCategoryIds)
+                _hiddenCategoryIds.Add(id);
+        }
+
+        private ICollection<ElementId> _nonControlledTemplateParameterIds = new List<ElementId>();
+
+        /// <summary>The parameters a template can control: those of the view.</summary>
+        public ICollection<ElementId> GetTemplateParameterIds() => GetOrderedParameters().Select(p => p.Id).Where(id => id != ElementId.InvalidElementId).ToList();
+
+        public ICollection<ElementId> GetNonControlledTemplateParameterIds() => _nonControlledTemplateParameterIds.ToList();
+
+        public void SetNonControlledTemplateParameterIds(ICollection<ElementId> parameterIds) => _nonControlledTemplateParameterIds = parameterIds.ToList();
+
+        public TemporaryViewModes TemporaryViewModes { get; } = new TemporaryViewModes();
+
+        /// <summary>The template of the temporary view properties mode, or InvalidElementId.</summary>
+        public ElementId TemporaryViewPropertiesId { get; private set; } = ElementId.InvalidElementId;
+
+        public bool CanEnableTemporaryViewPropertiesMode() => !IsTemplate;
+
+        public bool IsTemporaryViewPropertiesModeEnabled() => TemporaryViewModes.IsModeActive(TemporaryViewMode.TemporaryViewProperties);
+
+        public bool EnableTemporaryViewPropertiesMode(ElementId templateId)
+        {
+            if (!CanEnableTemporaryViewPropertiesMode())
+                return false;
+            TemporaryViewPropertiesId = templateId;
+            TemporaryViewModes.Active.Add(TemporaryViewMode.TemporaryViewProperties);
+            return true;
+        }
+
+        public void DisableTemporaryViewMode(TemporaryViewMode mode)
+        {
+            TemporaryViewModes.Active.Remove(mode);
+            if (mode == TemporaryViewMode.TemporaryViewProperties)
+                TemporaryViewPropertiesId = ElementId.InvalidElementId;
+        }
     }
 }

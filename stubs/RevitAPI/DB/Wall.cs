@@ -3,5 +3,12 @@ namespace Autodesk.Revit.DB
 {
     public class Wall : Element
     {
+        /// <summary>The wall's normal: its location line's direction turned to the right, unless set.</summary>
+        public XYZ Orientation
+        {
+            get => _orientation ?? ((Location as LocationCurve)?.Curve is Line line ? line.Direction.CrossProduct(XYZ.BasisZ).Normalize() : XYZ.BasisY);
+            set => _orientation = value;
+        }
+        private XYZ _orientation;
     }
 }

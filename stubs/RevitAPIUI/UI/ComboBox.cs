@@ -15,7 +15,7 @@ namespace Autodesk.Revit.UI
         {
         }
 
-        /// <summary>The session the box belongs to; the host sets it, the change events carry it.</summary>
+        /// <summary>The session whose ribbon holds the box; the change events carry it.</summary>
         public UIApplication Application { get; set; }
 
         public ComboBoxMember AddItem(ComboBoxMemberData memberData)

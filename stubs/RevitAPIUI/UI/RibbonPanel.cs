@@ -23,6 +23,9 @@ namespace Autodesk.Revit.UI
 
         public string Title { get; set; }
 
+        /// <summary>The session whose ribbon holds the panel; its combo boxes report it in their events.</summary>
+        internal UIApplication Owner { get; set; }
+
         public bool Enabled { get; set; } = true;
 
         public bool Visible { get; set; } = true;
@@ -35,6 +38,8 @@ namespace Autodesk.Revit.UI
             if (m_items.Exists(i => i.Name == itemData.Name))
                 throw new Autodesk.Revit.Exceptions.ArgumentException("An item named " + itemData.Name + " is already in the panel " + Name + ".");
             RibbonItem item = itemData.CreateItem();
+            if (item is ComboBox combo)
+                combo.Application = Owner;
             m_items.Add(item);
             return item;
         }

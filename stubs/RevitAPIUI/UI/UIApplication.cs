@@ -32,6 +32,7 @@ namespace Autodesk.Revit.UI
             public readonly System.Collections.Generic.List<string> Tabs = new System.Collections.Generic.List<string> { AddInsTabName };
             public readonly System.Collections.Generic.List<RibbonPanel> Panels = new System.Collections.Generic.List<RibbonPanel>();
             public UIDocument ActiveUIDocument;
+            public readonly System.Collections.Generic.Dictionary<DockablePaneId, DockablePane> Panes = new System.Collections.Generic.Dictionary<DockablePaneId, DockablePane>();
             public EventHandler<Events.IdlingEventArgs> Idling;
             public EventHandler<Events.ViewActivatedEventArgs> ViewActivated;
             public EventHandler<Events.ApplicationClosingEventArgs> ApplicationClosing;
@@ -78,7 +79,7 @@ namespace Autodesk.Revit.UI
                 throw new Autodesk.Revit.Exceptions.ArgumentException("There is no tab named " + tabName + ".");
             if (m_session.Panels.Exists(p => p.TabName == tabName && p.Name == panelName))
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The tab " + tabName + " already has a panel named " + panelName + ".");
-            var panel = new RibbonPanel(tabName, panelName);
+            var panel = new RibbonPanel(tabName, panelName) { Owner = this };
             m_session.Panels.Add(panel);
             return panel;
         }
@@ -90,6 +91,23 @@ namespace Autodesk.Revit.UI
             if (!m_session.Tabs.Contains(tabName))
                 throw new Autodesk.Revit.Exceptions.ArgumentException("There is no tab named " + tabName + ".");
             return m_session.Panels.FindAll(p => p.TabName == tabName);
+        }
+
+        /// <summary>Registers a pane: the provider fills in its content at once.</summary>
+        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)
+        {
+            if (id == null || provider == null || m_session.Panes.ContainsKey(id))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("The pane id is null, already registered, or has no provider.");
+            var data = new DockablePaneProviderData();
+            provider.SetupDockablePane(data);
+            m_session.Panes.Add(id, new DockablePane(id, title, data));
+        }
+
+        public DockablePane GetDockablePane(DockablePaneId id)
+        {
+            if (id == null || !m_session.Panes.TryGetValue(id, out DockablePane pane))
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("No dockable pane is registered under this id.");
+            return pane;
         }
 
         public event EventHandler<Events.IdlingEventArgs> Idling

@@ -33,6 +33,8 @@ namespace Autodesk.Revit.UI
 
         public List<RibbonPanel> GetRibbonPanels() => m_uiApplication.GetRibbonPanels();
 
+        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider) => m_uiApplication.RegisterDockablePane(id, title, provider);
+
         public List<RibbonPanel> GetRibbonPanels(string tabName) => m_uiApplication.GetRibbonPanels(tabName);
 
         public event EventHandler<Events.IdlingEventArgs> Idling

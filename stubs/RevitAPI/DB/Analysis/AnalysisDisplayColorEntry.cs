@@ -5,10 +5,11 @@ namespace Autodesk.Revit.DB.Analysis
   public class AnalysisDisplayColorEntry
   {
     public AnalysisDisplayColorEntry(Color color) { Color = color; }
-    public AnalysisDisplayColorEntry(Color color, double value) { Color = color; Value = value; HasValue = true; }
+    public AnalysisDisplayColorEntry(Color color, double value) { Color = color; Value = value; m_hasValue = true; }
     public Color Color { get; set; }
     public double Value { get; private set; }
-    public bool HasValue { get; private set; }
-    public void SetValue(double value) { Value = value; HasValue = true; }
+    private bool m_hasValue;
+    public bool HasValue() => m_hasValue;
+    public void SetValue(double value) { Value = value; m_hasValue = true; }
   }
 }

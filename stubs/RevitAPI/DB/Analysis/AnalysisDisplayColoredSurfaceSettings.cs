@@ -9,5 +9,6 @@ namespace Autodesk.Revit.DB.Analysis
     public bool ShowContourLines { get; set; }
     public Color GridColor { get; set; } = new Color(0, 0, 0);
     public int GridLineWeight { get; set; } = 1;
+    public int Transparency { get; set; }
   }
 }

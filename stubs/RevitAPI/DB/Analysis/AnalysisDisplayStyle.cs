@@ -16,6 +16,16 @@ namespace Autodesk.Revit.DB.Analysis
     public AnalysisDisplayColorSettings GetColorSettings() => ColorSettings;
     public void SetColorSettings(AnalysisDisplayColorSettings settings) => ColorSettings = settings;
     public AnalysisDisplayLegendSettings GetLegendSettings() => LegendSettings;
+
+    public bool HasColoredSurfaceSettings() => DisplaySettings is AnalysisDisplayColoredSurfaceSettings;
+    public bool HasDiagramSettings() => DisplaySettings is AnalysisDisplayDiagramSettings;
+    public bool HasVectorSettings() => DisplaySettings is AnalysisDisplayVectorSettings;
+    public AnalysisDisplayColoredSurfaceSettings GetColoredSurfaceSettings() => DisplaySettings as AnalysisDisplayColoredSurfaceSettings;
+    public AnalysisDisplayDiagramSettings GetDiagramSettings() => DisplaySettings as AnalysisDisplayDiagramSettings;
+    public AnalysisDisplayVectorSettings GetVectorSettings() => DisplaySettings as AnalysisDisplayVectorSettings;
+    public void SetColoredSurfaceSettings(AnalysisDisplayColoredSurfaceSettings settings) => DisplaySettings = settings;
+    public void SetDiagramSettings(AnalysisDisplayDiagramSettings settings) => DisplaySettings = settings;
+    public void SetVectorSettings(AnalysisDisplayVectorSettings settings) => DisplaySettings = settings;
     public void SetLegendSettings(AnalysisDisplayLegendSettings settings) => LegendSettings = settings;
 
     /// <summary>The id of the style of that name, or InvalidElementId.</summary>

@@ -6,6 +6,7 @@ namespace Autodesk.Revit.DB.Analysis
   {
     NoScaling,
     Length,
-    Magnitude
+    Magnitude,
+    Largest
   }
 }

@@ -101,5 +101,11 @@ namespace Autodesk.Revit.DB.Analysis
     }
 
     public bool ResultsVisibleInView { get; set; }
+
+    public bool LegendShowConfigurationName { get; set; } = true;
+    public bool LegendShowDescription { get; set; } = true;
+
+    /// <summary>The domain points and values stored for a primitive (null if none).</summary>
+    public KeyValuePair<FieldDomainPoints, FieldValues>? GetPrimitiveValues(int idx) => m_values.TryGetValue(idx, out var v) ? v : (KeyValuePair<FieldDomainPoints, FieldValues>?)null;
   }
 }

@@ -8,6 +8,11 @@ namespace Autodesk.Revit.DB.ResultsBuilder
         ControlPoints,
         PointBasedX,
         PointBasedY,
-        PointBasedZ
+        PointBasedZ,
+
+        // Point coordinates (metres) of the values that follow.
+        Location_X,
+        Location_Y,
+        Location_Z,
     }
 }

@@ -31,6 +31,27 @@ namespace Autodesk.Revit.DB.ResultsBuilder
         TopCoverTransverse,
         BottomCoverLongitudinal,
         BottomCoverTransverse,
-        TransverseDensity
+        TransverseDensity,
+
+        // Bar forces along the bar and at its support nodes, and bar reinforcement.
+        BarForceNStart,
+        BarForceVyStart,
+        BarForceVzStart,
+        BarForceMyStart,
+        BarForceMzStart,
+        BarForceReactionN,
+        BarForceReactionVy,
+        BarForceReactionVz,
+        BarForceReactionMx,
+        BarForceReactionMy,
+        BarForceReactionMz,
+        BarReinforceLongitudinal,
+        BarReinforceShear,
+        LongitudinalTop,
+        LongitudinalBottom,
+        LongitudinalRight,
+        Axial,
+        Moment_Y,
+        Moment_Z,
     }
 }

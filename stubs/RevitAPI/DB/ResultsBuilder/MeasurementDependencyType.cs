@@ -4,6 +4,8 @@ namespace Autodesk.Revit.DB.ResultsBuilder
     public enum MeasurementDependencyType
     {
         GlobalUnitDependent,
-        LoadCaseUnitDependent
+        LoadCaseUnitDependent,
+        Dependent,
+        Independent,
     }
 }

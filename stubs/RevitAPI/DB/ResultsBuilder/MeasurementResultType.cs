@@ -4,6 +4,8 @@ namespace Autodesk.Revit.DB.ResultsBuilder
     public enum MeasurementResultType
     {
         Area,
-        ReinforcementArea
+        ReinforcementArea,
+        Scalar,
+        Vectorial,
     }
 }

@@ -15,5 +15,11 @@ namespace Autodesk.Revit.DB.ResultsBuilder
         Nodal = Results,
         ElementResults = Reinforcement,
         Design = Reinforcement,
+
+        // Static load-case results; element results of several measurements (design results, meshes).
+        AnalysisStaticLoadResults = Results,
+        SimpleLoadCasePackage = Results,
+        DesignReinforcementResults = Reinforcement,
+        MultiplexPackage = Reinforcement,
     }
 }

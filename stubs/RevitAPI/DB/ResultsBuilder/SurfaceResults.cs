@@ -12,6 +12,8 @@ namespace Autodesk.Revit.DB.ResultsBuilder
             Transform = transform;
         }
 
+        public SurfaceResults(IList<SurfacePointResults> points) : this(points, Transform.Identity) { }
+
         public IList<SurfacePointResults> Points { get; }
 
         public Transform Transform { get; }

@@ -4,6 +4,7 @@ namespace Autodesk.Revit.DB.ResultsBuilder
     public enum UnitsSystem
     {
         Metric,
-        Imperial
+        Imperial,
+        SI,
     }
 }

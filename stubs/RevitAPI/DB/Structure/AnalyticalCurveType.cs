@@ -8,6 +8,7 @@ namespace Autodesk.Revit.DB.Structure
     ActiveCurves,
     RigidLinkHead,
     RigidLinkTail,
-    ApproximatedCurves
+    ApproximatedCurves,
+    RawCurves
   }
 }

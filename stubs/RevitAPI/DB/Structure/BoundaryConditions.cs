@@ -1,8 +1,20 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB.Structure.BoundaryConditions): not Revit's code, written from the add-ins' calls.
 namespace Autodesk.Revit.DB.Structure
 {
-    /// <summary>A support (boundary condition) element of the analytical model.</summary>
+    /// <summary>A support (boundary condition) element of the analytical model: its host and, for a point support, its point.</summary>
     public class BoundaryConditions : Element
     {
+        public ElementId HostElementId { get; set; } = ElementId.InvalidElementId;
+
+        /// <summary>The analytical model the support belongs to, or null.</summary>
+        public AnalyticalModel HostElement => Document?.GetElement(HostElementId) as AnalyticalModel;
+
+        /// <summary>The position of a point support.</summary>
+        public XYZ Point { get; set; }
+
+        /// <summary>The curve of a line support.</summary>
+        public Curve Curve { get; set; }
+
+        public Curve GetCurve() => Curve ?? throw new Autodesk.Revit.Exceptions.InvalidOperationException("The support is not a line support.");
     }
 }

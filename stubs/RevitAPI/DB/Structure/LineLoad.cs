@@ -1,8 +1,25 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB.Structure.LineLoad): not Revit's code, written from the add-ins' calls.
 namespace Autodesk.Revit.DB.Structure
 {
-    /// <summary>A line load element: forces and moments along a line.</summary>
+    /// <summary>A line load element: forces and moments at the start and end of its curve.</summary>
     public class LineLoad : LoadBase
     {
+        public Curve Curve { get; set; }
+
+        public Curve GetCurve() => Curve;
+
+        public XYZ StartPoint => Curve?.GetEndPoint(0);
+
+        public XYZ EndPoint => Curve?.GetEndPoint(1);
+
+        public XYZ ForceVector1 { get; set; } = XYZ.Zero;
+
+        public XYZ ForceVector2 { get; set; } = XYZ.Zero;
+
+        public XYZ MomentVector1 { get; set; } = XYZ.Zero;
+
+        public XYZ MomentVector2 { get; set; } = XYZ.Zero;
+
+        public bool IsProjected { get; set; }
     }
 }

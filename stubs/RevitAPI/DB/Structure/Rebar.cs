@@ -16,6 +16,25 @@ namespace Autodesk.Revit.DB.Structure
 
         public int NumberOfBarPositions { get; set; } = 1;
 
+        /// <summary>The centerline curves of the first bar.</summary>
+        public IList<Curve> CenterlineCurves { get; } = new List<Curve>();
+
+        /// <summary>
+        /// The centerline of the bar at the position: the first bar's curves moved along the
+        /// distribution path by the position's share of its length.
+        /// </summary>
+        public IList<Curve> GetCenterlineCurves(bool adjustForSelfIntersection, bool suppressHooks, bool suppressBendRadius, MultiplanarOption multiplanarOption, int barPositionIndex)
+        {
+            XYZ offset = XYZ.Zero;
+            if (DistributionPath != null && NumberOfBarPositions > 1)
+                offset = (DistributionPath.GetEndPoint(1) - DistributionPath.GetEndPoint(0)) * ((double)barPositionIndex / (NumberOfBarPositions - 1));
+            Transform move = Transform.CreateTranslation(offset);
+            var curves = new List<Curve>();
+            foreach (Curve c in CenterlineCurves)
+                curves.Add(c.CreateTransformed(move));
+            return curves;
+        }
+
         /// <summary>Length of all bars together, in feet.</summary>
         public double TotalLength { get; set; }
 

@@ -20,6 +20,15 @@ namespace Autodesk.Revit.DB.Structure
             return host?.Document == null ? null : new RebarHostData(host);
         }
 
+        /// <summary>The host's faces exposed for cover; the stand-in keeps no face geometry, so none.</summary>
+        public IList<Reference> GetExposedFaces() => new List<Reference>();
+
+        /// <summary>The cover type common to all faces; the stand-in keeps none.</summary>
+        public RebarCoverType GetCommonCoverType() => null;
+
+        /// <summary>The cover type of one face; the stand-in keeps none.</summary>
+        public RebarCoverType GetCoverType(Reference face) => null;
+
         private bool hosted(ElementId hostId) => hostId != null && hostId.IntegerValue == _host.Id.IntegerValue;
 
         public IList<Rebar> GetRebarsInHost() => _host.Document.Elements.OfType<Rebar>().Where(r => hosted(r.GetHostId())).ToList();

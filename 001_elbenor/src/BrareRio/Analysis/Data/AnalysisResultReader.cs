@@ -223,6 +223,7 @@ namespace BrareRio.Analysis.Data
                 LongitudinalAs1 = x.as0,
                 LongitudinalAs2 = x.as1,
                 TransverseStirrupAsw = x.as2,
+                TransverseStirrupFlange = x.as3,
                 Influence = x.influence
             });
         }

@@ -7,6 +7,7 @@ namespace BrareRio.Analysis.Data
         public double LongitudinalAs1;
         public double LongitudinalAs2;
         public double TransverseStirrupAsw;
+        public double TransverseStirrupFlange;
         public double Influence;
     }
 }

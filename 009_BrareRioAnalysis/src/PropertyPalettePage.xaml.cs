@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Controls;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BrareRio.Analysis.Properties;
+
+namespace BrareRio.Analysis
+{
+    /// <summary>
+    /// The structural properties palette: a dockable pane that shows the structural properties
+    /// of the selected elements in the StructuralDlg* control of their kind.
+    /// </summary>
+    public partial class PropertyPalettePage : Page, IDockablePaneProvider
+    {
+        public static readonly DockablePaneId PaneId = new DockablePaneId(new Guid("4e8a2b71-3c5f-4d0a-8f6e-91b7c2d4a3e5"));
+
+        private static PropertyPalettePage _instance;
+
+        public static PropertyPalettePage Instance => _instance ?? (_instance = new PropertyPalettePage());
+
+        private List<ElementId> _shownSelection = new List<ElementId>();
+
+        private PropertyPalettePage()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>Registers the pane at start-up; while it is shown it follows the selection.</summary>
+        public static void InitializeStructuralPalettePane(UIControlledApplication application)
+        {
+            application.RegisterDockablePane(PaneId, LocalResources.Instance.GetString("STRUCTURAL_PROPERTIES_TITLE"), Instance);
+            application.Idling += (sender, e) => Instance.followSelection(sender as UIApplication);
+        }
+
+        public void SetupDockablePane(DockablePaneProviderData data)
+        {
+            data.FrameworkElement = this;
+            data.VisibleByDefault = false;
+        }
+
+        public bool IsShown(UIApplication app)
+        {
+            return app.GetDockablePane(PaneId).IsShown();
+        }
+
+        public void Hide()
+        {
+            UIApplication app = BrareRio.Application.Instance.RevitUIApplication;
+            if (app == null)
+                return;
+            app.GetDockablePane(PaneId).Hide();
+            RevitRibbonHelper.setStructuralPropertiesButtonHooked(false, app);
+        }
+
+        private void followSelection(UIApplication app)
+        {
+            UIDocument uidoc = app?.ActiveUIDocument;
+            if (uidoc == null || !IsShown(app))
+                return;
+            List<ElementId> selection = uidoc.Selection.GetElementIds().ToList();
+            if (selection.SequenceEqual(_shownSelection))
+                return;
+            _shownSelection = selection;
+            setData(StructuralElementViewModelBase.Create(uidoc.Document, selection));
+        }
+
+        /// <summary>Shows the view model in the control of its kind; null empties the pane.</summary>
+        private void setData(StructuralElementViewModelBase viewModel)
+        {
+            switch (viewModel)
+            {
+                case null:
+                    ContentHost.Content = null;
+                    break;
+                case StructuralLoadViewModel load:
+                    StructuralDlgLoad loadDlg = new StructuralDlgLoad();
+                    loadDlg.setData(load);
+                    ContentHost.Content = loadDlg;
+                    break;
+                case StructuralResultCutLineViewModel cutLine:
+                    StructuralDlgResultCutLine cutLineDlg = new StructuralDlgResultCutLine();
+                    cutLineDlg.setData(cutLine);
+                    ContentHost.Content = cutLineDlg;
+                    break;
+                default:
+                    StructuralDlgBase baseDlg = new StructuralDlgBase();
+                    baseDlg.setData(viewModel);
+                    ContentHost.Content = baseDlg;
+                    break;
+            }
+        }
+    }
+}

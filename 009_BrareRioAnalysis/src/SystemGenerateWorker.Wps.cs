@@ -1,0 +1,37 @@
+using System.IO;
+using Autodesk.Revit.DB;
+using BrareRio.FileSystem;
+
+namespace BrareRio.Analysis
+{
+    public static partial class SystemGenerateWorker
+    {
+        /// <summary>
+        /// Schedules the solver sps.exe, found in the analysis program folder, on the .dat file as
+        /// a task of the analysis task monitor and starts it. False when the file or the program is
+        /// missing or the task could not be scheduled.
+        /// </summary>
+        public static bool StartWPS(Document doc, string datFile)
+        {
+            if (string.IsNullOrEmpty(datFile) || !File.Exists(datFile))
+                return false;
+
+            string sps = new FindFile(Plugin.instance().GetAnalysisExecutablePath()).find("sps.exe")?.fullpath;
+            if (string.IsNullOrEmpty(sps))
+            {
+                MessageBox.notification("FEAX_ALERT_TITLE_EMERGENCY",
+                    string.Format(LocalResources.Instance.GetString("FEAX_ALERT_PROGRAM_NOT_FOUND"), "sps.exe"));
+                return false;
+            }
+
+            // Quoting keeps file names with spaces as a single argument.
+            string options = "\"" + datFile + "\"" + string.Format(" /S\"{0}\"", Path.GetDirectoryName(sps)) + " /utf8";
+            if (!AnalysisTaskManager.Instance.AddTask(sps, Path.GetDirectoryName(datFile), options,
+                    Path.GetFileNameWithoutExtension(datFile), string.Empty, null))
+                return false;
+
+            AnalysisTaskManager.Instance.StartWaitingTasks();
+            return true;
+        }
+    }
+}

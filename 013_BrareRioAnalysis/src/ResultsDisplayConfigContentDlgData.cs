@@ -1,0 +1,184 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Controls;
+
+namespace BrareRio.Analysis
+{
+    /// <summary>
+    /// The display settings of a result view: on/off, source (system index) and case, what is
+    /// shown (the Displayed paths with their Styles), legend, mesh, scale and view optimisation.
+    /// It is stored with the view it belongs to (SerializeToElement) and in templates.
+    /// </summary>
+    [Serializable]
+    public class ResultsDisplayConfigContentDlgData : INotifyPropertyChanged
+    {
+        private static readonly Guid s_schemaGuid = new Guid("9c3e5a71-2f4b-4d86-b0e9-6a1d3c8f2e54");
+        private const string s_fieldName = "ResultsDisplayConfig";
+
+        [field: NonSerialized]
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void set<T>(ref T field, T value, [CallerMemberName] string name = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return;
+            field = value;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+
+        private bool _isEnabled;
+        public bool IsEnabled { get => _isEnabled; set => set(ref _isEnabled, value); }
+
+        private bool _showResults = true;
+        public bool ShowResults { get => _showResults; set => set(ref _showResults, value); }
+
+        private bool _optimizeView;
+        public bool OptimizeView { get => _optimizeView; set => set(ref _optimizeView, value); }
+
+        private bool _showLegend = true;
+        public bool ShowLegend { get => _showLegend; set => set(ref _showLegend, value); }
+
+        private bool _showMesh;
+        public bool ShowMesh { get => _showMesh; set => set(ref _showMesh, value); }
+
+        private double _scaleFactor = 1.0;
+        public double ScaleFactor { get => _scaleFactor; set => set(ref _scaleFactor, value); }
+
+        private int _selectedSystemIndex = -1;
+        public int SelectedSystemIndex { get => _selectedSystemIndex; set => set(ref _selectedSystemIndex, value); }
+
+        private int _selectedLoadCaseIndex = -1;
+        public int SelectedLoadCaseIndex { get => _selectedLoadCaseIndex; set => set(ref _selectedLoadCaseIndex, value); }
+
+        private CaseType _caseMode = CaseType.Loadcase;
+        public CaseType CaseMode { get => _caseMode; set => set(ref _caseMode, value); }
+
+        private string _selectedDisplayConfigTemplate = string.Empty;
+        public string SelectedDisplayConfigTemplate { get => _selectedDisplayConfigTemplate; set => set(ref _selectedDisplayConfigTemplate, value); }
+
+        private string _attachedViewGuidParent = string.Empty;
+        public string AttachedViewGuidParent { get => _attachedViewGuidParent; set => set(ref _attachedViewGuidParent, value); }
+
+        /// <summary>The results shown, in display order.</summary>
+        public List<(CategoryType, ResultType, DisplayType, DisplayValue)> Displayed { get; } = new List<(CategoryType, ResultType, DisplayType, DisplayValue)>();
+
+        public Dictionary<(CategoryType, ResultType, DisplayType, DisplayValue), ResultTypeStyle> Styles { get; } = new Dictionary<(CategoryType, ResultType, DisplayType, DisplayValue), ResultTypeStyle>();
+
+        // The combo box items are made for one dialog and are not stored.
+        [NonSerialized]
+        private ObservableCollection<ComboBoxItem> _systems;
+        public ObservableCollection<ComboBoxItem> Systems => _systems ?? (_systems = new ObservableCollection<ComboBoxItem>());
+
+        [NonSerialized]
+        private ObservableCollection<ComboBoxItem> _loadCases;
+        public ObservableCollection<ComboBoxItem> LoadCases => _loadCases ?? (_loadCases = new ObservableCollection<ComboBoxItem>());
+
+        /// <summary>The results to display with their styles.</summary>
+        public ResultsDisplayConfig GetConfig()
+        {
+            var config = new ResultsDisplayConfig();
+            foreach (var (ct, rt, dt, dv) in Displayed)
+                config.Add(ct, rt, dt, dv, Styles);
+            return config;
+        }
+
+        /// <summary>Takes over the display settings of another (not its combo box items).</summary>
+        public void SetData(ResultsDisplayConfigContentDlgData other)
+        {
+            if (other == null || ReferenceEquals(other, this))
+                return;
+            IsEnabled = other.IsEnabled;
+            ShowResults = other.ShowResults;
+            OptimizeView = other.OptimizeView;
+            ShowLegend = other.ShowLegend;
+            ShowMesh = other.ShowMesh;
+            ScaleFactor = other.ScaleFactor;
+            SelectedSystemIndex = other.SelectedSystemIndex;
+            SelectedLoadCaseIndex = other.SelectedLoadCaseIndex;
+            CaseMode = other.CaseMode;
+            SelectedDisplayConfigTemplate = other.SelectedDisplayConfigTemplate;
+            AttachedViewGuidParent = other.AttachedViewGuidParent;
+            Displayed.Clear();
+            Displayed.AddRange(other.Displayed);
+            Styles.Clear();
+            foreach (var style in other.Styles)
+                Styles.Add(style.Key, style.Value);
+        }
+
+        /// <summary>The systems, and the cases of the selected system for the case mode.</summary>
+        public void FillComboBoxes(List<ComboBoxItem> systemItems, Dictionary<int, Dictionary<CaseType, List<ComboBoxItem>>> caseItems)
+        {
+            Systems.Clear();
+            foreach (var item in systemItems)
+                Systems.Add(item);
+            LoadCases.Clear();
+            if (caseItems.TryGetValue(SelectedSystemIndex, out var cases) && cases.TryGetValue(CaseMode, out var items))
+                foreach (var item in items)
+                    LoadCases.Add(item);
+        }
+
+        public ComboBoxItem GetSelectedLoadCaseItem()
+        {
+            return SelectedLoadCaseIndex >= 0 && SelectedLoadCaseIndex < LoadCases.Count ? LoadCases[SelectedLoadCaseIndex] : null;
+        }
+
+        private static Schema getSchema()
+        {
+            var schema = Schema.Lookup(s_schemaGuid);
+            if (schema == null)
+            {
+                var sb = new SchemaBuilder(s_schemaGuid);
+                sb.SetSchemaName("BrareRio_ResultsDisplayConfig");
+                sb.SetReadAccessLevel(AccessLevel.Public);
+                sb.SetWriteAccessLevel(AccessLevel.Public);
+                sb.AddArrayField(s_fieldName, typeof(byte));
+                schema = sb.Finish();
+            }
+            return schema;
+        }
+
+        /// <summary>Stores the settings with the element (a view); the caller holds the transaction.</summary>
+        public void SerializeToElement(Element element)
+        {
+            using (var ms = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(ms, this);
+                var schema = getSchema();
+                var entity = new Entity(schema);
+                entity.Set<IList<byte>>(s_fieldName, ms.ToArray().ToList());
+                element.SetEntity(entity);
+            }
+        }
+
+        /// <summary>The settings stored with the element, or null.</summary>
+        public static ResultsDisplayConfigContentDlgData DeserializeFromElement(Element element)
+        {
+            var schema = Schema.Lookup(s_schemaGuid);
+            if (schema == null || element == null)
+                return null;
+            var entity = element.GetEntity(schema);
+            if (entity == null || !entity.IsValid())
+                return null;
+            var data = entity.Get<IList<byte>>(s_fieldName);
+            if (data == null || data.Count == 0)
+                return null;
+            using (var ms = new MemoryStream(data.ToArray()))
+                return new BinaryFormatter().Deserialize(ms) as ResultsDisplayConfigContentDlgData;
+        }
+
+        public static void RemoveFromElement(Element element)
+        {
+            var schema = Schema.Lookup(s_schemaGuid);
+            if (schema != null && element != null)
+                element.DeleteEntity(schema);
+        }
+    }
+}

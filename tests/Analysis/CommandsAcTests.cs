@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BrareRio.Analysis;
+using Xunit;
+
+namespace BrareRio.Tests.Analysis
+{
+    /// <summary>
+    /// Commands of part 009 (files A to C) that start external programs: they find the program
+    /// stand-ins (stubs/ProgramStandIns) through the AnalysisExecutablePath setting, as the code reads it.
+    /// </summary>
+    public class CommandsAcTests
+    {
+        internal static string StandInDir()
+        {
+            string bin = Path.GetDirectoryName(new Uri(typeof(CommandsAcTests).Assembly.CodeBase).LocalPath);
+            return Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "stubs", "ProgramStandIns", "bin", "Debug"));
+        }
+
+        /// <summary>A saved project frame.rvt in a new folder; its main system is frame/frame.sys.</summary>
+        internal static ExternalCommandData SavedProject(out string systemDir)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "analysis_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var doc = new Document { PathName = Path.Combine(dir, "frame.rvt") };
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            BrareRio.Application.Instance.RevitUIApplication = uiApp;
+            systemDir = Path.Combine(dir, "frame");
+            Directory.CreateDirectory(systemDir);
+            return new ExternalCommandData(uiApp);
+        }
+
+        /// <summary>Points the setting at the stand-ins and makes their call log a new file.</summary>
+        internal static string UseStandIns()
+        {
+            Registry.writeBrarerioConfigurationKey(ResourceProvider.RevitAddin.AnalysisAndDesign, "AnalysisExecutablePath", StandInDir());
+            string log = Path.Combine(Path.GetTempPath(), "standin_" + Guid.NewGuid().ToString("N") + ".log");
+            Environment.SetEnvironmentVariable("BRARERIO_STANDIN_LOG", log);
+            return log;
+        }
+
+        /// <summary>The calls the stand-ins recorded: program, working folder, arguments.</summary>
+        internal static string[][] Calls(string log, int expected)
+        {
+            for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < expected); i++)
+                Thread.Sleep(100);
+            return File.Exists(log) ? File.ReadAllLines(log).Select(l => l.Split('\t')).ToArray() : new string[0][];
+        }
+
+        [WpfHostFact]
+        public void TeddyOpensTheInputFileOfTheMainSystem()
+        {
+            ExternalCommandData data = SavedProject(out string systemDir);
+            string log = UseStandIns();
+            string dat = Path.Combine(systemDir, "frame.dat");
+            File.WriteAllText(dat, "PROG AQUA\nEND\n");
+            string message = string.Empty;
+
+            Result result = new CallTeddy().Execute(data, ref message, new ElementSet());
+            Assert.True(result == Result.Succeeded, result + ": " + message);
+
+            string[] call = Calls(log, 1).Single();
+            Assert.Equal("ted", call[0]);
+            Assert.Equal(dat, call[2]);
+            Assert.Equal("/S" + StandInDir(), call[3]);
+        }
+
+        [Fact]
+        public void TheHostRunsTheDummyCommandFromItsManifest()
+        {
+            string bin = Path.GetDirectoryName(new Uri(typeof(CommandsAcTests).Assembly.CodeBase).LocalPath);
+            string hostDir = Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "stubs", "RevitHost", "bin", "Debug"));
+            string exe = Path.Combine(hostDir, "RevitHost.exe");
+            string arguments = "\"" + Path.Combine("..", "..", "example.model") + "\" run CallDummy";
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            var info = new System.Diagnostics.ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                WorkingDirectory = hostDir,
+            };
+            using (var process = System.Diagnostics.Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                Assert.Contains("Running BrareRio.Analysis.CallDummy" + Environment.NewLine + "Result: Succeeded", output);
+            }
+        }
+
+        [Fact]
+        public void LicenceUpdateIsCancelledWhenTheLicenceServiceRefuses()
+        {
+            ExternalCommandData data = SavedProject(out string systemDir);
+            string message = string.Empty;
+
+            Assert.Equal(Result.Cancelled, new CallLicenseUpdate().Execute(data, ref message, new ElementSet()));
+        }
+    }
+
+    /// <summary>
+    /// A test of a command whose code also names WPF windows (CheckAndNotify shows one for an
+    /// unsaved project): Mono has no WPF and cannot compile such a method, so it runs only where
+    /// WPF is installed.
+    /// </summary>
+    public sealed class WpfHostFactAttribute : FactAttribute
+    {
+        public WpfHostFactAttribute()
+        {
+            if (Type.GetType("Mono.Runtime") != null)
+                Skip = "needs WPF (PresentationFramework), which Mono lacks";
+        }
+    }
+}
