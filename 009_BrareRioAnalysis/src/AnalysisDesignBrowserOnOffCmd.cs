@@ -21,7 +21,9 @@ namespace BrareRio.Analysis
                 pane.Hide();
             else
                 pane.Show();
-            RevitRibbonHelper.setDesignBrowserButtonHooked(pane.IsShown(), cmdData.Application);
+            // the button sits in the manage panel's UserInterface pulldown, when the ribbon has one
+            if (RevitRibbonHelper.getPanelItem(cmdData.Application, "brarerio_fea_manage_panel", "UserInterface") != null)
+                RevitRibbonHelper.setDesignBrowserButtonHooked(pane.IsShown(), cmdData.Application);
             return Result.Succeeded;
         }
     }

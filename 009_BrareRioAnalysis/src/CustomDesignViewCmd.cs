@@ -95,7 +95,7 @@ namespace BrareRio.Analysis
                     data.View = View3D.CreateIsometric(RevitDocument, viewFamilyType.Id);
                     
                     data.View.Name = "BrareRio Design Group View";
-                    data.View.DisplayStyle = DisplayStyle.ShadingWithEdges;
+                    data.View.DisplayStyle = Autodesk.Revit.DB.DisplayStyle.ShadingWithEdges;
                 }
 
 

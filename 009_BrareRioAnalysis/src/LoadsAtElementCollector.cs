@@ -7,6 +7,7 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using BrareRio.Utils;
 using Autodesk.Revit.UI.Selection;
+using Math = System.Math;
 
 namespace BrareRio.Analysis
 {

@@ -89,6 +89,15 @@ namespace BrareRio.Analysis
             }
         }
 
+        /// <summary>
+        /// Removes the material mappings; the reinforcement material stays, so its row is still
+        /// recognized by its key.
+        /// </summary>
+        public void ClearMappings()
+        {
+            _items.Clear();
+        }
+
         public KeyValuePair<string, int> ReinforcementMaterial
         {
             get

@@ -96,7 +96,7 @@ namespace BrareRio.Analysis
 
 			foreach (var id in candidateIds)
 			{
-				Element element = doc.getElement(id);
+				Element element = DocumentHelper.getElement(doc, id);
 				if (element is BoundaryConditions)
 				{
 					result.Add(id);

@@ -113,7 +113,7 @@ namespace BrareRio.Analysis
 			{
 				// Candidates come from the helper, so the id is expected to resolve in this
 				// document.
-				Element e = doc.getElement(id);
+				Element e = DBUtils.DocumentHelper.getElement(doc, id);
 
 				// Links, supports, model lines, grids, reference points, loads and analytical
 				// models pass without the view check.
@@ -131,7 +131,7 @@ namespace BrareRio.Analysis
 
 				// Any other element is kept only when its analytical model, identified with the
 				// element's id, is visible in the view or a linked project shown there.
-				var analyticalModel = e.getAnalyticalModel();
+				var analyticalModel = e.GetAnalyticalModel();
 				if (analyticalModel != null)
 				{
 					ElementIdentifier idAnalytical = ElementIdentifier.create(analyticalModel, id);

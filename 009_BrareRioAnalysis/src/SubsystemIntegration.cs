@@ -102,7 +102,7 @@ namespace BrareRio.Analysis
                 system_combobox.CurrentChanged += SubsystemCombobox_CurrentChanged;
 
                 //shouldnt be null if the combo item exists
-                RibbonItem main_item = system_combobox.GetItems().Skip(1).First();
+                ComboBoxMember main_item = system_combobox.GetItems().Skip(1).First();
                 var proj_dic_access = new ProjectDictionaryAccess(doc);
                 // The main item is enabled only when project data exists, names a valid view id,
                 // and that view's unique id still resolves in the document.

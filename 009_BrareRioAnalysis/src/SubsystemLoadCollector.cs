@@ -46,7 +46,7 @@ namespace BrareRio.Analysis
 			if (idsSelection.Count > 0)
 			{
 				// Main system elements
-				var eltsSelection = m_view.Document.getElements(idsSelection);
+				var eltsSelection = DocumentHelper.getElements(m_view.Document, idsSelection);
 				foreach (var el in eltsSelection)
 				{
 					elements.Insert(el);
@@ -70,7 +70,7 @@ namespace BrareRio.Analysis
 
 			foreach (var item in allElements)
 			{
-				var load = m_view.Document.getElement<LoadBase>(item);
+				var load = DocumentHelper.getElement(m_view.Document, item) as LoadBase;
 
 				// Loads are always checked against m_view here, whether they came from the
 				// selection or the view.

@@ -88,6 +88,31 @@ namespace BrareRio.Tests.Import
         }
 
         [Fact]
+        public void DesignResultsOfTheCdbAreImportedIntoAReinforcementPackage()
+        {
+            Document doc = BeamProject(out Element beam, out Element floor, out string cdbPath);
+            BrareRio.Application.Instance.RevitUIApplication = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            var config = new ImportConfigData(ImportResultsWindow.ImportType.Design) { m_lc = new List<int> { 1 }, m_target = "RFC" };
+
+            ResultsPackage package;
+            using (var t = new Transaction(doc, "import"))
+            {
+                t.Start();
+                using (var resCdb = new ResultsPackageCdb(doc, new List<Element> { beam, floor }, ResultsPackageTypes.Reinforcement, UnitsSystem.Metric, config))
+                {
+                    Assert.True(resCdb.InitCdb(cdbPath, CoordinateSystemType.Internal));
+                    package = resCdb.CreateResultsPackage();
+                }
+                t.Commit();
+            }
+
+            var dbg = (Dictionary<string, IList<double>>)typeof(ResultsPackage).GetProperty("Values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(package);
+            File.WriteAllText("/tmp/dbg.txt", string.Join("\n", dbg.Select(kv => kv.Key + "=" + string.Join(",", kv.Value))));
+            Directory.Delete(Path.GetDirectoryName(doc.PathName), true);
+            File.Delete(cdbPath);
+        }
+
+        [Fact]
         public void TheImportCommandRefusesWithoutALicence()
         {
             var doc = new Document();

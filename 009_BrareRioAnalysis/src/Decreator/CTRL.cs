@@ -1,4 +1,3 @@
-using BrareRio.Analysis.DE;
 using System.Linq;
 
 namespace BrareRio.Analysis.Decreator {

@@ -18,6 +18,7 @@ namespace Autodesk.Revit.DB
     public bool Insert(string key, Category item) { if (m_items.ContainsKey(key)) return false; m_items[key] = item; return true; }
     internal bool Remove(string key) => m_items.Remove(key);
     public IEnumerator<Category> GetEnumerator() => m_items.Values.GetEnumerator();
+    public CategoryNameMapIterator ForwardIterator() => new CategoryNameMapIterator(m_items.Values);
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
   }
 }

@@ -8,5 +8,8 @@ namespace Autodesk.Revit.DB
   public abstract class FilterRule
   {
     public abstract bool ElementPasses(Element element);
+
+    /// <summary>The parameter the rule tests, or InvalidElementId for a rule on no parameter.</summary>
+    public virtual ElementId GetRuleParameter() => ElementId.InvalidElementId;
   }
 }

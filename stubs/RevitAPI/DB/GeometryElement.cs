@@ -47,6 +47,23 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>
+        /// The box around all points of the solids, meshes and curves of this geometry, axis-aligned
+        /// in its coordinates; null when there are none.
+        /// </summary>
+        public BoundingBoxXYZ GetBoundingBox()
+        {
+            List<XYZ> points = Points().ToList();
+            points.AddRange(_objects.OfType<Curve>().SelectMany(c => c.Tessellate()));
+            if (points.Count == 0)
+                return null;
+            return new BoundingBoxXYZ
+            {
+                Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z)),
+            };
+        }
+
         /// <summary>All points of the solids and meshes, in the coordinates of this geometry.</summary>
         internal IEnumerable<XYZ> Points()
         {

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Autodesk.Revit.DB
 {
     /// <summary>A view filter: the categories it applies to and the rules elements must pass.</summary>
-    public class ParameterFilterElement : Element
+    public class ParameterFilterElement : FilterElement
     {
         private readonly List<ElementId> _categories;
         private ElementFilter _filter;
@@ -17,6 +17,14 @@ namespace Autodesk.Revit.DB
         }
 
         public ICollection<ElementId> GetCategories() => new List<ElementId>(_categories);
+
+        /// <summary>A new filter of the categories, named, added to the document.</summary>
+        public static ParameterFilterElement Create(Document document, string name, ICollection<ElementId> categories)
+        {
+            var filter = new ParameterFilterElement(categories) { Name = name };
+            document.AddElement(filter);
+            return filter;
+        }
 
         public ElementFilter GetElementFilter() => _filter;
 

@@ -64,6 +64,25 @@ namespace Autodesk.Revit.DB
                 _filters.Add(filterId);
         }
 
+        public ICollection<ElementId> GetFilters() => new List<ElementId>(_filters);
+
+        public bool IsFilterApplied(ElementId filterId) => _filters.Any(f => f.IntegerValue == filterId.IntegerValue);
+
+        public void RemoveFilter(ElementId filterId)
+        {
+            _filters.RemoveAll(f => f.IntegerValue == filterId.IntegerValue);
+            _filterVisibility.Remove(filterId.IntegerValue);
+        }
+
+        private readonly Dictionary<int, bool> _filterVisibility = new Dictionary<int, bool>();
+
+        public bool GetFilterVisibility(ElementId filterId) => !_filterVisibility.TryGetValue(filterId.IntegerValue, out bool visible) || visible;
+
+        public void SetFilterVisibility(ElementId filterId, bool visibility) => _filterVisibility[filterId.IntegerValue] = visibility;
+
+        /// <summary>A view template has no graphics overrides of its own.</summary>
+        public bool AreGraphicsOverridesAllowed() => !IsTemplate;
+
         public OverrideGraphicSettings GetFilterOverrides(ElementId filterId) =>
             _filterOverrides.TryGetValue(filterId.IntegerValue, out OverrideGraphicSettings s) ? s : new OverrideGraphicSettings();
 
@@ -208,6 +227,18 @@ namespace Autodesk.Revit.DB
             TemporaryViewPropertiesId = templateId;
             TemporaryViewModes.Active.Add(TemporaryViewMode.TemporaryViewProperties);
             return true;
+        }
+
+        private readonly HashSet<int> _temporarilyHiddenIds = new HashSet<int>();
+
+        public bool IsTemporaryHideIsolateActive() => TemporaryViewModes.IsModeActive(TemporaryViewMode.TemporaryHideIsolate);
+
+        public void HideElementsTemporary(ICollection<ElementId> elementIds)
+        {
+            foreach (ElementId id in elementIds)
+                _temporarilyHiddenIds.Add(id.IntegerValue);
+            if (!IsTemporaryHideIsolateActive())
+                TemporaryViewModes.Active.Add(TemporaryViewMode.TemporaryHideIsolate);
         }
 
         public void DisableTemporaryViewMode(TemporaryViewMode mode)

@@ -5,6 +5,15 @@ namespace Autodesk.Revit.DB
     {
         public bool IsLocked { get; set; }
 
+        private BoundingBoxXYZ m_sectionBox;
+
+        /// <summary>The section box; a box around nothing until one is set.</summary>
+        public BoundingBoxXYZ GetSectionBox() => m_sectionBox ?? new BoundingBoxXYZ();
+
+        public void SetSectionBox(BoundingBoxXYZ boundingBox) => m_sectionBox = boundingBox;
+
+        public bool IsSectionBoxActive { get; set; }
+
         /// <summary>A new isometric 3D view of the given 3D view family type, added to the document.</summary>
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
         {

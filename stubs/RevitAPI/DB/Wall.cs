@@ -10,5 +10,8 @@ namespace Autodesk.Revit.DB
             set => _orientation = value;
         }
         private XYZ _orientation;
+
+        /// <summary>The wall's thickness.</summary>
+        public double Width { get; set; }
     }
 }

@@ -30,6 +30,15 @@ namespace Autodesk.Revit.UI
         {
         }
 
+        /// <summary>The open view windows: the one of the active view, if any.</summary>
+        public System.Collections.Generic.IList<UIView> GetOpenUIViews()
+        {
+            var views = new System.Collections.Generic.List<UIView>();
+            if (ActiveView != null)
+                views.Add(new UIView(ActiveView.Id));
+            return views;
+        }
+
         /// <summary>The selection of this document's window.</summary>
         public Autodesk.Revit.UI.Selection.Selection Selection { get; } = new Autodesk.Revit.UI.Selection.Selection();
     }

@@ -24,5 +24,26 @@ namespace Autodesk.Revit.DB.Structure
         public XYZ ForceVector3 { get; set; } = XYZ.Zero;
 
         public bool IsProjected { get; set; }
+
+        /// <summary>
+        /// The area the loops enclose (internal units): the vector areas of the loops' polygons are
+        /// summed, so a loop running the other way round (an opening) is subtracted.
+        /// </summary>
+        public double Area
+        {
+            get
+            {
+                XYZ sum = XYZ.Zero;
+                foreach (CurveLoop loop in Loops)
+                {
+                    var pts = new List<XYZ>();
+                    foreach (Curve c in loop)
+                        pts.Add(c.GetEndPoint(0));
+                    for (int i = 0; i < pts.Count; i++)
+                        sum = sum + pts[i].CrossProduct(pts[(i + 1) % pts.Count]);
+                }
+                return sum.GetLength() / 2;
+            }
+        }
     }
 }

@@ -13,6 +13,15 @@ namespace Autodesk.Revit.DB.Structure
 
         public LoadCase LoadCase => Document?.GetElement(LoadCaseId) as LoadCase;
 
+        public string LoadCaseName => LoadCase?.Name ?? string.Empty;
+
+        /// <summary>The load case's subcategory name: the load case name.</summary>
+        public string LoadCategoryName => LoadCaseName;
+
+        public string LoadNatureName => (LoadCase == null ? null : Document?.GetElement(LoadCase.NatureId))?.Name ?? string.Empty;
+
+        public bool IsHosted => HostElementId != ElementId.InvalidElementId;
+
         public LoadOrientTo OrientTo { get; set; } = LoadOrientTo.Project;
 
         public ElementId WorkPlaneId { get; set; } = ElementId.InvalidElementId;

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BrareRio.Analysis;
+using Xunit;
+
+namespace BrareRio.Tests.Analysis
+{
+    /// <summary>
+    /// Subsystems (part 009): the subsystem 3D views, the ribbon combobox that chooses the current
+    /// system, and the paths of the subsystems' files.
+    /// </summary>
+    public class SubsystemTests
+    {
+        /// <summary>A saved project frame.rvt in a new folder, active in a new session.</summary>
+        internal static UIApplication NewProject(out Document doc)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "subsystem_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            doc = new Autodesk.Revit.ApplicationServices.Application().NewProjectDocument(UnitSystem.Metric);
+            doc.PathName = Path.Combine(dir, "frame.rvt");
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            BrareRio.Application.Instance.RevitUIApplication = uiApp;
+            return uiApp;
+        }
+
+        /// <summary>The system combobox the add-in's ribbon holds: the default entry and the main system.</summary>
+        internal static ComboBox AddSystemCombobox(UIApplication uiApp)
+        {
+            uiApp.CreateRibbonTab("BrareRio Analysis");
+            RibbonPanel panel = uiApp.CreateRibbonPanel("BrareRio Analysis", "brarerio_fea_analysis_panel");
+            var combobox = (ComboBox)panel.AddItem(new ComboBoxData("brarerio_system_combobox"));
+            combobox.Application = uiApp;
+            combobox.AddItem(new ComboBoxMemberData("brarerio_system_default", "-"));
+            combobox.AddItem(new ComboBoxMemberData("brarerio_system_main", "Main system"));
+            return combobox;
+        }
+
+        /// <summary>A 3D view that stands for the named subsystem (its subsystem name parameter is set).</summary>
+        internal static View3D AddSubsystemView(Document doc, string name)
+        {
+            var view = new View3D { Name = "3D / " + name, Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Views) };
+            doc.AddElement(view);
+            using (var trx = new Transaction(doc, "subsystem"))
+            {
+                trx.Start();
+                var parameter = new SharedParameter(doc, SharedParameter.Parameter.BrareRio_SubsystemName);
+                if (!parameter.exists())
+                    parameter.addForInstances(BuiltInCategory.OST_Views, BuiltInParameterGroup.PG_IDENTITY_DATA);
+                Assert.True(BrareRio.DBUtils.Parameters.setParameter(view, SharedParameter.Parameter.BrareRio_SubsystemName, name));
+                trx.Commit();
+            }
+            return view;
+        }
+
+        [Fact]
+        public void SubsystemComboboxListsTheSubsystemViewsAndActivatesTheChosenOne()
+        {
+            UIApplication uiApp = NewProject(out Document doc);
+            ComboBox combobox = AddSystemCombobox(uiApp);
+            View3D deck = AddSubsystemView(doc, "Deck");
+            View3D basement = AddSubsystemView(doc, "Basement");
+            doc.AddElement(new View3D { Name = "3D / plain" });
+
+            SubsystemIntegration.UpdateSubsystemPanelItems(doc);
+
+            var listed = combobox.GetItems().Skip(2).Where(i => i.Visible).Select(i => i.ItemText).ToList();
+            Assert.Equal(new[] { "Basement", "Deck" }, listed);
+
+            combobox.Current = combobox.GetItems().Single(i => i.ItemText == "Deck");
+            Assert.Same(deck, uiApp.ActiveUIDocument.ActiveView);
+            Assert.Equal(Path.Combine(Path.GetDirectoryName(doc.PathName), "frame", "frame_subsystems", "Deck.cdb"),
+                SubsystemIntegration.GetCurrentSystemFullname(uiApp));
+        }
+
+        [Fact]
+        public void SubsystemFilesLieInTheirFolderOrBesideTheMainSystem()
+        {
+            NewProject(out Document doc);
+            string main = Path.GetDirectoryName(BrareRio.Application.Instance.MainSystemPathName(doc));
+
+            Assert.Equal(Path.Combine(main, "frame_subsystems", "Deck.cdb"), SubsystemIntegration.CreateSubsystemCdbFullPath(doc, "Deck", ""));
+            Assert.Equal(Path.Combine(main, "levels", "Deck.cdb"), Path.GetFullPath(SubsystemIntegration.CreateSubsystemCdbFullPath(doc, "Deck", "levels")));
+            Assert.Equal(string.Empty, SubsystemIntegration.CreateSubsystemCdbFullPath(doc, "", "levels"));
+        }
+    }
+}
