@@ -210,39 +210,39 @@ namespace BrareRio.Analysis
         /// </summary>
         public ProjectParameterChoice(Autodesk.Revit.DB.Document doc)
         {
-            var param = new SharedParameter(doc, SharedParameter.Parameter.PRIMARY_GROUP);
+            var param = new SharedParameter(doc, SharedParameter.Parameter.PrimaryGroup);
             _usePrimaryGroup = param.exists();
             PrimaryGroupParameterName = param.getName();
             
-            param = new SharedParameter(doc, SharedParameter.Parameter.LEVEL_OF_BRARERIO);
+            param = new SharedParameter(doc, SharedParameter.Parameter.Level);
             _useBrarerioLevel = param.exists();
             BrarerioLevelParameterName = param.getName();
 
-            param = new SharedParameter(doc, SharedParameter.Parameter.LAR);
+            param = new SharedParameter(doc, SharedParameter.Parameter.LoadDistributionArea);
             _useLoadDistributionArea = param.exists();
             LoadDistributionAreaParameterName = param.getName();
 
-            param = new SharedParameter(doc, SharedParameter.Parameter.EXCENTRICITY);
+            param = new SharedParameter(doc, SharedParameter.Parameter.UseExcentricity);
             _useExcentricity = param.exists();
             UseExcentricityParameterName = param.getName();
 
-            param = new SharedParameter(doc, SharedParameter.Parameter.EFFECTIVE_WIDTH_OF_BEAM);
+            param = new SharedParameter(doc, SharedParameter.Parameter.EffectiveWidth);
             _useEffectiveWidthOfTBeam = param.exists();
             EffectiveWidthOfTBeamParameterName = param.getName();
 
-            param = new SharedParameter(doc, SharedParameter.Parameter.ELEMENT_TITLE);
+            param = new SharedParameter(doc, SharedParameter.Parameter.ElementName);
             _useElementName = param.exists();
             ElementNameParameterName = param.getName();
 
-            param = new SharedParameter(doc, SharedParameter.Parameter.SUBSYSTEM_NAME);
+            param = new SharedParameter(doc, SharedParameter.Parameter.BrareRio_SubsystemName);
             _useSubsystemProperties = param.exists();
             SubsystemNameParameterName = param.getName();
 
             // The SUBSYSTEM_PATH name is read only when the document has that parameter; otherwise
             // the name is an empty string.
-            if(BrareRio.DBUtils.Parameters.hasParameter(doc,SharedParameter.Parameter.SUBSYSTEM_PATH))
+            if(BrareRio.DBUtils.Parameters.hasParameter(doc,SharedParameter.Parameter.BrareRio_SubsystemPath))
             {
-                SubsystemPathParameterName = new SharedParameter(doc, SharedParameter.Parameter.SUBSYSTEM_PATH).getName();
+                SubsystemPathParameterName = new SharedParameter(doc, SharedParameter.Parameter.BrareRio_SubsystemPath).getName();
             }
             else
             {
@@ -250,17 +250,17 @@ namespace BrareRio.Analysis
             }
             // MESH_GENERATION_DONE has no flag of its own; it is removed together with the
             // subsystem parameters when UseSubsystemProperties is off.
-            UseForLoadTakeDownParameterName = new SharedParameter(doc, SharedParameter.Parameter.MESH_GENERATION_DONE).getName();
+            UseForLoadTakeDownParameterName = new SharedParameter(doc, SharedParameter.Parameter.BrareRio_UseForLoadTakeDown).getName();
 
-            param = new SharedParameter(doc, SharedParameter.Parameter.MESH_DENSITY);
+            param = new SharedParameter(doc, SharedParameter.Parameter.BrareRio_MeshDensity);
             _useMeshDensity = param.exists();
             MeshDensityParameterName = param.getName();
 
-            param = new SharedParameter(doc, SharedParameter.Parameter.SOIL_PROFILE);
+            param = new SharedParameter(doc, SharedParameter.Parameter.BrareRio_SoilProfile);
             _useSoilProfile = param.exists();
             SoilProfileParameterName = param.getName();
 
-            param = new SharedParameter(doc, SharedParameter.Parameter.CREATE_DESIGN_ELEMENT_FOR_RESULTANTS);
+            param = new SharedParameter(doc, SharedParameter.Parameter.BrareRio_CreateDesignElementForResultants);
             _useDesignElementParameters = param.exists();
             UseDesignElementParametersName = param.getName();
 
@@ -269,7 +269,7 @@ namespace BrareRio.Analysis
             // Display text only: the column design option covers several parameters, so it shows
             // the first two names followed by ", ..."; with names "A" and "B" it reads "A, B,
             // ...".
-            UseColumnDesignParametersName = param.getName()+", "+ new SharedParameter(doc, SharedParameter.Parameter.LOAD_COMBINATIONS).getName() + ", ...";
+            UseColumnDesignParametersName = param.getName()+", "+ new SharedParameter(doc, SharedParameter.Parameter.BrareRio_DesignCombination).getName() + ", ...";
         }
 
         /// <summary>
@@ -289,7 +289,7 @@ namespace BrareRio.Analysis
                 }
                 else
                 {
-                    new SharedParameter(doc, SharedParameter.Parameter.PRIMARY_GROUP).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.PrimaryGroup).remove();
                 }
 
                 if (UseBrarerioLevel)
@@ -298,7 +298,7 @@ namespace BrareRio.Analysis
                 }
                 else
                 {
-                    new SharedParameter(doc, SharedParameter.Parameter.LEVEL_OF_BRARERIO).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.Level).remove();
                 }
 
                 if (UseLoadDistributionArea)
@@ -307,7 +307,7 @@ namespace BrareRio.Analysis
                 }
                 else
                 {
-                    new SharedParameter(doc, SharedParameter.Parameter.LAR).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.LoadDistributionArea).remove();
                 }
 
                 if (UseExcentricity)
@@ -316,7 +316,7 @@ namespace BrareRio.Analysis
                 }
                 else
                 {
-                    new SharedParameter(doc, SharedParameter.Parameter.EXCENTRICITY).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.UseExcentricity).remove();
                 }
 
                 if (UseEffectiveWidthOfTBeam)
@@ -325,7 +325,7 @@ namespace BrareRio.Analysis
                 }
                 else
                 {
-                    new SharedParameter(doc, SharedParameter.Parameter.EFFECTIVE_WIDTH_OF_BEAM).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.EffectiveWidth).remove();
                 }
 
                 if (UseElementName)
@@ -334,7 +334,7 @@ namespace BrareRio.Analysis
                 }
                 else
                 {
-                    new SharedParameter(doc, SharedParameter.Parameter.ELEMENT_TITLE).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.ElementName).remove();
                 }
 
                 if (UseSubsystemProperties)
@@ -346,9 +346,9 @@ namespace BrareRio.Analysis
                     // Turning subsystem properties off removes three parameters, including
                     // MESH_GENERATION_DONE, whose name is shown as
                     // UseForLoadTakeDownParameterName.
-                    new SharedParameter(doc, SharedParameter.Parameter.SUBSYSTEM_NAME).remove();
-                    new SharedParameter(doc, SharedParameter.Parameter.SUBSYSTEM_PATH).remove();
-                    new SharedParameter(doc, SharedParameter.Parameter.MESH_GENERATION_DONE).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.BrareRio_SubsystemName).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.BrareRio_SubsystemPath).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.BrareRio_UseForLoadTakeDown).remove();
                 }
 
                 if(UseMeshDensity)
@@ -357,7 +357,7 @@ namespace BrareRio.Analysis
                 }
                 else
                 {
-                    new SharedParameter(doc, SharedParameter.Parameter.MESH_DENSITY).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.BrareRio_MeshDensity).remove();
                 }
 
                 if (UseSoilProfile)
@@ -366,7 +366,7 @@ namespace BrareRio.Analysis
                 }
                 else
                 {
-                    new SharedParameter(doc, SharedParameter.Parameter.SOIL_PROFILE).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.BrareRio_SoilProfile).remove();
                 }
 
                 if (UseDesignElementParameters)
@@ -377,7 +377,7 @@ namespace BrareRio.Analysis
                 {
                     // Turning design element parameters off also removes ES_GROUP and
                     // BrareRio_IMPORT_USER_FLAGS, which have no flag of their own.
-                    new SharedParameter(doc, SharedParameter.Parameter.CREATE_DESIGN_ELEMENT_FOR_RESULTANTS)?.remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.BrareRio_CreateDesignElementForResultants)?.remove();
                     new SharedParameter(doc, SharedParameter.Parameter.ES_GROUP)?.remove();
                     new SharedParameter(doc, SharedParameter.Parameter.BrareRio_IMPORT_USER_FLAGS)?.remove();
                 }
@@ -392,8 +392,8 @@ namespace BrareRio.Analysis
                     // The column design option owns six parameters here; all of them are removed
                     // when it is off, although only two names appear in its display text.
                     new SharedParameter(doc, SharedParameter.Parameter.CLEAR_COVER).remove();
-                    new SharedParameter(doc, SharedParameter.Parameter.LOAD_COMBINATIONS).remove();
-                    new SharedParameter(doc, SharedParameter.Parameter.DESIGN_GROUP).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.BrareRio_DesignCombination).remove();
+                    new SharedParameter(doc, SharedParameter.Parameter.BrareRio_DesignGroup).remove();
                     new SharedParameter(doc, SharedParameter.Parameter.DESIGN_TYPE).remove();
                     new SharedParameter(doc, SharedParameter.Parameter.CUSTOM_DESIGN_ELEMENT_PROPERTY_NAME).remove();
                     new SharedParameter(doc, SharedParameter.Parameter.CUSTOM_DESIGN_ELEMENT_PROPERTY_NAME_2).remove();
@@ -433,12 +433,12 @@ namespace BrareRio.Analysis
                         // get_Parameter by GUID returns null when the element does not carry the
                         // parameter, for example when it was removed above because its flag is
                         // off; such values are skipped instead of set.
-                        var param = element.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.PRIMARY_GROUP));
+                        var param = element.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.PrimaryGroup));
                         if (param != null)
                         {
                             param.Set(prop.PrimaryGroup);
                         }
-                        param = element.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.ELEMENT_TITLE));
+                        param = element.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.ElementName));
                         if (param != null)
                         {
                             param.Set(prop.Name);
@@ -449,7 +449,7 @@ namespace BrareRio.Analysis
                         if (prop is Properties.ESAreaProperties )
                         {
                             var areaProperty = prop as Properties.ESAreaProperties ;
-                            param = element.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.CREATE_DESIGN_ELEMENT_FOR_RESULTANTS));
+                            param = element.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.BrareRio_CreateDesignElementForResultants));
                             if (param != null)
                             {
                                 param.Set(areaProperty.CreateDesignElementForResultants ? 1 : 0);

@@ -34,7 +34,7 @@ namespace BrareRio.Analysis
       }
 
       // collect all exportable elements
-      var main_sys_collector = new MainSystemElementCollector(RevitDocument, structure_location_only: true, with_fake_walls: false);
+      var main_sys_collector = new MainSystemElementCollector(RevitDocument, true, false);
       var all_elements = main_sys_collector.collectElements();
       var factory = new StructuralExportablesFactory(RevitDocument);
       var exlist = factory.createExportables(all_elements);

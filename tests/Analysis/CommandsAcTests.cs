@@ -27,7 +27,9 @@ namespace BrareRio.Tests.Analysis
             string dir = Path.Combine(Path.GetTempPath(), "analysis_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             var doc = new Document { PathName = Path.Combine(dir, "frame.rvt") };
-            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            var uiDoc = new UIDocument(doc);
+            var uiApp = new UIApplication { ActiveUIDocument = uiDoc };
+            uiDoc.Application = uiApp;
             BrareRio.Application.Instance.RevitUIApplication = uiApp;
             systemDir = Path.Combine(dir, "frame");
             Directory.CreateDirectory(systemDir);

@@ -14,6 +14,13 @@ namespace BrareRio.Tests.Analysis
     /// </summary>
     public class SubsystemTests
     {
+        /// <summary>The pack: scheme of WPF resources, known in the host once WPF is loaded.</summary>
+        static SubsystemTests()
+        {
+            if (!UriParser.IsKnownScheme("pack"))
+                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+        }
+
         /// <summary>A saved project frame.rvt in a new folder, active in a new session.</summary>
         internal static UIApplication NewProject(out Document doc)
         {

@@ -56,7 +56,6 @@ namespace BrareRio.Tests.Import
         public void AnalysisResultsOfTheCdbAreImportedIntoAResultsPackage()
         {
             Document doc = BeamProject(out Element beam, out Element floor, out string cdbPath);
-            BrareRio.Application.Instance.RevitUIApplication = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
             var config = new ImportConfigData(ImportResultsWindow.ImportType.Analysis) { m_lc = new List<int> { 1 }, m_target = "FEA" };
 
             ResultsPackage package;
@@ -91,7 +90,6 @@ namespace BrareRio.Tests.Import
         public void DesignResultsOfTheCdbAreImportedIntoAReinforcementPackage()
         {
             Document doc = BeamProject(out Element beam, out Element floor, out string cdbPath);
-            BrareRio.Application.Instance.RevitUIApplication = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
             var config = new ImportConfigData(ImportResultsWindow.ImportType.Design) { m_lc = new List<int> { 1 }, m_target = "RFC" };
 
             ResultsPackage package;
@@ -106,8 +104,11 @@ namespace BrareRio.Tests.Import
                 t.Commit();
             }
 
-            var dbg = (Dictionary<string, IList<double>>)typeof(ResultsPackage).GetProperty("Values", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(package);
-            File.WriteAllText("/tmp/dbg.txt", string.Join("\n", dbg.Select(kv => kv.Key + "=" + string.Join(",", kv.Value))));
+            // the beam's longitudinal requirement (its section's layer 3) split over bottom and top,
+            // the quad's nodal areas on the floor, a negative area read as none
+            Assert.Equal(new[] { 2.0, 2.0 }, package.GetValues(beam.Id, null, "BottomCoverLongitudinal"));
+            Assert.Equal(new[] { 2.0, 2.0, 2.0, 2.0 }, package.GetValues(floor.Id, null, "TopMajorAxisRebar"));
+            Assert.Equal(new[] { 0.0, 0.0, 0.0, 0.0 }, package.GetValues(floor.Id, null, "BottomMajorAxisRebar"));
             Directory.Delete(Path.GetDirectoryName(doc.PathName), true);
             File.Delete(cdbPath);
         }

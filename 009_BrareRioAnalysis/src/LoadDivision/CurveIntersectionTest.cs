@@ -80,7 +80,7 @@ namespace BrareRio.Analysis.LoadDivision
 
 
                 // visual
-                Transaction transaction = new Transaction(doc);
+                Autodesk.Revit.DB.Transaction transaction = new Autodesk.Revit.DB.Transaction(doc);
                 transaction.Start("Visualization");
                 Creator crtr = new BrareRio.DBUtils.Creator(revit.Application, transaction);
 

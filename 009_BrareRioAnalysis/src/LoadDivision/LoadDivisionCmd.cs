@@ -11,6 +11,8 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.UI.Events;
 using System.Collections;
 using System.Linq;
+using BrareRio.DBUtils;
+using BrareRio.Threading;
 
 namespace BrareRio.Analysis.LoadDivision
 {
@@ -179,7 +181,7 @@ namespace BrareRio.Analysis.LoadDivision
         forceVectors.Add(load.ForceVector1);
 
         AreaLoad temp = null;
-        using (Transaction t = new Transaction(RevitDocument))
+        using (Autodesk.Revit.DB.Transaction t = new Autodesk.Revit.DB.Transaction(RevitDocument))
         {
           t.Start("Dividing load");
 
@@ -468,7 +470,7 @@ namespace BrareRio.Analysis.LoadDivision
     /// </summary>
     private Parameter getLoadDivisionParameter(AreaLoad load)
     {
-      SharedParameter loadDivisionSharedParameter = new SharedParameter(RevitDocument, SharedParameter.Parameter.LoadDivisioning);
+      SharedParameter loadDivisionSharedParameter = new SharedParameter(RevitDocument, SharedParameter.Parameter.LoadDivision);
       if (!loadDivisionSharedParameter.exists())
       {
         using (SubTransaction t = new SubTransaction(RevitDocument))
@@ -707,7 +709,7 @@ namespace BrareRio.Analysis.LoadDivision
         # region CALCULATE MODEL LINE INTERSECTIONS
 
         IList<List<KeyValuePair<Curve, KeyValuePair<double, double>>>> resultCycles =
-            GraphHelper.findElementaryCycles(loadingPatternBoundaries);
+            BrareRio.Utils.GraphHelper.findElementaryCycles(loadingPatternBoundaries);
 
         // One cycle or none means the curves produced no division.
         if (resultCycles.Count <= 1)
@@ -754,7 +756,7 @@ namespace BrareRio.Analysis.LoadDivision
         #endregion //FORCES
 
 
-        using (Transaction t = new Transaction(RevitDocument))
+        using (Autodesk.Revit.DB.Transaction t = new Autodesk.Revit.DB.Transaction(RevitDocument))
         {
           t.Start("Dividing load");
 

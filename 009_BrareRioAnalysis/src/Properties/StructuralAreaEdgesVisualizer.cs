@@ -21,8 +21,8 @@ namespace BrareRio.Analysis.Properties
 
       // Must run before highlightEdgesInSelection or clear do anything, since both skip their work
       // while m_avf is null.
-      m_avf = new BrareRio.Revit.VisualizationFramework.AvfAnalyticalManager(uidoc.Document, BrareRio.Revit.VisualizationFramework.AvfDefaultStyle.AllDragEdges);
-      using (Transaction trans = new Autodesk.Revit.DB.Transaction(uidoc.Document, "Create display styles"))
+      m_avf = new BrareRio.Revit.VisualizationFramework.AvfAnalyticalManager(uidoc.Document);
+      using (Autodesk.Revit.DB.Transaction trans = new Autodesk.Revit.DB.Transaction(uidoc.Document, "Create display styles"))
       {
         trans.Start();
         m_avf.createDefaultDisplayStyles();
@@ -95,7 +95,7 @@ namespace BrareRio.Analysis.Properties
 
         // Rolled back on purpose: Regenerate inside a transaction that commits no change only
         // forces the spatial field display to update.
-        using (Transaction trans = new Transaction(uidoc.Document, "Empty Transaction"))
+        using (Autodesk.Revit.DB.Transaction trans = new Autodesk.Revit.DB.Transaction(uidoc.Document, "Empty Transaction"))
         {
           trans.Start();
           uidoc.Document.Regenerate();

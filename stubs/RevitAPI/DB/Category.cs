@@ -44,6 +44,15 @@ namespace Autodesk.Revit.DB
     public bool IsReadOnly => false;
     public void set_Visible(View view, bool visible) { if (visible) m_hiddenInViews.Remove(view.Id.IntegerValue); else m_hiddenInViews.Add(view.Id.IntegerValue); }
 
+    private readonly Dictionary<GraphicsStyleType, GraphicsStyle> m_graphicsStyles = new Dictionary<GraphicsStyleType, GraphicsStyle>();
+    /// <summary>The category's graphics style of the kind (one per kind, made on first use).</summary>
+    public GraphicsStyle GetGraphicsStyle(GraphicsStyleType graphicsStyleType)
+    {
+      if (!m_graphicsStyles.TryGetValue(graphicsStyleType, out GraphicsStyle style))
+        m_graphicsStyles[graphicsStyleType] = style = new GraphicsStyle { Name = Name, GraphicsStyleCategory = this };
+      return style;
+    }
+
     public static Category GetCategory(Document document, BuiltInCategory categoryId) => document.Settings.Categories.get_Item(categoryId);
     /// <summary>False for INVALID and for values outside the enumeration.</summary>
     public static bool IsBuiltInCategoryValid(BuiltInCategory categoryId) => categoryId != BuiltInCategory.INVALID && System.Enum.IsDefined(typeof(BuiltInCategory), categoryId);

@@ -21,5 +21,8 @@ namespace Autodesk.Revit.DB
         public ForgeTypeId GetSymbolTypeId() => m_symbolTypeId;
 
         public void SetSymbolTypeId(ForgeTypeId symbolTypeId) => m_symbolTypeId = symbolTypeId ?? new ForgeTypeId();
+
+        /// <summary>The rounding of shown values, e.g. 0.01.</summary>
+        public double Accuracy { get; set; } = 0.01;
     }
 }

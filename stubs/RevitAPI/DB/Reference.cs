@@ -25,5 +25,14 @@ namespace Autodesk.Revit.DB
     internal GeometryObject GeometryObject { get; set; }
 
     public string ConvertToStableRepresentation(Document document) => Element.UniqueId + (GeometryObject == null ? "" : ":" + ElementReferenceType);
+
+    /// <summary>The reference to the element a stable representation names (the stand-in keeps no geometry in it); null when the document has no such element.</summary>
+    public static Reference ParseFromStableRepresentation(Document document, string representation)
+    {
+      if (document == null || string.IsNullOrEmpty(representation))
+        throw new Autodesk.Revit.Exceptions.ArgumentException("A document and a representation are needed.");
+      Element element = document.GetElement(representation.Split(':')[0]);
+      return element == null ? null : new Reference(element);
+    }
   }
 }

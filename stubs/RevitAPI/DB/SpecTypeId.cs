@@ -19,6 +19,21 @@ namespace Autodesk.Revit.DB
     public static ForgeTypeId LinearMoment => new ForgeTypeId("spec:linearMoment");
     public static ForgeTypeId ReinforcementArea => new ForgeTypeId("spec:reinforcementArea");
     public static ForgeTypeId ReinforcementAreaPerUnitLength => new ForgeTypeId("spec:reinforcementAreaPerUnitLength");
+    public static ForgeTypeId Displacement => new ForgeTypeId("spec:displacement");
+    public static ForgeTypeId SectionProperty => new ForgeTypeId("spec:sectionProperty");
+    public static ForgeTypeId PointSpringCoefficient => new ForgeTypeId("spec:pointSpringCoefficient");
+    public static ForgeTypeId LineSpringCoefficient => new ForgeTypeId("spec:lineSpringCoefficient");
+    public static ForgeTypeId RotationalPointSpringCoefficient => new ForgeTypeId("spec:rotationalPointSpringCoefficient");
+    public static ForgeTypeId RotationalLineSpringCoefficient => new ForgeTypeId("spec:rotationalLineSpringCoefficient");
+    public static ForgeTypeId HvacTemperature => new ForgeTypeId("spec:hvacTemperature");
+    public static ForgeTypeId ReinforcementLength => new ForgeTypeId("spec:reinforcementLength");
+    public static ForgeTypeId BarDiameter => new ForgeTypeId("spec:barDiameter");
+    public static ForgeTypeId ReinforcementSpacing => new ForgeTypeId("spec:reinforcementSpacing");
+    public static ForgeTypeId ReinforcementCover => new ForgeTypeId("spec:reinforcementCover");
+    public static ForgeTypeId CrackWidth => new ForgeTypeId("spec:crackWidth");
+    public static ForgeTypeId SectionDimension => new ForgeTypeId("spec:sectionDimension");
+    public static ForgeTypeId AreaForce => new ForgeTypeId("spec:areaForce");
+    public static ForgeTypeId Stress => new ForgeTypeId("spec:stress");
 
     public static class String
     {

@@ -27,6 +27,10 @@ namespace Autodesk.Revit.DB
             return UnitUtils.IsUnit(unit) ? unit : UnitTypeId.Custom;
         }
 
+        /// <summary>As the project's units display the value: with its unit symbol.</summary>
+        public static string Format(Units units, ForgeTypeId specTypeId, double value, bool forEditing) =>
+            Format(units, specTypeId, value, forEditing, new FormatValueOptions { AppendUnitSymbol = true });
+
         public static string Format(Units units, ForgeTypeId specTypeId, double value, bool forEditing, FormatValueOptions options)
         {
             var unit = unitOf(units, specTypeId);

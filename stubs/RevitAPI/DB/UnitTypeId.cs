@@ -24,5 +24,11 @@ namespace Autodesk.Revit.DB
     public static ForgeTypeId KilonewtonsPerMeter => new ForgeTypeId("unit:kilonewtonsPerMeter");
     public static ForgeTypeId KilonewtonMetersPerMeter => new ForgeTypeId("unit:kilonewtonMetersPerMeter");
     public static ForgeTypeId SquareMetersPerMeter => new ForgeTypeId("unit:squareMetersPerMeter");
+    public static ForgeTypeId KilonewtonsPerSquareMeter => new ForgeTypeId("unit:kilonewtonsPerSquareMeter");
+    public static ForgeTypeId Megapascals => new ForgeTypeId("unit:megapascals");
+    public static ForgeTypeId KilonewtonsPerCubicMeter => new ForgeTypeId("unit:kilonewtonsPerCubicMeter");
+    public static ForgeTypeId KilonewtonMetersPerDegree => new ForgeTypeId("unit:kilonewtonMetersPerDegree");
+    public static ForgeTypeId KilonewtonMetersPerDegreePerMeter => new ForgeTypeId("unit:kilonewtonMetersPerDegreePerMeter");
+    public static ForgeTypeId Celsius => new ForgeTypeId("unit:celsius");
   }
 }

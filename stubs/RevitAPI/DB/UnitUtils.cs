@@ -34,6 +34,16 @@ namespace Autodesk.Revit.DB
       { UnitTypeId.SquareMetersPerMeter.TypeId, 1.0 / FootInMeters },
     };
 
+    /// <summary>The factors of the force-per-area, stress and spring units.</summary>
+    static UnitUtils()
+    {
+      s_factors[UnitTypeId.KilonewtonsPerSquareMeter.TypeId] = 1000.0 * FootInMeters;
+      s_factors[UnitTypeId.Megapascals.TypeId] = 1.0e6 * FootInMeters;
+      s_factors[UnitTypeId.KilonewtonsPerCubicMeter.TypeId] = 1000.0 * FootInMeters * FootInMeters;
+      s_factors[UnitTypeId.KilonewtonMetersPerDegree.TypeId] = 1000.0 / (FootInMeters * FootInMeters) * 180.0 / Math.PI;
+      s_factors[UnitTypeId.KilonewtonMetersPerDegreePerMeter.TypeId] = 1000.0 / FootInMeters * 180.0 / Math.PI;
+    }
+
     private static double factor(ForgeTypeId unitTypeId)
     {
       if (unitTypeId == null || !s_factors.TryGetValue(unitTypeId.TypeId, out double f))

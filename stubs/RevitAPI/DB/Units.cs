@@ -24,5 +24,7 @@ namespace Autodesk.Revit.DB
         }
 
         public void SetFormatOptions(ForgeTypeId specTypeId, FormatOptions options) => _options[specTypeId.TypeId] = options;
+
+        public DecimalSymbol DecimalSymbol { get; set; } = DecimalSymbol.Dot;
     }
 }

@@ -26,6 +26,30 @@ namespace Autodesk.Revit.DB.Structure
         public bool IsProjected { get; set; }
 
         /// <summary>
+        /// A new area load over the loops: one force vector is a uniform load; with more, the
+        /// vectors hold at the reference points the curve indexes and ends give (start 0, end 1).
+        /// </summary>
+        public static AreaLoad Create(Document document, IList<CurveLoop> loops, IList<XYZ> forceVectors, IList<int> refPointCurveIndexes, IList<int> refPointCurveEnds, AreaLoadType symbol)
+        {
+            if (document == null || loops == null || loops.Count == 0 || forceVectors == null || forceVectors.Count == 0)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("An area load needs a document, loops and a force vector.");
+            var load = new AreaLoad { TypeId = symbol?.Id ?? ElementId.InvalidElementId, ForceVector1 = forceVectors[0] };
+            foreach (CurveLoop loop in loops)
+                load.Loops.Add(loop);
+            if (forceVectors.Count > 1)
+            {
+                var curves = new List<Curve>(loops[0]);
+                for (int i = 0; i < forceVectors.Count; i++)
+                    load.RefPoints.Add(curves[refPointCurveIndexes[i]].GetEndPoint(refPointCurveEnds[i]));
+                load.ForceVector2 = forceVectors[1];
+                if (forceVectors.Count > 2)
+                    load.ForceVector3 = forceVectors[2];
+            }
+            document.AddElement(load);
+            return load;
+        }
+
+        /// <summary>
         /// The area the loops enclose (internal units): the vector areas of the loops' polygons are
         /// summed, so a loop running the other way round (an opening) is subtracted.
         /// </summary>

@@ -10,6 +10,17 @@ namespace Autodesk.Revit.DB.Structure
 
         public ElementId NatureId { get; set; } = ElementId.InvalidElementId;
 
+        /// <summary>The load case subcategory (category of the load case element's own kind).</summary>
+        public ElementId SubcategoryId { get; set; } = ElementId.InvalidElementId;
+
+        /// <summary>As the other Create, with the load case's subcategory given by its id.</summary>
+        public static LoadCase Create(Document document, string name, ElementId natureId, ElementId subcategoryId)
+        {
+            LoadCase loadCase = Create(document, name, natureId, LoadCaseCategory.Dead);
+            loadCase.SubcategoryId = subcategoryId;
+            return loadCase;
+        }
+
         /// <summary>The new load case gets the next free number of the document's load cases.</summary>
         public static LoadCase Create(Document document, string name, ElementId natureId, LoadCaseCategory category)
         {
