@@ -120,8 +120,8 @@ namespace BrareRio.Analysis.UI
                     // The copy gets its own number and fresh factor objects, so later edits to the
                     // copy leave the source's factors unchanged. Its designation is taken from the
                     // source's formula.
-                    Data.DesignCombination newOne = new Data.DesignCombination (
-                        new Data.CombinationRule ()
+                    DesignCombination newOne = new DesignCombination (
+                        new CombinationRule ()
                         {
                             Id = num,
                             Designation = string.Copy (ud_selItem.Formula),
@@ -133,7 +133,7 @@ namespace BrareRio.Analysis.UI
                     newOne.IsNew = true;
 
                     // The copy goes straight into the list without opening the editor.
-                    Data.DesignCombination referenceCopy = newOne;
+                    DesignCombination referenceCopy = newOne;
                     data.LoadCombinations.Add (referenceCopy);
                 }
             }
@@ -227,8 +227,8 @@ namespace BrareRio.Analysis.UI
                     return;
 
                 int num = GetNextFreeNumber ();
-                Data.DesignCombination newOne = new Data.DesignCombination (
-                    new Data.CombinationRule ()
+                DesignCombination newOne = new DesignCombination (
+                    new CombinationRule ()
                     {
                         Id = num,
                         ActionType = CombinationRule.ActionTypeEnum.LC,
@@ -239,7 +239,7 @@ namespace BrareRio.Analysis.UI
                 newOne.Name = "BrareRio " + num.ToString ();
                 newOne.IsNew = true;
 
-                Data.DesignCombination referenceCopy = newOne;
+                DesignCombination referenceCopy = newOne;
 
                 DesignCombination editedResult;
                 // The combination is added only if the editor is confirmed. Cancelling leaves the

@@ -6,6 +6,7 @@ using System.Text;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using BrareRio.Revit.Supplements;
+using Supplements = BrareRio.Revit.Supplements;
 using BrareRio.Threading;
 using BrareRio.WPF;
 using DB = BrareRio.DB;

@@ -9,6 +9,7 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
+using Reference = Autodesk.Revit.DB.Reference;
 
 using System.Globalization;
 

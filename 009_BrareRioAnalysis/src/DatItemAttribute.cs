@@ -235,12 +235,12 @@ namespace BrareRio.Analysis
                 return default;
 
             // A blank or missing view parameter falls through to the main system database.
-            DBUtils.Parameters.readParameter(current_view, SharedParameter.Parameter.COL_BEM_HPATH, out string dsp);
+            DBUtils.Parameters.readParameter(current_view, SharedParameter.Parameter.BrareRio_SubsystemName, out string dsp);
 
             if (!string.IsNullOrWhiteSpace(dsp))
             {
                 // if custom source path is set, we have to get the directory files
-                bool path_is_relative = DBUtils.Parameters.readParameter(current_view, SharedParameter.Parameter.COL_BEM_HPATH_TYPE, out string dsp_type);
+                bool path_is_relative = DBUtils.Parameters.readParameter(current_view, SharedParameter.Parameter.BrareRio_SubsystemPath, out string dsp_type);
                 // With no usable path type the name is taken from the "<main>_subsystems" folder
                 // next to the main system file, for example C:\p\M.cdb plus "S1" gives
                 // C:\p\M_subsystems\S1.cdb.

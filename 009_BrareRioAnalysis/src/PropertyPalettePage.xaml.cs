@@ -74,6 +74,11 @@ namespace BrareRio.Analysis
                 case null:
                     ContentHost.Content = null;
                     break;
+                case StructuralAreaViewModel area:
+                    StructuralDlgArea areaDlg = new StructuralDlgArea();
+                    areaDlg.setData(area);
+                    ContentHost.Content = areaDlg;
+                    break;
                 case StructuralLoadViewModel load:
                     StructuralDlgLoad loadDlg = new StructuralDlgLoad();
                     loadDlg.setData(load);

@@ -70,7 +70,7 @@ namespace BrareRio.Analysis
 
             int group = 0;
             // The group number stays at 0 unless the shared parameter can be read.
-            if (Parameters.readParameter(link, SharedParameter.Parameter.LINK_CONSTRAINT_GROUP, out group))
+            if (Parameters.readParameter(link, SharedParameter.Parameter.PrimaryGroup, out group))
                 spt.setGroupNumber(group);
 
             return spt;

@@ -829,8 +829,8 @@ namespace BrareRio.Analysis
 
                         var line = Line.CreateBound(start, end);
 
-                        if (!line.Length.EqualsRoughly(topHorLine.Length) 
-                            && !line.Length.EqualsRoughly(rightVertLine.Length)
+                        if (!Utils.Math.isEqual(line.Length, topHorLine.Length) 
+                            && !Utils.Math.isEqual(line.Length, rightVertLine.Length)
                             && !(line.Length < minSingleLength))
                         {
 

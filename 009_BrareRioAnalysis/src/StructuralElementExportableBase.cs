@@ -32,7 +32,7 @@ namespace BrareRio.Analysis
 			}
 
 			// Group falls back to 0 when the element has no readable group parameter.
-			if (!Parameters.readParameter(m_revitElement, SharedParameter.Parameter.ElementGroup, out m_grp))
+			if (!Parameters.readParameter(m_revitElement, SharedParameter.Parameter.PrimaryGroup, out m_grp))
 			{
 				m_grp = 0;
 			}

@@ -306,14 +306,14 @@ namespace BrareRio.Analysis
                     // The project parameters are created before the subsystem values are written
                     // to the view.
                     ProjectParameterFactory.CreateSubsystemPropertiesParameter(_doc);
-                    DBUtils.Parameters.setParameter(subsysView3D, SharedParameter.Parameter.SubsystemName, subsystemName);
+                    DBUtils.Parameters.setParameter(subsysView3D, SharedParameter.Parameter.BrareRio_SubsystemName, subsystemName);
                     if (DBUtils.Parameters.hasParameter(_doc, SharedParameter.Parameter.SubsystemComment))
                     {
                         DBUtils.Parameters.setParameter(subsysView3D, SharedParameter.Parameter.SubsystemComment, string.Empty);
                     }
                     // Load take-down use is stored as an integer flag, 1 or 0.
                     int? view_for_load_take_down = (use_for_load_take_down ? 1 : 0);
-                    DBUtils.Parameters.setParameter(subsysView3D, SharedParameter.Parameter.SubsystemVisibility, view_for_load_take_down);
+                    DBUtils.Parameters.setParameter(subsysView3D, SharedParameter.Parameter.BrareRio_UseForLoadTakeDown, view_for_load_take_down);
                     ResultsDisplayConfigContentDlgData.RemoveFromElement(subsysView3D);
                     trans.Commit();
                 }

@@ -731,10 +731,10 @@ namespace BrareRio.Analysis
                     // merge the new stations into the current ones
                     var uStationLocation = resultArray[0].UVPoint.U;
                     if (!lastStationAtStart)
-                        lastStationAtStart = uStationLocation.EqualsRoughly(groundViewCurve.GetEndParameter(0));
+                        lastStationAtStart = Utils.Math.isEqual(uStationLocation, groundViewCurve.GetEndParameter(0));
 
                     if (!lastStationAtEnd)
-                        lastStationAtEnd = uStationLocation.EqualsRoughly(groundViewCurve.GetEndParameter(1));
+                        lastStationAtEnd = Utils.Math.isEqual(uStationLocation, groundViewCurve.GetEndParameter(1));
                 }
             }
 
@@ -784,7 +784,7 @@ namespace BrareRio.Analysis
             {
                 var current0Location = currentStations.First().LineLocation;
                 var stationToModify = ductProps?.Stations.FirstOrDefault(
-                    s => s.Location.EqualsRoughly(current0Location));
+                    s => Utils.Math.isEqual(s.Location, current0Location));
                 if (stationToModify != null)
                 {
                     stationToModify.Update(currentProps.First());
@@ -794,7 +794,7 @@ namespace BrareRio.Analysis
             {
                 var current1Location = currentStations.Last().LineLocation;
                 var stationToModify = ductProps?.Stations.FirstOrDefault(
-                    s => s.Location.EqualsRoughly(current1Location));
+                    s => Utils.Math.isEqual(s.Location, current1Location));
                 if (stationToModify != null)
                 {
                     stationToModify.Update(currentProps.Last());
@@ -874,10 +874,10 @@ namespace BrareRio.Analysis
                         // merge the new stations into the current ones
                         var uStationLocation = resultArray[0].UVPoint.U;
                         if (!uStation0_available)
-                            uStation0_available = uStationLocation.EqualsRoughly(groundViewCurve.GetEndParameter(0));
+                            uStation0_available = Utils.Math.isEqual(uStationLocation, groundViewCurve.GetEndParameter(0));
 
                         if (!uStation1_available)
-                            uStation1_available = uStationLocation.EqualsRoughly(groundViewCurve.GetEndParameter(1));
+                            uStation1_available = Utils.Math.isEqual(uStationLocation, groundViewCurve.GetEndParameter(1));
                     }
                 }
 

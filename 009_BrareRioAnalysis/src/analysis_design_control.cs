@@ -2,7 +2,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using BrareRio.DBUtils;
-using BrareRio.Common;
 using System;
 using System.Linq;
 using System.Windows;
@@ -11,6 +10,7 @@ using Autodesk.Revit.Exceptions;
 using System.Collections.Generic;
 using Autodesk.Revit.DB.Events;
 using BrareRio.Analysis.Properties;
+using Transaction = Autodesk.Revit.DB.Transaction;
 
 namespace BrareRio.Analysis
 {

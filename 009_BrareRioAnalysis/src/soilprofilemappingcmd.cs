@@ -37,7 +37,7 @@ namespace BrareRio.Analysis
       }
 
       // collect all exportable elements
-      var main_sys_collector = new MainSystemElementCollector(RevitDocument, structure_location_only: true, with_fake_walls: false);
+      var main_sys_collector = new MainSystemElementCollector(RevitDocument, true, false);
       var all_elements = main_sys_collector.collectElements();
       var factory = new FoundationExportablesFactory(RevitDocument);
       var exlist = factory.createExportables(all_elements);
@@ -54,7 +54,7 @@ namespace BrareRio.Analysis
     /// </summary>
     private void assignSoilProfile2Foundations(int sprf, ICollection<IExportable> footExp)
     {
-      var sprfParam = new BrareRio.SharedParameter(this.RevitDocument, BrareRio.SharedParameter.Parameter.SoilProfile);
+      var sprfParam = new BrareRio.SharedParameter(this.RevitDocument, BrareRio.SharedParameter.Parameter.BrareRio_SoilProfile);
       if (!sprfParam.exists())
       {
         return;

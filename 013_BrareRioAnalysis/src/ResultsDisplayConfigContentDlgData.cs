@@ -72,14 +72,15 @@ namespace BrareRio.Analysis
 
         public Dictionary<(CategoryType, ResultType, DisplayType, DisplayValue), ResultTypeStyle> Styles { get; } = new Dictionary<(CategoryType, ResultType, DisplayType, DisplayValue), ResultTypeStyle>();
 
-        // The combo box items are made for one dialog and are not stored.
+        // The combo box items are made for one dialog and are not stored. The fields are plain
+        // objects, so the settings load without the WPF assemblies.
         [NonSerialized]
-        private ObservableCollection<ComboBoxItem> _systems;
-        public ObservableCollection<ComboBoxItem> Systems => _systems ?? (_systems = new ObservableCollection<ComboBoxItem>());
+        private object _systems;
+        public ObservableCollection<ComboBoxItem> Systems => (ObservableCollection<ComboBoxItem>)(_systems ?? (_systems = new ObservableCollection<ComboBoxItem>()));
 
         [NonSerialized]
-        private ObservableCollection<ComboBoxItem> _loadCases;
-        public ObservableCollection<ComboBoxItem> LoadCases => _loadCases ?? (_loadCases = new ObservableCollection<ComboBoxItem>());
+        private object _loadCases;
+        public ObservableCollection<ComboBoxItem> LoadCases => (ObservableCollection<ComboBoxItem>)(_loadCases ?? (_loadCases = new ObservableCollection<ComboBoxItem>()));
 
         /// <summary>The results to display with their styles.</summary>
         public ResultsDisplayConfig GetConfig()

@@ -10,8 +10,9 @@ using Xunit;
 namespace BrareRio.Tests.Analysis
 {
     /// <summary>
-    /// Commands of part 009 (files A to C) that start external programs: they find the program
-    /// stand-ins (stubs/ProgramStandIns) through the AnalysisExecutablePath setting, as the code reads it.
+    /// Commands of part 009 (files A to C) without a licence check. Those that start external
+    /// programs find the program stand-ins (stubs/ProgramStandIns) through the AnalysisExecutablePath
+    /// setting, as the code reads it.
     /// </summary>
     public class CommandsAcTests
     {
@@ -53,7 +54,7 @@ namespace BrareRio.Tests.Analysis
             return File.Exists(log) ? File.ReadAllLines(log).Select(l => l.Split('\t')).ToArray() : new string[0][];
         }
 
-        [WpfHostFact]
+        [WindowsHostFact("CheckAndNotify names a WPF window, which Mono lacks")]
         public void TeddyOpensTheInputFileOfTheMainSystem()
         {
             ExternalCommandData data = SavedProject(out string systemDir);
@@ -104,16 +105,15 @@ namespace BrareRio.Tests.Analysis
     }
 
     /// <summary>
-    /// A test of a command whose code also names WPF windows (CheckAndNotify shows one for an
-    /// unsaved project): Mono has no WPF and cannot compile such a method, so it runs only where
-    /// WPF is installed.
+    /// A test that needs the Windows host: Mono has no WPF (a method naming a WPF window cannot be
+    /// compiled there) and does not unquote a quoted program path (ProcessHelper quotes it).
     /// </summary>
-    public sealed class WpfHostFactAttribute : FactAttribute
+    public sealed class WindowsHostFactAttribute : FactAttribute
     {
-        public WpfHostFactAttribute()
+        public WindowsHostFactAttribute(string reason)
         {
             if (Type.GetType("Mono.Runtime") != null)
-                Skip = "needs WPF (PresentationFramework), which Mono lacks";
+                Skip = reason;
         }
     }
 }

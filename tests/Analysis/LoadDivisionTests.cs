@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using BrareRio.Analysis.LoadDivision;
@@ -91,6 +93,71 @@ namespace BrareRio.Tests.Analysis
             Assert.Equal(2, simple.Count);
             Assert.All(simple, l => Assert.False(l.IsOpen()));
             Assert.All(simple, l => Assert.Equal(1.0, Area(l), 6));
+        }
+        /// <summary>Runs the command's code after the licence check (subExecute) on the picks queued in the document's window.</summary>
+        private static Result SubExecute(IExternalCommand cmd, UIDocument uiDoc, out string message)
+        {
+            var uiApp = new UIApplication { ActiveUIDocument = uiDoc };
+            BrareRio.Application.Instance.RevitUIApplication = uiApp;
+            var data = new ExternalCommandData(uiApp);
+            object[] args = { data, string.Empty, new ElementSet() };
+            // the context the base's Execute sets before the licence check
+            typeof(BrareRio.ExternalCommandBase).GetField("m_commandContext", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cmd, data);
+            var result = (Result)cmd.GetType().GetMethod("subExecute", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(cmd, args);
+            message = (string)args[1];
+            return result;
+        }
+
+        private static ModelCurve Curve(Document doc, XYZ a, XYZ b)
+        {
+            var mc = new ModelCurve(Line.CreateBound(a, b), null);
+            doc.AddElement(mc);
+            return mc;
+        }
+
+        [Fact]
+        public void ThePickedCurvesMakeANewAreaLoadOfThePickedLoadsType()
+        {
+            var doc = new Document();
+            var type = new AreaLoadType();
+            doc.AddElement(type);
+            var load = new AreaLoad { TypeId = type.Id };
+            load.Loops.Add(Rectangle(0, 0, 10, 4));
+            doc.AddElement(load);
+            var uiDoc = new UIDocument(doc);
+            uiDoc.Selection.PickQueue.Enqueue(new Reference(load));
+            uiDoc.Selection.PickQueue.Enqueue(new Reference(Curve(doc, new XYZ(0, 0, 0), new XYZ(4, 0, 0))));
+            uiDoc.Selection.PickQueue.Enqueue(new Reference(Curve(doc, new XYZ(4, 0, 0), new XYZ(0, 3, 0))));
+            uiDoc.Selection.PickQueue.Enqueue(new Reference(Curve(doc, new XYZ(0, 3, 0), new XYZ(0, 0, 0))));
+
+            Result result = SubExecute(new AreaLoadCreationTestCmd(), uiDoc, out string message);
+
+            Assert.True(result == Result.Succeeded, message);
+            AreaLoad created = doc.Elements.OfType<AreaLoad>().Single(l => l != load);
+            Assert.Equal(type.Id, created.GetTypeId());
+            Assert.Equal(3, created.GetLoops().Single().NumberOfCurves());
+            Assert.True(created.ForceVector1.IsAlmostEqualTo(new XYZ(0, 0, 1)));
+        }
+
+        [Fact]
+        public void CrossingCurvesAreReplacedByModelLinesBetweenTheirIntersections()
+        {
+            // a # of four lines: each crosses two others, 6 apart
+            var doc = new Document();
+            var picked = new[] {
+                Curve(doc, new XYZ(0, 2, 0), new XYZ(10, 2, 0)), Curve(doc, new XYZ(0, 8, 0), new XYZ(10, 8, 0)),
+                Curve(doc, new XYZ(2, 0, 0), new XYZ(2, 10, 0)), Curve(doc, new XYZ(8, 0, 0), new XYZ(8, 10, 0)) };
+            var uiDoc = new UIDocument(doc);
+            foreach (ModelCurve c in picked)
+                uiDoc.Selection.PickQueue.Enqueue(new Reference(c));
+
+            Result result = SubExecute(new CurveIntersectionTest(), uiDoc, out string message);
+
+            Assert.True(result == Result.Succeeded, message);
+            List<CurveElement> lines = doc.Elements.OfType<CurveElement>().ToList();
+            Assert.DoesNotContain(lines, l => picked.Any(c => c.Id == l.Id));
+            Assert.Equal(4, lines.Count);
+            Assert.All(lines, l => Assert.Equal(6.0, l.GeometryCurve.Length, 6));
         }
     }
 }

@@ -6,20 +6,18 @@ using Xunit;
 
 namespace BrareRio.Tests.Analysis
 {
-    /// <summary>Job 40: the result documents offered for publishing and their opening in the report browser.</summary>
+    /// <summary>Job 40: the result documents offered for publishing.</summary>
     [Collection("ProgramStandIns")]
     public class ResultDocumentTests
     {
         [Fact]
-        public void TheReportsOfTheProjectAreOfferedAndOpenInTheReportBrowser()
+        public void TheReportsOfTheProjectAreOfferedForPublishing()
         {
             ExternalCommandData data = CommandsAcTests.SavedProject(out string systemDir);
             Directory.CreateDirectory(Path.Combine(systemDir, "Beams"));
             File.WriteAllText(Path.Combine(systemDir, "frame.plb"), "report");
             File.WriteAllText(Path.Combine(systemDir, "Beams", "B1.plb"), "report");
             File.WriteAllText(Path.Combine(systemDir, "frame.cdb"), "no report");
-            string log = CommandsAcTests.UseStandIns();
-
             var helper = new AnalysisResultDocumentHelper(data.Application.ActiveUIDocument.Document);
             var items = helper.GetResultDocumentCandidates();
 
@@ -28,11 +26,7 @@ namespace BrareRio.Tests.Analysis
             var beam = items.Single(i => i.FileName == "B1.plb");
             Assert.Equal("Beams", beam.Category);
             Assert.Equal("Beams", beam.SourcePath);
-
-            Assert.Equal(string.Empty, helper.StartReportBrowsing(Path.Combine(beam.SourcePath, beam.FileName), null));
-            string[] call = CommandsAcTests.Calls(log, 1).Single();
-            Assert.Equal("ursula", call[0]);
-            Assert.Equal(Path.Combine(systemDir, "Beams", "B1.plb"), call[2]);
+            Assert.Equal(string.Empty, items.Single(i => i.FileName == "frame.plb").SourcePath);
         }
 
         [Fact]

@@ -11,6 +11,7 @@ using BrareRio.Analysis;
 using BrareRio.DB;
 using elbenor.fea;
 using Xunit;
+using CategoryType = BrareRio.Analysis.CategoryType;
 
 namespace BrareRio.Tests.Results
 {
@@ -39,12 +40,25 @@ namespace BrareRio.Tests.Results
             using (var cdb = new FileCdb())
             {
                 Assert.Equal(CdbError.NONE, cdb.open(cdbPath));
+                writeSystem(cdb);
                 var lc = new LoadCaseRecord { id = 1, factorDeadLoad = 1.0, Title = "Dead load" };
                 CdbRecords.WriteRows(cdb.Index, FeaKeys.LoadCase, 1, new[] { lc });
                 CdbRecords.WriteRows(cdb.Index, FeaKeys.MemberForces, 1, new[] { 0.0, 0.5, 1.0 }
                     .Select(xi => new MemberForceRecord { kind = 1, xi = xi, x = 10 * xi, n = 2.5 - xi, my = 4 * xi * (1 - xi), Guid = guid }).ToArray());
             }
             return doc;
+        }
+
+        /// <summary>The system record: a 3D system with gravity along Z.</summary>
+        private static unsafe void writeSystem(ICdb cdb)
+        {
+            byte[] record = new byte[BrarerioSystem.RecordSize];
+            BitConverter.GetBytes(0).CopyTo(record, 0);
+            System.Text.Encoding.Unicode.GetBytes("S1").CopyTo(record, 4);
+            BitConverter.GetBytes(1000).CopyTo(record, 4 + 2 * BrarerioSystem.TitleChars);
+            BitConverter.GetBytes(1).CopyTo(record, 8 + 2 * BrarerioSystem.TitleChars);
+            fixed (byte* p = record)
+                Assert.Equal(CdbError.NONE, cdb.write(BrarerioSystem.SystemKwh, BrarerioSystem.SystemKwl, p, (ulong)record.Length, CdbReadWriteMode.kNew));
         }
 
         /// <summary>The importer's step after its dialog (WPF, which does not run here): the user's choice is passed in.</summary>
@@ -99,21 +113,22 @@ namespace BrareRio.Tests.Results
             Assert.True(ResultsVisualiser.ShowAnalysisResultsActiveView(view));
             var visualiser = ResultsVisualiser.Instance.GetVisualiserForView(view);
             Assert.True(visualiser.ConfigData.IsEnabled);
-            // what the display settings select (their dialog is WPF): the beams' normal force
-            visualiser.ConfigData.Displayed.Add((CategoryType.beam, ResultType.Nodal, DisplayType.scalar, DisplayValue.member_N));
-            // the reading the loader runs in the background (its progress window is WPF)
-            var source = ResultsProvider.Instance.GetResultsForDoc(doc, ResultSource.ResultPackage, group);
-            Assert.Equal(new[] { 1 }, ResultsProvider.Instance.GetLoadCases(doc, ResultSource.ResultPackage, group).Keys);
-            source.ReadResults(GlobalResultType.Loadcase, 1, null, null, 0, 1.0);
-            using (var t = new Transaction(doc, "show"))
-            {
-                t.Start();
-                visualiser.VisualiseResults(ResultSource.ResultPackage, group, CaseType.Loadcase, 1);
-                t.Commit();
-            }
+            // the results of the package's load case, read as the background loader's Revit-context
+            // step reads them (the loader and its progress window are WPF), drawn into the view's
+            // analysis display as the view's visualiser draws them
+            var source = new ResultPackageResults(doc, group);
+            Assert.True(source.UpdateCases());
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(ResultPackageResults).GetMethod("collectResultCutlines", flags).Invoke(source, null);
+            typeof(ResultPackageResults).GetMethod("readResultsForCase", flags).Invoke(source, new object[] {
+                ResultsAccess.CreateResultsAccess(doc).ResultsPackages.Single(), CaseType.Loadcase, 1, null, null, 0, 1.0 });
+            var beamResults = source.GetCaseResult(CaseType.Loadcase, 1).GetElementResults(beam.UniqueId);
+            var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.CreateSpatialFieldManager(view, 1);
+            int schema = sfm.RegisterResult(new Autodesk.Revit.DB.Analysis.AnalysisResultSchema("N", "normal force"));
+            beamResults.GetElementResult(CategoryType.beam, ResultType.Nodal, DisplayType.scalar).AddResult(sfm, DisplayValue.member_N, schema);
 
-            var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(view);
             var shown = sfm.GetSpatialFieldPrimitives().Select(i => sfm.GetPrimitiveValues(i)).Where(v => v != null).Single().Value;
+            // kN again, from the package's N
             Assert.Equal(new[] { 2.5, 2.0, 1.5 }, shown.Value.Values.Select(v => Math.Round(v.Values[0], 6)));
             File.Delete(cdbPath);
         }

@@ -56,6 +56,7 @@ namespace BrareRio.Analysis.Properties
 			Beam,
 			Truss,
 			Cable,
+			BeamRigidWeb,
 		}
 
 		public enum ElementGeneration

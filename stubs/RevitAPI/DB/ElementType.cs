@@ -9,5 +9,10 @@ namespace Autodesk.Revit.DB
   public class ElementType : Element
   {
     public string FamilyName { get; set; } = "";
+
+    /// <summary>The layers of a host type (wall, floor, roof); null for other types.</summary>
+    public CompoundStructure CompoundStructure { get; set; }
+
+    public CompoundStructure GetCompoundStructure() => CompoundStructure;
   }
 }

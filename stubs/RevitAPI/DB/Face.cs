@@ -12,6 +12,21 @@ namespace Autodesk.Revit.DB
 
         public Mesh Triangulate() => _mesh;
 
+        /// <summary>The area of the face's triangulation (0 without one).</summary>
+        public double Area
+        {
+            get
+            {
+                double area = 0;
+                for (int i = 0; _mesh != null && i < _mesh.NumTriangles; i++)
+                {
+                    MeshTriangle t = _mesh.get_Triangle(i);
+                    area += 0.5 * (t.get_Vertex(1) - t.get_Vertex(0)).CrossProduct(t.get_Vertex(2) - t.get_Vertex(0)).GetLength();
+                }
+                return area;
+            }
+        }
+
         /// <summary>The stand-in keeps one triangulation, whatever the level of detail (0..1).</summary>
         public Mesh Triangulate(double levelOfDetail) => _mesh;
 

@@ -9,6 +9,9 @@ namespace Autodesk.Revit.DB
   public class FamilyInstance : Element
   {
     public FamilySymbol Symbol { get; set; }
+    /// <summary>Whether the instance is a swept (framing) profile; set by whoever builds it.</summary>
+    public bool SweptProfile { get; set; }
+    public bool HasSweptProfile() => SweptProfile;
     public Element Host { get; set; }
     public Transform Transform { get; set; } = Transform.Identity;
     public Transform GetTransform() => new Transform(Transform);

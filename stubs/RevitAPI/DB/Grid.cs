@@ -5,5 +5,13 @@ namespace Autodesk.Revit.DB
     public class Grid : Element
     {
         public Curve Curve { get; set; }
+
+        /// <summary>The box around the grid's curve (its end points).</summary>
+        public Outline GetExtents()
+        {
+            var outline = new Outline(Curve.GetEndPoint(0), Curve.GetEndPoint(0));
+            outline.AddPoint(Curve.GetEndPoint(1));
+            return outline;
+        }
     }
 }

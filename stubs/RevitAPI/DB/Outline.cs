@@ -29,6 +29,12 @@ namespace Autodesk.Revit.DB
             MaximumPoint = new XYZ(Math.Max(MaximumPoint.X, point.X), Math.Max(MaximumPoint.Y, point.Y), Math.Max(MaximumPoint.Z, point.Z));
         }
 
+        /// <summary>Whether the boxes overlap or lie at most the tolerance apart on every axis.</summary>
+        public bool Intersects(Outline outline, double tolerance) =>
+            MinimumPoint.X <= outline.MaximumPoint.X + tolerance && outline.MinimumPoint.X <= MaximumPoint.X + tolerance
+            && MinimumPoint.Y <= outline.MaximumPoint.Y + tolerance && outline.MinimumPoint.Y <= MaximumPoint.Y + tolerance
+            && MinimumPoint.Z <= outline.MaximumPoint.Z + tolerance && outline.MinimumPoint.Z <= MaximumPoint.Z + tolerance;
+
         public double GetDiagonalLength() => IsEmpty ? 0.0 : MinimumPoint.DistanceTo(MaximumPoint);
 
         public bool IsScaleValid(double scale) => scale > 0.0 && !IsEmpty;

@@ -241,6 +241,21 @@ namespace Autodesk.Revit.DB
                 TemporaryViewModes.Active.Add(TemporaryViewMode.TemporaryHideIsolate);
         }
 
+        /// <summary>Temporarily hides every other element of the document, replacing an earlier temporary hiding.</summary>
+        public void IsolateElementsTemporary(ICollection<ElementId> elementIds)
+        {
+            var kept = new HashSet<int>();
+            foreach (ElementId id in elementIds)
+                kept.Add(id.IntegerValue);
+            _temporarilyHiddenIds.Clear();
+            if (Document != null)
+                foreach (Element element in Document.Elements)
+                    if (!kept.Contains(element.Id.IntegerValue) && element.Id != Id)
+                        _temporarilyHiddenIds.Add(element.Id.IntegerValue);
+            if (!IsTemporaryHideIsolateActive())
+                TemporaryViewModes.Active.Add(TemporaryViewMode.TemporaryHideIsolate);
+        }
+
         public void DisableTemporaryViewMode(TemporaryViewMode mode)
         {
             TemporaryViewModes.Active.Remove(mode);

@@ -13,6 +13,7 @@ namespace BrareRio.Revit
 			LM = 0,
 			Modify = 1,
 			Basic = 2,
+			LM_SOFIDES = 3,
 		}
 
 		/// <summary>Type of the licence held after a login.</summary>

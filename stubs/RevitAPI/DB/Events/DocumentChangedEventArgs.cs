@@ -32,6 +32,16 @@ namespace Autodesk.Revit.DB.Events
 
         public ICollection<ElementId> GetAddedElementIds() => new List<ElementId>(m_added);
 
+        /// <summary>The added elements that pass the filter.</summary>
+        public ICollection<ElementId> GetAddedElementIds(ElementFilter filter)
+        {
+            var ids = new List<ElementId>();
+            foreach (ElementId id in m_added)
+                if (filter.PassesFilter(m_document, id))
+                    ids.Add(id);
+            return ids;
+        }
+
         public ICollection<ElementId> GetModifiedElementIds() => new List<ElementId>(m_modified);
 
         public ICollection<ElementId> GetDeletedElementIds() => new List<ElementId>(m_deleted);

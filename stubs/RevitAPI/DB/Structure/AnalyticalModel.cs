@@ -34,5 +34,14 @@ namespace Autodesk.Revit.DB.Structure
         public XYZ GetPoint() => Point ?? throw new Autodesk.Revit.Exceptions.InvalidOperationException("The model is not a single point.");
 
         public Transform GetLocalCoordinateSystem() => LocalCoordinateSystem;
+
+        /// <summary>The local system at the normalized parameter of the single curve, moved to that point.</summary>
+        public Transform GetLocalCoordinateSystem(double parameter)
+        {
+            Transform lcs = LocalCoordinateSystem == null ? Transform.Identity : new Transform(LocalCoordinateSystem);
+            if (IsSingleCurve())
+                lcs.Origin = GetCurve().Evaluate(parameter, true);
+            return lcs;
+        }
     }
 }
