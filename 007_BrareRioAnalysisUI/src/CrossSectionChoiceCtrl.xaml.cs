@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using BrareRio.Analysis.Data;
-using BrareRio.Analysis.Interface;
 
 namespace BrareRio.Analysis.UI
 {

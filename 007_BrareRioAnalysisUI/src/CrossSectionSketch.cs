@@ -9,11 +9,12 @@ using BrareRio.Analysis.Data;
 using BrareRio.WPF;
 using BrareRio.WPF.Math.Geo;
 using BrareRio.WPF.Sketch;
-using BrareRio.WPF.Sketch.SketchArea;
-using BrareRio.WPF.Sketch.Geometry;
+using static BrareRio.WPF.Sketch.SketchArea;
 
 namespace BrareRio.Analysis.UI
 {
+	using Geometry = System.Windows.Media.Geometry;
+	using Point = System.Windows.Point;
 	public static class CrossSectionSketch
 	{
 		[Flags]

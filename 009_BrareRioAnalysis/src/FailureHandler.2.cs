@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using FailureHandler = BrareRio.Revit.Supplements.FailureHandler;
 
 namespace BrareRio.Analysis
 {

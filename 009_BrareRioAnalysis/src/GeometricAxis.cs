@@ -7,6 +7,7 @@ using System.IO;
 using BrareRio.Analysis;
 using BrareRio.DB;
 using BrareRio.Utils;
+using Units = BrareRio.Utils.Units;
 
 namespace BrareRio.Analysis
 {

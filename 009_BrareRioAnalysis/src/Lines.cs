@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 using BrareRio.DB;
 using BrareRio.DBUtils;
 using BrareRio.Utils;
-using BrareRio.SharedParameter;
+using static BrareRio.SharedParameter;
 
 namespace BrareRio.Analysis
 {
@@ -167,7 +167,7 @@ namespace BrareRio.Analysis
                 double dSdiv;
                 // SDIV is written only when the parameter is present and positive, converted from
                 // feet to metres, e.g. 3.2808 ft gives 1.00[m].
-                if ( Parameters.readParameter( m_revitElement, SharedParameter.Parameter.ElbenorSDIV, out dSdiv ) &&
+                if ( Parameters.readParameter( m_revitElement, SharedParameter.Parameter.BrareRio_MeshDensity, out dSdiv ) &&
                      Utils.Math.isGreater( dSdiv, 0 ) )
                 {
                     dSdiv = Utils.Units.ft2m( dSdiv );
@@ -212,7 +212,7 @@ namespace BrareRio.Analysis
 
                 string strTitle;
                 // Without the label parameter the element id number serves as the title.
-                if ( ! Parameters.readParameter( m_revitElement, SharedParameter.Parameter.Elbenor_LabelELM, out strTitle ) )
+                if ( ! Parameters.readParameter( m_revitElement, SharedParameter.Parameter.ElementName, out strTitle ) )
                 {
                     strTitle = m_revitElement.Id.IntegerValue.ToString();
                 }

@@ -61,7 +61,7 @@ namespace BrareRio.Analysis
                 {
                     Revit.Supplements.FailureHandler.AddMessage
                      ((Revit.Supplements.FailureHandler.FailureCode)
-                        Revit.Supplements.FailureHandler.BuiltInFailures.NoLoadCaseFound,
+                        Revit.Supplements.FailureHandler.FailureCode.LoadApplicationNoLoadCaseGiven,
                         asLoad.Element?.Id);
                     continue;
                 }
@@ -101,7 +101,7 @@ namespace BrareRio.Analysis
                 {
 
                     bool asLar = false;
-                    if (Parameters.readParameter(al, SharedParameter.Parameter.AsLar, out asLar)
+                    if (Parameters.readParameter(al, SharedParameter.Parameter.LoadDistributionArea, out asLar)
                     && asLar)
                     {
 

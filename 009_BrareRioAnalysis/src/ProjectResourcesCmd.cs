@@ -76,7 +76,7 @@ namespace BrareRio.Analysis
         }
         prjRes.MainSystemDefaultPath = ExportInitializer.CreateMainSystemDefaultPathShortCut(doc);
 
-        var activeCountryCode = prjRes.DesignCodeSetting.IsCountryCodeKnown ? prjRes.DesignCodeSetting.SelectedCountryCode : DesignCodeCountry.Undefined;
+        var activeCountryCode = prjRes.DesignCodeSetting.IsCountryCodeKnown ? prjRes.DesignCodeSetting.SelectedCountryCode : DesignCodeCountry.CountryUnknown;
 
         // get all Prestressing Systems
         TendonDuctBusiness.GetPrestressingSystemsFromCDB(cdb.Index).ForEach(s => {
@@ -190,7 +190,7 @@ namespace BrareRio.Analysis
                 var initializer = new BrarerioCdbInitializer(cdb);
                 // 0 maps to Up and any other value to Down, mirroring the encoding read from the
                 // system.
-                var dir = prjRes.DirectionOfZAxis == 0 ? GravityDirectionEnum.Up : GravityDirectionEnum.Down;
+                var dir = prjRes.DirectionOfZAxis == 0 ? GravityDirectionEnum.AxisY : GravityDirectionEnum.AxisZ;
 
                 // With neither a known nor an "other" code, res stays true from the copy back. The
                 // system is then left as is, but the settings are still written.

@@ -728,7 +728,7 @@ namespace BrareRio.Analysis
                 // Actions are reloaded from the manager every time the tab is shown.
                 var al = _actManagement.ListActions();
                 pData.Actions.Clear();
-                al.ForEach(a => pData.Actions.Add(new ActionListItem { Id = a.id, Name = a.name }));
+                al.ToList().ForEach(a => pData.Actions.Add(new ActionListItem { Id = a.Name, Name = a.Comment }));
             }
             ActionsListBox.Focus();
         }
@@ -745,7 +745,7 @@ namespace BrareRio.Analysis
 
             var al = _actManagement.ListActions();
             pData.Actions.Clear();
-            al.ForEach(a => pData.Actions.Add(new ActionListItem { Id = a.id, Name = a.name }));
+            al.ToList().ForEach(a => pData.Actions.Add(new ActionListItem { Id = a.Name, Name = a.Comment }));
 
         }
 

@@ -200,7 +200,7 @@ namespace BrareRio.Analysis
             {
               dcp = DesignCodeProvider.Create(designCodeSetting.SelectedCountryCode);
               BrarerioCdbInitializer init = new BrarerioCdbInitializer(sdb);
-              if (!init.Initialize(dcp, GravityDirectionEnum.Down))
+              if (!init.Initialize(dcp, GravityDirectionEnum.AxisZ))
                 throw new Exception("Failed to initialize BrareRio db");
             }
             else if (designCodeSetting.IsCountryCodeKnown &&
@@ -235,7 +235,7 @@ namespace BrareRio.Analysis
                   DesignCodeProvider newDcp =
                     DesignCodeProvider.Create(designCodeSetting.SelectedCountryCode);
                   BrarerioCdbInitializer init = new BrarerioCdbInitializer(sdb);
-                  init.Initialize(newDcp, GravityDirectionEnum.Down);
+                  init.Initialize(newDcp, GravityDirectionEnum.AxisZ);
                 }
               }
             }
@@ -387,7 +387,7 @@ namespace BrareRio.Analysis
             {
               dcp = DesignCodeProvider.Create(designCodeSetting.SelectedCountryCode);
               BrarerioCdbInitializer init = new BrarerioCdbInitializer(sdb);
-              if (!init.Initialize(dcp, GravityDirectionEnum.Down))
+              if (!init.Initialize(dcp, GravityDirectionEnum.AxisZ))
                 throw new Exception("Failed to initialize BrareRio db");
             }
             else if (designCodeSetting.IsCountryCodeKnown &&
@@ -421,7 +421,7 @@ namespace BrareRio.Analysis
                   DesignCodeProvider newDcp =
                     DesignCodeProvider.Create(designCodeSetting.SelectedCountryCode);
                   BrarerioCdbInitializer init = new BrarerioCdbInitializer(sdb);
-                  init.Initialize(newDcp, GravityDirectionEnum.Down);
+                  init.Initialize(newDcp, GravityDirectionEnum.AxisZ);
                 }
               }
             }

@@ -506,7 +506,7 @@ namespace BrareRio.Analysis
 					}
 
 					// revit transaction
-					using (var trans = new Transaction(_doc, "Modify load combination"))
+					using (var trans = new Autodesk.Revit.DB.Transaction(_doc, "Modify load combination"))
 					{
 						if (trans.Start() == TransactionStatus.Started)
 						{
@@ -552,14 +552,14 @@ namespace BrareRio.Analysis
 			// With no combinations there is nothing to purge, which counts as success.
 			if (revitLoadCombinations.Count == 0) // No LC -> No purge
 				return flag;
-			Transaction trans = null;
+			Autodesk.Revit.DB.Transaction trans = null;
 			try
 			{
 				// A transaction is opened only when the caller has none running; otherwise the
 				// edits join the caller's transaction.
 				if (!doc.IsModifiable)
 				{
-					trans = new Transaction(doc, "Purge Data");
+					trans = new Autodesk.Revit.DB.Transaction(doc, "Purge Data");
 					if (trans.Start() != TransactionStatus.Started)
 					{
 						Application.Instance.logError("Failed to start local transaction inside purge of load combintation data!");

@@ -72,15 +72,15 @@ namespace BrareRio.Analysis
 
         public Dictionary<(CategoryType, ResultType, DisplayType, DisplayValue), ResultTypeStyle> Styles { get; } = new Dictionary<(CategoryType, ResultType, DisplayType, DisplayValue), ResultTypeStyle>();
 
-        // The combo box items are made for one dialog and are not stored. The fields are plain
-        // objects, so the settings load without the WPF assemblies.
+        // The combo box items are made for one dialog and are not stored. They are held as plain
+        // objects, so the settings class names no WPF type (it is stored with BinaryFormatter).
         [NonSerialized]
-        private object _systems;
-        public ObservableCollection<ComboBoxItem> Systems => (ObservableCollection<ComboBoxItem>)(_systems ?? (_systems = new ObservableCollection<ComboBoxItem>()));
+        private ObservableCollection<object> _systems;
+        public ObservableCollection<object> Systems => _systems ?? (_systems = new ObservableCollection<object>());
 
         [NonSerialized]
-        private object _loadCases;
-        public ObservableCollection<ComboBoxItem> LoadCases => (ObservableCollection<ComboBoxItem>)(_loadCases ?? (_loadCases = new ObservableCollection<ComboBoxItem>()));
+        private ObservableCollection<object> _loadCases;
+        public ObservableCollection<object> LoadCases => _loadCases ?? (_loadCases = new ObservableCollection<object>());
 
         /// <summary>The results to display with their styles.</summary>
         public ResultsDisplayConfig GetConfig()
@@ -112,23 +112,6 @@ namespace BrareRio.Analysis
             Styles.Clear();
             foreach (var style in other.Styles)
                 Styles.Add(style.Key, style.Value);
-        }
-
-        /// <summary>The systems, and the cases of the selected system for the case mode.</summary>
-        public void FillComboBoxes(List<ComboBoxItem> systemItems, Dictionary<int, Dictionary<CaseType, List<ComboBoxItem>>> caseItems)
-        {
-            Systems.Clear();
-            foreach (var item in systemItems)
-                Systems.Add(item);
-            LoadCases.Clear();
-            if (caseItems.TryGetValue(SelectedSystemIndex, out var cases) && cases.TryGetValue(CaseMode, out var items))
-                foreach (var item in items)
-                    LoadCases.Add(item);
-        }
-
-        public ComboBoxItem GetSelectedLoadCaseItem()
-        {
-            return SelectedLoadCaseIndex >= 0 && SelectedLoadCaseIndex < LoadCases.Count ? LoadCases[SelectedLoadCaseIndex] : null;
         }
 
         private static Schema getSchema()
@@ -180,6 +163,27 @@ namespace BrareRio.Analysis
             var schema = Schema.Lookup(s_schemaGuid);
             if (schema != null && element != null)
                 element.DeleteEntity(schema);
+        }
+    }
+
+    /// <summary>The combo box items of the display settings (kept apart so the settings class names no WPF type).</summary>
+    public static class ResultsDisplayConfigContentDlgDataItems
+    {
+        /// <summary>The systems, and the cases of the selected system for the case mode.</summary>
+        public static void FillComboBoxes(this ResultsDisplayConfigContentDlgData data, List<ComboBoxItem> systemItems, Dictionary<int, Dictionary<CaseType, List<ComboBoxItem>>> caseItems)
+        {
+            data.Systems.Clear();
+            foreach (var item in systemItems)
+                data.Systems.Add(item);
+            data.LoadCases.Clear();
+            if (caseItems.TryGetValue(data.SelectedSystemIndex, out var cases) && cases.TryGetValue(data.CaseMode, out var items))
+                foreach (var item in items)
+                    data.LoadCases.Add(item);
+        }
+
+        public static ComboBoxItem GetSelectedLoadCaseItem(this ResultsDisplayConfigContentDlgData data)
+        {
+            return data.SelectedLoadCaseIndex >= 0 && data.SelectedLoadCaseIndex < data.LoadCases.Count ? data.LoadCases[data.SelectedLoadCaseIndex] as ComboBoxItem : null;
         }
     }
 }

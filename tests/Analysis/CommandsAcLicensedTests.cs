@@ -13,6 +13,7 @@ namespace BrareRio.Tests.Analysis
     /// Licence-guarded commands of part 009 (files A to C): the licence check refuses, and the jobs
     /// behind it run through subExecute.
     /// </summary>
+    [Collection("ProgramStandIns")]
     public class CommandsAcLicensedTests
     {
         private sealed class Animator : CallAnimator

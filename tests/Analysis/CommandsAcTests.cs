@@ -14,6 +14,7 @@ namespace BrareRio.Tests.Analysis
     /// programs find the program stand-ins (stubs/ProgramStandIns) through the AnalysisExecutablePath
     /// setting, as the code reads it.
     /// </summary>
+    [Collection("ProgramStandIns")]
     public class CommandsAcTests
     {
         internal static string StandInDir()

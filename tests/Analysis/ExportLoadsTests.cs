@@ -69,5 +69,22 @@ namespace BrareRio.Tests.Analysis
             Assert.Equal(60.0, a.Force_Z_Total, 6);
             Assert.False(a.IsVisibleInView);
         }
+
+        [Fact]
+        public void ValuesAreFormattedAndParsedInTheDocumentsDisplayUnits()
+        {
+            var doc = new Document();
+            doc.GetUnits().DecimalSymbol = DecimalSymbol.Comma;
+            DocumentUnitHelper.DockDocument(doc);
+            DocumentUnitHelper units = DocumentUnitHelper.Instance;
+
+            Assert.Equal("mm", units.UnitSymbolCreator("L["));
+            Assert.Equal("-", units.UnitSymbolCreator("unknown"));
+            Assert.Equal("1500 mm", units.ValueStringFormatter(1.5, "L["));
+            Assert.Equal("1500", units.ValueStringFormatter(1.5, "L_"));
+            Assert.Equal("1,5 d", units.ValueStringFormatter(1.5, "dd"));
+            Assert.True(units.ValueStringParser("1500 mm", "L", out double metres));
+            Assert.Equal(1.5, metres, 9);
+        }
     }
 }

@@ -24,7 +24,8 @@ namespace BrareRio.Tests.Analysis
             try
             {
                 string message = string.Empty;
-                Assert.Equal(Result.Succeeded, cmd.Execute(new ExternalCommandData(uiApp), ref message, new ElementSet()));
+                Result result = cmd.Execute(new ExternalCommandData(uiApp), ref message, new ElementSet());
+                Assert.True(result == Result.Succeeded, message);
             }
             finally { Console.SetOut(old); }
             return sw.ToString();

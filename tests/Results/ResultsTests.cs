@@ -7,6 +7,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ResultsBuilder;
 using Autodesk.Revit.DB.ResultsBuilder.Storage;
 using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
 using BrareRio.Analysis;
 using BrareRio.DB;
 using elbenor.fea;
@@ -21,8 +22,8 @@ namespace BrareRio.Tests.Results
 
         /// <summary>
         /// A project with a 10 m beam along X (analytical line) and the Revit load case 1; the CDB
-        /// (written through the CDB replacement) holds load case 1 and the beam's normal forces at
-        /// xi 0, 0.5 and 1.
+        /// (written through the CDB replacement) holds load cases 1 and 2 and the beam's normal forces
+        /// at xi 0, 0.5 and 1.
         /// </summary>
         private static Document BeamProject(out Element beam, out LoadCase loadCase, out string cdbPath)
         {
@@ -43,8 +44,10 @@ namespace BrareRio.Tests.Results
                 writeSystem(cdb);
                 var lc = new LoadCaseRecord { id = 1, factorDeadLoad = 1.0, Title = "Dead load" };
                 CdbRecords.WriteRows(cdb.Index, FeaKeys.LoadCase, 1, new[] { lc });
-                CdbRecords.WriteRows(cdb.Index, FeaKeys.MemberForces, 1, new[] { 0.0, 0.5, 1.0 }
-                    .Select(xi => new MemberForceRecord { kind = 1, xi = xi, x = 10 * xi, n = 2.5 - xi, my = 4 * xi * (1 - xi), Guid = guid }).ToArray());
+                CdbRecords.WriteRows(cdb.Index, FeaKeys.LoadCase, 2, new[] { new LoadCaseRecord { id = 2, Title = "Live load" } });
+                foreach (int lcId in new[] { 1, 2 })
+                    CdbRecords.WriteRows(cdb.Index, FeaKeys.MemberForces, lcId, new[] { 0.0, 0.5, 1.0 }
+                        .Select(xi => new MemberForceRecord { kind = 1, xi = xi, x = 10 * xi, n = lcId * (2.5 - xi), my = 4 * xi * (1 - xi), Guid = guid }).ToArray());
             }
             return doc;
         }
@@ -84,6 +87,8 @@ namespace BrareRio.Tests.Results
             var graph = package.GetLineGraphs(new[] { beam.Id }, new[] { lc.Id }, new[] { LinearResultType.BarForceNStart }).Single();
             Assert.Equal(new[] { 2500.0, 2000.0, 1500.0 }, graph.Points.Select(p => Math.Round(p.V, 6)));
             Assert.Equal(new[] { 0.0, 5.0, 10.0 }, graph.Points.Select(p => Math.Round(p.U, 6)));
+            // only the chosen load case is imported
+            Assert.Equal(new[] { lc.Id }, package.LoadCaseIds);
             File.Delete(cdbPath);
         }
 
@@ -101,36 +106,30 @@ namespace BrareRio.Tests.Results
         }
 
         [Fact]
-        public void ImportedResultsAreShownInTheActiveView()
+        public void TheActiveViewButtonSwitchesTheResultDisplayOnAndOffAndTheViewKeepsIt()
         {
-            Document doc = BeamProject(out Element beam, out LoadCase lc, out string cdbPath);
-            import(doc, cdbPath, new Dictionary<int, (string, ElementId)> { { 1, ("1: Dead load", lc.Id) } });
-            string group = ResultsAccess.CreateResultsAccess(doc).ResultsPackages.Single().Name;
+            var doc = new Document();
             var view = new View3D { Name = "3D" };
             doc.AddElement(view);
+            var data = new ExternalCommandData(new UIApplication { ActiveUIDocument = new UIDocument(doc) { ActiveView = view } });
+            string message = string.Empty;
 
-            // the ribbon button switches the result display of the view on
-            Assert.True(ResultsVisualiser.ShowAnalysisResultsActiveView(view));
-            var visualiser = ResultsVisualiser.Instance.GetVisualiserForView(view);
-            Assert.True(visualiser.ConfigData.IsEnabled);
-            // the results of the package's load case, read as the background loader's Revit-context
-            // step reads them (the loader and its progress window are WPF), drawn into the view's
-            // analysis display as the view's visualiser draws them
-            var source = new ResultPackageResults(doc, group);
-            Assert.True(source.UpdateCases());
-            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
-            typeof(ResultPackageResults).GetMethod("collectResultCutlines", flags).Invoke(source, null);
-            typeof(ResultPackageResults).GetMethod("readResultsForCase", flags).Invoke(source, new object[] {
-                ResultsAccess.CreateResultsAccess(doc).ResultsPackages.Single(), CaseType.Loadcase, 1, null, null, 0, 1.0 });
-            var beamResults = source.GetCaseResult(CaseType.Loadcase, 1).GetElementResults(beam.UniqueId);
-            var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.CreateSpatialFieldManager(view, 1);
-            int schema = sfm.RegisterResult(new Autodesk.Revit.DB.Analysis.AnalysisResultSchema("N", "normal force"));
-            beamResults.GetElementResult(CategoryType.beam, ResultType.Nodal, DisplayType.scalar).AddResult(sfm, DisplayValue.member_N, schema);
+            Assert.Equal(Result.Succeeded, new VisualiseAnalysisResultsActiveViewCmd().Execute(data, ref message, new ElementSet()));
+            Assert.True(ResultsVisualiser.Instance.GetVisualiserForView(view).ConfigData.IsEnabled);
+            // nothing is stored with the view while the display is on
+            ResultsVisualiser.Instance.Cleanup(doc);
+            Assert.Null(ResultsVisualiser.Instance.GetVisualiserForView(view));
 
-            var shown = sfm.GetSpatialFieldPrimitives().Select(i => sfm.GetPrimitiveValues(i)).Where(v => v != null).Single().Value;
-            // kN again, from the package's N
-            Assert.Equal(new[] { 2.5, 2.0, 1.5 }, shown.Value.Values.Select(v => Math.Round(v.Values[0], 6)));
-            File.Delete(cdbPath);
+            Assert.Equal(Result.Succeeded, new VisualiseAnalysisResultsActiveViewCmd().Execute(data, ref message, new ElementSet()));
+            Assert.True(ResultsVisualiser.Instance.GetVisualiserForView(view).ConfigData.IsEnabled);
+            ResultsVisualiser.Instance.GetVisualiserForView(view).ConfigData.ShowLegend = false;
+            // switched off, the settings are written into the view and come back from it
+            var r = new VisualiseAnalysisResultsActiveViewCmd().Execute(data, ref message, new ElementSet());
+            Assert.True(r == Result.Succeeded, message);
+            ResultsVisualiser.Instance.Cleanup(doc);
+            var restored = ResultsVisualiser.Instance.GetVisualiserForView(view).ConfigData;
+            Assert.False(restored.IsEnabled);
+            Assert.False(restored.ShowLegend);
         }
     }
 }

@@ -13,5 +13,9 @@ namespace BrareRio.DBUtils
 
         public static IList<XYZ> toPolyline(this IList<Curve> curves)
             => CurveGeometryHelper.toPolyline(curves);
+
+        /// <summary>The element the identifier names (following its link chain), if it is a T.</summary>
+        public static T getElement<T>(this Document doc, ElementIdentifier id) where T : Element
+            => DocumentHelper.getElement(doc, id) as T;
     }
 }

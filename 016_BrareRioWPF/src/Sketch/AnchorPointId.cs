@@ -19,6 +19,15 @@ namespace BrareRio.WPF.Sketch
         RightTop,
         RightCenter,
         RightBase,
-        RightBottom
+        RightBottom,
+        // The names the cross-section sketch (007) uses for these anchors.
+        H_CENTER_TOP = TopCenter,
+        H_CENTER_BOTTOM = BottomCenter,
+        H_CENTER_BASELINE = BaseCenter,
+        V_CENTER_LEFT = LeftCenter,
+        V_CENTER_RIGHT = RightCenter,
+        H_CENTER_RIGHT = RightCenter,
+        BASELINE_RIGHT = RightBase,
+        GLYPH_LOWER_LEFT = LeftBottom
     }
 }

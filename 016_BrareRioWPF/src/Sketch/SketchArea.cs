@@ -1135,6 +1135,7 @@ namespace BrareRio.WPF.Sketch
                     new DoubleCollection(new double[] {5.5, 2.5}),
                     new DoubleCollection(new double[] {2.5, 2.5}),
                     new DoubleCollection(new double[] {1.5, 2.5}),
+                    new DoubleCollection(new double[] {2.5, 5.5}),
                 };
             }
             return _strokeDashArrayPreset[(int)preset];
@@ -2381,7 +2382,8 @@ namespace BrareRio.WPF.Sketch
             DashDot,
             LongDashed,
             ShortDashed,
-            Dotted
+            Dotted,
+            WitdSpacesMedium   // medium dashes, wide spaces (the line reinforcement editor, 007)
         }
 
         public enum TextDecorationStyle
@@ -3255,7 +3257,10 @@ namespace BrareRio.WPF.Sketch
                 TopRightInside, TopLeftInside,
                 BottomCenter, BottomRightOutside,
                 BottomLeftOutside, BottomRightInside,
-                BottomLeftInside, OnlineCenter
+                BottomLeftInside, OnlineCenter,
+                // The cross-section sketch's (007) names: the label between the arrows, beside
+                // the outer arrows, on a line inside the section.
+                SmartInside = TopCenter, SmartOutside = TopRightOutside, SmartInner = TopCenter
             }
 
             public DimensionLine DimensionLineDefinition { get; private set; }

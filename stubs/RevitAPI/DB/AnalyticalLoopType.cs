@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
     All,
     External,
     Internal,
-    Openings
+    Openings,
+    Boundary
   }
 }

@@ -1,9 +1,9 @@
-// Stand-in for the Revit API (Autodesk.Revit.DB.AnalyticalModelSurface): not Revit's code, written from the add-ins' calls.
+// Stand-in for the Revit API (Autodesk.Revit.DB.Structure.AnalyticalModelSurface): not Revit's code, written from the add-ins' calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Autodesk.Revit.DB
+namespace Autodesk.Revit.DB.Structure
 {
   /// <summary>The analytical model of a wall, floor or foundation: outer loops of curves.</summary>
   public class AnalyticalModelSurface : Structure.AnalyticalModel

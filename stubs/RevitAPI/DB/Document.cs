@@ -69,6 +69,9 @@ namespace Autodesk.Revit.DB
 
         public IEnumerable<Element> Elements => _elements.Values;
 
+        /// <summary>The phases of the project in the order they were added.</summary>
+        public PhaseArray Phases => new PhaseArray(_elements.Values.OfType<Phase>().OrderBy(p => p.Id.IntegerValue));
+
         /// <summary>Metric unless the document's lengths are shown in feet.</summary>
         public DisplayUnit DisplayUnitSystem => GetUnits().GetFormatOptions(SpecTypeId.Length).GetUnitTypeId() == UnitTypeId.Feet ? DisplayUnit.IMPERIAL : DisplayUnit.METRIC;
 

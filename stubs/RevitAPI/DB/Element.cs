@@ -40,6 +40,14 @@ namespace Autodesk.Revit.DB
 
         public ElementId GetTypeId() => TypeId;
 
+        /// <summary>The phase the element is created in; InvalidElementId for an element without phases.</summary>
+        public ElementId CreatedPhaseId { get; set; } = ElementId.InvalidElementId;
+
+        /// <summary>The phase the element is demolished in; InvalidElementId when it is not demolished.</summary>
+        public ElementId DemolishedPhaseId { get; set; } = ElementId.InvalidElementId;
+
+        public bool HasPhases() => CreatedPhaseId != ElementId.InvalidElementId;
+
         public Location Location { get; set; }
 
         private readonly List<Parameter> _parameters = new List<Parameter>();

@@ -8,5 +8,7 @@ namespace Autodesk.Revit.DB
   public class Floor : Element
   {
     public ElementType FloorType { get; set; }
+
+    public SlabShapeEditor SlabShapeEditor { get; } = new SlabShapeEditor();
   }
 }

@@ -14,7 +14,8 @@ namespace BrareRio.WPF.Math.Geo
         /// T - top B - bottom L - left R - right M - middle
         /// </summary>
         public enum Origin { BottomLeft, BottomCenter, BottomRight, RightCenter,
-                             TopRight, TopCenter, TopLeft, LeftCenter, Center }
+                             TopRight, TopCenter, TopLeft, LeftCenter, Center,
+                             TOP_LEFT = TopLeft, BOTTOM_CENTER = BottomCenter }
 
         private double _minX, _minY;
         private double _maxX, _maxY;

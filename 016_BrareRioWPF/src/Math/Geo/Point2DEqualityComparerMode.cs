@@ -7,6 +7,10 @@ namespace BrareRio.WPF.Math.Geo
     {
         XY,
         X,
-        Y
+        Y,
+        // The cross-section sketch's (007) names: a width chain (points sorted along X) keeps one
+        // point per X, a height chain (sorted along Y) one per Y.
+        CompareY_X = X,
+        CompareX_Y = Y
     }
 }

@@ -12,6 +12,10 @@ namespace Autodesk.Revit.DB.Structure
         /// <summary>The position of a point support.</summary>
         public XYZ Point { get; set; }
 
+        public BoundaryConditionsType BoundaryConditionsType { get; set; } = BoundaryConditionsType.Point;
+
+        public BoundaryConditionsType GetBoundaryConditionsType() => BoundaryConditionsType;
+
         /// <summary>The curve of a line support.</summary>
         public Curve Curve { get; set; }
 

@@ -4,5 +4,14 @@ namespace Autodesk.Revit.DB.Structure
     /// <summary>One factored member (load case or combination) of a load combination.</summary>
     public class LoadComponent
     {
+        public LoadComponent(ElementId loadCaseOrCombinationId, double factor)
+        {
+            LoadCaseOrCombinationId = loadCaseOrCombinationId;
+            Factor = factor;
+        }
+
+        public ElementId LoadCaseOrCombinationId { get; set; }
+
+        public double Factor { get; set; }
     }
 }
