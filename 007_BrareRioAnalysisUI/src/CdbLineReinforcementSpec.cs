@@ -45,7 +45,7 @@ namespace BrareRio.Analysis.UI
         public FullDistributionConstraints DistributionConstraints
         {
             get => _distributionConstraints;
-            set { if (_distributionConstraints != value) { _distributionConstraints = value; NotifyPropertyChanged(nameof(DistributionConstraints)); } }
+            set { if (_distributionConstraints != value) { _distributionConstraints = value; reapplyCount(); NotifyPropertyChanged(nameof(DistributionConstraints)); } }
         }
 
         private int? _count;
@@ -66,7 +66,7 @@ namespace BrareRio.Analysis.UI
                 int parts = Math.Max(1, (int)Math.Floor(Line.Length / Spacing + 1e-9));
                 return Distribution == DistributionType.Even ? parts : parts + 1 - omittedEnds();
             }
-            set { _count = value; reapplyCount(); NotifyPropertyChanged(nameof(Count)); }
+            set { _count = value; _countSpacing = 0.0; reapplyCount(); NotifyPropertyChanged(nameof(Count)); }
         }
 
         private int omittedEnds()

@@ -13,19 +13,22 @@ namespace BrareRio.Analysis.UI
     public partial class DesignCombinationEditDlg : Window
     {
         private readonly ILoadCaseService _lcUIService;
+        private readonly CombinationRule.ActionTypeEnum _actionType;
 
         public DesignCombinationEditDlg(DesignCombination combination, IEnumerable<string> loadCaseStock, ILoadCaseService lcUIService)
         {
             _lcUIService = lcUIService;
+            _actionType = combination.ActionType;
             WPF.OverrideCulture.InitializeComponent(this, this.InitializeComponent);
             Title = LocalResources.Instance.GetString("LCCOMB_EDITOR") + " " + combination.Name;
-            ActionTypeCombo.ItemsSource = DesignCombination.GetSupportedActionTypes();
-            ActionTypeCombo.SelectedItem = combination.ActionType;
+            // The types are listed by their short names, as load usages are named.
+            ActionTypeCombo.ItemsSource = DesignCombination.GetSupportedActionTypes().Select(CombinationRule.ActionTypeToString).ToList();
+            ActionTypeCombo.SelectedItem = CombinationRule.ActionTypeToString(combination.ActionType);
             FormulaText.Text = combination.Formula ?? string.Empty;
             LoadCaseList.ItemsSource = loadCaseStock?.ToList() ?? new List<string>();
         }
 
-        public CombinationRule.ActionTypeEnum ActionType => ActionTypeCombo.SelectedItem is CombinationRule.ActionTypeEnum t ? t : CombinationRule.ActionTypeEnum.LC;
+        public CombinationRule.ActionTypeEnum ActionType => ActionTypeCombo.SelectedItem is string t ? CombinationRule.ActionTypeFromString(t) : _actionType;
         public string Formula => FormulaText.Text;
 
         private void LoadCaseList_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -38,7 +38,7 @@ namespace BrareRio.Analysis
                 : null;
         }
 
-        public IEnumerable<(int number, string name)> ListCrossSections()
+        public IEnumerable<(int Number, string Name)> ListCrossSections()
         {
             List<(int, string)> cslist = new List<(int, string)>();
             if (_csDictionary == null)

@@ -9,7 +9,7 @@ using System.Windows.Interop;
 using BrareRio.DB;
 using static BrareRio.Debug;
 using BrareRio.DBUtils;
-using BrareRio.ResourceProvider;
+using static BrareRio.ResourceProvider;
 using BrareRio.Threading;
 using BrareRio.WPF;
 using BrareRio.Analysis.Data;
@@ -40,7 +40,7 @@ namespace BrareRio.Analysis
         }
 
 
-        public IEnumerable<(int id, string name)> ListMaterials()
+        public IEnumerable<(int Number, string Name)> ListMaterials()
         {
             if (!_isFeasible)
                 return new List<(int id, string name)>();

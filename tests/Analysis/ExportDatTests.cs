@@ -12,6 +12,7 @@ namespace BrareRio.Tests.Analysis
     /// The writing of the solver's .dat input (part 009: DatWriter, the naming rule of Glossary)
     /// and the run of the solver on a written .dat (job 35: SystemGenerateWorker.StartWPS).
     /// </summary>
+    [Collection("ProgramStandIns")]
     public class ExportDatTests
     {
         private sealed class Record : IDatInputRecord
@@ -70,8 +71,6 @@ namespace BrareRio.Tests.Analysis
             string standIns = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(ExportDatTests).Assembly.CodeBase).LocalPath),
                 "..", "..", "..", "stubs", "ProgramStandIns", "bin", "Debug"));
             Registry.writeBrarerioConfigurationKey(ResourceProvider.RevitAddin.AnalysisAndDesign, "AnalysisExecutablePath", standIns);
-            string log = Path.Combine(Path.GetTempPath(), "standin_" + Guid.NewGuid().ToString("N") + ".log");
-            Environment.SetEnvironmentVariable("BRARERIO_STANDIN_LOG", log);
             string dir = NewDir();
             string dat = Path.Combine(dir, "hall_foot.dat");
             File.WriteAllText(dat, "PROG FOOTING\nEND\n");
@@ -79,10 +78,13 @@ namespace BrareRio.Tests.Analysis
             Assert.False(SystemGenerateWorker.StartWPS(null, Path.Combine(dir, "missing.dat")));
             Assert.True(SystemGenerateWorker.StartWPS(null, dat));
 
-            for (int i = 0; i < 100 && !File.Exists(log); i++)
+            // The run is a task of the task monitor: the stand-in solver, in the folder of the .dat.
+            AnalysisTask task = AnalysisTaskManager.Instance.Tasks.ToList().Single(t => t.WorkingDirectory == dir);
+            for (int i = 0; i < 300 && task.State == AnalysisTaskState.ANALYSIS_TASK_WORKING; i++)
                 Thread.Sleep(100);
-            string[] call = File.ReadAllLines(log).Single().Split('\t');
-            Assert.Equal(new[] { "sps", dir, dat, "/S" + standIns, "/utf8" }, call);
+            Assert.Equal(Path.Combine(standIns, "sps.exe"), task.Program);
+            Assert.Equal("\"" + dat + "\" /S\"" + standIns + "\" /utf8", task.Options);
+            Assert.Equal(AnalysisTaskState.ANALYSIS_TASK_FINISHED, task.State);
         }
     }
 }

@@ -47,6 +47,38 @@ namespace BrareRio.Tests.UI
             Assert.Equal(0.0, spec.GetRebarTotalArea(Policies));
         }
 
+        [Fact]
+        public void TheLineEditorsBarCountFollowsADistributionSwitchAtTheSameSpacing()
+        {
+            // The editor sets the count, then the distribution: Full with 6 bars (five parts)
+            // becomes Even with 5 bars, then Omit both with 4, all 0.2 m apart.
+            var spec = Line(CdbLineReinforcementSpec.DistributionType.Full);
+            spec.Count = 6;
+            Assert.Equal(0.2, spec.Spacing, 9);
+            Assert.Equal(6, spec.CalculateRebarSpots(Policies).Length);
+
+            --spec.Count;
+            spec.Distribution = CdbLineReinforcementSpec.DistributionType.Even;
+            Assert.Equal(5, spec.Count);
+            Assert.Equal(0.2, spec.Spacing, 9);
+
+            --spec.Count;
+            spec.Distribution = CdbLineReinforcementSpec.DistributionType.Full;
+            spec.DistributionConstraints = CdbLineReinforcementSpec.FullDistributionConstraints.OmitStartEnd;
+            Assert.Equal(4, spec.Count);
+            Assert.Equal(new[] { 0.2, 0.4, 0.6, 0.8 }, spec.CalculateRebarSpots(Policies).Select(s => System.Math.Round(s.x, 9)));
+
+            // A spacing set afterwards is kept: the count follows it.
+            spec.Spacing = 0.25;
+            spec.Distribution = CdbLineReinforcementSpec.DistributionType.Even;
+            Assert.Equal(4, spec.Count);
+            Assert.Equal(0.25, spec.Spacing, 9);
+
+            // The offered layouts hold the current one, so the editor can show it as chosen.
+            var label = Policies.GetRebarSpecification(spec.Diameter).Label;
+            Assert.Contains(spec.GetLayoutProposals(Policies), p => p.Count == 4 && p.Name == label);
+        }
+
         private static CdbBoundaryReinforcementSpec Square(bool clockwise)
         {
             var pts = new[] { new Point2D(0, 0), new Point2D(1, 0), new Point2D(1, 1), new Point2D(0, 1) };
