@@ -13,7 +13,7 @@ using BrareRio;
 using BrareRio.UI.Dialogs;
 
 
-using CT = BrareRio.Analysis.UI.CombinationRule.ActionTypeEnum;
+using CT = BrareRio.Analysis.CombinationRule.ActionTypeEnum;
 
 namespace BrareRio.Analysis
 {

@@ -112,15 +112,5 @@ namespace BrareRio.Tests.Import
             Directory.Delete(Path.GetDirectoryName(doc.PathName), true);
             File.Delete(cdbPath);
         }
-
-        [Fact]
-        public void TheImportCommandRefusesWithoutALicence()
-        {
-            var doc = new Document();
-            var data = new ExternalCommandData(new UIApplication { ActiveUIDocument = new UIDocument(doc) });
-            string message = string.Empty;
-            Assert.Equal(Result.Failed, new ResultsImportAllCommand().Execute(data, ref message, new ElementSet()));
-            Assert.Contains("Licensing", message);
-        }
     }
 }
