@@ -15,7 +15,6 @@ using WPF=BrareRio.WPF;
 namespace BrareRio.Analysis
 {
   #region Delegates, Events, Args
-  public delegate void EditDesignEchoSet ( IDesignEchoSet theEchoSet );
   #endregion
 
 

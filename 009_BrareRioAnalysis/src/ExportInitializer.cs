@@ -248,15 +248,15 @@ namespace BrareRio.Analysis {
         dlg_data.DefaultPath = analysis_template_path.Replace('/', Path.DirectorySeparatorChar);
         Directory.EnumerateFiles(dlg_data.DefaultPath, "*.pririvia")
                        .OrderBy(s => Path.GetFileNameWithoutExtension(s))
-                       .ForEach(f => dlg_data.SofiXTemplates.Add(f));
+                       .ForEach(f => dlg_data.ZentaRelTemplates.Add(f));
 
         var dlg = new SelectPririviaTemplateDlg(dlg_data);
         RevitProcess.instance().setMainWindowAsOwner(dlg);
         WPF.WindowPlacingManager.Instance.Manage(dlg);
         var dlg_result = dlg.ShowDialog();
-        if (!string.IsNullOrWhiteSpace(dlg_data.SelectedSofiXTemplate) && dlg_result.HasValue && dlg_result.Value) {
+        if (!string.IsNullOrWhiteSpace(dlg_data.SelectedZentaRelTemplate) && dlg_result.HasValue && dlg_result.Value) {
           // Create .pririvia file & wait for something to be written
-          File.Copy(dlg_data.SelectedSofiXTemplate, brarerio_file);
+          File.Copy(dlg_data.SelectedZentaRelTemplate, brarerio_file);
           // The loop ends silently even when the file never appears, and the method still returns
           // true.
           for (int i = 10; i-- > 0;) {
@@ -302,7 +302,7 @@ namespace BrareRio.Analysis {
           return dbase_init_success;
         }
 
-        CDBaseIntegration.CheckAndUpdateActiveSdb(rvt_document, suppress_messages: false);
+        CDBaseIntegration.CheckAndUpdateActiveSdb(rvt_document, false);
 
         ICdb cdb = BrarerioDB.Instance(rvt_document)?.Work;
         if (null == cdb) {

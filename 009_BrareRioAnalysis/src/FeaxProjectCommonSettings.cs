@@ -16,6 +16,9 @@ namespace BrareRio.Analysis
 
         public string BrarerioWorkingDirectoryOverride { get; set; } = string.Empty;
 
+        /// <summary>True when a working directory overrides the default one.</summary>
+        public bool IsBrarerioWorkingDirectoryOverride => !string.IsNullOrWhiteSpace(BrarerioWorkingDirectoryOverride);
+
         public CoordinateSystemType CoordinateSystemType { get; set; } = CoordinateSystemType.Internal;
 
         /// <summary>

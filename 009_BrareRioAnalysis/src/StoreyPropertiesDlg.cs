@@ -17,6 +17,7 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Analysis;
 using BrareRio.WPF;
 using BrareRio.DBUtils;
+using Transaction = Autodesk.Revit.DB.Transaction;
 using BrareRio.Threading;
 
 namespace BrareRio.Analysis

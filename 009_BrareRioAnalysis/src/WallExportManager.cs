@@ -90,7 +90,7 @@ namespace BrareRio.Analysis
 
                 StructuralWallExportable swall = new StructuralWallExportable(wall, wall.Orientation, props);
                 // Thickness is held in feet and exported in meters.
-                swall.Thickness = props.Thickness.ft2m();
+                swall.Thickness = Utils.Units.ft2m(props.Thickness);
 
                 Parameter param = wall.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.WALL_WALL_ASSIGNMENT));
                 if(param?.HasValue == true)

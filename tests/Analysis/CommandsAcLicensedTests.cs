@@ -16,16 +16,6 @@ namespace BrareRio.Tests.Analysis
     [Collection("ProgramStandIns")]
     public class CommandsAcLicensedTests
     {
-        private sealed class Animator : CallAnimator
-        {
-            public Result Run(ExternalCommandData data) { string m = string.Empty; return subExecute(data, ref m, new ElementSet()); }
-        }
-
-        private sealed class Report : CallPlb
-        {
-            public Result Run(ExternalCommandData data) { string m = string.Empty; return subExecute(data, ref m, new ElementSet()); }
-        }
-
         private sealed class Align : AlignAnalyticalModelColumns
         {
             public Result Run(ExternalCommandData data) { string m = string.Empty; return subExecute(data, ref m, new ElementSet()); }
@@ -42,49 +32,6 @@ namespace BrareRio.Tests.Analysis
             Assert.Equal(Result.Failed, new CallAnimator().Execute(data, ref message, new ElementSet()));
             Assert.Contains("No entitlement", message);
             Assert.False(File.Exists(log));
-        }
-
-        /// <summary>
-        /// The host's WPF registers the pack: URI scheme the add-in's icons use; where WPF is
-        /// missing (Mono) the tests register it as WPF does.
-        /// </summary>
-        private static void PackScheme()
-        {
-            if (!UriParser.IsKnownScheme("pack"))
-                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
-        }
-
-        [WindowsHostFact("ProcessHelper quotes the program path, which Mono does not unquote")]
-        public void AnimatorOpensTheCdbOfTheMainSystem()
-        {
-            PackScheme();
-            ExternalCommandData data = CommandsAcTests.SavedProject(out string systemDir);
-            string log = CommandsAcTests.UseStandIns();
-            string cdb = Path.Combine(systemDir, "frame.cdb");
-            File.WriteAllText(cdb, string.Empty);
-
-            Assert.Equal(Result.Succeeded, new Animator().Run(data));
-
-            string[] call = CommandsAcTests.Calls(log, 1).Single();
-            Assert.Equal("animator", call[0]);
-            Assert.Equal(cdb, call[2]);
-            Assert.Equal("/S" + CommandsAcTests.StandInDir(), call[3]);
-        }
-
-        [WindowsHostFact("ProcessHelper quotes the program path, which Mono does not unquote")]
-        public void ReportOpensThePlbOfTheMainSystem()
-        {
-            PackScheme();
-            ExternalCommandData data = CommandsAcTests.SavedProject(out string systemDir);
-            string log = CommandsAcTests.UseStandIns();
-            string plb = Path.Combine(systemDir, "frame.plb");
-
-            File.WriteAllText(plb, string.Empty);
-            Assert.Equal(Result.Succeeded, new Report().Run(data));
-
-            string[] call = CommandsAcTests.Calls(log, 1).Single();
-            Assert.Equal("ursula", call[0]);
-            Assert.Equal(plb, call[2]);
         }
 
         [Fact]

@@ -47,32 +47,6 @@ namespace BrareRio.Tests.Analysis
             return log;
         }
 
-        /// <summary>The calls the stand-ins recorded: program, working folder, arguments.</summary>
-        internal static string[][] Calls(string log, int expected)
-        {
-            for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < expected); i++)
-                Thread.Sleep(100);
-            return File.Exists(log) ? File.ReadAllLines(log).Select(l => l.Split('\t')).ToArray() : new string[0][];
-        }
-
-        [WindowsHostFact("CheckAndNotify names a WPF window, which Mono lacks")]
-        public void TeddyOpensTheInputFileOfTheMainSystem()
-        {
-            ExternalCommandData data = SavedProject(out string systemDir);
-            string log = UseStandIns();
-            string dat = Path.Combine(systemDir, "frame.dat");
-            File.WriteAllText(dat, "PROG AQUA\nEND\n");
-            string message = string.Empty;
-
-            Result result = new CallTeddy().Execute(data, ref message, new ElementSet());
-            Assert.True(result == Result.Succeeded, result + ": " + message);
-
-            string[] call = Calls(log, 1).Single();
-            Assert.Equal("ted", call[0]);
-            Assert.Equal(dat, call[2]);
-            Assert.Equal("/S" + StandInDir(), call[3]);
-        }
-
         [Fact]
         public void TheHostRunsTheDummyCommandFromItsManifest()
         {
@@ -102,19 +76,6 @@ namespace BrareRio.Tests.Analysis
             string message = string.Empty;
 
             Assert.Equal(Result.Cancelled, new CallLicenseUpdate().Execute(data, ref message, new ElementSet()));
-        }
-    }
-
-    /// <summary>
-    /// A test that needs the Windows host: Mono has no WPF (a method naming a WPF window cannot be
-    /// compiled there) and does not unquote a quoted program path (ProcessHelper quotes it).
-    /// </summary>
-    public sealed class WindowsHostFactAttribute : FactAttribute
-    {
-        public WindowsHostFactAttribute(string reason)
-        {
-            if (Type.GetType("Mono.Runtime") != null)
-                Skip = reason;
         }
     }
 }

@@ -14,5 +14,24 @@ namespace Autodesk.Revit.DB.Structure
     public bool IsEnabled() => m_enabled;
     public void Enable(bool enable) => m_enabled = enable;
     public IList<CurveLoop> GetLoops(AnalyticalLoopType loopType) => Loops.ToList();
+
+    /// <summary>How the surface is placed: detected from the geometry or projected to ProjectionZ.</summary>
+    public AnalyticalAlignmentMethod AlignmentMethod { get; set; } = AnalyticalAlignmentMethod.AutoDetect;
+    public SurfaceElementProjectionZ ProjectionZ { get; set; } = SurfaceElementProjectionZ.Center;
+
+    /// <summary>True when all loops lie in one plane.</summary>
+    public bool IsPlanar()
+    {
+      Plane first = null;
+      foreach (CurveLoop loop in Loops)
+      {
+        Plane plane;
+        try { plane = loop.GetPlane(); }
+        catch (Autodesk.Revit.Exceptions.InvalidOperationException) { return false; }
+        if (first == null) { first = plane; continue; }
+        if (!plane.Normal.CrossProduct(first.Normal).IsZeroLength() || System.Math.Abs((plane.Origin - first.Origin).DotProduct(first.Normal)) > 1.0e-6) return false;
+      }
+      return true;
+    }
   }
 }

@@ -12,6 +12,8 @@ namespace Autodesk.Revit.DB
 
         public int NumberOfCurves() => _curves.Count;
 
+        public CurveLoopIterator GetCurveLoopIterator() => new CurveLoopIterator(_curves);
+
         /// <summary>Reverses the order of the curves and each curve's direction.</summary>
         public void Flip()
         {

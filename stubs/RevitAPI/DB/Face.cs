@@ -182,6 +182,34 @@ namespace Autodesk.Revit.DB
             return SetComparisonResult.Disjoint;
         }
 
+        /// <summary>The points where the curve (its tessellation) crosses the face's triangles: Overlap with them, else Disjoint.</summary>
+        public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
+        {
+            results = new IntersectionResultArray();
+            IList<XYZ> points = curve.Tessellate();
+            for (int i = 0; _mesh != null && i + 1 < points.Count; i++)
+                for (int t = 0; t < _mesh.NumTriangles; t++)
+                {
+                    MeshTriangle tri = _mesh.get_Triangle(t);
+                    XYZ a = tri.get_Vertex(0), e1 = tri.get_Vertex(1) - a, e2 = tri.get_Vertex(2) - a;
+                    XYZ d = points[i + 1] - points[i];
+                    XYZ p = d.CrossProduct(e2);
+                    double det = e1.DotProduct(p);
+                    if (System.Math.Abs(det) < 1.0e-12) continue;
+                    XYZ s = points[i] - a;
+                    double u = s.DotProduct(p) / det;
+                    XYZ q = s.CrossProduct(e1);
+                    double v = d.DotProduct(q) / det, w = e2.DotProduct(q) / det;
+                    if (u < -1.0e-9 || v < -1.0e-9 || u + v > 1.0 + 1.0e-9 || w < -1.0e-9 || w > 1.0 + 1.0e-9) continue;
+                    XYZ hit = points[i] + d * w;
+                    if (results.Any(r => r.XYZPoint.IsAlmostEqualTo(hit))) continue;
+                    UV uv;
+                    try { uv = uvOf(hit); } catch (Autodesk.Revit.Exceptions.InvalidOperationException) { uv = null; }
+                    results.Append(new IntersectionResult { XYZPoint = hit, UVPoint = uv, Distance = 0.0 });
+                }
+            return results.IsEmpty ? SetComparisonResult.Disjoint : SetComparisonResult.Overlap;
+        }
+
         public FaceIntersectionFaceResult Intersect(Face face, out Curve result)
         {
             result = null;

@@ -13,5 +13,8 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The wall's thickness.</summary>
         public double Width { get; set; }
+
+        /// <summary>The wall's type: the document's element of its type id.</summary>
+        public WallType WallType => Document?.GetElement(GetTypeId()) as WallType;
     }
 }

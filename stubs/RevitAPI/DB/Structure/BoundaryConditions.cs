@@ -1,4 +1,6 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB.Structure.BoundaryConditions): not Revit's code, written from the add-ins' calls.
+using System.Collections.Generic;
+
 namespace Autodesk.Revit.DB.Structure
 {
     /// <summary>A support (boundary condition) element of the analytical model: its host and, for a point support, its point.</summary>
@@ -18,6 +20,11 @@ namespace Autodesk.Revit.DB.Structure
 
         /// <summary>The curve of a line support.</summary>
         public Curve Curve { get; set; }
+
+        /// <summary>The boundary loops of an area support.</summary>
+        public IList<CurveLoop> Loops { get; } = new List<CurveLoop>();
+
+        public IList<CurveLoop> GetLoops() => Loops;
 
         public Curve GetCurve() => Curve ?? throw new Autodesk.Revit.Exceptions.InvalidOperationException("The support is not a line support.");
     }
