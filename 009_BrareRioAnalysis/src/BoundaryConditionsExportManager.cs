@@ -7,9 +7,9 @@ using AnalyticalSupportType = Autodesk.Revit.DB.Structure.AnalyticalSupportType;
 using BoundaryConditions = Autodesk.Revit.DB.Structure.BoundaryConditions;
 using BrareRio.Analysis.Exportables;
 using BrareRio.Analysis.Properties;
-using BrareRio.Exceptions;
 using BrareRio.Utils;
 using BrareRio.UI;
+using Math = System.Math;
 using BrareRio.DBUtils;
 
 namespace BrareRio.Analysis
@@ -442,7 +442,7 @@ namespace BrareRio.Analysis
         /// <returns></returns>
         public static Element getHostElement(BoundaryConditions bCond)
         {
-            var host = bCond.HostElement;
+            Element host = bCond.HostElement;
             // The host is expected to be an analytical model and is resolved to its physical
             // element. Any other host is returned unchanged.
             Debug.rvt_assert(host is AnalyticalModel);
