@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 
-using BuildingGraph;
+using static BrareRio.Analysis.BuildingGraph;
 
 using BrareRio;
 using BrareRio.Analysis;

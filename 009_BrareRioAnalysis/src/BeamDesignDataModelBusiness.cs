@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 
-using BuildingGraph;
+using static BrareRio.Analysis.BuildingGraph;
 using BrareRio.DBUtils;
 using BrareRio.Analysis.UI;
 using BrareRio.Utils;

@@ -16,6 +16,20 @@ namespace BrareRio.DB
             _cdb = cdb ?? throw new ArgumentNullException(nameof(cdb));
         }
 
+        /// <summary>
+        /// Brings an open database's records up to the current format. Failed when the database is
+        /// not open or the upgrade fails; Upgraded when its format version changed.
+        /// </summary>
+        public static CdbUpgradeResult CheckAndUpgrade(ICdb cdb)
+        {
+            if (cdb == null || !cdb.isOpen())
+                return CdbUpgradeResult.Failed;
+            int version = cdb.getVersion();
+            if (!CdbHelper.upgradeCdb(cdb))
+                return CdbUpgradeResult.Failed;
+            return cdb.getVersion() == version ? CdbUpgradeResult.UpToDate : CdbUpgradeResult.Upgraded;
+        }
+
         public bool HasSystemInfo()
         {
             return CdbHelper.hasSystemInfoData(_cdb);

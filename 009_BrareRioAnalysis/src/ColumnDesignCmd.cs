@@ -10,7 +10,7 @@ namespace BrareRio.Analysis
   using Properties;
   using UI;
   using AQS = Base.RuntimeUtil.AQS;
-  using BuildingGraph;
+  using static BuildingGraph;
   using BrareRio.Threading;
   using BrareRio.WPF;
 

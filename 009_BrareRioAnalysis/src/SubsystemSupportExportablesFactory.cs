@@ -10,9 +10,9 @@ using Autodesk.Revit.DB.Structure;
 using BrareRio.Analysis.Properties;
 using BrareRio.Analysis.Exportables;
 using BrareRio.Analysis.Data;
-using BuildingGraph;
+using static BrareRio.Analysis.BuildingGraph;
 
-using Connector = BuildingGraph.Connector;
+using Connector = BrareRio.Analysis.BuildingGraph.Connector;
 using Material = BrareRio.Analysis.Data.Material;
 
 namespace BrareRio.Analysis {

@@ -42,6 +42,9 @@ namespace BrareRio.Revit.Supplements
       SectionUnableToMap                  = Error + 0x2006,
       SectionMaterialThicknessExceeded    = Error + 0x2007,
       LoadNatureUnableToMap               = Error + 0x2008,
+      ErrorInSectionCreation              = Error + 0x2009,
+      Export_MaterialDataIncomplete       = Error + 0x200A,
+      Export_LoadTypeSofiNoMapping        = Warning + 0x2012,
       ExportGeneralError                  = Warning + 0x2010,               // general problems during F5 connection and model creation
       ExportLineIsTesselated              = Warning + 0x2011,               // Line element such as Rebars is exported as tesselated
       /// <summary>
@@ -76,6 +79,7 @@ namespace BrareRio.Revit.Supplements
       wrong_exported_lineload             = LoadApplicationWarning + 3,
       wrong_exported_lineload_maybe_pzz   = LoadApplicationWarning + 4,
       wrong_point_load_set                = LoadApplicationWarning + 5,
+      FEASurfaceLoadProjectionAreaIsZero  = LoadApplicationError + 2,
       StabilityCheckCannotBeExecuted      = Error + 0x8000,
       KinematicInstabilityDetected        = Error + 0x8001,
       /// <summary>
@@ -118,6 +122,9 @@ namespace BrareRio.Revit.Supplements
       {FailureCode.SectionUnableToMap                 , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_SECTION_UNABLE_TO_MAP")},
       {FailureCode.SectionMaterialThicknessExceeded   , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_SECTION_MATERIAL_THICKNESS_EXCEEDED")},
       {FailureCode.LoadNatureUnableToMap              , TextResources.Instance.GetString("FEAX_ALERT_LOADS_MAPPING_FAILES")},
+      {FailureCode.ErrorInSectionCreation             , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_SECTION_CREATION_ERROR")},
+      {FailureCode.Export_MaterialDataIncomplete      , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_MATERIAL_DATA_INCOMPLETE")},
+      {FailureCode.Export_LoadTypeSofiNoMapping       , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_LOADTYPE_NO_MAPPING")},
       {FailureCode.ExportGeneralError                 , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_EXPORT_GENERAL_ERROR")},
       {FailureCode.ExportLineIsTesselated             , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_EXPORT_LINE_IS_TESSELATED")},
       {FailureCode.GeometryError                      , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_GEO_ERROR")},
@@ -143,6 +150,7 @@ namespace BrareRio.Revit.Supplements
       {FailureCode.LoadApplicationError               , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_LOADAPPLICATION_ERROR")},
       {FailureCode.LoadApplicationWarning             , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_LOADAPPLICATION_WARNING")},
       {FailureCode.HostedPointLoadsNotOnCableOrTruss  , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_HOSTEDPOINTLOAD_CABLETRUSS_ILLEGAL")},
+      {FailureCode.FEASurfaceLoadProjectionAreaIsZero , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_SURFACE_LOAD_PROJECTION_AREA_ZERO")},
       {FailureCode.LoadApplicationNoLoadCaseGiven     , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_LOADAPPLICATION_NO_LOADCASE")},
       {FailureCode.Load3DAppliedOnPlanarSystem        , TextResources.Instance.GetString("FEAX_EXPORT_WARNING_LOAD_3D_APPLIED_ON_PLANAR_SYSTEM")},
       {FailureCode.StabilityCheckCannotBeExecuted     , TextResources.Instance.GetString("FEAX_STABILITY_ILL_CONDITIONED_SYSTEM_ERR")},

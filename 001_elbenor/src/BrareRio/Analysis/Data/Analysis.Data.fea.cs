@@ -37,7 +37,17 @@ namespace BrareRio.Analysis.Data
 			PR = 12,
 			PL = 13,
 			PM = 14,
-			Explicit = 15
+			Explicit = 15,
+			SCHW_Q = ZNegYNeg,
+			SCHW_M = ZNeg,
+			SCHW_H = ZNegYPos,
+			SCHW_L = YNeg,
+			SCHW_S = Z0Y0,
+			SCHW_R = YPos,
+			SCHW_U = ZPosYNeg,
+			SCHW_O = ZPos,
+			SCHW_P = ZPosYPos,
+			EXPLZ = Explicit
 		}
 
 		private void Destruct()

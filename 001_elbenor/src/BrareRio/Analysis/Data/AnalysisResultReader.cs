@@ -23,7 +23,10 @@ namespace BrareRio.Analysis.Data
                     Name = r.Title,
                     Type = r.partCount > 0 ? LoadCase.TypeEnum.Combination : (LoadCase.TypeEnum)r.type,
                     DesignTarget = (LoadCase.DesignTargetEnum)r.designTarget,
-                    FactorDeadLoad = r.factorDeadLoad
+                    FactorDeadLoad = r.factorDeadLoad,
+                    ContainsAnalysisResults = elbenor.fea.AnalysisResults.GetSupportForces(_model.GetAnalysisResults(), r.id).Length > 0
+                        || elbenor.fea.AnalysisResults.GetMemberForces(_model.GetAnalysisResults(), r.id).Length > 0
+                        || elbenor.fea.AnalysisResults.GetAreaForces(_model.GetAnalysisResults(), r.id).Length > 0
                 }).ToList();
         }
 

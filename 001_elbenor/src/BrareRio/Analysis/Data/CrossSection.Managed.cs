@@ -26,6 +26,13 @@ namespace BrareRio.Analysis.Data
 
         public int IdShearReinforcementMaterial { get; set; } = -1;
 
+        /// <summary>Where the section's reference point lies; Explicit takes ExplicitCenterY/Z.</summary>
+        public ReferencePositionEnum ReferencePosition { get; set; }
+
+        public double ExplicitCenterY { get; set; }
+
+        public double ExplicitCenterZ { get; set; }
+
         /// <summary>Whether bars can be placed in the section.</summary>
         public virtual bool HasReinforcementAbility => false;
 
@@ -53,6 +60,11 @@ namespace BrareRio.Analysis.Data
         {
             _pointReinforcements = pointReinforcements;
             _allPointReinforcements = new List<CrossSectionPointReinforcement>(pointReinforcements);
+        }
+
+        public void AddLineReinforcement(CrossSectionLineReinforcement lineReinforcement)
+        {
+            _lineReinforcements.Add(lineReinforcement);
         }
 
         public void SetLineReinforcements(List<CrossSectionLineReinforcement> lineReinforcements)

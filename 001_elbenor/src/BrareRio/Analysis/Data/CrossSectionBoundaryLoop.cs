@@ -7,7 +7,9 @@ namespace BrareRio.Analysis.Data
         public enum LoopType
         {
             Boundary,
-            Hole
+            Hole,
+            outer = Boundary,
+            inner = Hole
         }
 
         public CrossSectionBoundaryLoop()

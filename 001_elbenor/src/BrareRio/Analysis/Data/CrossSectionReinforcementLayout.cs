@@ -12,19 +12,36 @@ namespace BrareRio.Analysis.Data
             Centered,
             CenteredWithoutFirst,
             CenteredWithoutLast,
-            CenteredWithoutFirstAndLast
+            CenteredWithoutFirstAndLast,
+            Peripherical,
+            Nodistance,
+            Calculated,
+            /// <summary>
+            /// Flags above the spread kinds: which ends of the layout carry bars. They combine with
+            /// a spread kind and with each other.
+            /// </summary>
+            ActuallyReinforcedFromStart = 0x100,
+            ActuallyReinforcedToEnd = 0x200,
+            ActuallyReinforcedAllPoints = ActuallyReinforcedFromStart | ActuallyReinforcedToEnd,
+            TemplateReinforceAllPoints = 0x400
         }
 
         public enum ReinforcementMeasureType
         {
-            PerMeterExternalSurface
+            PerMeterExternalSurface,
+            CrossArea,
+            SectionalArea = CrossArea,
+            ReinforcementArea
         }
 
-        public enum TorsionalContributionEnum
+        public enum TorsionalContributionType
         {
             None,
             Partially,
-            Full
+            Full,
+            TaucxSeperate,
+            Considered = Full,
+            NoContribution = None
         }
 
         public int LayerId { get; set; }
@@ -37,10 +54,13 @@ namespace BrareRio.Analysis.Data
 
         public double As { get; set; }
 
+        /// <summary>Upper limit of the bar area; zero sets none.</summary>
+        public double AsMax { get; set; }
+
         public ReinforcementMeasureType AsIsGivenAs { get; set; }
 
         public DistributionTypeEnum DistributionType { get; set; }
 
-        public TorsionalContributionEnum TorsionalContribution { get; set; }
+        public TorsionalContributionType TorsionalContribution { get; set; }
     }
 }

@@ -9,6 +9,8 @@ namespace BrareRio.Analysis.Data.Info
         public DesignTargetEnum DesignTarget;
         /// <summary>Factor of the dead load (self weight) in this load case; 0 if it has none.</summary>
         public double FactorDeadLoad;
+        /// <summary>True when the database holds results (support, member or area forces) of this load case.</summary>
+        public bool ContainsAnalysisResults;
 
         /// <summary>
         /// How the load case was computed. The callers name a standard linear case STANDARD,
