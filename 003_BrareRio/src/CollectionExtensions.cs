@@ -34,5 +34,39 @@ namespace BrareRio
         if (keys.Add(keySelector(item)))
           yield return item;
     }
+
+    /// <summary>The items up to and including the first one the predicate holds for.</summary>
+    public static IEnumerable<T> TakeUntil<T>(this IEnumerable<T> source, Func<T, bool> predicate)
+    {
+      foreach (T item in source)
+      {
+        yield return item;
+        if (predicate(item))
+          yield break;
+      }
+    }
+
+    /// <summary>The first item with the smallest key; throws on an empty sequence.</summary>
+    public static T MinBy<T, TKey>(this IEnumerable<T> source, Func<T, TKey> keySelector)
+    {
+      Comparer<TKey> comparer = Comparer<TKey>.Default;
+      using (IEnumerator<T> e = source.GetEnumerator())
+      {
+        if (!e.MoveNext())
+          throw new InvalidOperationException("Sequence contains no elements");
+        T min = e.Current;
+        TKey minKey = keySelector(min);
+        while (e.MoveNext())
+        {
+          TKey key = keySelector(e.Current);
+          if (comparer.Compare(key, minKey) < 0)
+          {
+            min = e.Current;
+            minKey = key;
+          }
+        }
+        return min;
+      }
+    }
   }
 }

@@ -29,7 +29,8 @@ namespace BrareRio
       BrareRio_RevitAddin_Import_ResultPackages,
       ReinforcementDetailing,
       BiMTOOLS,
-      SIX
+      SIX,
+      DataMgt
     }
 
     private readonly ResourceManager m_resourceManager;

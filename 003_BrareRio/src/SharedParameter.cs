@@ -117,6 +117,16 @@ namespace BrareRio
 			BrareRio_EndTreatment_At_Start = 220,
 			BrareRio_EndTreatment_At_End = 221,
 			BrareRio_Text_Custom = 222,
+			// named by the analysis add-in; no shared parameter file defines them (no GUID)
+			SubsystemComment = 223,
+			BRAVALIO_FLOOR_NAME = 224,
+			CLEAR_COVER = 225,
+			ES_GROUP = 226,
+			BrareRio_IMPORT_USER_FLAGS = 227,
+			DESIGN_TYPE = 228,
+			CUSTOM_DESIGN_ELEMENT_PROPERTY_NAME = 229,
+			CUSTOM_DESIGN_ELEMENT_PROPERTY_NAME_2 = 230,
+			WALL_WALL_ASSIGNMENT = 225,
 		}
 
 		/// <summary>
@@ -156,6 +166,12 @@ namespace BrareRio
 			s_parameter2GuidMap[Parameter.BrareRio_DesignCombination] = new Guid("4630a28c-1351-43d1-b7d7-cb88ab73b67d");
 			s_parameter2GuidMap[Parameter.BrareRio_LoadHostingSubsystem] = new Guid("36dce95a-6a78-4e50-8b88-9a27d2e3a344");
 			s_parameter2GuidMap[Parameter.BrareRio_CreateDesignElementForResultants] = new Guid("23bf1bf7-762e-4109-bc85-e5e0b324f035");
+			s_parameter2GuidMap[Parameter.CLEAR_COVER] = new Guid("4cb01853-5b2c-4abd-aad3-c0a1b46fdcab");
+			s_parameter2GuidMap[Parameter.ES_GROUP] = new Guid("d4520c36-9860-4d98-bcb8-73c900da4a95");
+			s_parameter2GuidMap[Parameter.BrareRio_IMPORT_USER_FLAGS] = new Guid("5aadb93a-0067-433a-9bab-92a301d00177");
+			s_parameter2GuidMap[Parameter.DESIGN_TYPE] = new Guid("65dc1efd-ac8c-429b-93ac-5e528137558c");
+			s_parameter2GuidMap[Parameter.CUSTOM_DESIGN_ELEMENT_PROPERTY_NAME] = new Guid("49175ddb-16b6-41f6-a0a5-fd2787b97a53");
+			s_parameter2GuidMap[Parameter.CUSTOM_DESIGN_ELEMENT_PROPERTY_NAME_2] = new Guid("f6938b87-1549-42bb-b6e7-b7a12df6326e");
 
 			s_parameter2GuidMap[Parameter.Reinforcement_ELBENOR_Sheet] = new Guid("12528d36-c906-4cee-a8cc-56468f55ecf6");
 			s_parameter2GuidMap[Parameter.Reinforcement_Rebar_Shape_A] = new Guid("2873e5b8-2979-4bd6-93c3-ccc702642257");

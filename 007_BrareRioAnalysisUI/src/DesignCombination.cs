@@ -58,6 +58,12 @@ namespace BrareRio.Analysis.UI
                 .Select(c => c.Number + "\t" + c.ActionTypeAsString + "\t" + c.Formula).ToList();
         }
 
+        /// <summary>The combination as design items store it: number, action type and formula separated by tabs.</summary>
+        public string ToStorableString()
+        {
+            return Number + "\t" + ActionTypeAsString + "\t" + Formula;
+        }
+
         /// <summary>The action types a combination can be given in the editor: every type but None.</summary>
         public static IEnumerable<CombinationRule.ActionTypeEnum> GetSupportedActionTypes()
         {

@@ -11,7 +11,7 @@ namespace BrareRio.Analysis
     /// Reads and removes analysis data that is stored in the Revit document. Every removal goes
     /// through DBUtils.StorableDataHelper.
     /// </summary>
-    public class AnalysisDataCleaner 
+    public partial class AnalysisDataCleaner 
     { 
         private Document _doc; 
         public AnalysisDataCleaner(Document doc)
@@ -22,7 +22,7 @@ namespace BrareRio.Analysis
         /// The ids are distinct single bits (1, 2, 4, 8), so any set of choices can be OR-ed into
         /// one value without overlap. For example, 1 | 4 = 5.
         /// </summary>
-        public IEnumerable<(int, string)> GetCandidates()
+        public IEnumerable<(int Number, string Name)> GetCandidates()
         {
             List<(int, string)> candidates = new List<(int, string)>();
 

@@ -66,7 +66,7 @@ namespace BrareRio.Analysis
                 {
                     writer.WriteLine();
 
-                    writer.WriteHEAD();
+                    writer.WriteHEAD(null);
                     writer.WritePAGE();
 
 

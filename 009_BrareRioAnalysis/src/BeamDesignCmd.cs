@@ -63,7 +63,7 @@ namespace BrareRio.Analysis
         // A null name marks a selection whose beams belong to different designs. An empty name
         // means none of them has a design yet and a new one is set up below.
         if (design_name == null)
-        { BrareRio.MessageBox.warning ("BD_MSG_BEAMS_WITH_DIFFERENT_DESIGNS_SELECTED");
+        { MessageBox.warning ("BD_MSG_BEAMS_WITH_DIFFERENT_DESIGNS_SELECTED");
           return Result.Failed;
         }
 
@@ -171,7 +171,7 @@ namespace BrareRio.Analysis
 
         if (dlg.ShowDialog () == true)
         { bool? case_created = !string.IsNullOrEmpty (beamDesignDlgData.Name);
-          if (! (case_created ?? false) && BrareRio.MessageBox.question (LocalResources.Instance.GetString ("STR_WARNING"), LocalResources.Instance.GetString ("CD_DLG_WARNING_LOOSING_DATA")))
+          if (! (case_created ?? false) && MessageBox.question (LocalResources.Instance.GetString ("STR_WARNING"), LocalResources.Instance.GetString ("CD_DLG_WARNING_LOOSING_DATA")))
           { var design_name_dlg = new DesignNameAssignmentDlg (DesignCategory.Beam);
             RevitProcess.instance().setMainWindowAsOwner(design_name_dlg);
             WindowPlacingManager.Instance.Manage(design_name_dlg);
@@ -257,7 +257,7 @@ namespace BrareRio.Analysis
       }
       catch (System.Exception exception)
       {
-        BrareRio.MessageBox.notification ("FEAX_TITLE", "MSG_OPERATION_ABORTED_BECAUSE_OF_EXCEPTION");
+        MessageBox.notification ("FEAX_TITLE", "MSG_OPERATION_ABORTED_BECAUSE_OF_EXCEPTION");
         Debug.rvt_assert (false, exception.Message);
         return Result.Failed;
       }

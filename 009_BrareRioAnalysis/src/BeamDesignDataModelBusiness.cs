@@ -8,6 +8,7 @@ using static BrareRio.Analysis.BuildingGraph;
 using BrareRio.DBUtils;
 using BrareRio.Analysis.UI;
 using BrareRio.Utils;
+using Units = BrareRio.Utils.Units;
 
 namespace BrareRio.Analysis {
     /// <summary>

@@ -195,7 +195,7 @@ namespace BrareRio.Analysis
                   // elements that act on the column from above.
                   var no_supports = ! n.HasRelationsOfType(BuildingGraph.Relation.TypeEnum.ToActingElement);
                   if (no_supports)
-                    FailureHandler.AddMessage(FailureHandler.FailureCode.SuspiciousTopMostColumn, n.Member);
+                    FailureHandler.AddMessage(FailureHandler.FailureCode.ConsistencyColumnImproperlyConnected, n.Member);
                 }
               }
               foreach (var e in top_columns)
@@ -298,13 +298,13 @@ namespace BrareRio.Analysis
               foreach (var n in defect_nodes)
               {
                 if (n.Item1.MemberType == BuildingGraph.Node.MemberTypeEnum.Column)
-                  FailureHandler.AddMessage(FailureHandler.FailureCode.UnsupportedElementColumn, n.Item1.Member);
+                  FailureHandler.AddMessage(FailureHandler.FailureCode.ConsistencyColumnNotSupported, n.Item1.Member);
                 else if (n.Item1.MemberType == BuildingGraph.Node.MemberTypeEnum.Wall)
                 {
                   if (n.Item2.IsUnconnectedAtTop())
-                    FailureHandler.AddMessage(FailureHandler.FailureCode.UnconnectedElementWallAtTop, n.Item1.Member);
+                    FailureHandler.AddMessage(FailureHandler.FailureCode.ConsistencyWallImproperlyConnected, n.Item1.Member);
                   else
-                    FailureHandler.AddMessage(FailureHandler.FailureCode.UnsupportedElementWall, n.Item1.Member);
+                    FailureHandler.AddMessage(FailureHandler.FailureCode.ConsistencyWallNotSupported, n.Item1.Member);
                 }
               }
             }
@@ -441,7 +441,7 @@ namespace BrareRio.Analysis
               var elements = new List<ElementId>(2);
               elements.Add(post.Member);
               elements.Add(pre.Member);
-              FailureHandler.AddMessage(FailureHandler.FailureCode.UnsupportedConnectionWithMergedColumns, elements);
+              FailureHandler.AddMessage(FailureHandler.FailureCode.ConsistencyColumnSequenceDiscontinuous, elements);
             }
 
             // Each pair is checked in order down the chain, with post becoming the next pre.

@@ -8,8 +8,6 @@ using BrareRio.Analysis.Data;
 using BrareRio.Analysis.Export;
 using BrareRio.DB;
 using BrareRio.FileSystem;
-using BrareRio.UI.Helper;
-using BrareRio.UI.WPF.Helper;
 using BrareRio.Utils;
 using System;
 using System.Collections.Generic;
@@ -19,6 +17,7 @@ using System.Windows;
 using System.IO;
 using System.Text;
 using Units = BrareRio.Utils.Units;
+using Math = System.Math;
 
 namespace BrareRio.Analysis
 {

@@ -10,7 +10,7 @@ using ET = Autodesk.Revit.DB.ExtensibleStorage;
 using BrareRio.Analysis.Data;
 using BrareRio.Analysis.UI;
 using BrareRio;
-using BrareRio.UI.Dialogs;
+using static BrareRio.UI.Dialogs;
 
 
 using CT = BrareRio.Analysis.CombinationRule.ActionTypeEnum;

@@ -9,7 +9,6 @@ namespace BrareRio.Analysis
   using Autodesk.Revit.Attributes;
   using Properties;
   using UI;
-  using AQS = Base.RuntimeUtil.AQS;
   using static BuildingGraph;
   using BrareRio.Threading;
   using BrareRio.WPF;

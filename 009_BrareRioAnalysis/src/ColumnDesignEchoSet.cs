@@ -4,7 +4,6 @@ using System.Runtime.Serialization;
 using Autodesk.Revit.DB;
 using BrareRio.Analysis.UI;
 using BrareRio.DBUtils;
-using BrareRio.RevitUtils;
 
 namespace BrareRio.Analysis
 {

@@ -9,6 +9,7 @@ using Autodesk.Revit.UI;
 using BrareRio.Analysis.Export;
 using BrareRio.Threading;
 using BrareRio.Utils;
+using Math = System.Math;
 using static BrareRio.Analysis.Export.ExportManager;
 using static BrareRio.Debug;
 using static BrareRio.Utils.Units;
@@ -217,7 +218,7 @@ namespace BrareRio.Analysis
                     var loadBaseCollector = new FilteredElementCollector(RevitDocument, view.Id).OfClass(typeof(LoadBase));
                     var ownersPerLoadSubsystem =
                                             loadBaseCollector
-                                            .Where(ld => (ld.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.HostingSubsystem)) is Parameter p) && p.HasValue)
+                                            .Where(ld => (ld.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.BrareRio_LoadHostingSubsystem)) is Parameter p) && p.HasValue)
                                             .Select(e => e.Id)
                                             .ToList();
 
@@ -287,10 +288,10 @@ namespace BrareRio.Analysis
                         case SubsystemActingPointLoad pointLoad: {
                             var force = pointLoad.Force * factorForce;
                             var moment = XYZ.Zero;
-                            var revitLoad = PointLoad.Create(RevitDocument, pointLoad.Location, force, moment, null, null);
+                            var revitLoad = Autodesk.Revit.DB.Structure.PointLoad.Create(RevitDocument, pointLoad.Location, force, moment, null, null);
                             Parameter p = revitLoad.get_Parameter(BuiltInParameter.LOAD_CASE_ID);
                             p?.Set(pointLoad.LoadCase.Id);
-                            p = revitLoad.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.HostingSubsystem));
+                            p = revitLoad.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.BrareRio_LoadHostingSubsystem));
                             // The tag lets a later run with DeleteExistingSubsystemLoads find and
                             // remove these loads.
                             p?.Set(dialogData.CurrentSubsystemName);
@@ -304,10 +305,10 @@ namespace BrareRio.Analysis
                             var force = 0.5 * (lineLoad.ForceStart + lineLoad.ForceEnd) * factorLineForce;
                             var moment = XYZ.Zero;
 
-                            var revitLoad = LineLoad.Create(RevitDocument, start, end, force, moment, null, null);
+                            var revitLoad = Autodesk.Revit.DB.Structure.LineLoad.Create(RevitDocument, start, end, force, moment, null, null);
                             Parameter p = revitLoad.get_Parameter(BuiltInParameter.LOAD_CASE_ID);
                             p?.Set(lineLoad.LoadCase.Id);
-                            p = revitLoad.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.HostingSubsystem));
+                            p = revitLoad.get_Parameter(SharedParameter.getParameterGUID(SharedParameter.Parameter.BrareRio_LoadHostingSubsystem));
                             p?.Set(dialogData.CurrentSubsystemName);
                             break;
                         }

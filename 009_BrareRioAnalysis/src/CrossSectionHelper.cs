@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using fea = elbenor.fea;
 
 namespace BrareRio.Analysis.Data
@@ -43,6 +44,27 @@ namespace BrareRio.Analysis.Data
             rows[0].id_shear_reinforcement_material = id_shear_reinforcement_material;
             fea.CdbRecords.WriteRows(cdb_index, fea.FeaKeys.CrossSection, id, rows);
             return true;
+        }
+
+        /// <summary>
+        /// Deletes the cross sections the given program defined (their OriginatingSystem), but those
+        /// whose numbers are in keep (may be null); returns how many were deleted.
+        /// </summary>
+        public static int DeleteSectionsDefinedBySystem(int cdb_index, string system, IList<int> keep)
+        {
+            int deleted = 0;
+            foreach (int id in fea.CdbRecords.Keys(cdb_index, fea.FeaKeys.CrossSection))
+            {
+                if (keep != null && keep.Contains(id))
+                    continue;
+                fea.CrossSectionRecord[] rows = fea.CdbRecords.ReadRows<fea.CrossSectionRecord>(cdb_index, fea.FeaKeys.CrossSection, id);
+                if (rows.Length == 0 || rows[0].OriginatingSystem != system)
+                    continue;
+                fea.CdbRecords.Delete(cdb_index, fea.FeaKeys.CrossSection, id);
+                fea.CdbRecords.Delete(cdb_index, fea.FeaKeys.CrossSectionLoops, id);
+                deleted++;
+            }
+            return deleted;
         }
     }
 }

@@ -57,7 +57,7 @@ namespace BrareRio.Analysis
             
             foreach (Element element in elementCollector)
             {
-                Parameter designGroupParam = element.get_Parameter(BrareRio.SharedParameter.getParameterGUID(BrareRio.SharedParameter.Parameter.DESIGNGROUP));
+                Parameter designGroupParam = element.get_Parameter(BrareRio.SharedParameter.getParameterGUID(BrareRio.SharedParameter.Parameter.BrareRio_DesignGroup));
                 
                 // Columns whose design group parameter is missing or empty are skipped.
                 if(designGroupParam?.HasValue == true)

@@ -156,11 +156,10 @@ namespace BrareRio.Analysis
 
       if ( pCurrentEchoSet != null )
       {
-        // The copy gets a name not used by any set in the list, with numbering starting at 0.
+        // The copy gets a name not used by any set in the list.
         string name = Glossary.BuildUniqueName (
           pCurrentEchoSet.Name,
-          ListItems.Select ( s => s.Name ).ToList(),
-          numberingFrom: 0
+          ListItems.Select ( s => s.Name ).ToList()
         );
 
         IDesignEchoSet copy = pCurrentEchoSet.DeepCopy ( name );

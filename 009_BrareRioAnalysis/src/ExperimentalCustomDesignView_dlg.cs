@@ -120,7 +120,7 @@ namespace BrareRio.Analysis
 
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs ev)
         {
-            ComboBox combo_box = sender as ComboBox;
+            System.Windows.Controls.ComboBox combo_box = sender as System.Windows.Controls.ComboBox;
             if (combo_box == null || combo_box.SelectedIndex < 0)
             {
                 return;
@@ -129,7 +129,7 @@ namespace BrareRio.Analysis
             // Items come from DesignGroups, so the combo index maps straight into that list.
             string grp_name = this._data.DesignGroups[combo_box.SelectedIndex];
 
-            var param = SharedParameterElement.Lookup(this._revit_document, SharedParameter.getParameterGUID(SharedParameter.Parameter.Group));
+            var param = SharedParameterElement.Lookup(this._revit_document, SharedParameter.getParameterGUID(SharedParameter.Parameter.BrareRio_DesignGroup));
             if (param == null)
             {
                 return;

@@ -364,7 +364,7 @@ namespace BrareRio.Analysis {
           if (dlg_result.HasValue && dlg_result.Value) {
             if (init_success = (CDBaseIntegration.InitBrarerioDatabase(tempCdb, cdb))) {
               GravityDirectionEnum z_axis_orientaton = (DirectionOfZAxisSelectionDlg.DirectionOfZAxis)dlg_data.DirectionOfZAxis
-                    == DirectionOfZAxisSelectionDlg.DirectionOfZAxis.Upward ? GravityDirectionEnum.GRAVITY_UP : GravityDirectionEnum.GRAVITY_DOWN;
+                    == DirectionOfZAxisSelectionDlg.DirectionOfZAxis.Upward ? GravityDirectionEnum.AxisY : GravityDirectionEnum.AxisZ;
               // Initialization counts as successful only with a known country code or an explicit
               // "other" choice. Common settings are written to the document only on success.
               if (dlg_data.DesignCodeSetting.IsCountryCodeKnown) {

@@ -12,18 +12,17 @@ namespace BrareRio.Analysis
     {
         /// <summary>
         /// Static fields are not serialized, so NonSerialized has no effect here. The static cache
-        /// lives on InputRecord itself and is therefore shared by all derived types: the first type
-        /// that reads it fixes its content.
+        /// lives on InputRecord itself and keeps one dictionary per derived type.
         /// </summary>
         [NonSerialized]
-        protected static Dictionary<string, (string, string, string)> _attrDict = null;
+        protected static Dictionary<Type, Dictionary<string, (string, string, string)>> _attrDict = new Dictionary<Type, Dictionary<string, (string, string, string)>>();
 
         public Dictionary<string, (string, string, string)> AttributeDictionary
         {
             get {
-                if (_attrDict == null)
-                    _attrDict = DatItemAttribute.InitAttributeDictionary(GetType());
-                return _attrDict;
+                if (!_attrDict.ContainsKey(GetType()))
+                    _attrDict[GetType()] = DatItemAttribute.InitAttributeDictionary(GetType());
+                return _attrDict[GetType()];
             }
         }
 

@@ -81,8 +81,8 @@ namespace BrareRio.Analysis
         // get all Prestressing Systems
         TendonDuctBusiness.GetPrestressingSystemsFromCDB(cdb.Index).ForEach(s => {
           prjRes.PrestressingSystems.Add(new PrestressingSystemListItem() {
-            Name = s.Name,
-            Number = s.Number
+            Name = s.Desc,
+            Number = s.Id
           });
         });
         Application.Instance.logMessage($"BrareRio.Analysis.ProjectResourcesCmd: {prjRes.PrestressingSystems.Count} Prestressing Systems found.");
@@ -133,7 +133,7 @@ namespace BrareRio.Analysis
           }
           // The dialog editors work only on this scratch copy. The project data changes only on
           // OK, when the scratch data is copied back.
-          DBUtils.CDBaseIntegration.InitBrarerioDatabase(cdb, cdbDatabase);
+          CDBaseIntegration.InitBrarerioDatabase(cdb, cdbDatabase);
           Application.Instance.logMessage("BrareRio.Analysis.ProjectResourcesCmd: Scratch CDBase initialized.");
 
           // User interface with processed data
@@ -183,7 +183,7 @@ namespace BrareRio.Analysis
             else
             {
               // change data
-              bool res = DBUtils.CDBaseIntegration.InitBrarerioDatabase(cdbDatabase, cdb);
+              bool res = CDBaseIntegration.InitBrarerioDatabase(cdbDatabase, cdb);
 
               if (res)
               {

@@ -356,7 +356,7 @@ namespace BrareRio.Analysis
                 // An import can add any number of entries, so the list is rebuilt from the manager
                 // and then revalidated.
                 pData.Materials.Clear();
-                _matManagement.ListMaterials().ForEach(s => pData.Materials.Add(new MaterialListItem { Name = s.name, Number = s.Number }));
+                _matManagement.ListMaterials().ForEach(s => pData.Materials.Add(new MaterialListItem { Name = s.Name, Number = s.Number }));
                 CheckMaterials();
             }
         }
@@ -461,7 +461,7 @@ namespace BrareRio.Analysis
                 // rebuilt. The rebuilt items carry no complaints until the Materials tab is shown
                 // again and CheckMaterials runs.
                 _matManagement?.ListMaterials()
-                        .ForEach(s => pData.Materials.Add(new MaterialListItem { Name = s.name, Number = s.Number }));
+                        .ForEach(s => pData.Materials.Add(new MaterialListItem { Name = s.Name, Number = s.Number }));
             }
         }
 
@@ -494,7 +494,7 @@ namespace BrareRio.Analysis
                 pData.PrestressingSystems.Clear();
                 _pssManagement.ListPrestressingSystems()
                               .ForEach(s => pData.PrestressingSystems.Add(
-                                  new PrestressingSystemListItem { Name = s.name, Number = s.Number, Complaint = _pssManagement.ValidatePrestressingSystem(s.Number) }));
+                                  new PrestressingSystemListItem { Name = s.Name, Number = s.Number, Complaint = _pssManagement.ValidatePrestressingSystem(s.Number) }));
             }
         }
 
@@ -605,7 +605,7 @@ namespace BrareRio.Analysis
                 // The whole list is reloaded rather than inserting one row, so it matches the
                 // manager's numbering.
                 pData.CrossSections.Clear();
-                _csManagement.ListCrossSections().ForEach(s => pData.CrossSections.Add(new CrossSectionListItem { Name = s.name, Number = s.Number }));
+                _csManagement.ListCrossSections().ForEach(s => pData.CrossSections.Add(new CrossSectionListItem { Name = s.Name, Number = s.Number }));
                 CheckCrossSections();
             }
         }
@@ -620,12 +620,12 @@ namespace BrareRio.Analysis
             if (success)
             {
                 pData.CrossSections.Clear();
-                _csManagement.ListCrossSections().ForEach(s => pData.CrossSections.Add(new CrossSectionListItem { Name = s.name, Number = s.Number }));
+                _csManagement.ListCrossSections().ForEach(s => pData.CrossSections.Add(new CrossSectionListItem { Name = s.Name, Number = s.Number }));
 
                 // A cross-section import can bring in materials, so the material list is rebuilt
                 // as well.
                 pData.Materials.Clear();
-                _matManagement.ListMaterials().ForEach(s => pData.Materials.Add(new MaterialListItem { Name = s.name, Number = s.Number }));
+                _matManagement.ListMaterials().ForEach(s => pData.Materials.Add(new MaterialListItem { Name = s.Name, Number = s.Number }));
                 CheckCrossSections();
             }
         }
@@ -675,7 +675,7 @@ namespace BrareRio.Analysis
                 // validated unless it is empty.
                 pData.CrossSections.Clear();
                 _csManagement.ListCrossSections()
-                            .ForEach(s => pData.CrossSections.Add(new CrossSectionListItem { Name = s.name, Number = s.Number }));
+                            .ForEach(s => pData.CrossSections.Add(new CrossSectionListItem { Name = s.Name, Number = s.Number }));
 
                 if (pData.CrossSections.Count == 0)
                     return;

@@ -10,9 +10,12 @@ namespace BrareRio.Analysis
 {
     /// <summary>
     /// The structural properties palette: a dockable pane that shows the structural properties
-    /// of the selected elements in the StructuralDlg* control of their kind.
+    /// of the selected elements in the StructuralDlg* control of their kind. This class registers
+    /// and drives the pane; the page it shows (PropertyPalettePageView) is made when the host sets
+    /// the pane up. Its fields and start-up members name no WPF type, so it loads where WPF is
+    /// missing (Mono).
     /// </summary>
-    public partial class PropertyPalettePage : Page, IDockablePaneProvider
+    public class PropertyPalettePage : IDockablePaneProvider
     {
         public static readonly DockablePaneId PaneId = new DockablePaneId(new Guid("4e8a2b71-3c5f-4d0a-8f6e-91b7c2d4a3e5"));
 
@@ -22,9 +25,11 @@ namespace BrareRio.Analysis
 
         private List<ElementId> _shownSelection = new List<ElementId>();
 
+        /// <summary>The PropertyPalettePageView of the pane, once the host has set the pane up.</summary>
+        private object _view;
+
         private PropertyPalettePage()
         {
-            InitializeComponent();
         }
 
         /// <summary>Registers the pane at start-up; while it is shown it follows the selection.</summary>
@@ -36,8 +41,15 @@ namespace BrareRio.Analysis
 
         public void SetupDockablePane(DockablePaneProviderData data)
         {
-            data.FrameworkElement = this;
             data.VisibleByDefault = false;
+            setView(data);
+        }
+
+        private void setView(DockablePaneProviderData data)
+        {
+            var view = new PropertyPalettePageView();
+            _view = view;
+            data.FrameworkElement = view;
         }
 
         public bool IsShown(UIApplication app)
@@ -69,6 +81,7 @@ namespace BrareRio.Analysis
         /// <summary>Shows the view model in the control of its kind; null empties the pane.</summary>
         private void setData(StructuralElementViewModelBase viewModel)
         {
+            ContentControl ContentHost = ((PropertyPalettePageView)_view).ContentHost;
             switch (viewModel)
             {
                 case null:
@@ -95,6 +108,15 @@ namespace BrareRio.Analysis
                     ContentHost.Content = baseDlg;
                     break;
             }
+        }
+    }
+
+    /// <summary>The page of the structural properties pane: it hosts the StructuralDlg* control of the selection.</summary>
+    public partial class PropertyPalettePageView : Page
+    {
+        public PropertyPalettePageView()
+        {
+            InitializeComponent();
         }
     }
 }

@@ -75,7 +75,7 @@ namespace BrareRio.Analysis
                     {
                         // Keyed by Revit element id. ToDictionary throws if two failures carry the
                         // same element id.
-                        vm.FaultySections = FailureHandler.GetFailures().ToDictionary(i => i.RevitElementId, j => j.Code);
+                        vm.FaultySections = FailureHandler.GetFailures().ToDictionary(i => i.element, j => j.message);
                         var msg = new System.Text.StringBuilder(LocalResources.Instance.GetString("STR_WARNING_ERRORS_IN_MAPPING")).Append(":");
                         msg.AppendLine().AppendLine();
                         FailureHandler.GetFailureCodeMessages().ForEach(m => msg.AppendLine(m));

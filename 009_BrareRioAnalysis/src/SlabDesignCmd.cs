@@ -5,6 +5,7 @@ using Autodesk.Revit.UI;
 using BrareRio.Analysis.UI;
 using BrareRio.DB;
 using BrareRio.DBUtils;
+using BrareRio.Threading;
 using BrareRio.UI;
 using BrareRio.WPF;
 using System;
@@ -156,12 +157,12 @@ namespace BrareRio.Analysis
             // Revit combinations are switched on by default only when the document has any.
             dlg_data.UseRevitCombinations = dlg_data.RevitCombinations.Count != 0;
 
-            dlg_data.EchoPresets = SlabDesignEchoSet.Read(doc).Select(p => p.Name).ToList();
+            dlg_data.EchoPresets = StorableDataHelper<SlabDesignEchoSet>.Read(doc).Select(p => p.Name).ToList();
             // A document without echo presets receives the defaults, which are written to it here,
             // before the dialog opens.
             if ((dlg_data.EchoPresets?.Count ?? 0) == 0)
             {
-                SlabDesignEchoSet.Write(doc, SlabDesignEchoSet.CreateDefaultPresets());
+                StorableDataHelper<SlabDesignEchoSet>.Write(doc, SlabDesignEchoSet.CreateDefaultPresets());
                 dlg_data.EchoPresets = SlabDesignEchoSet.GetDefaultPresetNames_();
             }
 

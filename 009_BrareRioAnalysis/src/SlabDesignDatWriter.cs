@@ -968,9 +968,9 @@ namespace BrareRio.Analysis
 			switch( system.SystemType )
 			{
 			// Axisymmetric systems are also written as 3D.
-			case BrarerioSystem.SystemTypeEnum.AX_SYMMETRIC: // Axial-symmetrical
-			case BrarerioSystem.SystemTypeEnum.SPACE: // Space system 3D
-			case BrarerioSystem.SystemTypeEnum.SHELL: // most 3D planar shell structures
+			case BrarerioSystem.SystemTypeEnum.AxisSymmetric3D_A: // Axial-symmetrical
+			case BrarerioSystem.SystemTypeEnum.AxisSymmetric3D_B:
+			case BrarerioSystem.SystemTypeEnum.General3D: // Space system 3D, most 3D planar shell structures
 				_is3DSystem = true;
 				break;
 			default:

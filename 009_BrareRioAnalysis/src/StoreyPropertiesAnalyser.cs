@@ -13,6 +13,7 @@ namespace BrareRio.Analysis
   using Autodesk.Revit.DB;
   using static BrareRio.Debug;
   using BrareRio.Utils;
+  using Math = System.Math;
   using System.Diagnostics;
   using Units = BrareRio.Utils.Units;
   using Material = BrareRio.Analysis.Data.Material;

@@ -11,6 +11,7 @@ using BrareRio.WPF;
 using Autodesk.Revit.UI.Events;
 using BrareRio.Analysis.Properties;
 using BrareRio.DBUtils;
+using Transaction = Autodesk.Revit.DB.Transaction;
 using BrareRio.Revit.Supplements;
 using static BrareRio.Revit.Supplements.FailureHandler;
 using Autodesk.Revit.Attributes;

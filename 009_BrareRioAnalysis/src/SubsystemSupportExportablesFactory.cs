@@ -3,6 +3,7 @@ using System.Linq;
 using System;
 
 using BrareRio.Utils;
+using Math = System.Math;
 using BrareRio.DBUtils;
 
 using Autodesk.Revit.DB;
@@ -45,7 +46,7 @@ namespace BrareRio.Analysis {
             _property_manager = new PropertyManager(_revitDocument);
 
             // data
-            BrareRio.DB.ICdb sdb = CDBaseIntegration.CheckAndUpdateActiveSdb(doc, showMessageBoxOnError: false) ?
+            BrareRio.DB.ICdb sdb = CDBaseIntegration.CheckAndUpdateActiveSdb(doc, false) ?
                 BrareRio.DB.BrarerioDB.Instance(doc).Work : null;
             // Construction fails when no active database is available, because the section and
             // material tables come from it.
@@ -447,7 +448,7 @@ namespace BrareRio.Analysis {
                     e.setSupportWitdh(thickness);
 
                     // find normal
-                    Transform ct = cl.Geometry.ComputeDerivatives(0.5, asNormalized:true);
+                    Transform ct = cl.Geometry.ComputeDerivatives(0.5, true);
                     ct.BasisX = ct.BasisX.Normalize();
 
                     ct.BasisY = t.BasisZ.Normalize();

@@ -264,7 +264,7 @@ namespace BrareRio.Analysis
             // One Transaction object is started and committed in several phases. If a phase fails
             // and rolls back, the view created in the first phase still exists, and the later
             // phases still run.
-            using (var trans = new Transaction(_doc, "Create Subsytem View"))
+            using (var trans = new Autodesk.Revit.DB.Transaction(_doc, "Create Subsytem View"))
             {
                 if (trans.Start() == TransactionStatus.Started)
                 {

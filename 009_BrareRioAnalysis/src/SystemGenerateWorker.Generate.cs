@@ -6,6 +6,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using BrareRio.Analysis.Export;
+using BrareRio.FileSystem;
 
 namespace BrareRio.Analysis
 {
@@ -121,7 +122,7 @@ namespace BrareRio.Analysis
                 if (data.ViewData.MeshDetermine == SystemGenerateData.MeshDetermineEnum.MeshDetermineManually)
                 {
                     writer.WriteLine("CTRL MESH {0}", data.ViewData.MeshElementType == SystemGenerateData.MeshElementTypeEnum.TriangularElement ? 3 : 1);
-                    writer.WriteLine(numForm, "CTRL HMIN {0:F3}", Utils.Units.ft2m(data.ViewData.MeshDensity));
+                    writer.WriteLine(string.Format(numForm, "CTRL HMIN {0:F3}", Utils.Units.ft2m(data.ViewData.MeshDensity)));
                 }
                 foreach (IExportable exportable in structural.Concat(supports))
                 {
@@ -137,12 +138,12 @@ namespace BrareRio.Analysis
                     writer.WriteLine("HEAD Loads");
                     if (data.ViewData.IsEnableDeadLoadCase && !load_cases.ContainsKey(data.ViewData.NumberDeadLoadCase))
                     {
-                        writer.WriteLine(numForm, "LC {0} DLZ 1.0", data.ViewData.NumberDeadLoadCase);
+                        writer.WriteLine(string.Format(numForm, "LC {0} DLZ 1.0", data.ViewData.NumberDeadLoadCase));
                     }
                     foreach (var load_case in load_cases)
                     {
                         if (data.ViewData.IsEnableDeadLoadCase && load_case.Key == data.ViewData.NumberDeadLoadCase)
-                            writer.WriteLine(numForm, "LC {0} DLZ 1.0", load_case.Key);
+                            writer.WriteLine(string.Format(numForm, "LC {0} DLZ 1.0", load_case.Key));
                         else
                             writer.WriteLine("LC {0}", load_case.Key);
                         foreach (var load in load_case.Value)

@@ -6,6 +6,7 @@ using BrareRio.DBUtils;
 using BrareRio.Analysis.Properties;
 using BrareRio.Analysis.Exportables;
 using System.Collections;
+using Arc = Autodesk.Revit.DB.Arc;
 
 namespace BrareRio.Analysis
 {

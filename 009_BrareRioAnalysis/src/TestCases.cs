@@ -405,7 +405,7 @@ namespace BrareRio.Analysis
 
 			var result = SectionGeometryExtractor.ExtractSectionGeometry(host);
 
-			if (result.State != SectionGeometryExtractor.ExtractionState.OK)
+			if (result.State != SectionGeometryExtractor.ExtractionResultState.Ok)
 				throw new Exception("Extraction of Geometry failed: " + result.State.ToString());
 
 

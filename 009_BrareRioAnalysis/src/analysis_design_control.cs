@@ -235,7 +235,7 @@ namespace BrareRio.Analysis
                                 Element an_elem = doc.GetElement((elem as AnalyticalModel)?.GetElementId() ?? ElementId.InvalidElementId);
                                 if (null != an_elem)
                                 {
-                                    Parameters.setParameter(an_elem, BrareRio.SharedParameter.Parameter.PARAM_ELBENOR_DESIGN_REFERENCE, new_name);
+                                    Parameters.setParameter(an_elem, BrareRio.SharedParameter.Parameter.BrareRio_DesignGroup, new_name);
                                 }
                             }
 

@@ -76,15 +76,15 @@ namespace BrareRio.Analysis
           _factory.createConcrete(material_id, mat_props.ConcreteCompression);
           break;
         case StructuralMaterialType.Steel:
-          var steel_type = CdbMaterialInterface.SteelType.EN10025_93;
+          var steel_type = CdbMaterialInterface.SteelType.StructuralSteel;
           _factory.createSteel(material_id, steel_type, mat_props.YieldStress, mat_props.TensileStrength);
           break;
         case StructuralMaterialType.Aluminum:
-          var aluminium_type = CdbMaterialInterface.AluminiumType.EN1999_1;
+          var aluminium_type = CdbMaterialInterface.AluminiumType.GeneralAluminium;
           _factory.createAluminium(material_id, aluminium_type, mat_props.YieldStress, mat_props.TensileStrength);
           break;
         case StructuralMaterialType.Wood:
-          var wood_type = CdbMaterialInterface.WoodType.EN338;
+          var wood_type = CdbMaterialInterface.WoodType.SolidSoftWood;
           // For example, a density of 450.0 is passed as 4.5.
           var density = mat_props.Density / 100.0;
           _factory.createWood(material_id, wood_type, mat_props.WoodBendingStrength, density);
@@ -109,7 +109,7 @@ namespace BrareRio.Analysis
         if (DBUtils.MaterialHelper.getMaterialProperties(material, out var mat_props) &&
             mat_props.Class == StructuralMaterialType.Steel)
         {
-          var steel_type = CdbMaterialInterface.SteelType.EN10002_1;
+          var steel_type = CdbMaterialInterface.SteelType.ReinforcingSteel;
           _factory.createSteel(material_id, steel_type, mat_props.YieldStress, mat_props.TensileStrength);
 
           _sdb_materials.Add(material_id);
@@ -118,7 +118,7 @@ namespace BrareRio.Analysis
       }
 
       const double default_sigma_s = 500.0;
-      _factory.createSteel(material_id, CdbMaterialInterface.SteelType.EN10002_1, default_sigma_s, 0.0);
+      _factory.createSteel(material_id, CdbMaterialInterface.SteelType.ReinforcingSteel, default_sigma_s, 0.0);
       _sdb_materials.Add(material_id);
       return true;
     }

@@ -37,6 +37,7 @@ namespace BrareRio.Revit.Supplements
       PropertyBeddingProfileNotDefined    = PropertyError + 3,
       PropertyMaterialNotDefined          = PropertyError + 4,
       PropertyStructuralIdFailure         = PropertyError + 5,
+      AmbiguousPropertiesSettings         = PropertyWarning + 1,            // the properties of an element cannot be set unambiguously
       MaterialUnableToDetermine           = Error + 0x2001,
       MaterialUnableToMap                 = Error + 0x2002,
       SectionUnableToMap                  = Error + 0x2006,
@@ -44,6 +45,7 @@ namespace BrareRio.Revit.Supplements
       LoadNatureUnableToMap               = Error + 0x2008,
       ErrorInSectionCreation              = Error + 0x2009,
       Export_MaterialDataIncomplete       = Error + 0x200A,
+      CO_CMD_MAT_DEFAULT_CREATED          = Warning + 0x2003,               // a default material (concrete C30) stands in for a missing or unreadable one
       Export_LoadTypeSofiNoMapping        = Warning + 0x2012,
       ExportGeneralError                  = Warning + 0x2010,               // general problems during F5 connection and model creation
       ExportLineIsTesselated              = Warning + 0x2011,               // Line element such as Rebars is exported as tesselated
@@ -124,6 +126,7 @@ namespace BrareRio.Revit.Supplements
       {FailureCode.LoadNatureUnableToMap              , TextResources.Instance.GetString("FEAX_ALERT_LOADS_MAPPING_FAILES")},
       {FailureCode.ErrorInSectionCreation             , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_SECTION_CREATION_ERROR")},
       {FailureCode.Export_MaterialDataIncomplete      , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_MATERIAL_DATA_INCOMPLETE")},
+      {FailureCode.CO_CMD_MAT_DEFAULT_CREATED         , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_MAT_DEFAULT_CREATED")},
       {FailureCode.Export_LoadTypeSofiNoMapping       , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_LOADTYPE_NO_MAPPING")},
       {FailureCode.ExportGeneralError                 , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_EXPORT_GENERAL_ERROR")},
       {FailureCode.ExportLineIsTesselated             , TextResources.Instance.GetString("FEAX_EXPORT_FAILURE_EXPORT_LINE_IS_TESSELATED")},

@@ -315,7 +315,7 @@ namespace BrareRio.WPF
         /// <typeparam name="T">must be a DependencyObject</typeparam>
         /// <param name="child">DependencyObject asking for a Visual Tree parent</param>
         /// <returns>returns the parent of type T of tree else null</returns>
-        public static T GetVisualParent<T>(DependencyObject child) where T : DependencyObject
+        public static T GetVisualParent<T>(this DependencyObject child) where T : DependencyObject
         {
             // The starting element itself is never returned, even when it is of type T. A null
             // child is not checked before this call.

@@ -26,17 +26,18 @@ namespace BrareRio.WPF
         /// <summary>Reports an informational text.</summary>
         public Action<string> StandardMessageService { get; set; }
 
-        private static ResourceDictionary _resDictionary;
-        private static ResourceDictionary _themesResourceDictionary;
+        // kept as object so the class loads where WPF does not (Mono): the host sets its services
+        private static object _resDictionary;
+        private static object _themesResourceDictionary;
 
         /// <summary>
         /// The shared brushes, pens, styles and cursors, by key. The part ships no resource
         /// dictionary of its own: what the host or a caller adds here is found.
         /// </summary>
-        public static ResourceDictionary ResDictionary => _resDictionary ?? (_resDictionary = new ResourceDictionary());
+        public static ResourceDictionary ResDictionary => (ResourceDictionary)(_resDictionary ?? (_resDictionary = new ResourceDictionary()));
 
         /// <summary>The control styles (e.g. "SketchAreaStyle"), by key.</summary>
-        public static ResourceDictionary ThemesResourceDictionary => _themesResourceDictionary ?? (_themesResourceDictionary = new ResourceDictionary());
+        public static ResourceDictionary ThemesResourceDictionary => (ResourceDictionary)(_themesResourceDictionary ?? (_themesResourceDictionary = new ResourceDictionary()));
 
         /// <summary>The brush of that key; a missing one is a blank (transparent) placeholder.</summary>
         public static Brush GetBrush(string key) => ResDictionary[key] as Brush ?? Brushes.Transparent;

@@ -104,6 +104,9 @@ namespace RevitHost
                         listItem(item, "      ");
                 }
             }
+            m_out.WriteLine("Dockable panes:");
+            foreach (DockablePane pane in UIApplication.DockablePanes)
+                m_out.WriteLine("  {0} \"{1}\" ({2})", pane.Id.Guid, pane.Title, pane.IsShown() ? "shown" : "hidden");
             m_out.WriteLine("Commands:");
             foreach (AddInEntry entry in Entries.Where(e => e.IsCommand))
                 m_out.WriteLine("  {0} \"{1}\" [{2}]{3}", entry.FullClassName, entry.Text, Path.GetFileName(entry.Assembly),

@@ -354,6 +354,33 @@ namespace BrareRio.DBUtils
       XYZ ptint = pt + t * direction;
       return ptint;
     }
+    /// <summary>
+    /// Intersection of the lines through a0, a1 and through b0, b1 in the plane: the point, its
+    /// parameters along a (0 at a0, 1 at a1) and along b, and whether the two segments miss each
+    /// other (parallel lines, or a parameter outside [0, 1]). Parallel lines give a null point.
+    /// </summary>
+    public static (UV, double, double, bool) intersect(UV a0, UV a1, UV b0, UV b1)
+    {
+      UV da = a1 - a0;
+      UV db = b1 - b0;
+      double denom = da.CrossProduct(db);
+      if (Math.Abs(denom) < GEO_EPS * da.GetLength() * db.GetLength() || Math.Abs(denom) < 1e-12)
+        return (null, 0.0, 0.0, true);
+      UV ab = b0 - a0;
+      double t = ab.CrossProduct(db) / denom;
+      double s = ab.CrossProduct(da) / denom;
+      bool miss = t < -GEO_EPS || t > 1.0 + GEO_EPS || s < -GEO_EPS || s > 1.0 + GEO_EPS;
+      return (a0 + t * da, t, s, miss);
+    }
+    /// <summary>The foot of the perpendicular from pt onto the line through a and b (a when a and b coincide).</summary>
+    public static UV projectOntoLine(UV pt, UV a, UV b)
+    {
+      UV d = b - a;
+      double len2 = d.DotProduct(d);
+      if (len2 < 1e-12)
+        return a;
+      return a + ((pt - a).DotProduct(d) / len2) * d;
+    }
     #endregion Intersection
 
     #region Polygon

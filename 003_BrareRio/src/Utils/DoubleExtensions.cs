@@ -13,5 +13,7 @@ namespace BrareRio.Utils
     public static bool isGreaterOrEqual(this double a, double b) { return Math.isGreaterOrEqual(a, b); }
     public static bool isLess(this double a, double b) { return Math.isLess(a, b); }
     public static bool isLessOrEqual(this double a, double b) { return Math.isLessOrEqual(a, b); }
+    /// <summary>The value read as internal feet, in meters (Units.ft2m).</summary>
+    public static double ft2m(this double value) { return Units.ft2m(value); }
   }
 }

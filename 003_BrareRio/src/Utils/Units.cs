@@ -57,6 +57,11 @@ namespace BrareRio.Utils
       double ptz = Units.ft2m(pt.Z);
       return new XYZ(ptx, pty, ptz);
     }
+    public static UV pt2m(UV pt)
+    {
+      // conversion: internal Revit to m
+      return new UV(Units.ft2m(pt.U), Units.ft2m(pt.V));
+    }
     public static XYZ m2ft(XYZ pt)
     {
       // conversion: m to internal Revit

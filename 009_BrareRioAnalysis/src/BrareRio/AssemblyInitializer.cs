@@ -394,12 +394,12 @@ namespace BrareRio
                     isSelectedFor3DSelectionView = false;
 
                     string systemName;
-                    BrareRio.DBUtils.Parameters.readParameter(e.CurrentActiveView, BrareRio.SharedParameter.Parameter.ANALYSIS_SYSTEM_SELECTED, out systemName);
+                    BrareRio.DBUtils.Parameters.readParameter(e.CurrentActiveView, BrareRio.SharedParameter.Parameter.BrareRio_SubsystemName, out systemName);
 
                     if (!string.IsNullOrWhiteSpace(systemName))
                     {
                         string stageName = string.Empty;
-                        BrareRio.DBUtils.Parameters.readParameter(e.CurrentActiveView, BrareRio.SharedParameter.Parameter.ANALYSIS_STAGE_SELECTED, out stageName);
+                        BrareRio.DBUtils.Parameters.readParameter(e.CurrentActiveView, BrareRio.SharedParameter.Parameter.BrareRio_SubsystemPath, out stageName);
 
                         SubsystemIntegration.SetCurrentSystemItem(app, systemName, stageName);
                         isSelectedFor3DSelectionView = true;

@@ -49,6 +49,13 @@ namespace BrareRio.Analysis.Properties
 			element.SetEntity(entity);
 		}
 
+		/// <summary>Removes the properties stored in the element; true when it had some.</summary>
+		public bool RemoveProperties(Element element)
+		{
+			Schema schema = Schema.Lookup(SchemaGuid);
+			return element != null && schema != null && element.DeleteEntity(schema);
+		}
+
 		private static Schema getOrCreateSchema()
 		{
 			Schema schema = Schema.Lookup(SchemaGuid);

@@ -129,7 +129,7 @@ namespace BrareRio.Analysis.Properties
                 SortedSet<string> sortedDesigns = new SortedSet<string>();
                 foreach (var curDesign_tmp in designs)
                 {
-                    if (curDesign_tmp.Category == DesignCategory.Geometric)
+                    if (curDesign_tmp.Category == DesignCategory.Column)
                         sortedDesigns.Add(curDesign_tmp.Name);
                 }
                 foreach (var design in sortedDesigns)

@@ -33,6 +33,7 @@ namespace BrareRio.Analysis
         public string Client { get; set; }
         public string License { get; set; }
         public bool RestartPreprocessor { get; set; }
+        public Func<bool> Preprocessor { get; set; }
         public AnalysisTaskState State { get; set; } = AnalysisTaskState.ANALYSIS_TASK_INACTIVE;
         public int ExitCode { get; set; }
     }
@@ -52,6 +53,18 @@ namespace BrareRio.Analysis
         public ObservableCollection<AnalysisTask> Tasks { get; } = new ObservableCollection<AnalysisTask>();
 
         public event EventHandler<AnalysisTaskStateChangedArgs> OnAnyTaskStateChanged;
+
+        /// <summary>
+        /// Queues a task whose input the preprocessor writes anew before a restart.
+        /// </summary>
+        public bool AddTask(string program, string workingDirectory, string options, string title, string client, string license, Func<bool> restartPreprocessor)
+        {
+            if (!AddTask(program, workingDirectory, options, title, client, license, restartPreprocessor != null))
+                return false;
+            lock (Tasks)
+                Tasks[Tasks.Count - 1].Preprocessor = restartPreprocessor;
+            return true;
+        }
 
         public bool AddTask(string program, string workingDirectory, string options, string title, string client, string license, bool restartPreprocessor = false)
         {

@@ -9,5 +9,11 @@ namespace BrareRio.WPF
             ok.IsDefault = true;
             ok.IsCancel = true;
         }
+
+        /// <summary>Shows the information modally over the owner window.</summary>
+        public static bool? ShowDialog(string title, string message, System.Windows.Window owner)
+        {
+            return new InfoBox(title, message) { Owner = owner }.ShowDialog();
+        }
     }
 }

@@ -42,6 +42,13 @@ namespace Autodesk.Revit.DB
 
         public abstract Curve CreateReversed();
 
+        /// <summary>The curve element this curve is the geometry of; null for a free curve.</summary>
+        internal Element Owner { get; set; }
+
+        /// <summary>A reference to an end point of the curve element; null for a free curve.</summary>
+        public Reference GetEndPointReference(int index) =>
+            Owner == null ? null : new Reference(Owner) { GlobalPoint = GetEndPoint(index) };
+
         // Copies, bounds, derivatives, projection and intersection.
 
         public double ApproximateLength => Length;

@@ -11,6 +11,8 @@ namespace Autodesk.Revit.DB
     protected CurveElement(Curve curve, SketchPlane sketchPlane)
     {
       GeometryCurve = curve;
+      if (curve != null)
+        curve.Owner = this;
       SketchPlane = sketchPlane;
       Location = new LocationCurve(curve);
     }

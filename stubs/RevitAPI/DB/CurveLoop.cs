@@ -70,6 +70,59 @@ namespace Autodesk.Revit.DB
             return sum;
         }
 
+        /// <summary>True while the loop is usable (always, in this stand-in).</summary>
+        public bool IsValidObject => true;
+
+        /// <summary>True when the loop lies in a plane.</summary>
+        public bool HasPlane()
+        {
+            try
+            {
+                GetPlane();
+                return true;
+            }
+            catch (Autodesk.Revit.Exceptions.InvalidOperationException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// A closed loop of lines moved by offset within the plane of the normal, each line to the
+        /// side of its direction crossed with the normal; the new corners are where the moved
+        /// neighbours meet. Throws for other curves, an open loop or parallel neighbours.
+        /// </summary>
+        public static CurveLoop CreateViaOffset(CurveLoop original, double offset, XYZ normal)
+        {
+            var lines = new List<Line>();
+            foreach (Curve c in original)
+            {
+                if (!(c is Line l))
+                    throw new Autodesk.Revit.Exceptions.InvalidOperationException("Only loops of lines can be offset.");
+                lines.Add(l);
+            }
+            if (lines.Count < 3 || original.IsOpen())
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException("The curve loop is open.");
+            XYZ n = normal.Normalize();
+            int count = lines.Count;
+            var corners = new XYZ[count];
+            for (int i = 0; i < count; i++)
+            {
+                Line a = lines[(i + count - 1) % count], b = lines[i];
+                XYZ da = a.Direction, db = b.Direction;
+                XYZ pa = a.GetEndPoint(0) + da.CrossProduct(n) * offset, pb = b.GetEndPoint(0) + db.CrossProduct(n) * offset;
+                double denom = da.CrossProduct(db).DotProduct(n);
+                if (System.Math.Abs(denom) < 1.0e-9)
+                    throw new Autodesk.Revit.Exceptions.InvalidOperationException("Neighbouring lines are parallel.");
+                double t = (pb - pa).CrossProduct(db).DotProduct(n) / denom;
+                corners[i] = pa + da * t;
+            }
+            var loop = new CurveLoop();
+            for (int i = 0; i < count; i++)
+                loop.Append(Line.CreateBound(corners[i], corners[(i + 1) % count]));
+            return loop;
+        }
+
         public IEnumerator<Curve> GetEnumerator() => _curves.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -22,6 +22,11 @@ namespace Autodesk.Revit.DB
             return _elements.TryGetValue(id.IntegerValue, out Element element) ? element : null;
         }
 
+        /// <summary>Image export of views: the stand-in renders nothing, so no file is written.</summary>
+        public void ExportImage(ImageExportOptions options)
+        {
+        }
+
         /// <summary>The stand-in's way to put an element into the model: it gets the next free id.</summary>
         public ElementId AddElement(Element element)
         {

@@ -98,6 +98,15 @@ namespace Autodesk.Revit.DB
             return normals[best];
         }
 
+        /// <summary>The edge loops of the face as curve loops, each edge following the face.</summary>
+        public IList<CurveLoop> GetEdgesAsCurveLoops()
+        {
+            var loops = new List<CurveLoop>();
+            foreach (EdgeArray edges in EdgeLoops)
+                loops.Add(CurveLoop.Create(edges.Cast<Edge>().Select(e => e.AsCurveFollowingFace(this)).ToList()));
+            return loops;
+        }
+
         /// <summary>The boundary of the triangulation (sides used by one triangle only), chained into loops of line edges.</summary>
         public EdgeArrayArray EdgeLoops
         {

@@ -8,7 +8,10 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Face> _faces = new List<Face>();
 
+        [System.Runtime.CompilerServices.IndexerName("Items")]
         public Face this[int index] => _faces[index];
+
+        public Face get_Item(int index) => _faces[index];
 
         public int Size => _faces.Count;
 

@@ -12,5 +12,8 @@ namespace Autodesk.Revit.DB
     private readonly string m_description;
     public FailureSeverity GetSeverity() => m_severity;
     public string GetDescriptionText() => m_description;
+    public FailureMessageAccessor(FailureDefinitionId id, FailureSeverity severity, string description) : this(severity, description) { m_id = id; }
+    private readonly FailureDefinitionId m_id;
+    public FailureDefinitionId GetFailureDefinitionId() => m_id;
   }
 }

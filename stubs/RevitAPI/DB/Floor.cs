@@ -9,6 +9,9 @@ namespace Autodesk.Revit.DB
   {
     public ElementType FloorType { get; set; }
 
+    /// <summary>The angle [rad] of the span direction to the project's x axis.</summary>
+    public double SpanDirectionAngle { get; set; }
+
     public SlabShapeEditor SlabShapeEditor { get; } = new SlabShapeEditor();
   }
 }

@@ -30,6 +30,13 @@ namespace Autodesk.Revit.DB
 
         public override Curve CreateReversed() => CreateBound(GetEndPoint(1), GetEndPoint(0));
 
+        /// <summary>The line moved by offset along Direction x referenceVector (for a horizontal line and Z, to its right).</summary>
+        public Curve CreateOffset(double offset, XYZ referenceVector)
+        {
+            XYZ shift = Direction.CrossProduct(referenceVector).Normalize() * offset;
+            return CreateTransformed(Transform.CreateTranslation(shift));
+        }
+
         public static Line CreateUnbound(XYZ origin, XYZ direction)
         {
             Line line = new Line(origin, direction.Normalize(), 0.0, 0.0);

@@ -38,6 +38,22 @@ namespace Autodesk.Revit.DB
             return this;
         }
 
+        public Color ProjectionLineColor { get; private set; } = Color.InvalidColorValue;
+
+        public OverrideGraphicSettings SetProjectionLineColor(Color color)
+        {
+            ProjectionLineColor = color;
+            return this;
+        }
+
+        public Color SurfaceBackgroundPatternColor { get; private set; } = Color.InvalidColorValue;
+
+        public OverrideGraphicSettings SetSurfaceBackgroundPatternColor(Color color)
+        {
+            SurfaceBackgroundPatternColor = color;
+            return this;
+        }
+
         public OverrideGraphicSettings SetSurfaceTransparency(int transparency)
         {
             Transparency = transparency;

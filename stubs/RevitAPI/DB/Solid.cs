@@ -102,6 +102,37 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>The box around the vertices of the faces' triangles.</summary>
+        public BoundingBoxXYZ GetBoundingBox()
+        {
+            double[] min = { double.MaxValue, double.MaxValue, double.MaxValue };
+            double[] max = { double.MinValue, double.MinValue, double.MinValue };
+            foreach (XYZ[] t in triangles())
+                foreach (XYZ p in t)
+                    for (int i = 0; i < 3; i++)
+                    {
+                        min[i] = System.Math.Min(min[i], p[i]);
+                        max[i] = System.Math.Max(max[i], p[i]);
+                    }
+            if (min[0] > max[0])
+                return new BoundingBoxXYZ();
+            return new BoundingBoxXYZ { Min = new XYZ(min[0], min[1], min[2]), Max = new XYZ(max[0], max[1], max[2]) };
+        }
+
+        /// <summary>The centre of the enclosed volume (closed solids), from the tetrahedra of the faces' triangles.</summary>
+        public XYZ ComputeCentroid()
+        {
+            double volume = 0.0;
+            XYZ sum = XYZ.Zero;
+            foreach (XYZ[] t in triangles())
+            {
+                double v = t[0].DotProduct(t[1].CrossProduct(t[2])) / 6.0;
+                volume += v;
+                sum += (t[0] + t[1] + t[2]) * (v / 4.0);
+            }
+            return System.Math.Abs(volume) < 1.0e-12 ? XYZ.Zero : sum / volume;
+        }
+
         /// <summary>The edges of the solid, given by its maker.</summary>
         public EdgeArray Edges { get; } = new EdgeArray();
     }

@@ -30,5 +30,6 @@ namespace Autodesk.Revit.DB
     public static ForgeTypeId KilonewtonMetersPerDegree => new ForgeTypeId("unit:kilonewtonMetersPerDegree");
     public static ForgeTypeId KilonewtonMetersPerDegreePerMeter => new ForgeTypeId("unit:kilonewtonMetersPerDegreePerMeter");
     public static ForgeTypeId Celsius => new ForgeTypeId("unit:celsius");
+    public static ForgeTypeId Kilograms => new ForgeTypeId("unit:kilograms");
   }
 }

@@ -38,6 +38,7 @@ namespace Autodesk.Revit.DB
     static UnitUtils()
     {
       s_factors[UnitTypeId.KilonewtonsPerSquareMeter.TypeId] = 1000.0 * FootInMeters;
+      s_factors[UnitTypeId.Kilograms.TypeId] = 1.0;
       s_factors[UnitTypeId.Megapascals.TypeId] = 1.0e6 * FootInMeters;
       s_factors[UnitTypeId.KilonewtonsPerCubicMeter.TypeId] = 1000.0 * FootInMeters * FootInMeters;
       s_factors[UnitTypeId.KilonewtonMetersPerDegree.TypeId] = 1000.0 / (FootInMeters * FootInMeters) * 180.0 / Math.PI;

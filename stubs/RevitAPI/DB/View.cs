@@ -105,6 +105,15 @@ namespace Autodesk.Revit.DB
 
         public bool CropBoxActive { get; set; }
 
+        public bool CropBoxVisible { get; set; } = true;
+
+        /// <summary>The view scale, e.g. 100 for 1:100.</summary>
+        public int Scale { get; set; } = 100;
+
+        public bool AreAnnotationCategoriesHidden { get; set; }
+
+        public bool AreImportCategoriesHidden { get; set; }
+
         public bool IsTemplate { get; set; }
 
         /// <summary>The template controlling the view, or InvalidElementId.</summary>
@@ -254,6 +263,28 @@ namespace Autodesk.Revit.DB
                         _temporarilyHiddenIds.Add(element.Id.IntegerValue);
             if (!IsTemporaryHideIsolateActive())
                 TemporaryViewModes.Active.Add(TemporaryViewMode.TemporaryHideIsolate);
+        }
+
+        /// <summary>False for the elements the temporary hiding or isolation hides.</summary>
+        public bool IsElementVisibleInTemporaryViewMode(TemporaryViewMode mode, ElementId elementId) =>
+            mode != TemporaryViewMode.TemporaryHideIsolate || !_temporarilyHiddenIds.Contains(elementId.IntegerValue);
+
+        /// <summary>Makes the temporary hiding permanent: those elements become hidden in the view.</summary>
+        public void ConvertTemporaryHideIsolateToPermanent()
+        {
+            foreach (int id in _temporarilyHiddenIds)
+                _hiddenElementIds.Add(id);
+            _temporarilyHiddenIds.Clear();
+            TemporaryViewModes.Active.Remove(TemporaryViewMode.TemporaryHideIsolate);
+        }
+
+        private ViewType? _viewType;
+
+        /// <summary>The kind of view; unless set, taken from its class.</summary>
+        public ViewType ViewType
+        {
+            get => _viewType ?? (this is View3D ? ViewType.ThreeD : this is ViewPlan ? ViewType.FloorPlan : this is ViewSection ? ViewType.Section : this is ViewSheet ? ViewType.DrawingSheet : ViewType.Undefined);
+            set => _viewType = value;
         }
 
         public void DisableTemporaryViewMode(TemporaryViewMode mode)

@@ -14,6 +14,17 @@ namespace Autodesk.Revit.DB
 
         public bool IsSectionBoxActive { get; set; }
 
+        /// <summary>The camera: from the view direction (towards the viewer) unless one was set.</summary>
+        public ViewOrientation3D GetOrientation() => m_orientation ?? new ViewOrientation3D(Origin, XYZ.BasisZ, ViewDirection.Negate());
+
+        public void SetOrientation(ViewOrientation3D newViewOrientation3D)
+        {
+            m_orientation = newViewOrientation3D;
+            ViewDirection = newViewOrientation3D.ForwardDirection.Negate();
+        }
+
+        private ViewOrientation3D m_orientation;
+
         /// <summary>A new isometric 3D view of the given 3D view family type, added to the document.</summary>
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
         {

@@ -3,5 +3,7 @@ namespace Autodesk.Revit.DB
 {
     public class WallFoundation : Element
     {
+        /// <summary>The wall the foundation carries.</summary>
+        public ElementId WallId { get; set; } = ElementId.InvalidElementId;
     }
 }

@@ -8,7 +8,10 @@ namespace Autodesk.Revit.UI
   /// <summary>A WPF control that shows a view of a document; the stand-in draws nothing.</summary>
   public class PreviewControl : UserControl, IDisposable
   {
-    public PreviewControl(Document document, ElementId viewId) { }
+    public PreviewControl(Document document, ElementId viewId) { UIView = new UIView(viewId); }
+
+    /// <summary>The view window the control shows.</summary>
+    public UIView UIView { get; }
 
     public void Dispose() { }
   }

@@ -26,6 +26,8 @@ namespace Autodesk.Revit.UI
             public Session(Autodesk.Revit.ApplicationServices.Application application)
             {
                 ControlledApplication = new Autodesk.Revit.ApplicationServices.ControlledApplication(application);
+                // the host is a WPF application: pack:// URIs (the add-ins' resources) are known in its session
+                _ = System.IO.Packaging.PackUriHelper.UriSchemePack;
             }
 
             public readonly Autodesk.Revit.ApplicationServices.ControlledApplication ControlledApplication;
@@ -99,9 +101,19 @@ namespace Autodesk.Revit.UI
             if (id == null || provider == null || m_session.Panes.ContainsKey(id))
                 throw new Autodesk.Revit.Exceptions.ArgumentException("The pane id is null, already registered, or has no provider.");
             var data = new DockablePaneProviderData();
-            provider.SetupDockablePane(data);
+            try
+            {
+                provider.SetupDockablePane(data);
+            }
+            catch (System.Exception e) when ((e is System.IO.FileNotFoundException || e is System.TypeLoadException) && e.Message.Contains("PresentationFramework"))
+            {
+                // where WPF is missing (Mono) the provider cannot make its content: the pane stays empty
+            }
             m_session.Panes.Add(id, new DockablePane(id, title, data));
         }
+
+        /// <summary>The registered panes in the order they were registered; the host lists them.</summary>
+        public System.Collections.Generic.IEnumerable<DockablePane> DockablePanes => System.Linq.Enumerable.ToList(m_session.Panes.Values);
 
         public DockablePane GetDockablePane(DockablePaneId id)
         {

@@ -13,6 +13,12 @@ namespace Autodesk.Revit.UI
 
         public ElementId ViewId { get; }
 
+        /// <summary>Nothing is on screen: an empty rectangle.</summary>
+        public Rectangle GetWindowRectangle() => new Rectangle(0, 0, 0, 0);
+
+        /// <summary>Nothing is on screen: the two corners are the origin.</summary>
+        public System.Collections.Generic.IList<XYZ> GetZoomCorners() => new System.Collections.Generic.List<XYZ> { XYZ.Zero, XYZ.Zero };
+
         /// <summary>Nothing is on screen to zoom.</summary>
         public void ZoomToFit()
         {

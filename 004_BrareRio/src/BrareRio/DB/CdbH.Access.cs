@@ -128,8 +128,8 @@ public static partial class CdbHelper
 	}
 }
 
-/// <summary>An action (load nature) stored in a CDB.</summary>
-public class ActionInfo
+/// <summary>An action (load nature) stored in a CDB; a value, so a missing one reads as empty.</summary>
+public struct ActionInfo
 {
 	/// <summary>Short name; the action's kwl packs it.</summary>
 	public string Id { get; set; }
@@ -169,6 +169,28 @@ public static partial class CdbActionHelper
 			actions.Add(new ActionInfo { Id = id, Title = title.Length > 0 ? title : id });
 		}
 		return actions;
+	}
+
+	/// <summary>
+	/// The default actions the system offers, one per kind of load, each under its short name
+	/// (the letter ExportInitializer maps to the kind) with its title.
+	/// </summary>
+	public static IList<ActionInfo> getDefaultActions(ICdb cdb)
+	{
+		if (cdb == null)
+			throw new System.ArgumentNullException();
+		return new List<ActionInfo>
+		{
+			new ActionInfo { Id = "G", Title = "dead load" },
+			new ActionInfo { Id = "P", Title = "prestressing" },
+			new ActionInfo { Id = "Q", Title = "variable load" },
+			new ActionInfo { Id = "W", Title = "wind load" },
+			new ActionInfo { Id = "S", Title = "snow load" },
+			new ActionInfo { Id = "T", Title = "temperature loading" },
+			new ActionInfo { Id = "E", Title = "earthquake" },
+			new ActionInfo { Id = "R", Title = "earth pressure" },
+			new ActionInfo { Id = "A", Title = "accidental loading" },
+		};
 	}
 
 	public static bool deleteAction(ICdb cdb, string name)

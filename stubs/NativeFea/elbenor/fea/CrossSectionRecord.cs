@@ -27,5 +27,14 @@ namespace elbenor.fea
             get { fixed (char* t = designation) return new string(t); }
             set { fixed (char* t = designation) RecordText.Put(t, 64, value); }
         }
+
+        /// <summary>The program that defined the section (CrossSectionWriter's OriginatingSystem), empty when unknown.</summary>
+        public fixed char system[16];
+
+        public string OriginatingSystem
+        {
+            get { fixed (char* t = system) return new string(t); }
+            set { fixed (char* t = system) RecordText.Put(t, 16, value); }
+        }
     }
 }

@@ -35,6 +35,8 @@ namespace elbenor.fea
         public const int DesignSections = 341;
         /// <summary>Guids of the members a design element is made of (kwl = design element number).</summary>
         public const int DesignMembers = 342;
+        /// <summary>Reinforcement parameters of a slab area for the slab design (kwl = area number).</summary>
+        public const int AreaReinforcementParameters = 343;
         /// <summary>Tendon geometry, its definition points and its stressing data (kwl = tendon number).</summary>
         public const int Tendon = 350, TendonPoints = 351, TendonData = 352;
     }

@@ -19,11 +19,19 @@ namespace elbenor.fea
         public fixed int partIds[MaxParts];
         public fixed double partFactors[MaxParts];
         public fixed char title[64];
+        /// <summary>The action (load nature) the load case belongs to, e.g. "G" or "Q".</summary>
+        public fixed char action[8];
 
         public string Title
         {
             get { fixed (char* t = title) return new string(t); }
             set { fixed (char* t = title) RecordText.Put(t, 64, value); }
+        }
+
+        public string Action
+        {
+            get { fixed (char* t = action) return new string(t); }
+            set { fixed (char* t = action) RecordText.Put(t, 8, value); }
         }
     }
 }

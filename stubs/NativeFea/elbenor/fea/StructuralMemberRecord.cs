@@ -21,6 +21,9 @@ namespace elbenor.fea
         public double thickness, width, height;
         public fixed char guid[48];
         public fixed char title[64];
+        /// <summary>A line's length [m]; an area's material and reinforcement material numbers.</summary>
+        public double length;
+        public int material, reinforcement_material;
 
         public string Guid
         {

@@ -17,6 +17,8 @@ namespace elbenor.fea
         public double px, py, pz, mx, my, mz;
         public double xi;
         public fixed char guid[48];
+        /// <summary>Number of the structural member the support belongs to.</summary>
+        public int structural_id;
 
         public string Guid
         {

@@ -35,6 +35,20 @@ namespace Autodesk.Revit.DB.Structure
 
         public Transform GetLocalCoordinateSystem() => LocalCoordinateSystem;
 
+        /// <summary>A reference to the selected curve of the model, or to its start or end point (GlobalPoint).</summary>
+        public Reference GetReference(AnalyticalModelSelector selector)
+        {
+            Curve curve = selector?.Curve;
+            if (curve == null)
+                return null;
+            var reference = new Reference(this) { GeometryObject = curve };
+            if (selector.CurveSelector == AnalyticalCurveSelector.StartPoint)
+                reference.GlobalPoint = curve.GetEndPoint(0);
+            else if (selector.CurveSelector == AnalyticalCurveSelector.EndPoint)
+                reference.GlobalPoint = curve.GetEndPoint(1);
+            return reference;
+        }
+
         /// <summary>The local system at the normalized parameter of the single curve, moved to that point.</summary>
         public Transform GetLocalCoordinateSystem(double parameter)
         {

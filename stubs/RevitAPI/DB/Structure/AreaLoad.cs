@@ -49,6 +49,19 @@ namespace Autodesk.Revit.DB.Structure
             return load;
         }
 
+        /// <summary>A new uniform area load hosted by the analytical surface, over its outer loops.</summary>
+        public static AreaLoad Create(Document document, AnalyticalModelSurface hostElement, XYZ forceVector1, AreaLoadType symbol)
+        {
+            if (document == null || hostElement == null || forceVector1 == null)
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A hosted area load needs a document, a host and a force vector.");
+            document.CheckModifiable();
+            var load = new AreaLoad { TypeId = symbol?.Id ?? ElementId.InvalidElementId, ForceVector1 = forceVector1, HostElementId = hostElement.Id };
+            foreach (CurveLoop loop in hostElement.GetLoops(AnalyticalLoopType.External))
+                load.Loops.Add(loop);
+            document.AddElement(load);
+            return load;
+        }
+
         /// <summary>
         /// The area the loops enclose (internal units): the vector areas of the loops' polygons are
         /// summed, so a loop running the other way round (an opening) is subtracted.

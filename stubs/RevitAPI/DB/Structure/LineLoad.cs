@@ -21,5 +21,19 @@ namespace Autodesk.Revit.DB.Structure
         public XYZ MomentVector2 { get; set; } = XYZ.Zero;
 
         public bool IsProjected { get; set; }
+
+        /// <summary>A new (non-hosted) uniform line load from start to end, added to the document.</summary>
+        public static LineLoad Create(Document document, XYZ startPoint, XYZ endPoint, XYZ forceVector, XYZ momentVector, LineLoadType symbol, SketchPlane plane)
+        {
+            document.CheckModifiable();
+            var load = new LineLoad
+            {
+                Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_LineLoads), TypeId = symbol?.Id ?? ElementId.InvalidElementId,
+                Curve = Line.CreateBound(startPoint, endPoint), ForceVector1 = forceVector, ForceVector2 = forceVector,
+                MomentVector1 = momentVector, MomentVector2 = momentVector, WorkPlaneId = plane?.Id ?? ElementId.InvalidElementId,
+            };
+            document.AddElement(load);
+            return load;
+        }
     }
 }

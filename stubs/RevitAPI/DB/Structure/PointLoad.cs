@@ -9,5 +9,18 @@ namespace Autodesk.Revit.DB.Structure
         public XYZ ForceVector { get; set; } = XYZ.Zero;
 
         public XYZ MomentVector { get; set; } = XYZ.Zero;
+
+        /// <summary>A new (non-hosted) point load at the point, added to the document.</summary>
+        public static PointLoad Create(Document document, XYZ point, XYZ forceVector, XYZ momentVector, PointLoadType symbol, SketchPlane plane)
+        {
+            document.CheckModifiable();
+            var load = new PointLoad
+            {
+                Category = document.Settings.Categories.get_Item(BuiltInCategory.OST_PointLoads), TypeId = symbol?.Id ?? ElementId.InvalidElementId,
+                Point = point, ForceVector = forceVector, MomentVector = momentVector, WorkPlaneId = plane?.Id ?? ElementId.InvalidElementId,
+            };
+            document.AddElement(load);
+            return load;
+        }
     }
 }

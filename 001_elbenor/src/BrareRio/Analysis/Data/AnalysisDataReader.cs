@@ -115,6 +115,8 @@ namespace BrareRio.Analysis.Data
                         line.StartNode = r.start_node;
                         line.EndNode = r.end_node;
                         line.sectionId = r.section_id;
+                        if (line is StructuralBeam beam)
+                            beam.Length = r.length;
                         m = line;
                         break;
                     case StructuralMemberRecord.Wall:
@@ -130,6 +132,11 @@ namespace BrareRio.Analysis.Data
                         area.Thickness = r.thickness;
                         area.Width = r.width;
                         area.Height = r.height;
+                        if (area is StructuralWall wall)
+                        {
+                            wall.IdMaterial = r.material;
+                            wall.IdReinforcementMaterial = r.reinforcement_material;
+                        }
                         m = area;
                         break;
                     default:

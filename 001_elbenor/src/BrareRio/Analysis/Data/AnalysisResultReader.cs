@@ -21,6 +21,7 @@ namespace BrareRio.Analysis.Data
                 {
                     Id = r.id,
                     Name = r.Title,
+                    Action = r.Action,
                     Type = r.partCount > 0 ? LoadCase.TypeEnum.Combination : (LoadCase.TypeEnum)r.type,
                     DesignTarget = (LoadCase.DesignTargetEnum)r.designTarget,
                     FactorDeadLoad = r.factorDeadLoad,
@@ -28,6 +29,20 @@ namespace BrareRio.Analysis.Data
                         || elbenor.fea.AnalysisResults.GetMemberForces(_model.GetAnalysisResults(), r.id).Length > 0
                         || elbenor.fea.AnalysisResults.GetAreaForces(_model.GetAnalysisResults(), r.id).Length > 0
                 }).ToList();
+        }
+
+        /// <summary>The actions of the database, stored as CdbActionHelper stores them: key packed from the name, record the title.</summary>
+        public List<LoadAction> GetActionDefinitions()
+        {
+            var result = new List<LoadAction>();
+            foreach (int kwl in elbenor.fea.CdbRecords.Keys(_model.CdbIndex, BrareRio.DB.CdbActionHelper.ActionKwh))
+            {
+                string id = BrareRio.DB.CdbHelper.cunpack(new int[] { kwl });
+                byte[] record = elbenor.fea.CdbRecords.GetAll(_model.CdbIndex, BrareRio.DB.CdbActionHelper.ActionKwh, kwl).FirstOrDefault();
+                string title = record == null ? string.Empty : System.Text.Encoding.UTF8.GetString(record).TrimEnd('\0');
+                result.Add(new LoadAction { Id = id, Name = title.Length > 0 ? title : id });
+            }
+            return result;
         }
 
         public unsafe List<DesignCase> GetDesignCases()
@@ -59,6 +74,7 @@ namespace BrareRio.Analysis.Data
                         f = new SupportPointForces();
                     f.LoadCaseId = lc;
                     f.Guid = r.Guid;
+                    f.StructuralId = r.structural_id;
                     f.Position = _model.Transform(r.x, r.y, r.z);
                     f.PX = r.px;
                     f.PY = r.py;

@@ -68,6 +68,13 @@ namespace BrareRio.Analysis.Data
                 section.IdReinforcementMaterial, section.IdShearReinforcementMaterial, shape, dims, loops, kind, kind_dims);
             if (error != null)
                 _errors.Add(error);
+            else if (!string.IsNullOrEmpty(OriginatingSystem))
+            {
+                // the section keeps the program that defined it
+                fea.CrossSectionRecord[] rows = fea.CdbRecords.ReadRows<fea.CrossSectionRecord>(_pData->cdb_index, fea.FeaKeys.CrossSection, section_id);
+                rows[0].OriginatingSystem = OriginatingSystem;
+                fea.CdbRecords.WriteRows(_pData->cdb_index, fea.FeaKeys.CrossSection, section_id, rows);
+            }
             return error == null;
         }
 

@@ -3,6 +3,7 @@ namespace BrareRio.Analysis.Data
     /// <summary>One support force of one load case, at a support given by its element Guid.</summary>
     public abstract class SupportForce : Results
     {
+        public int StructuralId;
         public Point Position;
         public double PX;
         public double PY;

@@ -5,6 +5,8 @@ namespace BrareRio.Analysis.Data.Info
     {
         public int Id;
         public string Name;
+        /// <summary>The action (load nature) of the load case, e.g. "G"; empty if it has none.</summary>
+        public string Action;
         public TypeEnum Type;
         public DesignTargetEnum DesignTarget;
         /// <summary>Factor of the dead load (self weight) in this load case; 0 if it has none.</summary>

@@ -2,5 +2,6 @@ namespace BrareRio.Analysis.Data.Info
 {
     public class StructuralBeam : StructuralLine
     {
+        public double Length;
     }
 }

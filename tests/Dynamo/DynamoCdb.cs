@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.Serialization;
-using BrareRio.Analysis;
 using elbenor.fea;
 using NativeCdb;
 
@@ -34,18 +32,6 @@ namespace BrareRio.Tests.Dynamo
         public static void Rows<T>(int cdb, int kwh, int kwl, params T[] rows) where T : unmanaged
         {
             CdbRecords.WriteRows(cdb, kwh, kwl, rows);
-        }
-
-        /// <summary>
-        /// A Model on the CDB for the work behind the licence check: the nodes make a Model only
-        /// after the check in its constructor, which the licence stand-in always refuses, so the
-        /// test takes the object the constructor would have made, as command tests call subExecute.
-        /// </summary>
-        public Model ModelBehindLicenceCheck()
-        {
-            var model = (Model)FormatterServices.GetUninitializedObject(typeof(Model));
-            typeof(Model).GetProperty(nameof(Model.path)).SetValue(model, new FileInfo(Path).FullName);
-            return model;
         }
 
         public void Dispose()

@@ -1,0 +1,10 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB.Structure.AnalyticalCurveSelector): not Revit's code, written from the add-ins' calls.
+namespace Autodesk.Revit.DB.Structure
+{
+    public enum AnalyticalCurveSelector
+    {
+        WholeCurve,
+        StartPoint,
+        EndPoint
+    }
+}

@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BrareRio.Analysis;
+using Xunit;
+
+namespace BrareRio.Tests.Start
+{
+    /// <summary>
+    /// Part 009's start-up (its AssemblyInitializer, run by BrareRio.Application in the host), the
+    /// design browser pane it registers (job 37), and the design catalogue everything design-related
+    /// rests on (AnalysisDesignManager).
+    /// </summary>
+    public class AnalysisStartTests
+    {
+        private static string host(params string[] args)
+        {
+            string bin = Path.GetDirectoryName(new Uri(typeof(AnalysisStartTests).Assembly.CodeBase).LocalPath);
+            string hostDir = Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "stubs", "RevitHost", "bin", "Debug"));
+            string exe = Path.Combine(hostDir, "RevitHost.exe");
+            string arguments = string.Join(" ", args.Select(a => "\"" + a + "\""));
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            var info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                WorkingDirectory = hostDir,
+            };
+            using (Process process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        [Fact]
+        public void TheAnalysisInitializerRunsAtTheStartAndRegistersBothPanesHidden()
+        {
+            string output = host(Path.Combine("..", "..", "example.model"), "list");
+
+            Assert.Contains("Started BrareRio.Application (BrareRio): Succeeded", output);
+            // its document and view handlers ran on opening the model without failing
+            Assert.Contains("Opened Example frame: ", output);
+            Assert.DoesNotContain("handler failed", output);
+            // the panes are the initializer's last registrations, after its handlers
+            Assert.Contains("  " + AnalysisDesignBrowserOnOffCmd.PaneId.Guid + " ", output);
+            Assert.Contains("  " + PropertyPalettePage.PaneId.Guid + " ", output);
+            string[] panes = output.Split('\n').Where(l => l.StartsWith("  " + AnalysisDesignBrowserOnOffCmd.PaneId.Guid) || l.StartsWith("  " + PropertyPalettePage.PaneId.Guid)).ToArray();
+            Assert.All(panes, l => Assert.EndsWith("(hidden)", l.TrimEnd()));
+        }
+
+        private class BrowserOnOff : AnalysisDesignBrowserOnOffCmd
+        {
+            public Result Run(ExternalCommandData data) { string m = string.Empty; return subExecute(data, ref m, new ElementSet()); }
+        }
+
+        [Fact]
+        public void TheDesignBrowserCommandShowsAndHidesThePaneTheStartUpRegistered()
+        {
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(new Document()) };
+            AnalysisDesignBrowser.InitializeDesignBrowserPane(new UIControlledApplication(uiApp));
+            DockablePane pane = uiApp.GetDockablePane(AnalysisDesignBrowserOnOffCmd.PaneId);
+            Assert.False(pane.IsShown());
+
+            Assert.Equal(Result.Succeeded, new BrowserOnOff().Run(new ExternalCommandData(uiApp)));
+            Assert.True(pane.IsShown());
+            Assert.Equal(Result.Succeeded, new BrowserOnOff().Run(new ExternalCommandData(uiApp)));
+            Assert.False(pane.IsShown());
+        }
+
+        private static DesignFollower follower(int id) => new DesignFollower("uid-" + id, id, "Element " + id);
+
+        [Fact]
+        public void AnElementMovedToAnotherDesignLeavesItsOldOneOutOfDateAndAnEmptiedDesignIsDiscarded()
+        {
+            var manager = AnalysisDesignManager.Instance;
+            manager.CurrentDocumentHashCode = new object().GetHashCode();
+            DesignFollower a = follower(1), b = follower(2);
+            Assert.True(manager.Add<ColumnDesignItem>("C1", new List<DesignFollower> { a, b }));
+            ColumnDesignItem c1 = manager.GetTypedDesignItems<ColumnDesignItem>().Single();
+            c1.DesignProperties.OutputPresetName = "Preset";
+            c1.CalculationState = DesignCalculationState.Calculated;
+
+            // b goes to a new design C2: C1 has lost an element, C2 starts as a copy of C1
+            Assert.True(manager.Add<ColumnDesignItem>("C2", new List<DesignFollower> { b }));
+            Assert.Equal(DesignCalculationState.CalculationOutOfDate, c1.CalculationState);
+            ColumnDesignItem c2 = manager.GetTypedDesignItems<ColumnDesignItem>().Single(d => d.Name == "C2");
+            Assert.Equal(new[] { "uid-2" }, c2.Followers.Select(f => f.UniqueId));
+            Assert.Equal("Preset", c2.DesignProperties.OutputPresetName);
+            Assert.Equal(DesignCalculationState.NotCalculated, c2.CalculationState);
+
+            // a follows: C1 has no element left and is discarded (its storage is deleted on store)
+            Assert.True(manager.Add<ColumnDesignItem>("C2", new List<DesignFollower> { a }));
+            Assert.Equal(new[] { "C2" }, manager.GetDesignItems().Select(d => d.Name));
+            Assert.Contains(c1, manager.GetTypedGarbageDesignItems<ColumnDesignItem>());
+            Assert.Equal(new[] { "uid-1", "uid-2" }, c2.Followers.Select(f => f.UniqueId).OrderBy(u => u));
+            manager.EmptyDesignGarbageCan();
+            manager.ReleaseDocument(manager.CurrentDocumentHashCode);
+        }
+
+        [Fact]
+        public void OnlyTheManagerRenamesADesignAndItTellsItsElementsTheOldAndNewName()
+        {
+            var manager = AnalysisDesignManager.Instance;
+            manager.CurrentDocumentHashCode = new object().GetHashCode();
+            Assert.True(manager.Add<ColumnDesignItem>("Old", new List<DesignFollower> { follower(7) }));
+            DesignItemBase design = manager.GetDesignItems().Single();
+            var events = new List<AnalysisDesignChangedArgs>();
+            EventHandler<AnalysisDesignChangedArgs> handler = (s, e) => events.Add(e);
+            // the start-up's controller (subscribed once a document is opened) acts on the Revit
+            // document; this test looks at what the manager tells its listeners
+            manager.RaiseDesignChangedEvent -= AnalysisDataController.HandleDesignChangedEvent;
+            manager.RaiseDesignChangedEvent += handler;
+            try
+            {
+                Assert.False(design.ChangeName("Elsewhere"));
+                Assert.Equal("Old", design.Name);
+
+                manager.Rename(design, "New");
+                Assert.Equal("New", design.Name);
+                Assert.Equal("column_New", design.ProjectFile);
+                AnalysisDesignChangedArgs renamed = Assert.Single(events);
+                Assert.Equal(AnalysisDesignChangedReason.DesignRenamed, renamed.Reason);
+                Assert.Equal(Tuple.Create("Old", "New"), renamed.arg);
+                Assert.Equal(new[] { "uid-7" }, renamed.Elements);
+
+                manager.Remove(design);
+                Assert.Equal(AnalysisDesignChangedReason.DesignRemoved, events.Last().Reason);
+                Assert.Equal(new[] { "uid-7" }, events.Last().Elements);
+                Assert.True(manager.IsEmpty);
+            }
+            finally
+            {
+                manager.RaiseDesignChangedEvent -= handler;
+                manager.ReleaseDocument(manager.CurrentDocumentHashCode);
+            }
+        }
+    }
+}
