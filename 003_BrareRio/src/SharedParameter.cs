@@ -117,15 +117,16 @@ namespace BrareRio
 			BrareRio_EndTreatment_At_Start = 220,
 			BrareRio_EndTreatment_At_End = 221,
 			BrareRio_Text_Custom = 222,
-			// named by the analysis add-in; no shared parameter file defines them (no GUID)
+			// design parameters the analysis add-in's project parameter choice removes
+			CLEAR_COVER = 300,
+			ES_GROUP = 301,
+			BrareRio_IMPORT_USER_FLAGS = 302,
+			DESIGN_TYPE = 303,
+			CUSTOM_DESIGN_ELEMENT_PROPERTY_NAME = 304,
+			CUSTOM_DESIGN_ELEMENT_PROPERTY_NAME_2 = 305,
 			SubsystemComment = 223,
+			// named by the storey analysis for a level's floor name; no shared parameter file defines it (no GUID)
 			BRAVALIO_FLOOR_NAME = 224,
-			CLEAR_COVER = 225,
-			ES_GROUP = 226,
-			BrareRio_IMPORT_USER_FLAGS = 227,
-			DESIGN_TYPE = 228,
-			CUSTOM_DESIGN_ELEMENT_PROPERTY_NAME = 229,
-			CUSTOM_DESIGN_ELEMENT_PROPERTY_NAME_2 = 230,
 			WALL_WALL_ASSIGNMENT = 225,
 		}
 
@@ -166,6 +167,7 @@ namespace BrareRio
 			s_parameter2GuidMap[Parameter.BrareRio_DesignCombination] = new Guid("4630a28c-1351-43d1-b7d7-cb88ab73b67d");
 			s_parameter2GuidMap[Parameter.BrareRio_LoadHostingSubsystem] = new Guid("36dce95a-6a78-4e50-8b88-9a27d2e3a344");
 			s_parameter2GuidMap[Parameter.BrareRio_CreateDesignElementForResultants] = new Guid("23bf1bf7-762e-4109-bc85-e5e0b324f035");
+			s_parameter2GuidMap[Parameter.SubsystemComment] = new Guid("54821094-7915-4cf1-9924-302f9e963b0a");
 			s_parameter2GuidMap[Parameter.CLEAR_COVER] = new Guid("4cb01853-5b2c-4abd-aad3-c0a1b46fdcab");
 			s_parameter2GuidMap[Parameter.ES_GROUP] = new Guid("d4520c36-9860-4d98-bcb8-73c900da4a95");
 			s_parameter2GuidMap[Parameter.BrareRio_IMPORT_USER_FLAGS] = new Guid("5aadb93a-0067-433a-9bab-92a301d00177");

@@ -28,15 +28,20 @@ namespace BrareRio.Analysis
             // The abort box is shown only for an invalid name; its keys refer to a project that
             // has not been saved.
             if (isInvalid)
-            {
+                showProjectNotSaved();
+
+            return isInvalid;
+
+        }
+
+        // The box stands in its own method, so that the check runs where WPF is not at hand.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void showProjectNotSaved()
+        {
                 WPF.AbortionBox abortionbox = new WPF.AbortionBox(LocalResources.Instance.GetString("PROJECT_NOT_SAVED_TITLE"), LocalResources.Instance.GetString("PROJECT_NOT_SAVED_TEXT"));
                 BrareRio.Threading.RevitProcess.instance().setMainWindowAsOwner(abortionbox);
                 WPF.WindowPlacingManager.Instance.Manage(abortionbox);
                 abortionbox.ShowDialog();
-            }
-
-            return isInvalid;
-
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace BrareRio.Analysis
 
             Evidence evidence = new Evidence();
             Zone zone = new Zone(System.Security.SecurityZone.MyComputer);
-            evidence.AddHostEvidence(zone);
+            evidence.AddHost(zone);
 
             AppDomain appDomain = System.Threading.Thread.GetDomain();
 
@@ -50,7 +50,7 @@ namespace BrareRio.Analysis
 
             // Set the SecurityIdentity field of the AppDomain to the evidence
             // that you created earlier.                            
-            fieldInfo.SetValue(appDomain, evidence);
+            fieldInfo?.SetValue(appDomain, evidence);
 
             // The returned store is discarded. The call only checks that a domain store can now be
             // opened with the evidence set above.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Autodesk.Revit.DB;
 using BrareRio.Analysis;
 using BrareRio.DBUtils;
@@ -35,9 +34,7 @@ namespace BrareRio.Tests.Resources
             // the purge the user marks in the dialog: database data (1) and project parameters (8)
             var cleaner = new AnalysisDataCleaner(doc);
             Assert.Equal(new[] { 1, 2, 4, 8 }, cleaner.GetCandidates().Select(c => c.Number));
-            // as ProjectResourcesCmd calls it (the purge comes with the design catalogue it clears)
-            MethodInfo perform = typeof(AnalysisDataCleaner).GetMethod("PerformCleaning");
-            Assert.True((bool)perform.Invoke(cleaner, new object[] { new List<int> { 1, 8 } }));
+            Assert.True(cleaner.PerformCleaning(new List<int> { 1, 8 }));
 
             Assert.Empty(StorableDataHelper<MappedBrarerioMaterialDictionary>.Read(doc) ?? new List<MappedBrarerioMaterialDictionary>());
             Assert.False(new ProjectParameterChoice(doc).UsePrimaryGroup);

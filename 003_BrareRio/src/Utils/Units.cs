@@ -46,9 +46,9 @@ namespace BrareRio.Utils
     public static double mm2ft(double val)
       => UnitUtils.ConvertToInternalUnits(val, UnitTypeId.Millimeters);
     public static double ft2cm(double val)
-      => UnitUtils.ConvertFromInternalUnits(val, UnitTypeId.Millimeters);
+      => UnitUtils.ConvertFromInternalUnits(val, UnitTypeId.Centimeters);
     public static double cm2ft(double mVal)
-      => UnitUtils.ConvertToInternalUnits(mVal, UnitTypeId.Millimeters);
+      => UnitUtils.ConvertToInternalUnits(mVal, UnitTypeId.Centimeters);
     public static XYZ pt2m(XYZ pt)
     {
       // conversion: internal Revit to m

@@ -161,10 +161,11 @@ namespace Autodesk.Revit.DB
         /// <summary>The element's geometry, or null when it has none.</summary>
         public GeometryElement get_Geometry(Options options) => GeometryObjects.Count == 0 ? null : new GeometryElement(GeometryObjects);
 
-        /// <summary>The box around the element's geometry, or null when it has none.</summary>
+        /// <summary>The box around the element's geometry (solids, meshes and curves), or null when it has none.</summary>
         public BoundingBoxXYZ get_BoundingBox(View view)
         {
             List<XYZ> points = GeometryObjects.Count == 0 ? new List<XYZ>() : new GeometryElement(GeometryObjects).Points().ToList();
+            points.AddRange(GeometryObjects.OfType<Curve>().SelectMany(c => c.Tessellate()));
             if (points.Count == 0)
                 return null;
             return new BoundingBoxXYZ

@@ -56,6 +56,14 @@ namespace BrareRio.Analysis.Data
             }
         }
 
+        /// <summary>Removes the outline and the holes.</summary>
+        public void ClearBoundaries()
+        {
+            _loops.Clear();
+            _points = new List<CrossSectionPolygonPoint>();
+            _boundingBox = null;
+        }
+
         public void SetPointReinforcements(List<CrossSectionPointReinforcement> pointReinforcements)
         {
             _pointReinforcements = pointReinforcements;

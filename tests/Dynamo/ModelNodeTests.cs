@@ -33,6 +33,11 @@ namespace BrareRio.Tests.Dynamo
 
                 var forces = Assert.ThrowsAny<Exception>(() => BrareRio.Dynamo.Export.GetSupportForcesForEachLevel(cdb.Path, new List<int> { 1 }));
                 Assert.StartsWith("Unable to acquire license", forces.Message);
+
+                string xlsx = Path.Combine(Path.GetDirectoryName(cdb.Path), "results.xlsx");
+                var excel = Assert.ThrowsAny<Exception>(() => BrareRio.Dynamo.Export.ResultsToExcel(cdb.Path, xlsx));
+                Assert.StartsWith("Unable to acquire license", excel.Message);
+                Assert.False(File.Exists(xlsx));
             }
         }
 

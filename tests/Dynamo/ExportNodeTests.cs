@@ -29,18 +29,6 @@ namespace BrareRio.Tests.Dynamo
             return ((WorksheetPart)wb.GetPartById(sheet.Id)).Worksheet.Descendants<Row>().Count();
         }
 
-        [Fact]
-        public void ResultsToExcelStopsAtTheLicenceCheckWhichRefuses()
-        {
-            using (var cdb = new DynamoCdb(index => { }))
-            {
-                string xlsx = Path.Combine(Path.GetDirectoryName(cdb.Path), "results.xlsx");
-                var refused = Assert.ThrowsAny<System.Exception>(() => BrareRio.Dynamo.Export.ResultsToExcel(cdb.Path, xlsx));
-                Assert.StartsWith("Unable to acquire license", refused.Message);
-                Assert.False(File.Exists(xlsx));
-            }
-        }
-
         /// <summary>The work of Export.ResultsToExcel behind its licence check: the same exporter, set as the node sets it.</summary>
         [Fact]
         public void ResultsToExcelWritesTheLoadCasesAndBeamForcesOfTheCdb()

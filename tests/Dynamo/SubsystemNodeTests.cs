@@ -16,9 +16,19 @@ namespace BrareRio.Tests.Dynamo
             var view = new View3D();
             doc.AddElement(view);
             DocumentManager.Instance.CurrentUIDocument = new UIDocument(doc) { ActiveView = view };
-
-            var failure = Assert.Throws<Exception>(() => Model.CreateSubsystem("Level 1"));
-            Assert.Contains("The 3D main system must be analysed first!", failure.Message);
+            string warned = null;
+            RvtUIBulletin saved = MessageBox.warning;
+            MessageBox.warning = s => { warned = s; return true; };
+            try
+            {
+                var failure = Assert.Throws<Exception>(() => Model.CreateSubsystem("Level 1"));
+                Assert.Contains("The 3D main system must be analysed first!", failure.Message);
+                Assert.NotNull(warned);
+            }
+            finally
+            {
+                MessageBox.warning = saved;
+            }
         }
     }
 }

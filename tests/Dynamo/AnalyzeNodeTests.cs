@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BrareRio.Analysis;
@@ -10,6 +9,7 @@ using Xunit;
 
 namespace BrareRio.Tests.Dynamo
 {
+    [Collection("ProgramStandIns")]
     public class AnalyzeNodeTests
     {
         [Fact]
@@ -31,8 +31,7 @@ namespace BrareRio.Tests.Dynamo
             // no .dat, no run: the node answers with its failure text
             Assert.Equal("Something went wrong!", Analyze.Calculate(Path.Combine(dir, "missing.dat")));
 
-            for (int i = 0; i < 100 && !File.Exists(log); i++)
-                Thread.Sleep(100);
+            // the node waits for the solver, which has written its call by then
             string[] call = File.ReadAllLines(log).Single().Split('\t');
             Assert.Equal(new[] { "sps", dir, dat }, call.Take(3));
         }

@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
+using BrareRio.Analysis;
+using BrareRio.DB;
+using Xunit;
+using static BrareRio.Tests.Export.ExportModel;
+using FailureHandler = BrareRio.Revit.Supplements.FailureHandler;
+
+namespace BrareRio.Tests.Export
+{
+    /// <summary>
+    /// The rules the export rests on: the numbering of the solver's materials and the mapping of
+    /// the model's load natures to the solver's actions, as ExportInitializer sets them up.
+    /// </summary>
+    [Collection("ProgramStandIns")]
+    public class ExportRulesTests
+    {
+        private static ICollection<IExportable> Structural(Document doc) =>
+            new StructuralExportablesFactory(doc).createExportables(new MainSystemElementCollector(doc).collectElements());
+
+        [Fact]
+        public void MaterialsAreNumberedFromTheLowestFreeNumberAndKeptForTheNextExport()
+        {
+            Document doc = NewProject(out UIApplication uiApp);
+            Material concrete = AddMaterial(doc, "C30/37", StructuralAssetClass.Concrete, 30);
+            Material steel = AddMaterial(doc, "S355", StructuralAssetClass.Metal, 355);
+            Wall wall = AddWall(doc, concrete, 0.25, (0, 0), (0, 4), 0, 3);
+            FamilyInstance steelColumn = AddColumn(doc, steel, 0.30, (6, 2), 0, 3);
+            FamilyInstance concreteColumn = AddColumn(doc, concrete, 0.30, (3, 2), 0, 3);
+            FailureHandler.ClearMessages();
+            var initializer = new ExportInitializer(doc);
+
+            ICollection<IExportable> first = Structural(doc);
+            Assert.True(initializer.InitMaterialMappings(first));
+
+            // one number per material, the concrete ones with the reinforcement's number after them
+            var numbers = first.OfType<IExportableWithMaterial>().ToDictionary(e => e.Element.Id, e => (e.BrarerioMaterialId, e.BrarerioReinforcementMaterialId));
+            Assert.Equal(numbers[wall.Id], numbers[concreteColumn.Id]);
+            Assert.Equal(new[] { 1, 2 }, new[] { numbers[wall.Id].BrarerioMaterialId, numbers[steelColumn.Id].BrarerioMaterialId }.OrderBy(n => n));
+            Assert.Equal((3, 0), (numbers[wall.Id].BrarerioReinforcementMaterialId, numbers[steelColumn.Id].BrarerioReinforcementMaterialId));
+            Assert.Equal(0, FailureHandler.CountMessages());
+
+            // a second export finds the numbers in the document and the database and keeps them
+            ICollection<IExportable> second = Structural(doc);
+            initializer.InitMaterialMappings(second);
+            Assert.Equal(numbers, second.OfType<IExportableWithMaterial>().ToDictionary(e => e.Element.Id, e => (e.BrarerioMaterialId, e.BrarerioReinforcementMaterialId)));
+        }
+
+        [Fact]
+        public void LoadNaturesAreMappedToTheSystemsDefaultActionsWhichAreCreatedInTheDatabase()
+        {
+            Document doc = NewProject(out UIApplication uiApp);
+            LoadNature dead = LoadNature.Create(doc, "Dead");
+            LoadNature live = LoadNature.Create(doc, "Live");
+            LoadNature other = LoadNature.Create(doc, "Misc");
+            FailureHandler.ClearMessages();
+
+            Assert.True(new ExportInitializer(doc).InitLoadNatureMapping(new List<IExportable>(), out Dictionary<string, LoadNature> natures));
+
+            Assert.Equal(3, natures.Count);
+            var stored = BrareRio.DBUtils.StorableDataHelper<MappedBrarerioLoadNatureDictionary>.Read(doc).Single();
+            Assert.Equal("G", stored.GetMappedBrarerioAction(dead));
+            Assert.Equal("Q", stored.GetMappedBrarerioAction(live));
+            Assert.True(string.IsNullOrEmpty(stored.GetMappedBrarerioAction(other)));
+            Assert.Equal(new[] { "G", "Q" }, CdbActionHelper.getActions(BrarerioDB.Instance(doc).Work).Select(a => a.Id).OrderBy(a => a));
+            Assert.Equal(1, FailureHandler.CountMessages());
+        }
+        [Fact]
+        public void AnIsolatedFootingIsWrittenWithItsGeometryAndSupportInMetres()
+        {
+            Document doc = NewProject(out UIApplication uiApp);
+            var symbol = new FamilySymbol { Name = "F1", FamilyName = "Einzelfundament" };
+            symbol.AddParameter(new InternalDefinition("bx", StorageType.Double), m(2.0));
+            symbol.AddParameter(new InternalDefinition("by", StorageType.Double), m(1.5));
+            symbol.AddParameter(new InternalDefinition("h", StorageType.Double), m(0.6));
+            doc.AddElement(symbol);
+            var footing = new FamilyInstance
+            {
+                StructuralType = StructuralType.Footing,
+                Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_StructuralFoundation),
+                Symbol = symbol,
+                Location = new LocationPoint(P(4, 5, -1)),
+            };
+            footing.AddParameter(BuiltInParameter.ALL_MODEL_MARK, StorageType.String, "F1");
+            footing.GeometryObjects.Add(Box((4, 5), 2.0, 1.5, -1.6, -1.0));
+            doc.AddElement(footing);
+
+            // as the foundation export writes its footings
+            ICollection<IExportable> footings = new FoundationExportablesFactory(doc).createExportables(new MainSystemElementCollector(doc, true, false).collectElements());
+            BrareRio.Analysis.Export.ExportManager.InitializeConverterFromSdb(doc);
+            string dat = Path.Combine(Path.GetDirectoryName(BrareRio.Application.Instance.MainSystemPathName(doc)), "frame_foot.dat");
+            using (var file = new DatFile(dat))
+                Assert.Single(footings).print(file.Writer, file.NumberFormat);
+
+            // the footing's mark, its size in cm (the widths negated, the length first) and its
+            // support in metres in the system, whose Y and Z axes point the other way
+            string[] lines = File.ReadAllLines(dat);
+            Assert.Contains("POS \"F1\"", lines);
+            Assert.StartsWith("GEOM TYPE EINZ BX -200.000000 BY -150.000000 HI 60.000000 HA 60.000000 ", lines.Single(l => l.StartsWith("GEOM")));
+            Assert.StartsWith("SPT X 4.000000 Y -5.000000 Z 1.000000 NX 0.000000 NY 0.000000 NZ 1.000000 ", lines.Single(l => l.StartsWith("SPT")));
+            Assert.Contains("GUID \"" + footing.UniqueId + "\"", lines.Single(l => l.StartsWith("SPT")));
+        }
+    }
+}
