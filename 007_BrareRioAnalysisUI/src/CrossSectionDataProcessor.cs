@@ -43,6 +43,9 @@ namespace BrareRio.Analysis.UI
 
         public (double y, double z) XYToYz(Point2D p) => (_ytoXOriginTranslation - p.X, _ztoYOriginTranslation - p.Y);
 
+        /// <summary>A point of the drawing as a point of the member: x along the axis (0 in the section), y and z in the section.</summary>
+        public Point3D ConvertDWGPointTo3D(System.Windows.Point p) { var (y, z) = XYToYz(new Point2D(p.X, p.Y)); return new Point3D(0.0, y, z); }
+
         /// <summary>
         /// This method can be overridden by derived Classes.
         /// </summary>

@@ -11,9 +11,7 @@ using System.Windows.Shapes;
 
 using BrareRio.WPF;
 using BrareRio.WPF.Math.Geo;
-using BrareRio.WPF.Resource;
 using BrareRio.WPF.Sketch;
-using BrareRio.Analysis.Data.Design;
 
 namespace BrareRio.Analysis.UI
 {

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using BrareRio.WPF;
-using BrareRio.WPF.Helper;
 using BrareRio.WPF.Math.Geo;
 using BrareRio.WPF.Sketch;
 using Point = System.Windows.Point;
@@ -37,7 +36,7 @@ namespace BrareRio.Analysis.UI
                     Fill = new SolidColorBrush(new Color { A = 40, R = 0, G = 173, B = 238 }),
                     Stroke = Brushes.Blue,
                     StrokeThickness = 1.0 * ResolutionAdapter.Instance.DpiFactor,
-                    StrokeDashArray = SketchArea.GetStrokeDashArrayPreset(SketchArea.StrokeDashArrayPreset.DashDotted),
+                    StrokeDashArray = SketchArea.GetStrokeDashArrayPreset(SketchArea.StrokeDashArrayPreset.DashDot),
                     RenderTransform = new TranslateTransform(CrossSectionSketchArea.ScaledX(_selectionBox.MinX), CrossSectionSketchArea.ScaledY(_selectionBox.MaxY)),
                 };
             }
@@ -158,7 +157,7 @@ namespace BrareRio.Analysis.UI
                     CrossSectionSketchArea.CurrentDrawingStroke = Brushes.Blue;
                 }
                 CrossSectionSketchArea.CurrentDrawingStrokeThickness = 1.0 * ResolutionAdapter.Instance.DpiFactor;
-                CrossSectionSketchArea.CurrentDrawingStrokeDashArray = SketchArea.GetStrokeDashArrayPreset(SketchArea.StrokeDashArrayPreset.DashDotted);
+                CrossSectionSketchArea.CurrentDrawingStrokeDashArray = SketchArea.GetStrokeDashArrayPreset(SketchArea.StrokeDashArrayPreset.DashDot);
 
                 CrossSectionSketchArea.DrawPreviewGeometry(_selectionBoxGeometry);
             }

@@ -297,7 +297,7 @@ namespace BrareRio.Analysis.UI
                     // 1.5 at a factor of 1.5.
                     _auxiliaryLineStyle.Setters.Add(new Setter(Shape.StrokeThicknessProperty, 1.0 * ResolutionAdapter.Instance.DpiFactor));
                     _auxiliaryLineStyle.Setters.Add(new Setter(Shape.StrokeProperty, Brushes.Magenta));
-                    _auxiliaryLineStyle.Setters.Add(new Setter(Shape.StrokeDashArrayProperty, SketchArea.GetStrokeDashArrayPreset(SketchArea.StrokeDashArrayPreset.Dot)));
+                    _auxiliaryLineStyle.Setters.Add(new Setter(Shape.StrokeDashArrayProperty, SketchArea.GetStrokeDashArrayPreset(SketchArea.StrokeDashArrayPreset.Dotted)));
                 }
                 return _auxiliaryLineStyle;
             }
@@ -331,7 +331,7 @@ namespace BrareRio.Analysis.UI
             // auxiliary lines.
             CrossSectionSketchArea.CurrentDrawingStrokeThickness = 1.0 * ResolutionAdapter.Instance.DpiFactor;
             CrossSectionSketchArea.CurrentDrawingStroke = Brushes.Magenta;
-            CrossSectionSketchArea.CurrentDrawingStrokeDashArray = SketchArea.GetStrokeDashArrayPreset(SketchArea.StrokeDashArrayPreset.Dot);
+            CrossSectionSketchArea.CurrentDrawingStrokeDashArray = SketchArea.GetStrokeDashArrayPreset(SketchArea.StrokeDashArrayPreset.Dotted);
             CrossSectionSketchArea.DrawPreviewGeometry(geo, 0);
             // The dash array is reset so later drawings are not dotted; the thickness and the
             // brush are left as they were set.

@@ -1,7 +1,7 @@
 using BrareRio.Analysis.Data;
 using BrareRio.WPF;
 using BrareRio.WPF.Math.Geo;
-using BrareRio.WPF.UnitHelper;
+using static BrareRio.WPF.UnitHelper;
 using BrareRio.WPF.Sketch;
 
 using System;
@@ -14,6 +14,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Point = System.Windows.Point;
 
 namespace BrareRio.Analysis.UI
 {
@@ -109,7 +110,7 @@ namespace BrareRio.Analysis.UI
         Stack<Shape> _rotationAuxShapes;
         Shape _rotationBaseLine = null;
         Shape _rotationEndLine = null;
-        Geometry _selectionBoxGeometry;
+        System.Windows.Media.Geometry _selectionBoxGeometry;
 
         private SketchConstructionPoint.PropertySnapShot _lastSketchConstructionPoint = null;
 

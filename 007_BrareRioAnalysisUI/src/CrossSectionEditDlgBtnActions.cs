@@ -6,9 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 
 using BrareRio.WPF.Math.Geo;
-using BrareRio.WPF.Resource;
 using BrareRio.WPF.Sketch;
-using BrareRio.Analysis.Data.Design;
 
 namespace BrareRio.Analysis.UI
 {

@@ -357,10 +357,7 @@ namespace BrareRio.Analysis {
           FeaxProjectCommonSettings common_project_settings = new FeaxProjectCommonSettings();
 
           ICDBaseSystemAgent cdbSysDesc = new CDBaseSystemAgent(tempCdb);
-          var dlg = new ProjectResourcesDlg(dlg_data, common_project_settings, cdbSysDesc);
-          RevitProcess.instance().setMainWindowAsOwner(dlg);
-          WPF.WindowPlacingManager.Instance.Manage(dlg);
-          var dlg_result = dlg.ShowDialog();
+          var dlg_result = showProjectResourcesDlg(dlg_data, common_project_settings, cdbSysDesc);
           if (dlg_result.HasValue && dlg_result.Value) {
             if (init_success = (CDBaseIntegration.InitBrarerioDatabase(tempCdb, cdb))) {
               GravityDirectionEnum z_axis_orientaton = (DirectionOfZAxisSelectionDlg.DirectionOfZAxis)dlg_data.DirectionOfZAxis
@@ -396,6 +393,15 @@ namespace BrareRio.Analysis {
         init_success = false;
       }
       return init_success;
+    }
+
+    // The dialog stands in its own method, so that the initialization runs where WPF is not at hand.
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static bool? showProjectResourcesDlg(ProjectResourcesDlgData dlg_data, FeaxProjectCommonSettings common_project_settings, ICDBaseSystemAgent cdbSysDesc) {
+      var dlg = new ProjectResourcesDlg(dlg_data, common_project_settings, cdbSysDesc);
+      RevitProcess.instance().setMainWindowAsOwner(dlg);
+      WPF.WindowPlacingManager.Instance.Manage(dlg);
+      return dlg.ShowDialog();
     }
     #endregion // init_dbase
 

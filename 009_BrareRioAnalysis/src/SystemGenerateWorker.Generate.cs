@@ -100,6 +100,7 @@ namespace BrareRio.Analysis
             {
                 tg.Start("Material mapping");
                 initializer.InitMaterialMappings(structural);
+                initializer.InitSectionMappings(structural);
                 initializer.InitLoadNatureMapping(load_exportables);
                 tg.Commit();
             }
@@ -160,7 +161,20 @@ namespace BrareRio.Analysis
 
             if (!data.ViewData.IsProcessImmediately)
                 return true;
-            return StartSPSExpress(doc, datFile, title);
+            bool calculated = StartSPSExpress(doc, datFile, title);
+
+            // The solver's error records in the system database (such as the instabilities the
+            // stability check finds) become failure messages of the document.
+            string cdbFile = Path.ChangeExtension(datFile, ".cdb");
+            if (File.Exists(cdbFile))
+            {
+                using (var cdb = new BrareRio.DB.FileCdb())
+                {
+                    if (cdb.open(cdbFile) == BrareRio.DB.CdbError.Okay)
+                        AddCdbMessages(doc, BrareRio.DB.CdbHelper.ReadErrorMessages(cdb));
+                }
+            }
+            return calculated;
         }
     }
 }

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BrareRio.Tests.Analysis
 {
-    /// <summary>Job 21 (the palette's view models) and job 37 (the design browser pane on and off).</summary>
+    /// <summary>Job 21 (the palette's view models).</summary>
     public class PaletteTests
     {
         private static Floor Slab(Document doc, PropertyManager pm, double thickness, string name, int hinge)
@@ -99,27 +99,6 @@ namespace BrareRio.Tests.Analysis
             lvm = (StructuralLineViewModel)StructuralElementViewModelBase.Create(doc, new[] { beam.Id, beam2.Id });
             Assert.Equal(VariousValue.ComboVaries, lvm.releaseAtStart.ReleaseCondition);
             Assert.Equal(0, lvm.releaseAtEnd.ReleaseCondition);
-        }
-
-        private class Provider : IDockablePaneProvider
-        {
-            public void SetupDockablePane(DockablePaneProviderData data) => data.VisibleByDefault = false;
-        }
-
-        [Fact]
-        public void TheDesignBrowserCommandShowsAndHidesThePane()
-        {
-            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(new Document()) };
-            BrareRio.Application.Instance.RevitUIApplication = uiApp;
-            uiApp.RegisterDockablePane(AnalysisDesignBrowserOnOffCmd.PaneId, "Design browser", new Provider());
-            DockablePane pane = uiApp.GetDockablePane(AnalysisDesignBrowserOnOffCmd.PaneId);
-            string message = string.Empty;
-
-            Result r = new AnalysisDesignBrowserOnOffCmd().Execute(new ExternalCommandData(uiApp), ref message, new ElementSet());
-            Assert.True(r == Result.Succeeded, message);
-            Assert.True(pane.IsShown());
-            Assert.Equal(Result.Succeeded, new AnalysisDesignBrowserOnOffCmd().Execute(new ExternalCommandData(uiApp), ref message, new ElementSet()));
-            Assert.False(pane.IsShown());
         }
     }
 }

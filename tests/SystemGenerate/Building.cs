@@ -52,8 +52,22 @@ namespace BrareRio.Tests.SystemGenerate
                 Write(cdb, BuildingGraph.RelationKwh, 2, 4, 1); Connector(cdb, 12, 2, 5, 5, 3);
                 Write(cdb, BuildingGraph.RelationKwh, 3, 2, 4); Connector(cdb, 13, 3, 5, 5, 6);
             }
+            WriteWorkDatabase(Doc);
+        }
+
+        /// <summary>The work database beside the main system, holding the system record: a 3D system with gravity along Z.</summary>
+        internal static unsafe void WriteWorkDatabase(Document doc)
+        {
             using (var sdb = new FileCdb())
-                Assert.Equal(CdbError.NONE, sdb.open(Path.ChangeExtension(sys, ".sdb")));
+            {
+                Assert.Equal(CdbError.NONE, sdb.open(Path.ChangeExtension(BrareRio.Application.Instance.MainSystemPathName(doc), ".sdb")));
+                byte[] record = new byte[BrarerioSystem.RecordSize];
+                System.Text.Encoding.Unicode.GetBytes("S1").CopyTo(record, 4);
+                System.BitConverter.GetBytes(1000).CopyTo(record, 4 + 2 * BrarerioSystem.TitleChars);
+                System.BitConverter.GetBytes(1).CopyTo(record, 8 + 2 * BrarerioSystem.TitleChars);
+                fixed (byte* p = record)
+                    Assert.Equal(CdbError.NONE, sdb.write(BrarerioSystem.SystemKwh, BrarerioSystem.SystemKwl, p, (ulong)record.Length, CdbReadWriteMode.kNew));
+            }
         }
 
         /// <summary>A saved project frame.rvt in a new folder, active in a new session.</summary>

@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BrareRio.Analysis;
+using Xunit;
+
+namespace BrareRio.Tests.Analysis
+{
+    /// <summary>
+    /// Job 10 (part 009): the FE system of the active 3D view is written to the main system's .dat
+    /// and the solver (the sps stand-in) is started on it. The steps of
+    /// SystemGenerateWorker.Generate3DFEAModel after ExportInitializer.InitDatabase, whose system
+    /// set-up (and so the stability check of job 12) builds a WPF dialog that does not load under Mono.
+    /// </summary>
+    [Collection("ProgramStandIns")]
+    public class SystemGenerateTests
+    {
+        /// <summary>A saved project (with its work database) whose active 3D view shows one structural point (number 1001).</summary>
+        internal static Document ProjectWithPoint(out View3D view)
+        {
+            BrareRio.Tests.SystemGenerate.Building.NewProject(out Document doc);
+            view = new View3D { Name = "3D / system" };
+            doc.AddElement(view);
+            doc.ActiveView = view;
+            var point = new ReferencePoint { Position = new XYZ(1, 2, 3) };
+            point.AddParameter(BuiltInParameter.ANALYTICALMODEL_CONNECTION_ID, StorageType.Integer, 1001);
+            doc.AddElement(point);
+            BrareRio.Tests.SystemGenerate.Building.WriteWorkDatabase(doc);
+            return doc;
+        }
+
+        /// <summary>Generates the main system as Generate3DFEAModel does once the database is set up; returns the .dat path.</summary>
+        private static string Generate(Document doc, bool processImmediately, out bool result)
+        {
+            string main = BrareRio.Application.Instance.MainSystemPathName(doc);
+            // the data as SystemGenerateCmd and its dialog leave it
+            var data = new SystemGenerateData(new SystemGenerateData.ViewDependentData { IsProcessImmediately = processImmediately })
+            {
+                ProjectName = Path.GetFileNameWithoutExtension(main),
+                MainSystemDirectory = Path.GetDirectoryName(main),
+            };
+            string dat = Path.Combine(data.MainSystemDirectory, data.ProjectName + ".dat");
+            result = SystemGenerateWorker.WriteAndStart(doc, data, new ExportInitializer(doc),
+                new MainSystemElementCollector(doc, true, data.ViewData.IsExportGridLines).collectElements(),
+                new LoadCollector(doc, true).collectElements(), new List<IExportable>(), dat, data.ProjectName);
+            return dat;
+        }
+
+        /// <summary>The calls the program stand-ins logged: program, working folder, arguments.</summary>
+        private static string[][] Calls(string log) =>
+            File.Exists(log) ? File.ReadAllLines(log).Select(l => l.Split('\t')).ToArray() : new string[0][];
+
+        [Fact]
+        public void SystemGenerationWritesTheDatOfTheViewAndStartsTheSolverOnIt()
+        {
+            Document doc = ProjectWithPoint(out View3D view);
+            string log = CommandsAcTests.UseStandIns();
+
+            string dat = Generate(doc, true, out bool result);
+
+            Assert.True(result);
+            Assert.Contains("SPT 1001", File.ReadAllText(dat));
+            string[] call = Calls(log).Single();
+            Assert.Equal("sps", call[0]);
+            Assert.Equal(dat, call[2]);
+        }
+
+        /// <summary>
+        /// The solver's error records in the system database become the failure messages the
+        /// commands then report (the stability check of job 12 rests on this): here an instability
+        /// (FES message 60012) at the structural point.
+        /// </summary>
+        [Fact]
+        public unsafe void TheSolversErrorsBecomeFailureMessagesOfTheirElements()
+        {
+            Document doc = ProjectWithPoint(out View3D view);
+            Element point = new FilteredElementCollector(doc).OfClass(typeof(ReferencePoint)).First();
+            CommandsAcTests.UseStandIns();
+            var record = new MemoryStream();
+            using (var w = new BinaryWriter(record))
+            {
+                byte[] program = System.Text.Encoding.UTF8.GetBytes("ASE");
+                byte[] guid = System.Text.Encoding.UTF8.GetBytes(point.UniqueId);
+                w.Write(2); w.Write(60012); w.Write(program.Length); w.Write(program);
+                w.Write(1); w.Write(1); w.Write(1001); w.Write(guid.Length); w.Write(guid);
+            }
+            byte[] bytes = record.ToArray();
+            using (var cdb = new BrareRio.DB.FileCdb())
+            {
+                Assert.Equal(BrareRio.DB.CdbError.NONE, cdb.open(Path.ChangeExtension(BrareRio.Application.Instance.MainSystemPathName(doc), ".cdb")));
+                fixed (byte* p = bytes)
+                    Assert.Equal(BrareRio.DB.CdbError.NONE, cdb.write(BrareRio.DB.CdbErrorMessages.ErrorKwh, 1, p, (ulong)bytes.Length, BrareRio.DB.CdbReadWriteMode.kNew));
+            }
+            BrareRio.Revit.Supplements.FailureHandler.ClearMessages();
+
+            Generate(doc, true, out bool result);
+
+            Assert.True(result);
+            var failure = Assert.Single(BrareRio.Revit.Supplements.FailureHandler.GetFailures());
+            Assert.Equal(point.Id.IntegerValue, failure.element);
+            Assert.Equal(BrareRio.Revit.Supplements.FailureHandler.FailureMessage(BrareRio.Revit.Supplements.FailureHandler.FailureCode.KinematicInstabilityDetected), failure.message);
+            BrareRio.Revit.Supplements.FailureHandler.ClearMessages();
+        }
+
+        [Fact]
+        public void SystemGenerationWithoutImmediateProcessingOnlyWritesTheDat()
+        {
+            Document doc = ProjectWithPoint(out View3D view);
+            string log = CommandsAcTests.UseStandIns();
+
+            string dat = Generate(doc, false, out bool result);
+
+            Assert.True(result);
+            Assert.True(File.Exists(dat));
+            Assert.Empty(Calls(log));
+        }
+    }
+}
