@@ -87,9 +87,7 @@ namespace BrareRio.Analysis.UI
         private bool PreviewScaleChanged()
         {
             Point og = new Point(CrossSectionSketchArea.ScaledX(0.0), CrossSectionSketchArea.ScaledY(0.0));
-            // The unit Y value here comes from ScaledDX, while CreateRebarPreview stores it from
-            // ScaledDY.
-            Point un = new Point(CrossSectionSketchArea.ScaledDX(1.0), CrossSectionSketchArea.ScaledDX(1.0));
+            Point un = new Point(CrossSectionSketchArea.ScaledDX(1.0), CrossSectionSketchArea.ScaledDY(1.0));
             // A tolerance of 1e-7 keeps floating-point noise in the scaling from forcing a rebuild
             // on every access.
             return Math.Abs(og.X - _currentScaledOrigin.X) > 1e-7 || Math.Abs(og.Y - _currentScaledOrigin.Y) > 1e-7

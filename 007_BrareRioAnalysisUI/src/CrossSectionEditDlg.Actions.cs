@@ -255,10 +255,10 @@ namespace BrareRio.Analysis.UI
         private void EditConstructiveHelpLineProperties()
         {
             var panel = new StackPanel { Orientation = Orientation.Vertical, Background = Brushes.White };
-            panel.Children.Add(OptionCheckBox("CS_DLG_STR_AUX_LINES_PERMANENT", nameof(DlgLogicData.ShowAuxiliaryLinesPermanently)));
-            panel.Children.Add(OptionCheckBox("CS_DLG_STR_AUX_LINES_BOUNDARY", nameof(DlgLogicData.ShowBoundaryAuxiliaryLines)));
-            panel.Children.Add(OptionCheckBox("CS_DLG_STR_AUX_LINES_USER", nameof(DlgLogicData.ShowUserDefinedAuxiliaryLines)));
-            panel.Children.Add(OptionCheckBox("CS_DLG_STR_SNAP_AT_REBARS", nameof(DlgLogicData.SnapPointsAtRebars)));
+            panel.Children.Add(OptionCheckBox("CS_DLG_SHOW_AUX_LINES_ALWAYS_TT", nameof(DlgLogicData.ShowAuxiliaryLinesPermanently)));
+            panel.Children.Add(OptionCheckBox("CS_DLG_STR_BOUNDARY", nameof(DlgLogicData.ShowBoundaryAuxiliaryLines)));
+            panel.Children.Add(OptionCheckBox("CS_DLG_SHOW_USER_DEFINED_AUX_LINES_TT", nameof(DlgLogicData.ShowUserDefinedAuxiliaryLines)));
+            panel.Children.Add(OptionCheckBox("CS_DLG_SHOW_REBAR_SPOT_AUX_LINES_TT", nameof(DlgLogicData.SnapPointsAtRebars)));
             EditLock = new SelectionLock();
             _editPlacementThumb = new EditPlacementThumb(CrossSectionSketchArea, new UserControl { Content = panel }, null);
             _editPlacementThumb.OnClose += AuxiliaryLineOptions_OnClose;
@@ -446,7 +446,7 @@ namespace BrareRio.Analysis.UI
             CreateSnapPoints();
             CrossSectionSketchArea.DrawPreview();
             _placingPreviewGeometry = new SketchPreviewGeometry(CrossSectionSketchArea, _csdp.GetOutlineEdges(), _auxiliaryLines);
-            _placingPreviewGeometry.AddPrompt(LocalResources.Instance.GetString("CS_DLG_PROMPT_MOVE_POINTS"));
+            _placingPreviewGeometry.AddPrompt(LocalResources.Instance.GetString(_isCopyMode ? "CS_DLG_PROMPT_MOVE_COPY_FROM_POINT" : "CS_DLG_PROMPT_MOVE_FROM_POINT"));
             _placingPreviewGeometry.OnClose += DefineMoveVector;
             _placingPreviewGeometry.StartInput(2);
         }
@@ -474,8 +474,8 @@ namespace BrareRio.Analysis.UI
                 }
             }
             _selectedPlacements.Clear();
-            ClearAuxiliaryLines();
             UpdatePreview();
+            InvokeAction(null);
         }
 
         private void StartRotateSelected()
@@ -518,7 +518,7 @@ namespace BrareRio.Analysis.UI
         private Panel CreateMultiCopyCountPanel()
         {
             var panel = new StackPanel { Orientation = Orientation.Horizontal };
-            panel.Children.Add(new Label { Content = LocalResources.Instance.GetString("CS_DLG_STR_COPY_COUNT") });
+            panel.Children.Add(new Label { Content = LocalResources.Instance.GetString("CS_DLG_REPLICATE_ACTION_GROUP") });
             var box = new TextBox { MinWidth = 30, DataContext = DlgLogic };
             box.SetBinding(TextBox.TextProperty, new Binding(nameof(DlgLogicData.TraceReplicationCount)) { Mode = BindingMode.TwoWay, UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged });
             panel.Children.Add(box);
@@ -605,7 +605,7 @@ namespace BrareRio.Analysis.UI
                     break;
                 case ClickActionMode.EditProperties:
                 case ClickActionMode.EditGeometry:
-                    if (hit != null && !_isActionRunning)
+                    if (hit != null)
                         EditPlacement(hit);
                     break;
             }

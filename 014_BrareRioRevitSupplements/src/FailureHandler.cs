@@ -357,6 +357,12 @@ namespace BrareRio.Revit.Supplements
           reportData.FailureData.Add(fi);
       }
 
+      showFailureReportDlg(uiDoc, reportData);
+    }
+
+    // The dialog stands in its own method, so that the failures are gathered where WPF is not at hand.
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    private static void showFailureReportDlg(RvtUI.UIDocument uiDoc, FailureReportData reportData) {
       FailureReportDlg ui = new FailureReportDlg(uiDoc, reportData);
       IntPtr mainWindowHandle = uiDoc.Application.MainWindowHandle;
       // The owner is set only when the host reports a main window handle, which keeps the dialog

@@ -2,15 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using BrareRio.Analysis;
 using Xunit;
 
 namespace BrareRio.Tests.Analysis
 {
     /// <summary>
-    /// The writing of the solver's .dat input (part 009: DatWriter, the naming rule of Glossary)
-    /// and the run of the solver on a written .dat (job 35: SystemGenerateWorker.StartWPS).
+    /// The writing of the solver's .dat input (part 009: DatWriter, the naming rule of Glossary).
+    /// (The run of the solver on a written .dat, job 35, is checked in Export.ExportCommandsTests.)
     /// </summary>
     [Collection("ProgramStandIns")]
     public class ExportDatTests
@@ -63,28 +62,6 @@ namespace BrareRio.Tests.Analysis
             Assert.Equal("Wall (6)", Glossary.BuildUniqueName("Wall", known));
             Assert.Equal("Wall (6)", Glossary.BuildUniqueName("Wall (2)", known));
             Assert.Equal("Found (12)", Glossary.BuildUniqueName("Foundation", known, 10));
-        }
-
-        [Fact]
-        public void TheSolverIsStartedOnTheWrittenDatFileInItsFolder()
-        {
-            string standIns = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(ExportDatTests).Assembly.CodeBase).LocalPath),
-                "..", "..", "..", "stubs", "ProgramStandIns", "bin", "Debug"));
-            Registry.writeBrarerioConfigurationKey(ResourceProvider.RevitAddin.AnalysisAndDesign, "AnalysisExecutablePath", standIns);
-            string dir = NewDir();
-            string dat = Path.Combine(dir, "hall_foot.dat");
-            File.WriteAllText(dat, "PROG FOOTING\nEND\n");
-
-            Assert.False(SystemGenerateWorker.StartWPS(null, Path.Combine(dir, "missing.dat")));
-            Assert.True(SystemGenerateWorker.StartWPS(null, dat));
-
-            // The run is a task of the task monitor: the stand-in solver, in the folder of the .dat.
-            AnalysisTask task = AnalysisTaskManager.Instance.Tasks.ToList().Single(t => t.WorkingDirectory == dir);
-            for (int i = 0; i < 300 && task.State == AnalysisTaskState.ANALYSIS_TASK_WORKING; i++)
-                Thread.Sleep(100);
-            Assert.Equal(Path.Combine(standIns, "sps.exe"), task.Program);
-            Assert.Equal("\"" + dat + "\" /S\"" + standIns + "\" /utf8", task.Options);
-            Assert.Equal(AnalysisTaskState.ANALYSIS_TASK_FINISHED, task.State);
         }
     }
 }

@@ -17,8 +17,7 @@ namespace BrareRio.Tests.Analysis
         /// <summary>The pack: scheme of WPF resources, known in the host once WPF is loaded.</summary>
         static SubsystemTests()
         {
-            if (!UriParser.IsKnownScheme("pack"))
-                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+            _ = System.IO.Packaging.PackUriHelper.UriSchemePack;
         }
 
         /// <summary>A saved project frame.rvt in a new folder, active in a new session.</summary>

@@ -10,9 +10,9 @@ namespace BrareRio.Tests.Analysis
 {
     /// <summary>
     /// Job 10 (part 009): the FE system of the active 3D view is written to the main system's .dat
-    /// and the solver (the sps stand-in) is started on it. The steps of
-    /// SystemGenerateWorker.Generate3DFEAModel after ExportInitializer.InitDatabase, whose system
-    /// set-up (and so the stability check of job 12) builds a WPF dialog that does not load under Mono.
+    /// and the solver (the sps stand-in) is started on it, from SystemGenerateWorker.Generate3DFEAModel
+    /// with the data SystemGenerateCmd gives its dialog; job 12, the stability check on a temporary
+    /// system, run behind its licence check through subExecute.
     /// </summary>
     [Collection("ProgramStandIns")]
     public class SystemGenerateTests
@@ -31,21 +31,13 @@ namespace BrareRio.Tests.Analysis
             return doc;
         }
 
-        /// <summary>Generates the main system as Generate3DFEAModel does once the database is set up; returns the .dat path.</summary>
-        private static string Generate(Document doc, bool processImmediately, out bool result)
+        /// <summary>Generates the main system of the view as SystemGenerateCmd does once its dialog is confirmed (to be processed at once); returns the .dat path.</summary>
+        private static string Generate(Document doc, View3D view, out bool result)
         {
-            string main = BrareRio.Application.Instance.MainSystemPathName(doc);
-            // the data as SystemGenerateCmd and its dialog leave it
-            var data = new SystemGenerateData(new SystemGenerateData.ViewDependentData { IsProcessImmediately = processImmediately })
-            {
-                ProjectName = Path.GetFileNameWithoutExtension(main),
-                MainSystemDirectory = Path.GetDirectoryName(main),
-            };
-            string dat = Path.Combine(data.MainSystemDirectory, data.ProjectName + ".dat");
-            result = SystemGenerateWorker.WriteAndStart(doc, data, new ExportInitializer(doc),
-                new MainSystemElementCollector(doc, true, data.ViewData.IsExportGridLines).collectElements(),
-                new LoadCollector(doc, true).collectElements(), new List<IExportable>(), dat, data.ProjectName);
-            return dat;
+            SystemGenerateData data = SystemGenerateCmd.CreateData(doc, view);
+            data.ViewData.IsProcessImmediately = true;
+            result = SystemGenerateWorker.Generate3DFEAModel(doc, data);
+            return Path.Combine(data.MainSystemDirectory, data.ProjectName + ".dat");
         }
 
         /// <summary>The calls the program stand-ins logged: program, working folder, arguments.</summary>
@@ -58,7 +50,7 @@ namespace BrareRio.Tests.Analysis
             Document doc = ProjectWithPoint(out View3D view);
             string log = CommandsAcTests.UseStandIns();
 
-            string dat = Generate(doc, true, out bool result);
+            string dat = Generate(doc, view, out bool result);
 
             Assert.True(result);
             Assert.Contains("SPT 1001", File.ReadAllText(dat));
@@ -95,7 +87,7 @@ namespace BrareRio.Tests.Analysis
             }
             BrareRio.Revit.Supplements.FailureHandler.ClearMessages();
 
-            Generate(doc, true, out bool result);
+            Generate(doc, view, out bool result);
 
             Assert.True(result);
             var failure = Assert.Single(BrareRio.Revit.Supplements.FailureHandler.GetFailures());
@@ -105,16 +97,31 @@ namespace BrareRio.Tests.Analysis
         }
 
         [Fact]
-        public void SystemGenerationWithoutImmediateProcessingOnlyWritesTheDat()
+        public void TheStabilityCheckHasTheSolverCheckATemporarySystemAndRemovesIt()
         {
             Document doc = ProjectWithPoint(out View3D view);
             string log = CommandsAcTests.UseStandIns();
+            string main = BrareRio.Application.Instance.MainSystemPathName(doc);
+            string dir = Path.GetDirectoryName(main), temporary = Path.GetFileNameWithoutExtension(main) + "_tmp_check";
 
-            string dat = Generate(doc, false, out bool result);
+            string notice = null;
+            RvtUIMessage saved = MessageBox.notification;
+            MessageBox.notification = (t, s) => { notice = t; return true; };
+            try
+            {
+                Assert.Equal(Result.Succeeded, BrareRio.Tests.Export.ExportCommandsTests.Run(new SystemStabilityCheckCmd(), BrareRio.Application.Instance.RevitUIApplication));
+            }
+            finally
+            {
+                MessageBox.notification = saved;
+            }
 
-            Assert.True(result);
-            Assert.True(File.Exists(dat));
-            Assert.Empty(Calls(log));
+            // no failures: the notice of the check
+            Assert.Equal("STR_COMMAND_ANALYTICAL_CHECK", notice);
+
+            string[] call = Calls(log).Single();
+            Assert.Equal(new[] { "sps", dir, Path.Combine(dir, temporary + ".dat") }, call.Take(3));
+            Assert.Empty(Directory.GetFiles(dir, temporary + "*"));
         }
     }
 }

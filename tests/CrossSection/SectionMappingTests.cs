@@ -24,8 +24,7 @@ namespace BrareRio.Tests.CrossSection
             AddColumn(doc, concrete, 0.30, (0, 0), 0, 3);
             AddColumn(doc, concrete, 0.40, (5, 0), 0, 3);
 
-            // as the command joins it before its dialog (InitDatabase holds a WPF box: the test
-            // project set the database up)
+            // as the command joins it before its dialog (the test project set the database up)
             var init = new ExportInitializer(doc);
             ICollection<IExportable> exportables = new StructuralExportablesFactory(doc).createExportables(new MainSystemElementCollector(doc, true, false).collectElements());
             var designelements = new DesignElementExportablesFactory(doc).CreateExportables(exportables);

@@ -85,40 +85,5 @@ namespace BrareRio.Tests.Export
             Assert.Equal(new[] { "G", "Q" }, CdbActionHelper.getActions(BrarerioDB.Instance(doc).Work).Select(a => a.Id).OrderBy(a => a));
             Assert.Equal(1, FailureHandler.CountMessages());
         }
-        [Fact]
-        public void AnIsolatedFootingIsWrittenWithItsGeometryAndSupportInMetres()
-        {
-            Document doc = NewProject(out UIApplication uiApp);
-            var symbol = new FamilySymbol { Name = "F1", FamilyName = "Einzelfundament" };
-            symbol.AddParameter(new InternalDefinition("bx", StorageType.Double), m(2.0));
-            symbol.AddParameter(new InternalDefinition("by", StorageType.Double), m(1.5));
-            symbol.AddParameter(new InternalDefinition("h", StorageType.Double), m(0.6));
-            doc.AddElement(symbol);
-            var footing = new FamilyInstance
-            {
-                StructuralType = StructuralType.Footing,
-                Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_StructuralFoundation),
-                Symbol = symbol,
-                Location = new LocationPoint(P(4, 5, -1)),
-            };
-            footing.AddParameter(BuiltInParameter.ALL_MODEL_MARK, StorageType.String, "F1");
-            footing.GeometryObjects.Add(Box((4, 5), 2.0, 1.5, -1.6, -1.0));
-            doc.AddElement(footing);
-
-            // as the foundation export writes its footings
-            ICollection<IExportable> footings = new FoundationExportablesFactory(doc).createExportables(new MainSystemElementCollector(doc, true, false).collectElements());
-            BrareRio.Analysis.Export.ExportManager.InitializeConverterFromSdb(doc);
-            string dat = Path.Combine(Path.GetDirectoryName(BrareRio.Application.Instance.MainSystemPathName(doc)), "frame_foot.dat");
-            using (var file = new DatFile(dat))
-                Assert.Single(footings).print(file.Writer, file.NumberFormat);
-
-            // the footing's mark, its size in cm (the widths negated, the length first) and its
-            // support in metres in the system, whose Y and Z axes point the other way
-            string[] lines = File.ReadAllLines(dat);
-            Assert.Contains("POS \"F1\"", lines);
-            Assert.StartsWith("GEOM TYPE EINZ BX -200.000000 BY -150.000000 HI 60.000000 HA 60.000000 ", lines.Single(l => l.StartsWith("GEOM")));
-            Assert.StartsWith("SPT X 4.000000 Y -5.000000 Z 1.000000 NX 0.000000 NY 0.000000 NZ 1.000000 ", lines.Single(l => l.StartsWith("SPT")));
-            Assert.Contains("GUID \"" + footing.UniqueId + "\"", lines.Single(l => l.StartsWith("SPT")));
-        }
     }
 }

@@ -14,7 +14,7 @@ namespace BrareRio.Tests.Export
     /// <summary>
     /// Issue 10: the structural elements of the model become exportables (the exportable
     /// factories), get their materials, sections and actions (ExportInitializer) and are written
-    /// to the solver's .dat.
+    /// to the solver's .dat by the system generation.
     /// </summary>
     [Collection("ProgramStandIns")]
     public class ExportTests
@@ -29,29 +29,14 @@ namespace BrareRio.Tests.Export
             FamilyInstance column = AddColumn(doc, concrete, 0.30, (6, 2), 0, 3);
             AddAreaLoad(doc, "Live", "Office", 2.5, 3, 0, 0, 6, 4);
 
+            // as the system generation (job 10) joins it once its dialog is confirmed: the
+            // exportables of the view get their materials, sections and actions, then each prints itself
+            string log = BrareRio.Tests.Analysis.CommandsAcTests.UseStandIns();
+            SystemGenerateData data = SystemGenerateCmd.CreateData(doc, (View3D)doc.ActiveView);
+            Assert.True(SystemGenerateWorker.Generate3DFEAModel(doc, data));
+            // not to be processed at once (the dialog's default): the solver is not started
+            Assert.False(File.Exists(log));
             string dat = Path.Combine(Path.GetDirectoryName(BrareRio.Application.Instance.MainSystemPathName(doc)), "frame.dat");
-
-            // as the export commands join it, once the database is set up (InitDatabase cannot run
-            // under Mono: its path check holds a WPF box): exportables, their materials, sections
-            // and actions, the converter of the system, then each exportable prints itself
-            var initializer = new ExportInitializer(doc);
-            ICollection<IExportable> structural = new StructuralExportablesFactory(doc).createExportables(new MainSystemElementCollector(doc, true, false).collectElements());
-            ICollection<IExportable> loads = new LoadExportablesFactory(doc).createExportables(new LoadCollector(doc, true).collectElements());
-            initializer.InitMaterialMappings(structural);
-            initializer.InitSectionMappings(structural);
-            initializer.InitLoadNatureMapping(loads);
-            BrareRio.Analysis.Export.ExportManager.InitializeConverterFromSdb(doc);
-            using (var file = new DatFile(dat))
-            {
-                foreach (IExportable exportable in structural)
-                    exportable.print(file.Writer, file.NumberFormat);
-                foreach (var loadCase in LoadExportablesFactory.GetLoadsSortedByLoadCase(loads))
-                {
-                    file.Writer.WriteLine("LC {0}", loadCase.Key);
-                    foreach (var load in loadCase.Value)
-                        load.print(file.Writer, file.NumberFormat);
-                }
-            }
 
             string[] lines = File.ReadAllLines(dat);
             string Record(string start, string guid) =>
@@ -71,8 +56,9 @@ namespace BrareRio.Tests.Export
             Assert.Matches(@"^SLN 1001  SNO +\d+ ", Record("SLN", column.UniqueId));
             Assert.Contains("SLNB X1 6.000000 Y1 -2.000000 Z1 0.000000 X2 6.000000 Y2 -2.000000 Z2 -3.000000 ", lines);
 
-            // the load case and its area load in kN/m², acting along the system's Z
-            int lc = Array.IndexOf(lines, "LC 1");
+            // the load case (with the dead load, as the dialog's defaults ask) and its area load in
+            // kN/m², acting along the system's Z
+            int lc = Array.IndexOf(lines, "LC 1 DLZ 1.0");
             Assert.StartsWith(" AREA TYPE PZZ ", lines[lc + 2]);
             Assert.StartsWith("          P1 2.500000 \tX1 0.000000\tY1 0.000000\tZ1 -3.000000", lines[lc + 3]);
         }

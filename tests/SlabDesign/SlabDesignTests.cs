@@ -16,9 +16,8 @@ namespace BrareRio.Tests.SlabDesign
 {
     /// <summary>
     /// The slab design module of part 009: job 32 (SlabDesignCmd, from the step after its WPF
-    /// dialog) and the design assignment rules it rests on. Jobs 33 and 34 do not run under Mono:
-    /// CustomDesignViewCmd builds its WPF dialog in its only method, and CreateDesignElementsOnWalls
-    /// starts with ExportInitializer.InitDatabase, whose system set-up builds a WPF dialog.
+    /// dialog) and the design assignment rules it rests on. Job 34 does not run under Mono:
+    /// CustomDesignViewCmd builds its WPF dialog in its only method (job 33: tests/Export).
     /// </summary>
     [Collection("ProgramStandIns")]
     public class SlabDesignTests
