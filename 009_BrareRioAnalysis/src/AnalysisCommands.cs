@@ -44,7 +44,7 @@ namespace BrareRio.Analysis
                 {
                     // If the file cannot be opened, nothing is queued and the command falls
                     // through to the "no errors" box.
-                    if (cdb.open(cdb_path) == DB.CdbError.Okay)
+                    if (cdb.open(System.IO.Path.ChangeExtension(cdb_path, ".cdb")) == DB.CdbError.Okay)
                     {
                         // Read the error messages stored in the cdb...
                         IList<DB.CdbErrorData> data = DB.CdbHelper.ReadErrorMessages(cdb);
@@ -71,6 +71,18 @@ namespace BrareRio.Analysis
             {
                 // There are no queued messages, therefore inform the user
 
+                showNoErrorsBox(cmdData);
+            }
+
+            // This returns Succeeded even when no errors exist, because the info box has already
+            // reported that.
+            return Result.Succeeded;
+        }
+
+        // The box stands in its own method, so that the command runs where WPF is not at hand.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static void showNoErrorsBox(Autodesk.Revit.UI.ExternalCommandData cmdData)
+        {
                 InfoBox info = new InfoBox(LocalResources.Instance.GetString("CMD_STR_RECENT_ERRORS"), LocalResources.Instance.GetString("MOD_CHECK_MSG_NO_ERRORS_QUEUED"));
                 // The Revit main window owns the box so it stays in front of Revit while the modal
                 // dialog is open.
@@ -78,11 +90,6 @@ namespace BrareRio.Analysis
                 // The box is placed relative to the top-left corner of the Revit main window.
                 WindowPlacingManager.Instance.Manage(info, cmdData.Application.MainWindowExtents.Left, cmdData.Application.MainWindowExtents.Top);
                 info.ShowDialog();
-            }
-
-            // This returns Succeeded even when no errors exist, because the info box has already
-            // reported that.
-            return Result.Succeeded;
         }
     }
 

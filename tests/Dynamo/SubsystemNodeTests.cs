@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BrareRio.Analysis;
@@ -7,8 +8,23 @@ using Xunit;
 
 namespace BrareRio.Tests.Dynamo
 {
+    [Collection("ProgramStandIns")]
     public class SubsystemNodeTests
     {
+        /// <summary>Job 66: the node makes the subsystem view of the level's floors in the analysed main system.</summary>
+        [Fact]
+        public void TheSubsystemOfALevelIsAViewOfItsFloors()
+        {
+            var b = new BrareRio.Tests.SystemGenerate.Building();
+            b.AddSubsystemView("Existing");
+            DocumentManager.Instance.CurrentUIDocument = new UIDocument(b.Doc) { ActiveView = b.View };
+
+            Assert.Equal("L1", Model.CreateSubsystem("L1", false));
+            View3D created = b.Doc.Elements.OfType<View3D>().Single(v => v.Name.Contains("L1"));
+            Assert.True(created.ShowsElement(b.F1));
+            Assert.False(created.ShowsElement(b.F2));
+        }
+
         [Fact]
         public void NoSubsystemIsMadeBeforeTheMainSystemIsAnalysed()
         {
