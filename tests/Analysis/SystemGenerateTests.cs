@@ -20,7 +20,7 @@ namespace BrareRio.Tests.Analysis
         /// <summary>A saved project (with its work database) whose active 3D view shows one structural point (number 1001).</summary>
         internal static Document ProjectWithPoint(out View3D view)
         {
-            BrareRio.Tests.SystemGenerate.Building.NewProject(out Document doc);
+            SubsystemTests.NewProject(out Document doc);
             view = new View3D { Name = "3D / system" };
             doc.AddElement(view);
             doc.ActiveView = view;
@@ -65,16 +65,31 @@ namespace BrareRio.Tests.Analysis
         /// (FES message 60012) at the structural point.
         /// </summary>
         [Fact]
-        public unsafe void TheSolversErrorsBecomeFailureMessagesOfTheirElements()
+        public void TheSolversErrorsBecomeFailureMessagesOfTheirElements()
         {
             Document doc = ProjectWithPoint(out View3D view);
             Element point = new FilteredElementCollector(doc).OfClass(typeof(ReferencePoint)).First();
             CommandsAcTests.UseStandIns();
+            WriteInstabilityError(doc, point);
+            BrareRio.Revit.Supplements.FailureHandler.ClearMessages();
+
+            Generate(doc, view, out bool result);
+
+            Assert.True(result);
+            var failure = Assert.Single(BrareRio.Revit.Supplements.FailureHandler.GetFailures());
+            Assert.Equal(point.Id.IntegerValue, failure.element);
+            Assert.Equal(BrareRio.Revit.Supplements.FailureHandler.FailureMessage(BrareRio.Revit.Supplements.FailureHandler.FailureCode.KinematicInstabilityDetected), failure.message);
+            BrareRio.Revit.Supplements.FailureHandler.ClearMessages();
+        }
+
+        /// <summary>The solver's error record (60012, kinematic instability at the element) in the system's .cdb.</summary>
+        internal static unsafe void WriteInstabilityError(Document doc, Element element)
+        {
             var record = new MemoryStream();
             using (var w = new BinaryWriter(record))
             {
                 byte[] program = System.Text.Encoding.UTF8.GetBytes("ASE");
-                byte[] guid = System.Text.Encoding.UTF8.GetBytes(point.UniqueId);
+                byte[] guid = System.Text.Encoding.UTF8.GetBytes(element.UniqueId);
                 w.Write(2); w.Write(60012); w.Write(program.Length); w.Write(program);
                 w.Write(1); w.Write(1); w.Write(1001); w.Write(guid.Length); w.Write(guid);
             }
@@ -85,15 +100,6 @@ namespace BrareRio.Tests.Analysis
                 fixed (byte* p = bytes)
                     Assert.Equal(BrareRio.DB.CdbError.NONE, cdb.write(BrareRio.DB.CdbErrorMessages.ErrorKwh, 1, p, (ulong)bytes.Length, BrareRio.DB.CdbReadWriteMode.kNew));
             }
-            BrareRio.Revit.Supplements.FailureHandler.ClearMessages();
-
-            Generate(doc, view, out bool result);
-
-            Assert.True(result);
-            var failure = Assert.Single(BrareRio.Revit.Supplements.FailureHandler.GetFailures());
-            Assert.Equal(point.Id.IntegerValue, failure.element);
-            Assert.Equal(BrareRio.Revit.Supplements.FailureHandler.FailureMessage(BrareRio.Revit.Supplements.FailureHandler.FailureCode.KinematicInstabilityDetected), failure.message);
-            BrareRio.Revit.Supplements.FailureHandler.ClearMessages();
         }
 
         [Fact]

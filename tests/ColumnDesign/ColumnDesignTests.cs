@@ -70,7 +70,7 @@ namespace BrareRio.Tests.ColumnDesign
             using (var sdb = new FileCdb())
             {
                 Assert.Equal(CdbError.NONE, sdb.open(Path.ChangeExtension(sys, ".sdb")));
-                WriteSystem(sdb);
+                BrareRio.Tests.Results.ResultsTests.WriteSystem(sdb);
             }
             return new ExternalCommandData(uiApp);
         }
@@ -84,18 +84,6 @@ namespace BrareRio.Tests.ColumnDesign
         {
             fixed (double* p = values)
                 Assert.Equal(CdbError.NONE, cdb.write(kwh, kwl, p, (ulong)(values.Length * sizeof(double)), CdbReadWriteMode.kNew));
-        }
-
-        /// <summary>The system record: a 3D system with gravity along Z.</summary>
-        private static unsafe void WriteSystem(ICdb cdb)
-        {
-            byte[] record = new byte[BrarerioSystem.RecordSize];
-            BitConverter.GetBytes(0).CopyTo(record, 0);
-            System.Text.Encoding.Unicode.GetBytes("S1").CopyTo(record, 4);
-            BitConverter.GetBytes(1000).CopyTo(record, 4 + 2 * BrarerioSystem.TitleChars);
-            BitConverter.GetBytes(1).CopyTo(record, 8 + 2 * BrarerioSystem.TitleChars);
-            fixed (byte* p = record)
-                Assert.Equal(CdbError.NONE, cdb.write(BrarerioSystem.SystemKwh, BrarerioSystem.SystemKwl, p, (ulong)record.Length, CdbReadWriteMode.kNew));
         }
 
         /// <summary>

@@ -24,13 +24,8 @@ namespace BrareRio.Tests.Export
         /// <summary>A saved project frame.rvt in a new folder, active in a new session, with an active 3D view.</summary>
         internal static Document NewProject(out UIApplication uiApp)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "export_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            Document doc = new Autodesk.Revit.ApplicationServices.Application().NewProjectDocument(UnitSystem.Metric);
-            doc.PathName = Path.Combine(dir, "frame.rvt");
-            uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            uiApp = BrareRio.Tests.Analysis.SubsystemTests.NewProject(out Document doc);
             uiApp.ActiveUIDocument.Application = uiApp;
-            BrareRio.Application.Instance.RevitUIApplication = uiApp;
             var view = new View3D { Name = "3D / system" };
             doc.AddElement(view);
             doc.ActiveView = view;

@@ -98,25 +98,11 @@ namespace BrareRio.Tests.MoreJobs
         /// which as a WPF window does not open here; a second run does not queue them again.
         /// </summary>
         [Fact]
-        public unsafe void TheRecentErrorsAreReadFromTheSystemDatabaseAndQueuedOnce()
+        public void TheRecentErrorsAreReadFromTheSystemDatabaseAndQueuedOnce()
         {
             Document doc = BrareRio.Tests.Analysis.SystemGenerateTests.ProjectWithPoint(out _);
             Element point = new FilteredElementCollector(doc).OfClass(typeof(ReferencePoint)).First();
-            var record = new MemoryStream();
-            using (var w = new BinaryWriter(record))
-            {
-                byte[] program = System.Text.Encoding.UTF8.GetBytes("ASE");
-                byte[] guid = System.Text.Encoding.UTF8.GetBytes(point.UniqueId);
-                w.Write(2); w.Write(60012); w.Write(program.Length); w.Write(program);
-                w.Write(1); w.Write(1); w.Write(1001); w.Write(guid.Length); w.Write(guid);
-            }
-            byte[] bytes = record.ToArray();
-            using (var cdb = new FileCdb())
-            {
-                Assert.Equal(CdbError.NONE, cdb.open(Path.ChangeExtension(BrareRio.Application.Instance.MainSystemPathName(doc), ".cdb")));
-                fixed (byte* p = bytes)
-                    Assert.Equal(CdbError.NONE, cdb.write(CdbErrorMessages.ErrorKwh, 1, p, (ulong)bytes.Length, CdbReadWriteMode.kNew));
-            }
+            BrareRio.Tests.Analysis.SystemGenerateTests.WriteInstabilityError(doc, point);
             FailureHandler.ClearMessages();
             var data = new ExternalCommandData(BrareRio.Application.Instance.RevitUIApplication);
 
@@ -144,7 +130,7 @@ namespace BrareRio.Tests.MoreJobs
         [Fact]
         public void VerticalRebarsAreLabelledWithTheirAreaColouredByTheRequiredArea()
         {
-            UIApplication uiApp = Building.NewProject(out Document doc);
+            UIApplication uiApp = BrareRio.Tests.Analysis.SubsystemTests.NewProject(out Document doc);
             var view = new View3D { Name = "3D / rebars" };
             doc.AddElement(view);
             doc.ActiveView = view;

@@ -41,7 +41,7 @@ namespace BrareRio.Tests.Results
             using (var cdb = new FileCdb())
             {
                 Assert.Equal(CdbError.NONE, cdb.open(cdbPath));
-                writeSystem(cdb);
+                WriteSystem(cdb);
                 var lc = new LoadCaseRecord { id = 1, factorDeadLoad = 1.0, Title = "Dead load" };
                 CdbRecords.WriteRows(cdb.Index, FeaKeys.LoadCase, 1, new[] { lc });
                 CdbRecords.WriteRows(cdb.Index, FeaKeys.LoadCase, 2, new[] { new LoadCaseRecord { id = 2, Title = "Live load" } });
@@ -53,7 +53,7 @@ namespace BrareRio.Tests.Results
         }
 
         /// <summary>The system record: a 3D system with gravity along Z.</summary>
-        private static unsafe void writeSystem(ICdb cdb)
+        internal static unsafe void WriteSystem(ICdb cdb)
         {
             byte[] record = new byte[BrarerioSystem.RecordSize];
             BitConverter.GetBytes(0).CopyTo(record, 0);

@@ -29,7 +29,7 @@ namespace BrareRio.Tests.SystemGenerate
 
         public Building()
         {
-            UiApp = NewProject(out Doc);
+            UiApp = BrareRio.Tests.Analysis.SubsystemTests.NewProject(out Doc);
             L0 = Level.Create(Doc, 0); L0.Name = "L0";
             L1 = Level.Create(Doc, 3 / Ft); L1.Name = "L1";
             L2 = Level.Create(Doc, 6 / Ft); L2.Name = "L2";
@@ -56,30 +56,13 @@ namespace BrareRio.Tests.SystemGenerate
         }
 
         /// <summary>The work database beside the main system, holding the system record: a 3D system with gravity along Z.</summary>
-        internal static unsafe void WriteWorkDatabase(Document doc)
+        internal static void WriteWorkDatabase(Document doc)
         {
             using (var sdb = new FileCdb())
             {
                 Assert.Equal(CdbError.NONE, sdb.open(Path.ChangeExtension(BrareRio.Application.Instance.MainSystemPathName(doc), ".sdb")));
-                byte[] record = new byte[BrarerioSystem.RecordSize];
-                System.Text.Encoding.Unicode.GetBytes("S1").CopyTo(record, 4);
-                System.BitConverter.GetBytes(1000).CopyTo(record, 4 + 2 * BrarerioSystem.TitleChars);
-                System.BitConverter.GetBytes(1).CopyTo(record, 8 + 2 * BrarerioSystem.TitleChars);
-                fixed (byte* p = record)
-                    Assert.Equal(CdbError.NONE, sdb.write(BrarerioSystem.SystemKwh, BrarerioSystem.SystemKwl, p, (ulong)record.Length, CdbReadWriteMode.kNew));
+                BrareRio.Tests.Results.ResultsTests.WriteSystem(sdb);
             }
-        }
-
-        /// <summary>A saved project frame.rvt in a new folder, active in a new session.</summary>
-        internal static UIApplication NewProject(out Document doc)
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "system_" + System.Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            doc = new Autodesk.Revit.ApplicationServices.Application().NewProjectDocument(UnitSystem.Metric);
-            doc.PathName = Path.Combine(dir, "frame.rvt");
-            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
-            BrareRio.Application.Instance.RevitUIApplication = uiApp;
-            return uiApp;
         }
 
         private static CurveLoop Square(double z)

@@ -12,7 +12,7 @@ namespace BrareRio.Tests.SystemGenerate
         [Fact]
         public void EachRunShowsTheNextDemoSceneAndRemovesTheLastOne()
         {
-            UIApplication uiApp = Building.NewProject(out Document doc);
+            UIApplication uiApp = BrareRio.Tests.Analysis.SubsystemTests.NewProject(out Document doc);
             var view = new View3D { Name = "3D / demo" };
             doc.AddElement(view);
             doc.ActiveView = view;
