@@ -6,7 +6,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using BrareRio.Analysis.Export;
-using BrareRio.FileSystem;
 
 namespace BrareRio.Analysis
 {
@@ -59,16 +58,12 @@ namespace BrareRio.Analysis
             if (string.IsNullOrEmpty(datFile) || !File.Exists(datFile))
                 return false;
 
-            string sps = new FindFile(Plugin.instance().GetAnalysisExecutablePath()).find("sps.exe")?.fullpath;
-            if (string.IsNullOrEmpty(sps))
-            {
-                MessageBox.notification("FEAX_ALERT_TITLE_EMERGENCY",
-                    string.Format(LocalResources.Instance.GetString("FEAX_ALERT_PROGRAM_NOT_FOUND"), "sps.exe"));
+            string sps = findSps();
+            if (sps == null)
                 return false;
-            }
 
             Application.Instance.logMessage(string.Format("{0}: {1} {2}", title, sps, datFile));
-            var info = new ProcessStartInfo(sps, string.Format("\"{0}\" /S\"{1}\" /utf8", datFile, Path.GetDirectoryName(sps)))
+            var info = new ProcessStartInfo(sps, spsOptions(datFile, sps))
             {
                 WorkingDirectory = Path.GetDirectoryName(datFile),
                 UseShellExecute = false
