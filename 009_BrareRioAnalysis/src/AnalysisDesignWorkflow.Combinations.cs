@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text.RegularExpressions;
+using BrareRio.Analysis.UI;
 
 namespace BrareRio.Analysis
 {
@@ -46,6 +47,18 @@ namespace BrareRio.Analysis
                 }
             }
             return components;
+        }
+
+        /// <summary>A combination of the given number, action type and formula, its factors read from the formula (psi2 1.0).</summary>
+        private static DesignCombination CreateDesignCombination(int number, string actionType, string formula)
+        {
+            return new DesignCombination(new CombinationRule
+            {
+                Id = number,
+                ActionType = CombinationRule.ActionTypeFromString(actionType),
+                Designation = formula ?? string.Empty,
+                Factors = ParseLoadCaseCombinationString(formula).ConvertAll(c => new CombinationFactor(c.LcNumber, c.Factor, 1.0)),
+            });
         }
     }
 }

@@ -216,6 +216,14 @@ namespace BrareRio.Analysis
             return string.Format("{0} [{1}]", named.Name, named.Id.IntegerValue);
         }
 
+        /// <summary>The elements of the category whose analytical models carry a design name that matches.</summary>
+        private static IEnumerable<Element> ElementsByDesign(Document doc, BuiltInCategory category, Func<string, bool> match)
+        {
+            var pm = new Properties.PropertyManager(doc);
+            return new FilteredElementCollector(doc).OfCategory(category).WhereElementIsNotElementType()
+                .Where(e => match(pm.getProperties(e.GetAnalyticalModel())?.Design));
+        }
+
         private static DesignFollower CreateDesignFollower(Element element)
         {
             return new DesignFollower(element.UniqueId, element.Id.IntegerValue, CreateDesignFollowerName(element, true));

@@ -32,16 +32,10 @@ namespace BrareRio.Analysis
         public void CollectSubsystemsFromViews()
         {
             m_subsystems.Clear();
-            var views = new FilteredElementCollector(m_document).OfClass(typeof(View3D)).Cast<View3D>()
-                .Where(v => !v.IsTemplate).OrderBy(v => v.Id.IntegerValue);
-            foreach (View3D view in views)
+            foreach (var (name, viewId) in SubsystemIntegration.GetSubsystemViews(m_document).OrderBy(v => v.Item2.IntegerValue))
             {
-                if (!DBUtils.Parameters.readParameter(view, SharedParameter.Parameter.BrareRio_SubsystemName, out string name)
-                    || string.IsNullOrWhiteSpace(name))
-                    continue;
-
                 var members = new List<ElementId>();
-                foreach (Element e in new FilteredElementCollector(m_document, view.Id).ToElements())
+                foreach (Element e in new FilteredElementCollector(m_document, viewId).ToElements())
                 {
                     ElementId id = (e as AnalyticalModel)?.GetElementId() ?? e.Id;
                     if (m_graph.FindNode(id) != null && !members.Contains(id))
@@ -50,7 +44,7 @@ namespace BrareRio.Analysis
                 var inside = new HashSet<ElementId>(members);
                 var supporting = members.Where(id => m_graph.FindNode(id).Relations.Any(r =>
                     r.Type == BuildingGraph.Relation.TypeEnum.ToSupportingElement && !inside.Contains(r.Target.Member))).ToList();
-                m_subsystems.Add(new FEASubsystem(name, view.Id, members.Except(supporting), supporting));
+                m_subsystems.Add(new FEASubsystem(name, viewId, members.Except(supporting), supporting));
             }
         }
 

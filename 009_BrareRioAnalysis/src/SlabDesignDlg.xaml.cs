@@ -7,13 +7,10 @@ namespace BrareRio.Analysis
     /// <summary>Edits a SlabDesignDlgData beside the slab preview.</summary>
     public partial class SlabDesignDlg : Window, IDisposable
     {
-        private ISlabPreviewInteractive _preview;
-
         public SlabDesignDlg(SlabDesignDlgData data, ISlabPreviewInteractive preview)
         {
             InitializeComponent();
             DataContext = data ?? throw new ArgumentNullException(nameof(data));
-            _preview = preview;
             PreviewHost.Content = preview?.UserControl;
         }
 
@@ -31,7 +28,6 @@ namespace BrareRio.Analysis
         public void Dispose()
         {
             PreviewHost.Content = null;
-            _preview = null;
         }
     }
 }

@@ -5,7 +5,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BrareRio.Analysis.Data.Info;
-using BrareRio.Analysis.Properties;
 using BrareRio.Analysis.UI;
 using BrareRio.DB;
 using BrareRio.Threading;
@@ -37,15 +36,7 @@ namespace BrareRio.Analysis
         public static void SetCombinations(ICdb cdb, List<string> keys, List<DesignCombination> combinations)
         {
             foreach (LoadCase lc in BuildingManagerCdb.getLoadCaseInformation(cdb).Where(l => l.Type == LoadCase.TypeEnum.Combination))
-            {
-                combinations.Add(new DesignCombination(new CombinationRule
-                {
-                    Id = lc.Id,
-                    ActionType = CombinationRule.ActionTypeFromString(lc.Action),
-                    Designation = lc.Name ?? string.Empty,
-                    Factors = ParseLoadCaseCombinationString(lc.Name).Select(c => new CombinationFactor(c.LcNumber, c.Factor, 1.0)).ToList(),
-                }));
-            }
+                combinations.Add(CreateDesignCombination(lc.Id, lc.Action, lc.Name));
         }
 
         /// <summary>
@@ -159,11 +150,7 @@ namespace BrareRio.Analysis
         public static void SelectBeamsWithoutDesign(UIApplication app, object data)
         {
             UIDocument uiDoc = app.ActiveUIDocument;
-            Document doc = uiDoc.Document;
-            var pm = new PropertyManager(doc);
-            var ids = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_StructuralFraming).WhereElementIsNotElementType()
-                .Where(e => string.IsNullOrEmpty(pm.getProperties(e.GetAnalyticalModel())?.Design)).Select(e => e.Id).ToList();
-            uiDoc.Selection.SetElementIds(ids);
+            uiDoc.Selection.SetElementIds(ElementsByDesign(uiDoc.Document, BuiltInCategory.OST_StructuralFraming, string.IsNullOrEmpty).Select(e => e.Id).ToList());
         }
     }
 }

@@ -11,17 +11,13 @@ namespace BrareRio.Analysis.UI
     /// </summary>
     public class BeamDesignDlg : Window, IDisposable
     {
-        private readonly IBeamDesignDataModelBusiness _business;
-
         public BeamDesignDlg(BeamDesignDlgData data, IBeamDesignDataModelBusiness business, Window owner)
         {
-            Data = data ?? throw new ArgumentNullException(nameof(data));
-            _business = business;
+            DataContext = data ?? throw new ArgumentNullException(nameof(data));
             if (owner != null) Owner = owner;
 
             Title = "Beam Design";
             SizeToContent = SizeToContent.WidthAndHeight;
-            DataContext = data;
 
             var name = new TextBox { MinWidth = 200, IsReadOnly = data.NameIsReadonly };
             name.SetBinding(TextBox.TextProperty, new Binding(nameof(BeamDesignDlgData.Name)));
@@ -38,8 +34,6 @@ namespace BrareRio.Analysis.UI
             panel.Children.Add(cancel);
             Content = panel;
         }
-
-        public BeamDesignDlgData Data { get; }
 
         public void Dispose()
         {

@@ -78,10 +78,7 @@ namespace BrareRio.Analysis
             if ((data.EchoPresets?.Count ?? 0) == 0)
                 data.EchoPresets = ColumnDesignEchoSet.CreateDefaultPresets();
 
-            var pm = new PropertyManager(doc);
-            var columns = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_StructuralColumns).WhereElementIsNotElementType()
-                .Where(e => pm.getProperties(e.GetAnalyticalModel())?.Design == item.Name).Select(e => e.UniqueId).ToList();
-            data.initialize(columns);
+            data.initialize(ElementsByDesign(doc, BuiltInCategory.OST_StructuralColumns, d => d == item.Name).Select(e => e.UniqueId).ToList());
 
             data.RevitCombinations.AddRange(RevitLoadCombinationAgent.GetLoadCombinations(doc, item.RevitLoadCombinationBlackList));
             foreach (string stored in item.UserDefinedLoadcaseCombinations)
@@ -90,13 +87,7 @@ namespace BrareRio.Analysis
                 string[] parts = stored.Split('\t');
                 if (parts.Length < 3 || !int.TryParse(parts[0], out int number))
                     continue;
-                data.UserDefinedCombinations.Add(new DesignCombination(new CombinationRule
-                {
-                    Id = number,
-                    ActionType = CombinationRule.ActionTypeFromString(parts[1]),
-                    Designation = parts[2],
-                    Factors = ParseLoadCaseCombinationString(parts[2]).Select(c => new CombinationFactor(c.LcNumber, c.Factor, 1.0)).ToList(),
-                }));
+                data.UserDefinedCombinations.Add(CreateDesignCombination(number, parts[1], parts[2]));
             }
             return data;
         }
@@ -146,11 +137,7 @@ namespace BrareRio.Analysis
         public static void SelectColumnsWithoutDesign(UIApplication app, object design)
         {
             UIDocument uiDoc = app.ActiveUIDocument;
-            Document doc = uiDoc.Document;
-            var pm = new PropertyManager(doc);
-            var ids = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_StructuralColumns).WhereElementIsNotElementType()
-                .Where(e => string.IsNullOrEmpty(pm.getProperties(e.GetAnalyticalModel())?.Design)).Select(e => e.Id).ToList();
-            uiDoc.Selection.SetElementIds(ids);
+            uiDoc.Selection.SetElementIds(ElementsByDesign(uiDoc.Document, BuiltInCategory.OST_StructuralColumns, string.IsNullOrEmpty).Select(e => e.Id).ToList());
         }
     }
 }

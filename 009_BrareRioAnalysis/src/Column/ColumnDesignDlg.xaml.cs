@@ -7,11 +7,8 @@ namespace BrareRio.Analysis
 {
     public partial class ColumnDesignDlg : Window, IDisposable
     {
-        private readonly LoadCaseMarker _marker;
-
         public ColumnDesignDlg(ColumnDesignDlgModel data, LoadCaseMarker marker)
         {
-            _marker = marker;
             InitializeComponent();
             DataContext = data;
         }

@@ -159,7 +159,7 @@ namespace BrareRio.Analysis
         /// <summary>The user's combinations as the design item stores them: number, action type and formula separated by tabs.</summary>
         public IEnumerable<string> GetUserDefinedCombinations()
         {
-            return UserDefinedCombinations.Select(c => c.Number + "\t" + c.ActionTypeAsString + "\t" + c.Formula).ToList();
+            return UserDefinedCombinations.Select(c => c.ToStorableString()).ToList();
         }
 
         public FixationType FixationTypeXYplane()
