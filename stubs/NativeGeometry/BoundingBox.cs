@@ -35,20 +35,10 @@ namespace BrareRio.Geometry
     {
       lock (this)
       {
-        if (swigCPtr.Handle != IntPtr.Zero)
-        {
-          if (swigCMemOwn)
-          {
-            swigCMemOwn = false;
-            NativeHeap.Free(swigCPtr);
-          }
-          swigCPtr = new HandleRef(null, IntPtr.Zero);
-        }
+        NativeHeap.Release(ref swigCPtr, ref swigCMemOwn);
         GC.SuppressFinalize(this);
       }
     }
-
-    public bool isEmpty() => NativeHeap.Get<NBox>(swigCPtr).IsEmpty;
 
     public Point3d min() => new Point3d(NativeHeap.Alloc(NativeHeap.Get<NBox>(swigCPtr).min.Copy()), true);
 

@@ -35,15 +35,7 @@ namespace BrareRio.Geometry
     {
       lock (this)
       {
-        if (swigCPtr.Handle != IntPtr.Zero)
-        {
-          if (swigCMemOwn)
-          {
-            swigCMemOwn = false;
-            NativeHeap.Free(swigCPtr);
-          }
-          swigCPtr = new HandleRef(null, IntPtr.Zero);
-        }
+        NativeHeap.Release(ref swigCPtr, ref swigCMemOwn);
         GC.SuppressFinalize(this);
       }
     }

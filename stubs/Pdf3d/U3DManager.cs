@@ -37,9 +37,6 @@ namespace elbenor.pdf3d.wrapper
             return new U3DManager(basePath);
         }
 
-        public IList<Solid3d> Solids { get { return m_solids; } }
-        public IList<Tag3d> Tags { get { return m_tags; } }
-        public string ModelPath { get { return m_modelPath; } }
         public string PdfPath { get { return m_basePath + ".pdf"; } }
 
         public void addSolid(Solid3d solid)

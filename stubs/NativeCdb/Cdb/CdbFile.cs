@@ -181,11 +181,5 @@ namespace NativeCdb
             return false;
         }
 
-        public IEnumerable<int> KeysOf(int kwh)
-        {
-            foreach (long id in m_keys.Keys)
-                if (Kwh(id) == kwh)
-                    yield return Kwl(id);
-        }
     }
 }

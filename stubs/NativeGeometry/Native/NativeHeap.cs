@@ -72,5 +72,19 @@ namespace BrareRio.Geometry.Native
         }
       }
     }
+
+    /// <summary>A proxy's Dispose: frees the object when the proxy owns it, and clears the proxy's pointer.</summary>
+    public static void Release(ref HandleRef h, ref bool own)
+    {
+      if (h.Handle != IntPtr.Zero)
+      {
+        if (own)
+        {
+          own = false;
+          Free(h);
+        }
+        h = new HandleRef(null, IntPtr.Zero);
+      }
+    }
   }
 }

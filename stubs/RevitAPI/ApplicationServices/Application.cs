@@ -21,16 +21,12 @@ namespace Autodesk.Revit.ApplicationServices
     public DefinitionFile OpenSharedParameterFile() => DefinitionFile.Open(SharedParametersFilename);
 
     public string VersionNumber { get; set; } = "2023";
-    public string VersionName { get; set; } = "Revit 2023";
-    public string VersionBuild { get; set; } = "";
-    public string SubVersionNumber { get; set; } = "2023";
     public string Username { get; set; } = Environment.UserName;
     public LanguageType Language { get; set; } = LanguageType.English_USA;
     public bool IsStructuralAnalysisEnabled { get; set; } = true;
     /// <summary>The stand-in's library of assets.</summary>
     public List<Autodesk.Revit.DB.Visual.Asset> Assets { get; } = new List<Autodesk.Revit.DB.Visual.Asset>();
     public IList<Autodesk.Revit.DB.Visual.Asset> GetAssets(Autodesk.Revit.DB.Visual.AssetType assetType) => new List<Autodesk.Revit.DB.Visual.Asset>(Assets);
-    public bool IsQuiescent => true;
 
     /// <summary>No one is signed in to an online account: online entitlement checks find no user.</summary>
     public string LoginUserId => string.Empty;

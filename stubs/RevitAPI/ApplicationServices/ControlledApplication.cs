@@ -21,8 +21,6 @@ namespace Autodesk.Revit.ApplicationServices
 
         public string VersionNumber => Application.VersionNumber;
 
-        public string VersionName => Application.VersionName;
-
         public LanguageType Language => Application.Language;
 
         public event EventHandler<DocumentCreatingEventArgs> DocumentCreating;
@@ -40,19 +38,9 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<DocumentSynchronizedWithCentralEventArgs> DocumentSynchronizedWithCentral;
         public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized;
 
-        public void RaiseDocumentCreating(DocumentCreatingEventArgs e) => DocumentCreating?.Invoke(Application, e);
-        public void RaiseDocumentCreated(DocumentCreatedEventArgs e) => DocumentCreated?.Invoke(Application, e);
         public void RaiseDocumentOpening(DocumentOpeningEventArgs e) => DocumentOpening?.Invoke(Application, e);
         public void RaiseDocumentOpened(DocumentOpenedEventArgs e) => DocumentOpened?.Invoke(Application, e);
-        public void RaiseDocumentChanged(DocumentChangedEventArgs e) => DocumentChanged?.Invoke(Application, e);
-        public void RaiseDocumentSaving(DocumentSavingEventArgs e) => DocumentSaving?.Invoke(Application, e);
-        public void RaiseDocumentSaved(DocumentSavedEventArgs e) => DocumentSaved?.Invoke(Application, e);
-        public void RaiseDocumentSavingAs(DocumentSavingAsEventArgs e) => DocumentSavingAs?.Invoke(Application, e);
-        public void RaiseDocumentSavedAs(DocumentSavedAsEventArgs e) => DocumentSavedAs?.Invoke(Application, e);
         public void RaiseDocumentClosing(DocumentClosingEventArgs e) => DocumentClosing?.Invoke(Application, e);
-        public void RaiseDocumentClosed(DocumentClosedEventArgs e) => DocumentClosed?.Invoke(Application, e);
-        public void RaiseDocumentSynchronizingWithCentral(DocumentSynchronizingWithCentralEventArgs e) => DocumentSynchronizingWithCentral?.Invoke(Application, e);
         public void RaiseApplicationInitialized() => ApplicationInitialized?.Invoke(Application, new ApplicationInitializedEventArgs());
-        public void RaiseDocumentSynchronizedWithCentral(DocumentSynchronizedWithCentralEventArgs e) => DocumentSynchronizedWithCentral?.Invoke(Application, e);
     }
 }

@@ -12,7 +12,5 @@ namespace Autodesk.Revit.Creation
     public TypeBinding NewTypeBinding(CategorySet categorySet) => new TypeBinding(categorySet);
     public TypeBinding NewTypeBinding() => new TypeBinding();
     public CategorySet NewCategorySet() => new CategorySet();
-    public ElementSet NewElementSet() => new ElementSet();
-    public XYZ NewXYZ(double x, double y, double z) => new XYZ(x, y, z);
   }
 }

@@ -10,6 +10,5 @@ namespace Autodesk.Revit.DB
   {
     public bool IsShared { get; set; }
     public XYZ Position { get; set; } = XYZ.Zero;
-    public XYZ SharedPosition { get; set; } = XYZ.Zero;
   }
 }

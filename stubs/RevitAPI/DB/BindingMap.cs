@@ -48,20 +48,6 @@ namespace Autodesk.Revit.DB
       return true;
     }
 
-    public bool ReInsert(Definition key, Binding item) => ReInsert(key, item, BuiltInParameterGroup.INVALID);
-
-    public bool ReInsert(Definition key, Binding item, BuiltInParameterGroup parameterGroup)
-    {
-      int index = indexOf(key);
-      if (index < 0)
-        return false;
-      m_document.CheckModifiable();
-      var previous = m_items[index];
-      m_items[index] = new KeyValuePair<Definition, Binding>(previous.Key, item);
-      m_document.RecordUndo(() => m_items[m_items.FindIndex(p => p.Key == previous.Key)] = previous);
-      return true;
-    }
-
     public bool Remove(Definition key)
     {
       int index = indexOf(key);

@@ -12,14 +12,6 @@ namespace Autodesk.Revit.DB
 
         public bool Enabled { get; set; } = true;
 
-        /// <summary>The corner of the given index: 0 is Min, 1 is Max.</summary>
-        public XYZ get_Bounds(int bound)
-        {
-            if (bound == 0) return Min;
-            if (bound == 1) return Max;
-            throw new Autodesk.Revit.Exceptions.ArgumentOutOfRangeException("bound");
-        }
-
         /// <summary>Sets the corner of the given index: 0 is Min, 1 is Max.</summary>
         public void set_Bounds(int bound, XYZ xyz)
         {

@@ -18,7 +18,6 @@ namespace Autodesk.Revit.DB
     public string Name { get; set; }
     public CategoryType CategoryType { get; }
     public Category Parent { get; internal set; }
-    public bool AllowsBoundParameters => true;
     public bool IsValidObject => true;
     public Color LineColor { get; set; } = new Color(0, 0, 0);
     /// <summary>The material elements of the category show when they have none, or null.</summary>
@@ -34,7 +33,6 @@ namespace Autodesk.Revit.DB
 
     public int? GetLineWeight(GraphicsStyleType graphicsStyleType) => m_lineWeights.TryGetValue(graphicsStyleType, out int w) ? w : (int?)null;
     public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) => m_lineWeights[graphicsStyleType] = lineWeight;
-    public ElementId GetLinePatternId(GraphicsStyleType graphicsStyleType) => m_linePatternIds.TryGetValue(graphicsStyleType, out ElementId id) ? id : ElementId.InvalidElementId;
     public void SetLinePatternId(ElementId linePatternId, GraphicsStyleType graphicsStyleType) => m_linePatternIds[graphicsStyleType] = linePatternId;
 
     /// <summary>Whether the category is shown in the view.</summary>

@@ -14,11 +14,7 @@ namespace Autodesk.Revit.DB
             _layers = new List<CompoundStructureLayer>(layers);
         }
 
-        public static CompoundStructure CreateSimpleCompoundStructure(IList<CompoundStructureLayer> layers) => new CompoundStructure(layers);
-
         public IList<CompoundStructureLayer> GetLayers() => new List<CompoundStructureLayer>(_layers);
-
-        public int LayerCount => _layers.Count;
 
         public double GetLayerWidth(int layerIdx) => _layers[layerIdx].Width;
 

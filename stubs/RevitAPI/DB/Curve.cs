@@ -40,6 +40,16 @@ namespace Autodesk.Revit.DB
             return points;
         }
 
+        /// <summary>The length of the tessellation's polyline, for curves without a closed form.</summary>
+        protected double tessellatedLength()
+        {
+            IList<XYZ> points = Tessellate();
+            double length = 0.0;
+            for (int i = 1; i < points.Count; i++)
+                length += points[i].DistanceTo(points[i - 1]);
+            return length;
+        }
+
         public abstract Curve CreateReversed();
 
         /// <summary>The curve element this curve is the geometry of; null for a free curve.</summary>

@@ -18,7 +18,6 @@ namespace Autodesk.Revit.DB
     internal ForgeTypeId DataType { get; }
     public BuiltInParameterGroup ParameterGroup { get; set; } = BuiltInParameterGroup.INVALID;
     public ForgeTypeId GetDataType() => DataType;
-    public ForgeTypeId GetGroupTypeId() => new ForgeTypeId(ParameterGroup.ToString());
 
     /// <summary>How values of this data type are stored.</summary>
     public virtual StorageType StorageType => StorageTypeOf(DataType);

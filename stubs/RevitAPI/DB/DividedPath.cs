@@ -10,8 +10,6 @@ namespace Autodesk.Revit.DB
   {
     public SpacingRuleLayout SpacingRuleLayout { get; set; } = SpacingRuleLayout.FixedDistance;
     public double MaximumDistance { get; set; }
-    public double FixedNumberOfPoints { get; set; }
-    public double DistanceFromStart { get; set; }
     public IList<Reference> References { get; private set; } = new List<Reference>();
 
     public static bool IsCurveReferenceValid(Document document, Reference reference) => reference != null && document.GetElement(reference.ElementId) != null;

@@ -12,7 +12,6 @@ namespace Autodesk.Revit.DB
     public ElementCategoryFilter(BuiltInCategory category, bool inverted) : this(new ElementId(category), inverted) { }
     public ElementCategoryFilter(ElementId categoryId) : this(categoryId, false) { }
     public ElementCategoryFilter(ElementId categoryId, bool inverted) : base(inverted) { m_categoryId = categoryId; }
-    public ElementId CategoryId => m_categoryId;
     internal override bool Passes(Element element) => element.Category != null && element.Category.Id == m_categoryId;
   }
 }

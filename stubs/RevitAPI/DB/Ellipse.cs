@@ -29,17 +29,7 @@ namespace Autodesk.Revit.DB
     protected override XYZ pointAt(double t) => Center + XDirection * (RadiusX * Math.Cos(t)) + YDirection * (RadiusY * Math.Sin(t));
     protected override int segmentCount() => Math.Max(2, (int)Math.Ceiling(Math.Abs(_end - _start) / (Math.PI / 24.0)));
 
-    public override double Length
-    {
-      get
-      {
-        IList<XYZ> points = Tessellate();
-        double length = 0.0;
-        for (int i = 1; i < points.Count; i++)
-          length += points[i].DistanceTo(points[i - 1]);
-        return length;
-      }
-    }
+    public override double Length => tessellatedLength();
 
     public override Curve CreateReversed() => new Ellipse(Center, RadiusX, RadiusY, XDirection, YDirection.Negate(), -_end, -_start);
 

@@ -8,8 +8,6 @@ namespace Autodesk.Revit.DB
   public class FailureHandlingOptions
   {
     public IFailuresPreprocessor Preprocessor { get; private set; }
-    public bool ClearAfterRollback { get; private set; }
     public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor) { Preprocessor = preprocessor; return this; }
-    public FailureHandlingOptions SetClearAfterRollback(bool clear) { ClearAfterRollback = clear; return this; }
   }
 }

@@ -12,7 +12,6 @@ namespace Autodesk.Revit.DB
     public IList<FailureMessageAccessor> GetFailureMessages() => m_messages.ToList();
     public IList<FailureMessageAccessor> GetFailureMessages(FailureSeverity severity) => m_messages.Where(m => m.GetSeverity() == severity).ToList();
     public void DeleteWarning(FailureMessageAccessor failure) => m_messages.Remove(failure);
-    public void DeleteAllWarnings() => m_messages.RemoveAll(m => m.GetSeverity() == FailureSeverity.Warning);
     public FailureSeverity GetSeverity() => m_messages.Count == 0 ? FailureSeverity.None : m_messages.Max(m => m.GetSeverity());
   }
 }

@@ -8,7 +8,6 @@ namespace Autodesk.Revit.DB
   /// <summary>A loaded family: its types are the FamilySymbols whose Family it is.</summary>
   public class Family : Element
   {
-    public Category FamilyCategory { get; set; }
     public bool IsEditable { get; set; } = true;
     public bool IsInPlace { get; set; }
 

@@ -10,8 +10,5 @@ namespace Autodesk.Revit.DB
     public FillPatternElement(FillPattern fillPattern) { m_fillPattern = fillPattern; Name = fillPattern.Name; }
     private FillPattern m_fillPattern;
     public FillPattern GetFillPattern() => m_fillPattern;
-    public void SetFillPattern(FillPattern fillPattern) { m_fillPattern = fillPattern; }
-    public static FillPatternElement GetFillPatternElementByName(Document document, FillPatternTarget target, string name) =>
-      document.Elements.OfType<FillPatternElement>().FirstOrDefault(e => e.Name == name);
   }
 }

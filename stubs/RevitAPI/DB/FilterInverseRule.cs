@@ -9,7 +9,6 @@ namespace Autodesk.Revit.DB
   {
     private readonly FilterRule m_rule;
     public FilterInverseRule(FilterRule innerRule) { m_rule = innerRule; }
-    public FilterRule GetInnerRule() => m_rule;
     public override bool ElementPasses(Element element) => !m_rule.ElementPasses(element);
   }
 }

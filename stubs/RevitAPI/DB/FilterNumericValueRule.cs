@@ -9,6 +9,5 @@ namespace Autodesk.Revit.DB
   {
     protected FilterNumericValueRule(ParameterValueProvider valueProvider, FilterNumericRuleEvaluator evaluator) : base(valueProvider) { Evaluator = evaluator; }
     internal FilterNumericRuleEvaluator Evaluator { get; }
-    public FilterNumericRuleEvaluator GetEvaluator() => Evaluator;
   }
 }

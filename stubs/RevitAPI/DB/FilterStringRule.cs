@@ -12,7 +12,6 @@ namespace Autodesk.Revit.DB
     internal FilterStringRuleEvaluator Evaluator { get; }
     public string RuleString { get; set; }
     public bool CaseSensitive { get; }
-    public FilterStringRuleEvaluator GetEvaluator() => Evaluator;
     public override bool ElementPasses(Element element)
     {
       Parameter p = ValueProvider.GetParameter(element);

@@ -10,7 +10,6 @@ namespace Autodesk.Revit.DB
   {
     protected FilterValueRule(ParameterValueProvider valueProvider) { ValueProvider = valueProvider; }
     internal ParameterValueProvider ValueProvider { get; }
-    public ParameterValueProvider GetValueProvider() => ValueProvider;
     public override ElementId GetRuleParameter() => ValueProvider?.Parameter ?? ElementId.InvalidElementId;
   }
 }

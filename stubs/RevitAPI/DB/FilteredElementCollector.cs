@@ -54,7 +54,6 @@ namespace Autodesk.Revit.DB
       m_filters.Clear();
       return add(e => mine.All(f => f(e)) || other.passes(e));
     }
-    public FilteredElementCollector IntersectWith(FilteredElementCollector other) => add(other.passes);
 
     private bool passes(Element e) => (m_ids == null || m_ids.Contains(e.Id.IntegerValue)) && m_filters.All(f => f(e));
 
@@ -62,8 +61,6 @@ namespace Autodesk.Revit.DB
 
     public IList<Element> ToElements() => elements().ToList();
     public ICollection<ElementId> ToElementIds() => elements().Select(e => e.Id).ToList();
-    public Element FirstElement() => elements().FirstOrDefault();
-    public ElementId FirstElementId() => FirstElement()?.Id ?? ElementId.InvalidElementId;
     public int GetElementCount() => elements().Count();
     public FilteredElementIterator GetElementIterator() => new FilteredElementIterator(elements().ToList());
     public IEnumerator<Element> GetEnumerator() => elements().GetEnumerator();

@@ -13,14 +13,10 @@ namespace Autodesk.Revit.DB
 
         public ForgeTypeId GetUnitTypeId() => m_unitTypeId;
 
-        public void SetUnitTypeId(ForgeTypeId unitTypeId) => m_unitTypeId = unitTypeId;
-
         private ForgeTypeId m_symbolTypeId = new ForgeTypeId();
 
         /// <summary>The unit symbol shown with values; empty for none.</summary>
         public ForgeTypeId GetSymbolTypeId() => m_symbolTypeId;
-
-        public void SetSymbolTypeId(ForgeTypeId symbolTypeId) => m_symbolTypeId = symbolTypeId ?? new ForgeTypeId();
 
         /// <summary>The rounding of shown values, e.g. 0.01.</summary>
         public double Accuracy { get; set; } = 0.01;

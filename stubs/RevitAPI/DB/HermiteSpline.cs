@@ -58,17 +58,7 @@ namespace Autodesk.Revit.DB
 
     protected override int segmentCount() => (m_points.Count - 1) * 8;
 
-    public override double Length
-    {
-      get
-      {
-        IList<XYZ> points = Tessellate();
-        double length = 0.0;
-        for (int i = 1; i < points.Count; i++)
-          length += points[i].DistanceTo(points[i - 1]);
-        return length;
-      }
-    }
+    public override double Length => tessellatedLength();
 
     public override Curve CreateReversed()
     {

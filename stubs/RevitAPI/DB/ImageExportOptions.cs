@@ -19,8 +19,6 @@ namespace Autodesk.Revit.DB
 
         public void SetViewsAndSheets(IList<ElementId> viewsAndSheets) => _views = viewsAndSheets.ToList();
 
-        public IList<ElementId> GetViewsAndSheets() => _views.ToList();
-
         /// <summary>The part the export adds to FilePath for the view: " - " and the view's name.</summary>
         public static string GetFileName(Document document, ElementId viewId) => " - " + (document.GetElement(viewId)?.Name ?? string.Empty);
     }

@@ -33,7 +33,6 @@ namespace Autodesk.Revit.DB
     public BuiltInParameter BuiltInParameter { get; }
     public ElementId Id { get; }
     public bool IsValidObject { get; internal set; } = true;
-    public bool VariesAcrossGroups { get; set; }
     internal Guid? SharedGuid { get; }
     public override StorageType StorageType => m_storageType;
   }

@@ -5,9 +5,5 @@ namespace Autodesk.Revit.DB
     public class Leader
     {
         public XYZ End { get; set; } = XYZ.Zero;
-
-        public XYZ Elbow { get; set; } = XYZ.Zero;
-
-        public XYZ Anchor { get; set; } = XYZ.Zero;
     }
 }

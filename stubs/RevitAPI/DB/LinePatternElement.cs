@@ -9,6 +9,5 @@ namespace Autodesk.Revit.DB
   {
     public static LinePatternElement GetLinePatternElementByName(Document document, string name) =>
       document.Elements.OfType<LinePatternElement>().FirstOrDefault(e => e.Name == name);
-    public static ElementId GetSolidPatternId() => new ElementId(-3000010);
   }
 }

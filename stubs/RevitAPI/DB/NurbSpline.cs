@@ -41,7 +41,6 @@ namespace Autodesk.Revit.DB
     }
 
     public int Degree { get; }
-    public bool isRational => m_weights.Any(w => Math.Abs(w - 1.0) > 1.0e-12);
     public IList<XYZ> CtrlPoints => m_controlPoints.ToList();
     public DoubleArray Knots { get { var a = new DoubleArray(); m_knots.ForEach(a.Append); return a; } }
     public DoubleArray Weights { get { var a = new DoubleArray(); m_weights.ForEach(a.Append); return a; } }
@@ -74,17 +73,7 @@ namespace Autodesk.Revit.DB
 
     protected override int segmentCount() => m_controlPoints.Count * 8;
 
-    public override double Length
-    {
-      get
-      {
-        IList<XYZ> points = Tessellate();
-        double length = 0.0;
-        for (int i = 1; i < points.Count; i++)
-          length += points[i].DistanceTo(points[i - 1]);
-        return length;
-      }
-    }
+    public override double Length => tessellatedLength();
 
     public override Curve CreateReversed()
     {

@@ -26,12 +26,6 @@ namespace Autodesk.Revit.DB
             return this;
         }
 
-        public OverrideGraphicSettings SetSurfaceForegroundPatternVisible(bool visible)
-        {
-            IsSurfaceForegroundPatternVisible = visible;
-            return this;
-        }
-
         public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId fillPatternId)
         {
             SurfaceForegroundPatternId = fillPatternId;

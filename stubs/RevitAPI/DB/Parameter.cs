@@ -62,18 +62,6 @@ namespace Autodesk.Revit.DB
     public bool Set(double value) => StorageType == StorageType.Double && SetValue(value);
     public bool Set(ElementId value) => StorageType == StorageType.ElementId && SetValue(value);
 
-    public bool SetValueString(string text)
-    {
-      var culture = System.Globalization.CultureInfo.InvariantCulture;
-      switch (StorageType)
-      {
-        case StorageType.String: return Set(text);
-        case StorageType.Integer: return int.TryParse(text, System.Globalization.NumberStyles.Integer, culture, out int i) && Set(i);
-        case StorageType.Double: return double.TryParse(text, System.Globalization.NumberStyles.Float, culture, out double d) && Set(d);
-        default: return false;
-      }
-    }
-
     /// <summary>Stores the value without type dispatch; the stand-in uses it to fill models.</summary>
     public bool SetValue(object value)
     {

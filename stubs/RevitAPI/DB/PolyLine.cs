@@ -14,6 +14,5 @@ namespace Autodesk.Revit.DB
 
         public IList<XYZ> GetCoordinates() => new List<XYZ>(m_coordinates);
 
-        public int NumberOfCoordinates => m_coordinates.Count;
     }
 }

@@ -8,12 +8,7 @@ namespace Autodesk.Revit.DB
   public class ProjectInfo : Element
   {
     public string Address { get; set; } = "";
-    public string Author { get; set; } = "";
-    public string BuildingName { get; set; } = "";
-    public string ClientName { get; set; } = "";
-    public string IssueDate { get; set; } = "";
     public string Number { get; set; } = "";
-    public string OrganizationName { get; set; } = "";
     public string Status { get; set; } = "";
   }
 }

@@ -15,6 +15,5 @@ namespace Autodesk.Revit.DB
 
         public StructuralAsset GetStructuralAsset() => _asset;
 
-        public void SetStructuralAsset(StructuralAsset asset) => _asset = asset;
     }
 }

@@ -32,7 +32,6 @@ namespace Autodesk.Revit.DB
     }
 
     public FindReferenceTarget TargetType { get; set; }
-    public bool FindReferencesInRevitLinks { get; set; }
 
     public IList<ReferenceWithContext> Find(XYZ origin, XYZ direction)
     {

@@ -11,6 +11,5 @@ namespace Autodesk.Revit.DB
     private readonly Reference m_reference;
     public double Proximity { get; }
     public Reference GetReference() => m_reference;
-    public Transform GetInstanceTransform() => Transform.Identity;
   }
 }

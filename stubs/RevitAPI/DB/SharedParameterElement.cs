@@ -18,7 +18,6 @@ namespace Autodesk.Revit.DB
     }
 
     public Guid GuidValue { get; }
-    public InternalDefinition GetDefinition() => m_definition;
 
     public static SharedParameterElement Lookup(Document document, Guid guid) =>
       document.Elements.OfType<SharedParameterElement>().FirstOrDefault(e => e.GuidValue == guid);

@@ -13,7 +13,6 @@ namespace Autodesk.Revit.DB
     public double GridlinesRotation { get; set; }
     public SpacingRuleLayout Layout { get; set; } = SpacingRuleLayout.FixedNumber;
     public void SetLayoutFixedNumber(int number, SpacingRuleJustification justification, double gridlinesRotation, double offset) { Number = number; GridlinesRotation = gridlinesRotation; Layout = SpacingRuleLayout.FixedNumber; }
-    public void SetLayoutFixedDistance(double distance, SpacingRuleJustification justification, double gridlinesRotation, double offset) { Distance = distance; GridlinesRotation = gridlinesRotation; Layout = SpacingRuleLayout.FixedDistance; }
     public void SetLayoutNone() => Layout = SpacingRuleLayout.None;
     public void SetLayoutMaximumSpacing(double distance, SpacingRuleJustification justification, double gridlinesRotation, double offset) { Distance = distance; GridlinesRotation = gridlinesRotation; Layout = SpacingRuleLayout.MaximumSpacing; }
   }

@@ -41,7 +41,6 @@ namespace Autodesk.Revit.DB
     public void SetName(string name) { m_name = name; }
     public TransactionStatus GetStatus() => m_status;
     public bool HasStarted() => m_status == TransactionStatus.Started;
-    public bool HasEnded() => m_status == TransactionStatus.Committed || m_status == TransactionStatus.RolledBack;
 
     private FailureHandlingOptions m_failureHandlingOptions = new FailureHandlingOptions();
     public FailureHandlingOptions GetFailureHandlingOptions() => m_failureHandlingOptions;

@@ -8,7 +8,6 @@ namespace Autodesk.Revit.DB
   public class UpdaterId
   {
     public UpdaterId(AddInId addInId, Guid updaterGuid) { AddInId = addInId; Guid = updaterGuid; }
-    public AddInId GetAddInId() => AddInId;
     public Guid GetGUID() => Guid;
     internal AddInId AddInId { get; }
     internal Guid Guid { get; }

@@ -76,8 +76,6 @@ namespace Autodesk.Revit.DB
 
         private readonly Dictionary<int, bool> _filterVisibility = new Dictionary<int, bool>();
 
-        public bool GetFilterVisibility(ElementId filterId) => !_filterVisibility.TryGetValue(filterId.IntegerValue, out bool visible) || visible;
-
         public void SetFilterVisibility(ElementId filterId, bool visibility) => _filterVisibility[filterId.IntegerValue] = visibility;
 
         /// <summary>A view template has no graphics overrides of its own.</summary>
@@ -131,8 +129,6 @@ namespace Autodesk.Revit.DB
         public bool AreAnalyticalModelCategoriesHidden { get; set; }
 
         private ViewDisplayBackground _background;
-
-        public ViewDisplayBackground GetBackground() => _background;
 
         public void SetBackground(ViewDisplayBackground background) => _background = background;
 
@@ -215,8 +211,6 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The parameters a template can control: those of the view.</summary>
         public ICollection<ElementId> GetTemplateParameterIds() => GetOrderedParameters().Select(p => p.Id).Where(id => id != ElementId.InvalidElementId).ToList();
-
-        public ICollection<ElementId> GetNonControlledTemplateParameterIds() => _nonControlledTemplateParameterIds.ToList();
 
         public void SetNonControlledTemplateParameterIds(ICollection<ElementId> parameterIds) => _nonControlledTemplateParameterIds = parameterIds.ToList();
 

@@ -84,8 +84,5 @@ namespace Autodesk.Revit.DB
         /// <summary>Coordinates within the modelling range (about 30 km from the origin).</summary>
         public static bool IsWithinLengthLimits(XYZ point) => Math.Abs(point.X) <= 100000 && Math.Abs(point.Y) <= 100000 && Math.Abs(point.Z) <= 100000;
 
-        public double TripleProduct(XYZ middle, XYZ right) => DotProduct(middle.CrossProduct(right));
-
-        public bool IsUnitLength() => Math.Abs(GetLength() - 1.0) < 1.0e-9;
     }
 }

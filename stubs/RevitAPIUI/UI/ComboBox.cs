@@ -47,7 +47,5 @@ namespace Autodesk.Revit.UI
 
         public event EventHandler<Events.ComboBoxDropDownOpenedEventArgs> DropDownOpened;
 
-        /// <summary>The host's way to open the list.</summary>
-        public void OpenDropDown() => DropDownOpened?.Invoke(this, new Events.ComboBoxDropDownOpenedEventArgs(Application));
     }
 }

@@ -34,6 +34,5 @@ namespace Autodesk.Revit.UI
 
         public void SetContextualHelp(ContextualHelp contextualHelp) => m_contextualHelp = contextualHelp;
 
-        public ContextualHelp GetContextualHelp() => m_contextualHelp;
     }
 }

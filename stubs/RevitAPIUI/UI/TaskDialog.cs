@@ -28,8 +28,6 @@ namespace Autodesk.Revit.UI
 
         public string ExpandedContent { get; set; }
 
-        public string FooterText { get; set; }
-
         public string VerificationText { get; set; }
 
         public TaskDialogIcon MainIcon { get; set; }
@@ -37,8 +35,6 @@ namespace Autodesk.Revit.UI
         public TaskDialogCommonButtons CommonButtons { get; set; } = TaskDialogCommonButtons.Close;
 
         public TaskDialogResult DefaultButton { get; set; } = TaskDialogResult.None;
-
-        public bool WasVerificationChecked() => false;
 
         public TaskDialogResult Show()
         {

@@ -86,6 +86,24 @@ public abstract CdbError getKeysForKwh(int kwh, HashSet<int> kwls);
 public abstract HashSet<int> GetKeysForKwh(int kwh);
 public abstract unsafe CdbError getKeysForKwhAndRange(int kwh, std.KwlFlagBuffer* kwls, int kwlFrom, int kwlTo);
 
+/// <summary>
+/// getKeysForKwhAndRange by exists(): one flag per kwl of the range; NOTFOUND when no key of
+/// the range exists, CDB_ERROR when the buffer is missing or too small.
+/// </summary>
+protected unsafe CdbError flagExistingKeys(int kwh, std.KwlFlagBuffer* kwls, int kwlFrom, int kwlTo)
+{
+	if (kwls == null || kwlTo < kwlFrom || kwls->count < kwlTo - kwlFrom + 1)
+		return CdbError.CDB_ERROR;
+	bool any = false;
+	for (int kwl = kwlFrom; kwl <= kwlTo; kwl++)
+	{
+		bool exists = this.exists(kwh, kwl);
+		kwls->flags[kwl - kwlFrom] = (byte)(exists ? 1 : 0);
+		any |= exists;
+	}
+	return any ? CdbError.NONE : CdbError.NOTFOUND;
+}
+
 public abstract bool exists(int kwh, int kwl);
 public abstract CdbError @lock(int kwh, int kwl);
 public abstract CdbError unlock(int kwh, int kwl);

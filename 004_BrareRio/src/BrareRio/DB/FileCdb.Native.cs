@@ -94,16 +94,7 @@ namespace BrareRio.DB
 
     public override unsafe CdbError getKeysForKwhAndRange(int kwh, std.KwlFlagBuffer* kwls, int kwlFrom, int kwlTo)
     {
-      if (kwls == null || kwlTo < kwlFrom || kwls->count < kwlTo - kwlFrom + 1)
-        return CdbError.CDB_ERROR;
-      bool any = false;
-      for (int kwl = kwlFrom; kwl <= kwlTo; kwl++)
-      {
-        bool exists = this.exists(kwh, kwl);
-        kwls->flags[kwl - kwlFrom] = (byte)(exists ? 1 : 0);
-        any |= exists;
-      }
-      return any ? CdbError.NONE : CdbError.NOTFOUND;
+      return this.flagExistingKeys(kwh, kwls, kwlFrom, kwlTo);
     }
 
     public override bool exists(int kwh, int kwl)

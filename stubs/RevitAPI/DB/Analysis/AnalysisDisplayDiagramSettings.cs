@@ -7,8 +7,5 @@ namespace Autodesk.Revit.DB.Analysis
   {
     public Color OutlineColor { get; set; } = new Color(0, 0, 0);
     public int Transparency { get; set; }
-    public int OutlineLineWeight { get; set; } = 1;
-    public AnalysisDisplayStyleDiagramFenceType FenceType { get; set; }
-    public AnalysisDisplayStyleDiagramTextLabelType TextLabelType { get; set; }
   }
 }

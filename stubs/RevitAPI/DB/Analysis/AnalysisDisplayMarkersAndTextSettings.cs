@@ -4,9 +4,6 @@ namespace Autodesk.Revit.DB.Analysis
 {
   public class AnalysisDisplayMarkersAndTextSettings
   {
-    public bool ShowText { get; set; }
-    public AnalysisDisplayStyleMarkerTextLabelType TextLabelType { get; set; }
-    public AnalysisDisplayStyleMarkerType MarkerType { get; set; }
     public double MarkerSize { get; set; }
     public double Rounding { get; set; }
   }

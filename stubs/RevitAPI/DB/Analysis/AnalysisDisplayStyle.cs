@@ -20,9 +20,6 @@ namespace Autodesk.Revit.DB.Analysis
     public bool HasColoredSurfaceSettings() => DisplaySettings is AnalysisDisplayColoredSurfaceSettings;
     public bool HasDiagramSettings() => DisplaySettings is AnalysisDisplayDiagramSettings;
     public bool HasVectorSettings() => DisplaySettings is AnalysisDisplayVectorSettings;
-    public AnalysisDisplayColoredSurfaceSettings GetColoredSurfaceSettings() => DisplaySettings as AnalysisDisplayColoredSurfaceSettings;
-    public AnalysisDisplayDiagramSettings GetDiagramSettings() => DisplaySettings as AnalysisDisplayDiagramSettings;
-    public AnalysisDisplayVectorSettings GetVectorSettings() => DisplaySettings as AnalysisDisplayVectorSettings;
     public void SetColoredSurfaceSettings(AnalysisDisplayColoredSurfaceSettings settings) => DisplaySettings = settings;
     public void SetDiagramSettings(AnalysisDisplayDiagramSettings settings) => DisplaySettings = settings;
     public void SetVectorSettings(AnalysisDisplayVectorSettings settings) => DisplaySettings = settings;

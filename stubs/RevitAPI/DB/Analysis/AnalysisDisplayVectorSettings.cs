@@ -4,11 +4,7 @@ namespace Autodesk.Revit.DB.Analysis
 {
   public class AnalysisDisplayVectorSettings
   {
-    public AnalysisDisplayStyleVectorTextType TextType { get; set; }
-    public AnalysisDisplayStyleVectorPosition VectorPosition { get; set; }
-    public AnalysisDisplayStyleVectorOrientation VectorOrientation { get; set; }
     public AnalysisDisplayStyleVectorArrowheadScale ArrowheadScale { get; set; }
-    public int ArrowLineWeight { get; set; } = 1;
     public bool Rounding { get; set; }
   }
 }

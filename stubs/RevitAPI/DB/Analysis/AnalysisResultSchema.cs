@@ -17,7 +17,6 @@ namespace Autodesk.Revit.DB.Analysis
     public ElementId AnalysisDisplayStyleId { get; set; } = ElementId.InvalidElementId;
     public IList<string> UnitNames { get; private set; } = new List<string>();
     public IList<double> UnitMultipliers { get; private set; } = new List<double>();
-    public int CurrentUnits { get; set; }
 
     public void SetUnits(IList<string> names, IList<double> multipliers)
     {

@@ -27,7 +27,6 @@ namespace Autodesk.Revit.DB.Analysis
 
     public ElementId OwnerViewId { get; }
     public int NumberOfMeasurements { get; }
-    public ElementId CurrentMeasurement { get; set; }
     private IList<string> m_names;
 
     public static SpatialFieldManager GetSpatialFieldManager(View view) => s_managers.TryGetValue(view, out SpatialFieldManager m) && m.Document?.GetElement(m.Id) == m ? m : null;
@@ -48,8 +47,6 @@ namespace Autodesk.Revit.DB.Analysis
         throw new Autodesk.Revit.Exceptions.ArgumentException("One name per measurement is needed.");
       m_names = names.ToList();
     }
-
-    public IList<string> GetMeasurementNames() => m_names.ToList();
 
     public int RegisterResult(AnalysisResultSchema resultSchema)
     {
@@ -74,14 +71,6 @@ namespace Autodesk.Revit.DB.Analysis
     public int AddSpatialFieldPrimitive(Curve curve, Transform trf) => addPrimitive(curve);
     public int AddSpatialFieldPrimitive() => addPrimitive(null);
 
-    public IList<int> GetSpatialFieldPrimitives() => m_primitives.Keys.ToList();
-
-    public void RemoveSpatialFieldPrimitive(int idx)
-    {
-      m_primitives.Remove(idx);
-      m_values.Remove(idx);
-    }
-
     /// <summary>Stores the values of the result at the domain points of the primitive.</summary>
     public void UpdateSpatialFieldPrimitive(int idx, FieldDomainPoints fieldDomainPoints, FieldValues fieldValues, int resultIndex)
     {
@@ -105,7 +94,5 @@ namespace Autodesk.Revit.DB.Analysis
     public bool LegendShowConfigurationName { get; set; } = true;
     public bool LegendShowDescription { get; set; } = true;
 
-    /// <summary>The domain points and values stored for a primitive (null if none).</summary>
-    public KeyValuePair<FieldDomainPoints, FieldValues>? GetPrimitiveValues(int idx) => m_values.TryGetValue(idx, out var v) ? v : (KeyValuePair<FieldDomainPoints, FieldValues>?)null;
   }
 }

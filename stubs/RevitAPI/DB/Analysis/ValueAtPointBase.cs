@@ -6,6 +6,5 @@ namespace Autodesk.Revit.DB.Analysis
   {
     public int Flags { get; private set; }
     public void SetFlags(int flags) { Flags = flags; }
-    public int GetFlags() => Flags;
   }
 }

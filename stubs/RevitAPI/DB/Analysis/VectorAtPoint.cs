@@ -9,6 +9,5 @@ namespace Autodesk.Revit.DB.Analysis
   {
     public VectorAtPoint(IList<XYZ> vectors) { Vectors = vectors.ToList(); }
     public IList<XYZ> Vectors { get; }
-    public IList<XYZ> GetVectors() => Vectors.ToList();
   }
 }

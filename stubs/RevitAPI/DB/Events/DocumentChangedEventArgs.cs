@@ -28,8 +28,6 @@ namespace Autodesk.Revit.DB.Events
 
         public Document GetDocument() => m_document;
 
-        public IList<string> GetTransactionNames() => new List<string>(m_transactionNames);
-
         public ICollection<ElementId> GetAddedElementIds() => new List<ElementId>(m_added);
 
         /// <summary>The added elements that pass the filter.</summary>

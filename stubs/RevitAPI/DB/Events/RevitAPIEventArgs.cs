@@ -7,8 +7,6 @@ namespace Autodesk.Revit.DB.Events
     {
         public bool Cancellable { get; protected set; }
 
-        public bool IsCancelled() => m_cancelled;
-
         private bool m_cancelled;
 
         public void Cancel()

@@ -25,10 +25,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     public Type ValueType { get; }
     public Type KeyType { get; }
     public Guid SubSchemaGUID { get; }
-    public Schema SubSchema => SubSchemaGUID == Guid.Empty ? null : Schema.Lookup(SubSchemaGUID);
     public string Documentation { get; }
     internal ForgeTypeId Spec { get; }
-    public ForgeTypeId GetSpecTypeId() => Spec;
     public bool IsValidObject => true;
   }
 }

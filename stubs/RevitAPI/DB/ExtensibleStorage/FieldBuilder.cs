@@ -25,6 +25,5 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     public FieldBuilder SetDocumentation(string documentation) { Documentation = documentation; return this; }
     public FieldBuilder SetSubSchemaGUID(Guid guid) { SubSchemaGuid = guid; return this; }
     public FieldBuilder SetSpec(ForgeTypeId spec) { Spec = spec; return this; }
-    public bool NeedsUnits() => ValueType == typeof(double) || ValueType == typeof(float) || ValueType == typeof(XYZ) || ValueType == typeof(UV);
   }
 }

@@ -31,15 +31,10 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     public AccessLevel WriteAccessLevel { get; }
     public bool IsValidObject => true;
 
-    public bool ReadAccessGranted() => true;
-    public bool WriteAccessGranted() => true;
-
     internal void AddField(Field field) => m_fields.Add(field);
     public Field GetField(string name) => m_fields.FirstOrDefault(f => f.FieldName == name);
-    public IList<Field> ListFields() => m_fields.ToList();
 
     internal static void Register(Schema schema) { lock (s_schemas) s_schemas[schema.GUID] = schema; }
     public static Schema Lookup(Guid guid) { lock (s_schemas) return s_schemas.TryGetValue(guid, out Schema s) ? s : null; }
-    public static IList<Schema> ListSchemas() { lock (s_schemas) return s_schemas.Values.ToList(); }
   }
 }

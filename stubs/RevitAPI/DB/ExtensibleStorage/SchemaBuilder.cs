@@ -22,7 +22,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     public SchemaBuilder SetSchemaName(string name) { m_name = name; return this; }
     public SchemaBuilder SetVendorId(string vendorId) { m_vendorId = vendorId; return this; }
     public SchemaBuilder SetDocumentation(string documentation) { m_documentation = documentation; return this; }
-    public SchemaBuilder SetApplicationGUID(Guid guid) { m_applicationGuid = guid; return this; }
     public SchemaBuilder SetReadAccessLevel(AccessLevel level) { m_readAccess = level; return this; }
     public SchemaBuilder SetWriteAccessLevel(AccessLevel level) { m_writeAccess = level; return this; }
     public bool AcceptableName(string name) => !string.IsNullOrEmpty(name) && (char.IsLetter(name[0]) || name[0] == '_') && name.All(c => char.IsLetterOrDigit(c) || c == '_');

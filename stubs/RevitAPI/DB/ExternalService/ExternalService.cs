@@ -22,8 +22,6 @@ namespace Autodesk.Revit.DB.ExternalService
 
         public IExternalServer GetServer(Guid serverId) => _servers.TryGetValue(serverId, out IExternalServer server) ? server : null;
 
-        public IList<Guid> GetRegisteredServerIds() => new List<Guid>(_servers.Keys);
-
         public void Dispose()
         {
         }

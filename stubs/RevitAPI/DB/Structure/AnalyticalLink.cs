@@ -10,6 +10,5 @@ namespace Autodesk.Revit.DB.Structure
 
         public ElementId StartHubId { get; set; } = ElementId.InvalidElementId;
 
-        public ElementId EndHubId { get; set; } = ElementId.InvalidElementId;
     }
 }

@@ -11,8 +11,5 @@ namespace Autodesk.Revit.DB.Structure
     public void AddOverride(ElementId paramId, int value) => m_overrides[paramId.IntegerValue] = value;
     public void AddOverride(ElementId paramId, string value) => m_overrides[paramId.IntegerValue] = value;
     public void AddOverride(ElementId paramId, ElementId value) => m_overrides[paramId.IntegerValue] = value;
-    public void RemoveOverride(ElementId paramId) => m_overrides.Remove(paramId.IntegerValue);
-    public void ClearOverrides() => m_overrides.Clear();
-    public bool IsOverriddenParameterModifiable(ElementId paramId) => true;
   }
 }

@@ -16,6 +16,5 @@ namespace Autodesk.Revit.DB.Structure
                 _solidInViews.Remove(view.Id.IntegerValue);
         }
 
-        public bool IsSolidInView(View3D view) => _solidInViews.Contains(view.Id.IntegerValue);
     }
 }

@@ -18,7 +18,5 @@ namespace Autodesk.Revit.DB.Visual
     public string LibraryName { get; set; } = "";
     public AssetProperty Get(int index) => _properties[index];
 
-    /// <summary>The stand-in's way to fill the asset.</summary>
-    public void AddProperty(AssetProperty property) => _properties.Add(property);
   }
 }

@@ -27,7 +27,5 @@ namespace Autodesk.Revit.DB.Visual
 
         public IList<AssetProperty> GetAllConnectedProperties() => new List<AssetProperty>(_connected);
 
-        /// <summary>The stand-in's way to connect an asset to the property.</summary>
-        public void AddConnectedProperty(AssetProperty property) => _connected.Add(property);
     }
 }

@@ -36,9 +36,6 @@ namespace Autodesk.Revit.UI.Selection
     public IList<Reference> PickObjects(ObjectType objectType, string statusPrompt) => PickObjects(objectType);
     public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) => PickObjects(objectType);
 
-    public XYZ PickPoint() => next().GlobalPoint;
-    public XYZ PickPoint(string statusPrompt) => next().GlobalPoint;
-
     private Reference next()
     {
       if (PickQueue.Count == 0)
