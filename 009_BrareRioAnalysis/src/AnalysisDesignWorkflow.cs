@@ -157,12 +157,13 @@ namespace BrareRio.Analysis
 
         /// <summary>
         /// The design the elements share: empty when none has a design, null when they carry
-        /// different ones (or only some of them carry one).
+        /// different ones (or only some of them carry one). An element with an analytical model is
+        /// read through it, where the design is assigned.
         /// </summary>
         public static string GetDesignName(Document doc, IEnumerable<ElementId> ids)
         {
             var pmgr = new Properties.PropertyManager(doc);
-            var names = ids.Select(id => pmgr.getProperties(doc.GetElement(id))?.Design ?? string.Empty).Distinct().ToList();
+            var names = ids.Select(id => doc.GetElement(id)).Select(e => pmgr.getProperties(e?.GetAnalyticalModel() ?? e)?.Design ?? string.Empty).Distinct().ToList();
             if (names.Count == 0)
                 return string.Empty;
             return names.Count == 1 ? names[0] : null;

@@ -209,5 +209,26 @@ namespace BrareRio.Tests.BeamDesign
             Assert.Equal(0.0002, restored.CrckData.wk);
             Assert.Equal(3, restored.DesignLocations.Single().Location);
         }
+
+        [Fact]
+        public void ASecondRunOnBeamsOfOneDesignFindsThatDesign()
+        {
+            Document doc = BeamProject(out _, out FamilyInstance beam);
+            AnalysisDesignManager.Instance.CurrentDocumentHashCode = doc.GetHashCode();
+            var second = new FamilyInstance { StructuralType = StructuralType.Beam, Category = beam.Category };
+            doc.AddElement(second);
+            doc.AddElement(new AnalyticalModelStick(second.Id));
+            var beams = new List<ElementId> { beam.Id, second.Id };
+
+            // BeamDesignCmd assigns a design to the beams' analytical models and looks it up with the
+            // beams' own ids: beams of two designs give null, beams of one design that design
+            Assert.True(AnalysisDesignWorkflow.AssignDesignToElements<BeamDesignItem>(doc, "B1", new List<ElementId> { beam.GetAnalyticalModelId() }));
+            Assert.True(AnalysisDesignWorkflow.AssignDesignToElements<BeamDesignItem>(doc, "B2", new List<ElementId> { second.GetAnalyticalModelId() }));
+            Assert.Null(AnalysisDesignWorkflow.GetDesignName(doc, beams));
+            Assert.True(AnalysisDesignWorkflow.AssignDesignToElements<BeamDesignItem>(doc, "B1", beams.ConvertAll(id => doc.GetElement(id).GetAnalyticalModelId())));
+            string name = AnalysisDesignWorkflow.GetDesignName(doc, beams);
+            Assert.Same(AnalysisDesignManager.Instance.GetTypedDesignItems<BeamDesignItem>().Single(),
+                        AnalysisDesignManager.Instance.GetTypedDesignItems<BeamDesignItem>().FirstOrDefault(i => string.Compare(i.Name, name) == 0));
+        }
     }
 }
