@@ -37,11 +37,19 @@ namespace BrareRio.Analysis
             return true;
         }
 
+        /// <summary>
+        /// Writes inside the caller's transaction, or in one of its own when none is open.
+        /// </summary>
         public void WriteToDocument(Document doc)
         {
-            var pda = new ProjectDictionaryAccess(doc);
-            pda.writeToDictionary(c_workingDirectoryOverride, BrarerioWorkingDirectoryOverride ?? string.Empty);
-            pda.writeToDictionary(c_coordinateSystemType, (int)CoordinateSystemType);
+            using (var t = doc.IsModifiable ? null : new Autodesk.Revit.DB.Transaction(doc, "Store Common Settings"))
+            {
+                t?.Start();
+                var pda = new ProjectDictionaryAccess(doc);
+                pda.writeToDictionary(c_workingDirectoryOverride, BrarerioWorkingDirectoryOverride ?? string.Empty);
+                pda.writeToDictionary(c_coordinateSystemType, (int)CoordinateSystemType);
+                t?.Commit();
+            }
         }
 
         /// <summary>

@@ -19,13 +19,20 @@ namespace BrareRio.Tests.Resources
             var wall = new Element { Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_Walls) };
             doc.AddElement(wall);
 
-            // the parameter choice of the resources dialog, applied as the command does on OK
+            // the common settings and parameter choice of the resources dialog, applied as the command does on OK
+            var common = new FeaxProjectCommonSettings();
+            Assert.False(common.ReadFromDocument(doc));
+            common.BrarerioWorkingDirectoryOverride = "/work/frame";
             var choice = new ProjectParameterChoice(doc);
             Assert.False(choice.UsePrimaryGroup);
             choice.UsePrimaryGroup = true;
             Assert.True(choice.AnyPropertyChanged);
+            common.WriteToDocument(doc);
             choice.WriteToDocument(doc);
             Assert.True(new ProjectParameterChoice(doc).UsePrimaryGroup);
+            var read = new FeaxProjectCommonSettings();
+            Assert.True(read.ReadFromDocument(doc));
+            Assert.Equal("/work/frame", read.BrarerioWorkingDirectoryOverride);
 
             var map = new MappedBrarerioMaterialDictionary();
             map.AddMapping("C30/37", 1);
