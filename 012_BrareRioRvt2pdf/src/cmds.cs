@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BrareRio.Analysis;
+using BrareRio.DBUtils;
 using BrareRio.Revit;
 using BrareRio.Revit.Entitlement;
 using static BrareRio.ExternalCommandBase;
@@ -54,6 +57,41 @@ namespace BrareRio.Rvt2pdf {
 		}
 	}
 
+
+	/// <summary>
+	/// The licensed 3D PDF export: the selection, else the elements in the active view, with the
+	/// settings chosen in the settings window, into one 3D PDF.
+	/// </summary>
+	[Transaction(TransactionMode.Manual), Regeneration(RegenerationOption.Manual)]
+	class PdfExportCmd : ExternalCommandBase {
+		protected override bool checkLicense(ref string message) {
+			return LicenseManagerRvt2pdf.createFor3dPdfExport2017().checkAppStore(ref message) == LicenseManager.LicenseStatus.Success;
+		}
+
+		protected override Result subExecute(ExternalCommandData revit, ref string message, ElementSet elements) {
+			try {
+				Document doc = revit.Application.ActiveUIDocument.Document;
+				ICollection<ElementIdentifier> ids = new ElementCollector(doc, true).collectElements();
+				// The settings window stores the settings and the export makes a temporary view.
+				using(var transaction = new Autodesk.Revit.DB.Transaction(doc)) {
+					transaction.Start("3D PDF export");
+					if(SettingsPdfExport.showSettingsDialog(revit.Application.ActiveUIDocument, ids.Select(id => DocumentHelper.getElement(doc, id)).Where(e => e != null).ToList()) != System.Windows.Forms.DialogResult.OK)
+						return Result.Cancelled;
+
+					new ProjectDictionaryAccess(doc).deserializeFromDictionary("BrareRio_Pdf_Export_2018", out Dialog.SettingsData settings);
+					bool created = new PdfCreator(ids, doc, settings).create3dPdf();
+					transaction.Commit();
+					return created ? Result.Succeeded : Result.Failed;
+				}
+			} catch(Exception ex) {
+				Debug.rvt_assert(false, ex.Message);
+				if(ex.GetType() == typeof(Autodesk.Revit.Exceptions.OperationCanceledException))
+					return Result.Succeeded;
+
+				return Result.Failed;
+			}
+		}
+	}
 
 	[Transaction(TransactionMode.Manual), Regeneration(RegenerationOption.Manual)]
 	class getLicenseCodeCmd : NoLicCommand {

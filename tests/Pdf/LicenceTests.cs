@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BrareRio.Revit;
 using BrareRio.Revit.Entitlement;
+using BrareRio.Rvt2pdf;
 using Xunit;
 
 namespace BrareRio.Tests.Pdf
@@ -9,7 +10,7 @@ namespace BrareRio.Tests.Pdf
     public class LicenceTests
     {
         [Fact]
-        public void TheExportsAppStoreLicenceIsRefused()
+        public void TheExportsAppStoreLicenceIsRefusedAndTheExportEndsWithItsMessage()
         {
             var app = new UIApplication();
             app.ActiveUIDocument = new UIDocument(new Document()) { Application = app };
@@ -19,6 +20,10 @@ namespace BrareRio.Tests.Pdf
             LicenseManager lm = LicenseManagerRvt2pdf.createFor3dPdfExport2017();
             Assert.NotEqual(LicenseManager.LicenseStatus.Success, lm.checkAppStore(ref message));
             Assert.False(string.IsNullOrEmpty(message));
+
+            string refused = "";
+            Assert.Equal(Result.Failed, new PdfExportCmd().Execute(new ExternalCommandData(app), ref refused, new ElementSet()));
+            Assert.Equal(message, refused);
         }
     }
 }

@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using BrareRio.DBUtils;
 using BrareRio.Rvt2pdf;
 using elbenor.pdf3d.wrapper;
 using PdfSharp.Pdf;
@@ -23,10 +25,17 @@ namespace BrareRio.Tests.Pdf
             return loop;
         }
 
+        /// <summary>
+        /// The 3D-PDF export command after its settings window, as far as Mono goes (PdfCreator
+        /// reads a WPF colour, so its create3dPdf is followed here): the collector's elements with
+        /// geometry become solids, and the writer puts them in a PDF.
+        /// </summary>
         [Fact]
-        public void AnElementBecomesAColouredSolidInAPdfThatReadsBack()
+        public void TheExportsElementsBecomeColouredSolidsInAPdfThatReadsBack()
         {
-            var doc = new Document { PathName = Path.Combine(Path.GetTempPath(), "Tower.rvt") };
+            var doc = new Document { PathName = Path.Combine(Path.GetTempPath(), "Tower.rvt"), Application = new Autodesk.Revit.ApplicationServices.Application() };
+            var uiApp = new UIApplication(doc.Application);
+            uiApp.ActiveUIDocument = new UIDocument(doc) { Application = uiApp };
             var view = new View3D { DisplayStyle = DisplayStyle.Shading };
             doc.AddElement(view);
             doc.ActiveView = view;
@@ -38,7 +47,11 @@ namespace BrareRio.Tests.Pdf
             wall.MaterialIds.Add(material.Id);
             wall.AddParameter(BuiltInParameter.ALL_MODEL_MARK, StorageType.String, "W1");
 
-            var maker = new SolidMaker(wall, view, 0.3, 0.1, false, new List<string> { "ALL_MODEL_MARK" }, false, PdfFormat.PRC);
+            // Nothing is selected, so the export takes the elements of the active view.
+            List<Element> exported = new ElementCollector(doc, true).collectElements().Select(id => DocumentHelper.getElement(doc, id)).Where(e => e.get_Geometry(new Options()) != null).ToList();
+            Assert.Equal(new Element[] { wall }, exported);
+
+            var maker = new SolidMaker(exported[0], view, 0.3, 0.1, false, new List<string> { "ALL_MODEL_MARK" }, false, PdfFormat.PRC);
             Assert.True(maker.generateU3Dobject(Transform.Identity));
             Solid3d solid = maker.getU3Dsolid();
             Assert.Equal("Wall_" + wall.Id, solid.Name);
