@@ -93,12 +93,13 @@ namespace BrareRio.Tests.Pdf
         }
 
         /// <summary>
-        /// The help pages ship beside the add-in assembly; the test runner may load a shadow copy of
-        /// it from elsewhere, so they are laid beside that copy too.
+        /// The add-ins' content (help pages, design templates) ships beside their assemblies; the
+        /// test runner may load a shadow copy of the type's assembly from elsewhere, so it is laid
+        /// beside that copy too.
         /// </summary>
-        private static void layHelpPagesBesideTheAssembly()
+        internal static void layContentBesideTheAssembly(Type type)
         {
-            string target = Path.Combine(Path.GetDirectoryName(typeof(HelpPdfExportCmd).Assembly.Location), "content");
+            string target = Path.Combine(Path.GetDirectoryName(type.Assembly.Location), "content");
             string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "content");
             if (Directory.Exists(target) || !Directory.Exists(source))
                 return;
@@ -113,7 +114,7 @@ namespace BrareRio.Tests.Pdf
         [Fact]
         public void HelpOpensTheCommandsHelpPage()
         {
-            layHelpPagesBesideTheAssembly();
+            layContentBesideTheAssembly(typeof(HelpPdfExportCmd));
             Result result = Result.Failed;
             string output = consoleOf(() => result = run(new HelpPdfExportCmd(), new Document()));
             Assert.Equal(Result.Succeeded, result);

@@ -54,16 +54,21 @@ namespace BrareRio.Tests.SlabDesign
                 P(x0, 0, z), P(x1, 0, z), P(x1, y1, z), P(x0, y1, z));
 
         /// <summary>
-        /// A saved project with a 6 m x 4 m slab at 3 m, and the analysis database of its main
-        /// system: the slab as structural area 12 (by the floor's unique id), load case 1 with
-        /// results, and the system record.
+        /// A saved project with a 6 m x 4 m slab on level "L1" at 3 m and an 8 m x 5 m slab on
+        /// level "L2" at 6 m, and the analysis database of its main system: the slabs as
+        /// structural areas 12 and 13 (by the floors' unique ids), load case 1 with results, and
+        /// the system record.
         /// </summary>
-        private static Document SlabProject(out UIApplication uiApp, out Floor floor)
+        private static Document SlabProject(out UIApplication uiApp, out Floor floor, out Floor upper)
         {
             Document doc = Project(out uiApp);
-            Level level = Level.Create(doc, m(3));
+            Level level = Level.Create(doc, m(3)), upperLevel = Level.Create(doc, m(6));
+            level.Name = "L1";
+            upperLevel.Name = "L2";
             floor = Slab(doc, 0, 6, 4, 3);
             floor.LevelId = level.Id;
+            upper = Slab(doc, 0, 8, 5, 6);
+            upper.LevelId = upperLevel.Id;
 
             string sys = BrareRio.Application.Instance.MainSystemPathName(doc);
             using (var cdb = new FileCdb())
@@ -73,6 +78,10 @@ namespace BrareRio.Tests.SlabDesign
                 CdbRecords.WriteRows(cdb.Index, FeaKeys.StructuralMember, 12, new[]
                 {
                     new StructuralMemberRecord { id = 12, type = StructuralMemberRecord.Slab, thickness = 0.25, width = 6, height = 4, Guid = floor.UniqueId },
+                });
+                CdbRecords.WriteRows(cdb.Index, FeaKeys.StructuralMember, 13, new[]
+                {
+                    new StructuralMemberRecord { id = 13, type = StructuralMemberRecord.Slab, thickness = 0.25, width = 8, height = 5, Guid = upper.UniqueId },
                 });
                 CdbRecords.WriteRows(cdb.Index, FeaKeys.LoadCase, 1, new[] { new LoadCaseRecord { id = 1, Title = "Dead load", Action = "G", factorDeadLoad = 1.0 } });
                 CdbRecords.WriteRows(cdb.Index, FeaKeys.SupportForces, 1, new[] { new SupportForceRecord { kind = 1, evaluation = 1, pz = -100, Guid = "support" } });
@@ -84,16 +93,10 @@ namespace BrareRio.Tests.SlabDesign
         public void TheSlabDesignWritesItsInputAndQueuesItsCalculation()
         {
             CommandsAcTests.UseStandIns();
-            Document doc = SlabProject(out UIApplication uiApp, out Floor floor);
+            Pdf.CommandTests.layContentBesideTheAssembly(typeof(Plugin));
+            Document doc = SlabProject(out UIApplication uiApp, out Floor floor, out Floor upper);
             AnalysisDesignManager.Instance.CurrentDocumentHashCode = doc.GetHashCode();
-            // the worker input the installation ships, and the project's own template
-            string templates = Path.Combine(Plugin.instance().BasePath, "content", "design_templates");
-            Directory.CreateDirectory(templates);
-            File.WriteAllText(Path.Combine(templates, "slab_design_calc.dat"), "+PROG SLABDESIGN\nEND\n");
             string outputDir = AnalysisDesignUtil.DesignSubdirectoryPath(doc, DesignCategory.Slab);
-            Directory.CreateDirectory(outputDir);
-            File.WriteAllText(Path.Combine(outputDir, "slab_design_template.dat"),
-                "$ slab design\n#DEFINE LSAR = 0\n#DEFINE COTANG = 0\n#DEFINE CRKMOD = 0\n#DEFINE LEN = 0\n#DEFINE SYSTEMTYPE = 0\n+PROG SLABDESIGN\n");
 
             // SlabDesignCmd's steps after its dialog: the user asks for a manual strut angle of
             // 40 degrees and tabulated crack widths
@@ -107,31 +110,24 @@ namespace BrareRio.Tests.SlabDesign
             design.UpdateFromViewModel(dlgData);
             design.CalculationOutputPath = outputDir;
             Assert.True(AnalysisDesignManager.Instance.Add(design));
-            ElementId analytical = floor.GetAnalyticalModelId();
-            Assert.True(AnalysisDesignWorkflow.AssignDesignToElements<SlabDesignItem>(doc, design.Name, new List<ElementId> { analytical }));
-            Assert.Equal("Slab A", AnalysisDesignWorkflow.GetDesignName(doc, new[] { analytical }));
+            ElementId[] analytical = { floor.GetAnalyticalModelId(), upper.GetAnalyticalModelId() };
+            Assert.True(AnalysisDesignWorkflow.AssignDesignToElements<SlabDesignItem>(doc, design.Name, analytical.ToList()));
+            Assert.Equal("Slab A", AnalysisDesignWorkflow.GetDesignName(doc, analytical));
 
-            bool? scheduled;
-            try
-            {
-                scheduled = AnalysisDesignWorkflow.StartSlabDesignCalculation(doc, design);
-            }
-            catch (FileNotFoundException e) when (e.FileName?.StartsWith("PresentationFramework") == true)
-            {
-                // Under Mono the scheduling step cannot be compiled: its path check can show a WPF
-                // box. Everything before it (the input and the database) is done.
-                scheduled = null;
-            }
-            Assert.NotEqual(false, scheduled);
+            Assert.True(AnalysisDesignWorkflow.StartSlabDesignCalculation(doc, design));
 
-            string dat = Path.Combine(outputDir, "slab_Slab A.dat");
-            string[] lines = File.ReadAllLines(dat);
-            Assert.Contains("#DEFINE LSAR = 12", lines);
+            // the shipped template with the design's values in place of its placeholders, and
+            // the shipped worker file beside it
+            string[] lines = File.ReadAllLines(Path.Combine(outputDir, "slab_Slab A.dat"));
+            Assert.DoesNotContain(lines, l => l.EndsWith("?"));
+            Assert.Contains("#DEFINE DSGNGRP = Slab A", lines);
+            Assert.Contains("#DEFINE RVTLVL = L1, L2", lines);
+            Assert.Contains("#DEFINE LSAR = 12,13", lines);
             Assert.Contains("#DEFINE COTANG = 40.0", lines);
             Assert.Contains("#DEFINE CRKMOD = TAB", lines);
-            Assert.Contains("#DEFINE LEN = 6", lines);
+            Assert.Contains("#DEFINE LEN = 8", lines);
             Assert.Contains("#DEFINE SYSTEMTYPE = 3D", lines);
-            Assert.Contains("+PROG SLABDESIGN", lines);
+            Assert.True(File.Exists(Path.Combine(outputDir, "slab_design_calc.dat")));
 
             // the layers' offsets and diameters went into the database for area 12
             using (var cdb = new FileCdb())
@@ -142,8 +138,6 @@ namespace BrareRio.Tests.SlabDesign
                 Assert.Equal(0.04, BitConverter.ToDouble(record, 8));
             }
 
-            if (scheduled == null)
-                return;
             AnalysisTask task = AnalysisTaskManager.Instance.Tasks.ToList().Single(t => t.Client == design.Handle.ToString());
             for (int i = 0; i < 300 && task.State == AnalysisTaskState.ANALYSIS_TASK_WORKING; i++)
                 Thread.Sleep(100);
@@ -154,9 +148,8 @@ namespace BrareRio.Tests.SlabDesign
         [Fact]
         public void ElementsShareADesignNameOnlyWhenAllCarryTheSameOne()
         {
-            Document doc = SlabProject(out _, out Floor floor);
+            Document doc = SlabProject(out _, out Floor floor, out Floor other);
             AnalysisDesignManager.Instance.CurrentDocumentHashCode = doc.GetHashCode();
-            Floor other = Slab(doc, 6, 9, 4, 3);
             ElementId a = floor.GetAnalyticalModelId(), b = other.GetAnalyticalModelId();
 
             Assert.Equal(string.Empty, AnalysisDesignWorkflow.GetDesignName(doc, new[] { a, b }));
@@ -174,7 +167,7 @@ namespace BrareRio.Tests.SlabDesign
         [Fact]
         public void StoredSlabDesignsComeBackWithTheirSettingsAndElements()
         {
-            Document doc = SlabProject(out _, out Floor floor);
+            Document doc = SlabProject(out _, out Floor floor, out _);
             AnalysisDesignManager.Instance.CurrentDocumentHashCode = doc.GetHashCode();
             Assert.True(AnalysisDesignWorkflow.AssignDesignToElements<SlabDesignItem>(doc, "S1", new List<ElementId> { floor.GetAnalyticalModelId() }));
             SlabDesignItem design = AnalysisDesignManager.Instance.GetTypedDesignItems<SlabDesignItem>().Single();
