@@ -31,6 +31,39 @@ namespace BrareRio.Analysis
 
         #region Public functions
 
+        /// <summary>
+        /// Makes the add-in's tab with the items looked up here and in SubsystemIntegration: the
+        /// system combobox with its two fixed first members (the default entry and the main system;
+        /// the subsystems are added when the combobox is updated), the pane toggles and the result
+        /// display. Texts are the resources of the given keys; an item without a text of its own
+        /// takes the resource under its name.
+        /// </summary>
+        public static void createRibbon(UIControlledApplication application)
+        {
+            Assembly assembly = typeof(AnalysisDesignBrowserOnOffCmd).Assembly;
+            application.CreateRibbonTab(_tabName);
+
+            RibbonPanel analysisPanel = application.CreateRibbonPanel(_tabName, "brarerio_fea_analysis_panel");
+            ComboBox system_combobox = (ComboBox)analysisPanel.AddItem(new ComboBoxData("brarerio_system_combobox"));
+            system_combobox.AddItem(new ComboBoxMemberData("brarerio_system_default", LocalResources.Instance.GetString("brarerio_system_default")));
+            system_combobox.AddItem(new ComboBoxMemberData("brarerio_system_main", LocalResources.Instance.GetString("STR_MAIN_SYSTEM")));
+
+            RibbonPanel managePanel = application.CreateRibbonPanel(_tabName, _panelName);
+            PulldownButton userInterface = (PulldownButton)managePanel.AddItem(new PulldownButtonData(_pulldownName, LocalResources.Instance.GetString(_pulldownName)));
+            ImageSource off = ResourceHelper.GetEmbeddedPng(assembly, "BrareRio.Resources.Checkbox_Off_16x16.png");
+            addPushButton(userInterface, _designBrowserBtnName, "DESIGN_BROWSER_TITLE", typeof(AnalysisDesignBrowserOnOffCmd), off, off);
+            addPushButton(userInterface, _structuralpPropertiesBtnName, "STRUCTURAL_PROPERTIES_TITLE", typeof(StructuralPropertiesOnOffCmd), off, off);
+
+            // The result buttons start with the look setShowResultsButton gives for "show".
+            RibbonPanel resultsPanel = application.CreateRibbonPanel(_tabName, "brarerio_fea_results_panel");
+            ImageSource show = ResourceHelper.GetEmbeddedPng(assembly, "BrareRio.Resources.ShowResults_16x16.png");
+            ImageSource showLarge = ResourceHelper.GetEmbeddedPng(assembly, "BrareRio.Resources.ShowResults_32x32.png");
+            PulldownButton visualise = (PulldownButton)resultsPanel.AddItem(new PulldownButtonData("brarerio_btn_visualiseAnalysisResults",
+                LocalResources.Instance.GetString("brarerio_btn_visualiseAnalysisResults")) { Image = show, LargeImage = showLarge });
+            addPushButton(visualise, "brarerio_btn_visualiseAnalysisResults_activeView", "STR_SHOW", typeof(VisualiseAnalysisResultsActiveViewCmd), show, showLarge);
+            addPushButton(visualise, "brarerio_btn_visualiseAnalysisResults_newView", "brarerio_btn_visualiseAnalysisResults_newView", typeof(VisualiseAnalysisResultsNewViewCmd), show, showLarge);
+        }
+
         /// <summary> Change button image </summary>
         public static void setDesignBrowserButtonHooked(bool on_off, UIApplication app)
         {
@@ -151,6 +184,14 @@ namespace BrareRio.Analysis
         }
         #endregion
         #region Local private functions
+
+        private static void addPushButton(PulldownButton pulldown, string name, string textKey, Type command, ImageSource image, ImageSource largeImage)
+        {
+            pulldown.AddPushButton(new PushButtonData(name, LocalResources.Instance.GetString(textKey), command.Assembly.Location, command.FullName) {
+                Image = image,
+                LargeImage = largeImage
+            });
+        }
 
         /// <summary>
         /// Returns null when the tab lookup throws (logged) or when no panel has that name.

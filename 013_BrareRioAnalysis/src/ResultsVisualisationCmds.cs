@@ -22,8 +22,9 @@ namespace BrareRio.Analysis
     }
 
     /// <summary>
-    /// Ribbon pulldown brarerio_btn_visualiseAnalysisResults: shows the results in a new result
-    /// view duplicated from the active view.
+    /// Ribbon button brarerio_btn_visualiseAnalysisResults_newView (in the pulldown
+    /// brarerio_btn_visualiseAnalysisResults): shows the results in a new result view duplicated
+    /// from the active view.
     /// </summary>
     [Transaction(TransactionMode.Manual)]
     public class VisualiseAnalysisResultsNewViewCmd : NoLicCommand

@@ -9,8 +9,8 @@ using Xunit;
 namespace BrareRio.Tests.Analysis
 {
     /// <summary>
-    /// Subsystems (part 009): the subsystem 3D views, the ribbon combobox that chooses the current
-    /// system, and the paths of the subsystems' files.
+    /// Subsystems (part 009): the subsystem 3D views and the paths of the subsystems' files (the
+    /// ribbon combobox that chooses the current system: tests/Start/AnalysisStartTests).
     /// </summary>
     public class SubsystemTests
     {
@@ -32,18 +32,6 @@ namespace BrareRio.Tests.Analysis
             return uiApp;
         }
 
-        /// <summary>The system combobox the add-in's ribbon holds: the default entry and the main system.</summary>
-        internal static ComboBox AddSystemCombobox(UIApplication uiApp)
-        {
-            uiApp.CreateRibbonTab("BrareRio Analysis");
-            RibbonPanel panel = uiApp.CreateRibbonPanel("BrareRio Analysis", "brarerio_fea_analysis_panel");
-            var combobox = (ComboBox)panel.AddItem(new ComboBoxData("brarerio_system_combobox"));
-            combobox.Application = uiApp;
-            combobox.AddItem(new ComboBoxMemberData("brarerio_system_default", "-"));
-            combobox.AddItem(new ComboBoxMemberData("brarerio_system_main", "Main system"));
-            return combobox;
-        }
-
         /// <summary>A 3D view that stands for the named subsystem (its subsystem name parameter is set).</summary>
         internal static View3D AddSubsystemView(Document doc, string name)
         {
@@ -59,26 +47,6 @@ namespace BrareRio.Tests.Analysis
                 trx.Commit();
             }
             return view;
-        }
-
-        [Fact]
-        public void SubsystemComboboxListsTheSubsystemViewsAndActivatesTheChosenOne()
-        {
-            UIApplication uiApp = NewProject(out Document doc);
-            ComboBox combobox = AddSystemCombobox(uiApp);
-            View3D deck = AddSubsystemView(doc, "Deck");
-            View3D basement = AddSubsystemView(doc, "Basement");
-            doc.AddElement(new View3D { Name = "3D / plain" });
-
-            SubsystemIntegration.UpdateSubsystemPanelItems(doc);
-
-            var listed = combobox.GetItems().Skip(2).Where(i => i.Visible).Select(i => i.ItemText).ToList();
-            Assert.Equal(new[] { "Basement", "Deck" }, listed);
-
-            combobox.Current = combobox.GetItems().Single(i => i.ItemText == "Deck");
-            Assert.Same(deck, uiApp.ActiveUIDocument.ActiveView);
-            Assert.Equal(Path.Combine(Path.GetDirectoryName(doc.PathName), "frame", "frame_subsystems", "Deck.cdb"),
-                SubsystemIntegration.GetCurrentSystemFullname(uiApp));
         }
 
         [Fact]

@@ -6,14 +6,16 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BrareRio.Analysis;
+using BrareRio.Tests.Analysis;
 using Xunit;
 
 namespace BrareRio.Tests.Start
 {
     /// <summary>
     /// Part 009's start-up (its AssemblyInitializer, run by BrareRio.Application in the host), the
-    /// design browser pane it registers (job 37), and the design catalogue everything design-related
-    /// rests on (AnalysisDesignManager).
+    /// design browser pane it registers (job 37), its ribbon tab: the system combobox (job 22) and
+    /// the structural properties palette button (job 21), and the design catalogue everything
+    /// design-related rests on (AnalysisDesignManager).
     /// </summary>
     public class AnalysisStartTests
     {
@@ -47,7 +49,8 @@ namespace BrareRio.Tests.Start
             // its document and view handlers ran on opening the model without failing
             Assert.Contains("Opened Example frame: ", output);
             Assert.DoesNotContain("handler failed", output);
-            // the panes are the initializer's last registrations, after its handlers
+            // the panes and the tab are the initializer's last registrations, after its handlers
+            Assert.Contains("  Tab BrareRio Analysis", output);
             Assert.Contains("  " + AnalysisDesignBrowserOnOffCmd.PaneId.Guid + " ", output);
             Assert.Contains("  " + PropertyPalettePage.PaneId.Guid + " ", output);
             string[] panes = output.Split('\n').Where(l => l.StartsWith("  " + AnalysisDesignBrowserOnOffCmd.PaneId.Guid) || l.StartsWith("  " + PropertyPalettePage.PaneId.Guid)).ToArray();
@@ -64,13 +67,54 @@ namespace BrareRio.Tests.Start
         {
             var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(new Document()) };
             AnalysisDesignBrowser.InitializeDesignBrowserPane(new UIControlledApplication(uiApp));
-            DockablePane pane = uiApp.GetDockablePane(AnalysisDesignBrowserOnOffCmd.PaneId);
-            Assert.False(pane.IsShown());
+            showsThenHides(uiApp.GetDockablePane(AnalysisDesignBrowserOnOffCmd.PaneId), () => new BrowserOnOff().Run(new ExternalCommandData(uiApp)));
+        }
 
-            Assert.Equal(Result.Succeeded, new BrowserOnOff().Run(new ExternalCommandData(uiApp)));
-            Assert.True(pane.IsShown());
-            Assert.Equal(Result.Succeeded, new BrowserOnOff().Run(new ExternalCommandData(uiApp)));
+        /// <summary>The first press of a pane's button shows the hidden pane, the second hides it.</summary>
+        private static void showsThenHides(DockablePane pane, Func<Result> press)
+        {
             Assert.False(pane.IsShown());
+            Assert.Equal(Result.Succeeded, press());
+            Assert.True(pane.IsShown());
+            Assert.Equal(Result.Succeeded, press());
+            Assert.False(pane.IsShown());
+        }
+
+        [Fact]
+        public void OpeningAModelFillsTheSystemComboboxWithItsSubsystemsAndChoosingOneActivatesItsView()
+        {
+            UIApplication uiApp = SubsystemTests.NewProject(out Document doc);
+            RevitRibbonHelper.createRibbon(new UIControlledApplication(uiApp));
+            View3D deck = SubsystemTests.AddSubsystemView(doc, "Deck");
+            SubsystemTests.AddSubsystemView(doc, "Basement");
+            doc.AddElement(new View3D { Name = "3D / plain" });
+
+            // what the start-up's document switch runs when the model is opened
+            SubsystemIntegration.UpdateSubsystemPanelItems(doc);
+
+            var combobox = (ComboBox)RevitRibbonHelper.getPanelItem(uiApp, "brarerio_fea_analysis_panel", "brarerio_system_combobox");
+            Assert.Equal(new[] { "Basement", "Deck" }, combobox.GetItems().Skip(2).Where(i => i.Visible).Select(i => i.ItemText));
+            combobox.Current = combobox.GetItems().Single(i => i.ItemText == "Deck");
+            Assert.Same(deck, uiApp.ActiveUIDocument.ActiveView);
+            Assert.Equal(Path.Combine(Path.GetDirectoryName(doc.PathName), "frame", "frame_subsystems", "Deck.cdb"),
+                SubsystemIntegration.GetCurrentSystemFullname(uiApp));
+        }
+
+        private class PropertiesOnOff : StructuralPropertiesOnOffCmd
+        {
+            public Result Run(ExternalCommandData data) { string m = string.Empty; return subExecute(data, ref m, new ElementSet()); }
+        }
+
+        [Fact]
+        public void TheStructuralPropertiesButtonShowsAndHidesThePalettePane()
+        {
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(new Document()) };
+            var application = new UIControlledApplication(uiApp);
+            PropertyPalettePage.InitializeStructuralPalettePane(application);
+            RevitRibbonHelper.createRibbon(application);
+            var userInterface = (PulldownButton)RevitRibbonHelper.getPanelItem(uiApp, "brarerio_fea_manage_panel", "UserInterface");
+            Assert.Equal(typeof(StructuralPropertiesOnOffCmd).FullName, userInterface.GetItems().Single(b => b.Name == "StructuralProperties").ClassName);
+            showsThenHides(uiApp.GetDockablePane(PropertyPalettePage.PaneId), () => new PropertiesOnOff().Run(new ExternalCommandData(uiApp)));
         }
 
         private static DesignFollower follower(int id) => new DesignFollower("uid-" + id, id, "Element " + id);

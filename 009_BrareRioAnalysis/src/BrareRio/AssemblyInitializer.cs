@@ -82,6 +82,7 @@ namespace BrareRio
 
                 PropertyPalettePage.InitializeStructuralPalettePane(application);
                 AnalysisDesignBrowser.InitializeDesignBrowserPane(application);
+                RevitRibbonHelper.createRibbon(application);
 
                 AQS.melvoza_aqs = Environment.GetEnvironmentVariable("ELBENOR_RVT_AQS");
             }

@@ -26,5 +26,13 @@ namespace Autodesk.Revit.UI
             get => (System.Windows.Media.ImageSource)m_largeImage;
             set => m_largeImage = value;
         }
+
+        internal T FillButton<T>(T button) where T : RibbonButton
+        {
+            Fill(button);
+            button.m_image = m_image;
+            button.m_largeImage = m_largeImage;
+            return button;
+        }
     }
 }

@@ -13,6 +13,13 @@ namespace Autodesk.Revit.UI
         {
         }
 
+        public PushButton AddPushButton(PushButtonData buttonData)
+        {
+            var button = (PushButton)buttonData.CreateItem();
+            m_items.Add(button);
+            return button;
+        }
+
         public IList<PushButton> GetItems() => new List<PushButton>(m_items);
     }
 }

@@ -19,10 +19,8 @@ namespace Autodesk.Revit.UI
 
         internal override RibbonItem CreateItem()
         {
-            var button = Fill(new PushButton(Name, AssemblyName, ClassName));
+            var button = FillButton(new PushButton(Name, AssemblyName, ClassName));
             button.AvailabilityClassName = AvailabilityClassName;
-            button.m_image = m_image;
-            button.m_largeImage = m_largeImage;
             return button;
         }
     }

@@ -1,0 +1,24 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace BrareRio.Analysis
+{
+    /// <summary>
+    /// Ribbon command StructuralProperties: shows the structural properties palette when it is
+    /// hidden and hides it when it is shown; the button's check image follows.
+    /// </summary>
+    [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
+    public class StructuralPropertiesOnOffCmd : NoLicCommand
+    {
+        protected override Result subExecute(ExternalCommandData cmdData, ref string message, ElementSet elements)
+        {
+            DockablePane pane = cmdData.Application.GetDockablePane(PropertyPalettePage.PaneId);
+            if (pane.IsShown())
+                pane.Hide();
+            else
+                pane.Show();
+            RevitRibbonHelper.setStructuralPropertiesButtonHooked(pane.IsShown(), cmdData.Application);
+            return Result.Succeeded;
+        }
+    }
+}
