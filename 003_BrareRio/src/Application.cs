@@ -183,7 +183,7 @@ namespace BrareRio
     }
 
     /// <summary>
-    /// The main system file of the project: "name.sys" in the folder "name" beside the project
+    /// The main system file of the project: "name.cdb" in the folder "name" beside the project
     /// file. Empty while the project has not been saved. The folder is created.
     /// </summary>
     public string MainSystemPathName(Document doc)
@@ -211,7 +211,7 @@ namespace BrareRio
       if (doc == null || string.IsNullOrWhiteSpace(doc.PathName))
         return string.Empty;
       string name = Path.GetFileNameWithoutExtension(doc.PathName);
-      return Path.Combine(Path.GetDirectoryName(doc.PathName), name, name + ".sys");
+      return Path.Combine(Path.GetDirectoryName(doc.PathName), name, name + ".cdb");
     }
     #endregion
 

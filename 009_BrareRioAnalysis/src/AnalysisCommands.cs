@@ -44,7 +44,7 @@ namespace BrareRio.Analysis
                 {
                     // If the file cannot be opened, nothing is queued and the command falls
                     // through to the "no errors" box.
-                    if (cdb.open(System.IO.Path.ChangeExtension(cdb_path, ".cdb")) == DB.CdbError.Okay)
+                    if (cdb.open(cdb_path) == DB.CdbError.Okay)
                     {
                         // Read the error messages stored in the cdb...
                         IList<DB.CdbErrorData> data = DB.CdbHelper.ReadErrorMessages(cdb);

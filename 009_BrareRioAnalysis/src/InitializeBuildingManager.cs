@@ -105,7 +105,7 @@ namespace BrareRio.Analysis
             });
 
             var sysPath = Application.Instance.MainSystemPathName(RevitDocument);
-            // ChangeExtension replaces the last extension, so "model.sys" becomes
+            // ChangeExtension replaces the last extension, so "model.cdb" becomes
             // "model.building_graph.json" next to the system file.
             var fileName = Path.ChangeExtension(sysPath, "building_graph.json");
 

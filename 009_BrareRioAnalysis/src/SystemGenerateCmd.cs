@@ -103,7 +103,7 @@ namespace BrareRio.Analysis
             {
                 ProjectName = Path.GetFileNameWithoutExtension(mainSystem),
                 MainSystemDirectory = Path.GetDirectoryName(mainSystem),
-                ProjectCdbPath = Path.ChangeExtension(mainSystem, ".cdb"),
+                ProjectCdbPath = mainSystem,
                 IsExperimentalEnabled = BrareRio.Registry.isExperimentalModeEnabled(@"Software\BrareRio\FEAX"),
                 DeadLoadCases = new FilteredElementCollector(doc).OfClass(typeof(LoadCase)).Cast<LoadCase>()
                     .OrderBy(lc => lc.Number).Select(lc => (lc.Number, lc.Name)).ToList(),

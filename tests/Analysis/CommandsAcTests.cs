@@ -23,7 +23,7 @@ namespace BrareRio.Tests.Analysis
             return Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "stubs", "ProgramStandIns", "bin", "Debug"));
         }
 
-        /// <summary>A saved project frame.rvt in a new folder; its main system is frame/frame.sys.</summary>
+        /// <summary>A saved project frame.rvt in a new folder; its main system is frame/frame.cdb.</summary>
         internal static ExternalCommandData SavedProject(out string systemDir)
         {
             string dir = Path.Combine(Path.GetTempPath(), "analysis_" + Guid.NewGuid().ToString("N"));

@@ -82,6 +82,23 @@ namespace BrareRio.Tests.Analysis
             BrareRio.Revit.Supplements.FailureHandler.ClearMessages();
         }
 
+        /// <summary>
+        /// After a generation the main system the result dialogs offer (jobs 41 and 60) is the
+        /// database beside the system's .dat, once the solver's records are in it.
+        /// </summary>
+        [Fact]
+        public void TheResultDialogsOfferTheMainSystemsDatabaseBesideItsDat()
+        {
+            Document doc = ProjectWithPoint(out View3D view);
+            CommandsAcTests.UseStandIns();
+            string dat = Generate(doc, view, out _);
+            WriteInstabilityError(doc, new FilteredElementCollector(doc).OfClass(typeof(ReferencePoint)).First());
+
+            string cdb = ResultsVisualiser.GetNamePathMapOfExistingCdbs(doc)[BrareRio.Analysis.Texts.TextResources.Instance.GetString("STR_MAIN_SYSTEM")];
+            Assert.Equal(Path.ChangeExtension(dat, ".cdb"), cdb);
+            Assert.True(File.Exists(cdb));
+        }
+
         /// <summary>The solver's error record (60012, kinematic instability at the element) in the system's .cdb.</summary>
         internal static unsafe void WriteInstabilityError(Document doc, Element element)
         {
@@ -96,7 +113,7 @@ namespace BrareRio.Tests.Analysis
             byte[] bytes = record.ToArray();
             using (var cdb = new BrareRio.DB.FileCdb())
             {
-                Assert.Equal(BrareRio.DB.CdbError.NONE, cdb.open(Path.ChangeExtension(BrareRio.Application.Instance.MainSystemPathName(doc), ".cdb")));
+                Assert.Equal(BrareRio.DB.CdbError.NONE, cdb.open(BrareRio.Application.Instance.MainSystemPathName(doc)));
                 fixed (byte* p = bytes)
                     Assert.Equal(BrareRio.DB.CdbError.NONE, cdb.write(BrareRio.DB.CdbErrorMessages.ErrorKwh, 1, p, (ulong)bytes.Length, BrareRio.DB.CdbReadWriteMode.kNew));
             }

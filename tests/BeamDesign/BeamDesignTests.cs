@@ -65,7 +65,7 @@ namespace BrareRio.Tests.BeamDesign
             string sys = BrareRio.Application.Instance.MainSystemPathName(doc);
             using (var cdb = new FileCdb())
             {
-                Assert.Equal(CdbError.NONE, cdb.open(Path.ChangeExtension(sys, ".cdb")));
+                Assert.Equal(CdbError.NONE, cdb.open(sys));
                 // nodes: the beam (girder 2, line 5, section 1, 6 m along x at 3 m), the columns (1, lines 7 and 8, section 2)
                 Write(cdb, BuildingGraph.NodeKwh, 1, beam.Id.IntegerValue, 2, 1, 5, 1, 0, 6 / Ft, 0, 0, 0, 3 / Ft, 1, 0, 0, 0, 1, 0, 0, 0, 1);
                 Write(cdb, BuildingGraph.NodeKwh, 2, columnA.Id.IntegerValue, 1, 1, 7, 2, 0, 3 / Ft, 0, 0, 0, 0, 0, 0, 1, 1, 0, 0, 0, 1, 0);

@@ -51,7 +51,7 @@ namespace BrareRio.Tests.ColumnDesign
             string sys = BrareRio.Application.Instance.MainSystemPathName(doc);
             using (var cdb = new FileCdb())
             {
-                Assert.Equal(CdbError.NONE, cdb.open(Path.ChangeExtension(sys, ".cdb")));
+                Assert.Equal(CdbError.NONE, cdb.open(sys));
                 // node 1: the column (member type 1) as structural line 7, cross section 1, 3 m long, axis along Z
                 Write(cdb, BuildingGraph.NodeKwh, 1, column.Id.IntegerValue, 1, 1, 7, 1, 1, 3 / Ft, 0,
                     0, 0, 2 / Ft, 0, 0, 1, 1, 0, 0, 0, 1, 0);

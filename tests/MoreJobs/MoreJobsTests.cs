@@ -47,7 +47,7 @@ namespace BrareRio.Tests.MoreJobs
             string sys = BrareRio.Application.Instance.MainSystemPathName(doc);
             using (var cdb = new FileCdb())
             {
-                Assert.Equal(CdbError.NONE, cdb.open(Path.ChangeExtension(sys, ".cdb")));
+                Assert.Equal(CdbError.NONE, cdb.open(sys));
                 var members = new (Element e, BuildingGraph.Node.MemberTypeEnum type)[]
                 {
                     (w1, BuildingGraph.Node.MemberTypeEnum.Wall), (w2, BuildingGraph.Node.MemberTypeEnum.Wall),

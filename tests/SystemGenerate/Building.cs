@@ -44,7 +44,7 @@ namespace BrareRio.Tests.SystemGenerate
             string sys = BrareRio.Application.Instance.MainSystemPathName(Doc);
             using (var cdb = new FileCdb())
             {
-                Assert.Equal(CdbError.NONE, cdb.open(Path.ChangeExtension(sys, ".cdb")));
+                Assert.Equal(CdbError.NONE, cdb.open(sys));
                 // nodes: the floors (slabs, area members of material 1, 0.2 m) and the columns (line members of section 1, 3 m)
                 Node(cdb, 1, F1, 4, 2); Node(cdb, 2, F2, 4, 2); Node(cdb, 3, C1, 1, 1); Node(cdb, 4, C2, 1, 1);
                 // relations (supported node, supporting node) with their point connectors

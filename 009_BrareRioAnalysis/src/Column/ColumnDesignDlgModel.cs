@@ -117,7 +117,7 @@ namespace BrareRio.Analysis
             RevitDocument = doc;
             BuildingManager = BuildingManager.GetInitializedInstance(doc)
                 ?? throw new InvalidOperationException("No building graph for the document");
-            SourceDatabaseName = Path.ChangeExtension(Application.Instance.MainSystemPathName(doc), ".cdb");
+            SourceDatabaseName = Application.Instance.MainSystemPathName(doc);
         }
 
         public Document RevitDocument { get; private set; }

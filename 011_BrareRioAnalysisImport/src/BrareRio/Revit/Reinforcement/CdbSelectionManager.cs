@@ -81,7 +81,7 @@ namespace BrareRio.Revit.Reinforcement
         private string currentCdb()
         {
             string system = BrareRio.Application.Instance.MainSystemPathName(m_document);
-            return string.IsNullOrEmpty(system) ? null : Path.ChangeExtension(system, ".cdb");
+            return string.IsNullOrEmpty(system) ? null : system;
         }
 
         /// <summary>
