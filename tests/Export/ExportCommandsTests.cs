@@ -84,6 +84,7 @@ namespace BrareRio.Tests.Export
         {
             Document doc = NewProject(out UIApplication uiApp);
             FamilyInstance footing = AddFooting(doc);
+            AddColumn(doc, null, 0.30, (4, 5), -1, 2);
             BrareRio.Tests.Analysis.CommandsAcTests.UseStandIns();
             string dir = Path.GetDirectoryName(BrareRio.Application.Instance.MainSystemPathName(doc));
 
@@ -98,6 +99,8 @@ namespace BrareRio.Tests.Export
             Assert.StartsWith("GEOM TYPE EINZ BX -200.000000 BY -150.000000 HI 60.000000 HA 60.000000 ", lines.Single(l => l.StartsWith("GEOM")));
             Assert.StartsWith("SPT X 4.000000 Y -5.000000 Z 1.000000 NX 0.000000 NY 0.000000 NZ 1.000000 ", lines.Single(l => l.StartsWith("SPT")));
             Assert.Contains("GUID \"" + footing.UniqueId + "\"", lines.Single(l => l.StartsWith("SPT")));
+            // the column standing on it, in cm
+            Assert.Contains("COLU CX 30.000000 CY 30.000000", lines);
 
             // the run is a task of the task monitor: the stand-in solver, in the folder of the .dat
             string standIns = BrareRio.Tests.Analysis.CommandsAcTests.StandInDir();

@@ -126,13 +126,8 @@ namespace BrareRio.Tests.Export
             SetMaterial(column, material);
             column.GeometryObjects.Add(Box(at, width, width, bottom, top));
             doc.AddElement(column);
-            var am = new AnalyticalModelStick(column.Id);
+            var am = new AnalyticalModelColumn(column.Id);
             am.Curves.Add(Line.CreateBound(P(at.x, at.y, bottom), P(at.x, at.y, top)));
-            // local x along the axis
-            am.LocalCoordinateSystem = Transform.Identity;
-            am.LocalCoordinateSystem.BasisX = XYZ.BasisZ;
-            am.LocalCoordinateSystem.BasisY = XYZ.BasisX;
-            am.LocalCoordinateSystem.BasisZ = XYZ.BasisY;
             doc.AddElement(am);
             return column;
         }

@@ -183,7 +183,7 @@ namespace BrareRio.Tests.MoreJobs
             });
             beam.GeometryObjects.Add(GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { profile }, XYZ.BasisX, m(3)));
             b.Doc.AddElement(beam);
-            var axis = new AnalyticalModelStick(beam.Id) { LocalCoordinateSystem = Transform.Identity };
+            var axis = new AnalyticalModelStick(beam.Id);
             axis.Curves.Add(Line.CreateBound(P(1, 1, 4.5), P(4, 1, 4.5)));
             b.Doc.AddElement(axis);
             b.UiApp.ActiveUIDocument.Selection.SetElementIds(new[] { beam.Id });

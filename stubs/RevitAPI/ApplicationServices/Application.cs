@@ -44,10 +44,11 @@ namespace Autodesk.Revit.ApplicationServices
       }
     }
 
-    /// <summary>The stand-in's way to make a new, empty project document of this session.</summary>
+    /// <summary>The stand-in's way to make a new project document of this session, holding the 3D view type a project template has.</summary>
     public Document NewProjectDocument(UnitSystem unitSystem)
     {
       var document = new Document { Application = this };
+      document.AddElement(new ViewFamilyType { Name = "3D View", ViewFamily = ViewFamily.ThreeDimensional });
       m_documents.Add(document);
       return document;
     }

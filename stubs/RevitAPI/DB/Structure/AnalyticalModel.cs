@@ -33,7 +33,7 @@ namespace Autodesk.Revit.DB.Structure
 
         public XYZ GetPoint() => Point ?? throw new Autodesk.Revit.Exceptions.InvalidOperationException("The model is not a single point.");
 
-        public Transform GetLocalCoordinateSystem() => LocalCoordinateSystem;
+        public virtual Transform GetLocalCoordinateSystem() => LocalCoordinateSystem;
 
         /// <summary>A reference to the selected curve of the model, or to its start or end point (GlobalPoint).</summary>
         public Reference GetReference(AnalyticalModelSelector selector)
@@ -52,7 +52,7 @@ namespace Autodesk.Revit.DB.Structure
         /// <summary>The local system at the normalized parameter of the single curve, moved to that point.</summary>
         public Transform GetLocalCoordinateSystem(double parameter)
         {
-            Transform lcs = LocalCoordinateSystem == null ? Transform.Identity : new Transform(LocalCoordinateSystem);
+            Transform lcs = GetLocalCoordinateSystem() == null ? Transform.Identity : new Transform(GetLocalCoordinateSystem());
             if (IsSingleCurve())
                 lcs.Origin = GetCurve().Evaluate(parameter, true);
             return lcs;

@@ -2,7 +2,7 @@
 
 namespace Autodesk.Revit.DB.Structure
 {
-  public class AnalyticalModelColumn : AnalyticalModel
+  public class AnalyticalModelColumn : AnalyticalModelStick
   {
     public AnalyticalModelColumn(ElementId elementId) : base(elementId) { }
 
