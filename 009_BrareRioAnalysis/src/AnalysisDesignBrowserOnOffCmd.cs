@@ -16,15 +16,22 @@ namespace BrareRio.Analysis
 
         protected override Result subExecute(ExternalCommandData cmdData, ref string message, ElementSet elements)
         {
-            DockablePane pane = cmdData.Application.GetDockablePane(PaneId);
+            bool shown = TogglePane(cmdData.Application, PaneId);
+            // the button sits in the manage panel's UserInterface pulldown, when the ribbon has one
+            if (RevitRibbonHelper.getPanelItem(cmdData.Application, "brarerio_fea_manage_panel", "UserInterface") != null)
+                RevitRibbonHelper.setDesignBrowserButtonHooked(shown, cmdData.Application);
+            return Result.Succeeded;
+        }
+
+        /// <summary>Shows the pane when it is hidden and hides it when it is shown; true when it is now shown.</summary>
+        internal static bool TogglePane(UIApplication app, DockablePaneId paneId)
+        {
+            DockablePane pane = app.GetDockablePane(paneId);
             if (pane.IsShown())
                 pane.Hide();
             else
                 pane.Show();
-            // the button sits in the manage panel's UserInterface pulldown, when the ribbon has one
-            if (RevitRibbonHelper.getPanelItem(cmdData.Application, "brarerio_fea_manage_panel", "UserInterface") != null)
-                RevitRibbonHelper.setDesignBrowserButtonHooked(pane.IsShown(), cmdData.Application);
-            return Result.Succeeded;
+            return pane.IsShown();
         }
     }
 }

@@ -12,12 +12,8 @@ namespace BrareRio.Analysis
     {
         protected override Result subExecute(ExternalCommandData cmdData, ref string message, ElementSet elements)
         {
-            DockablePane pane = cmdData.Application.GetDockablePane(PropertyPalettePage.PaneId);
-            if (pane.IsShown())
-                pane.Hide();
-            else
-                pane.Show();
-            RevitRibbonHelper.setStructuralPropertiesButtonHooked(pane.IsShown(), cmdData.Application);
+            bool shown = AnalysisDesignBrowserOnOffCmd.TogglePane(cmdData.Application, PropertyPalettePage.PaneId);
+            RevitRibbonHelper.setStructuralPropertiesButtonHooked(shown, cmdData.Application);
             return Result.Succeeded;
         }
     }
