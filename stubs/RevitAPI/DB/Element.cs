@@ -158,8 +158,14 @@ namespace Autodesk.Revit.DB
         /// <summary>The stand-in's way to give an element geometry: what get_Geometry returns.</summary>
         public List<GeometryObject> GeometryObjects { get; } = new List<GeometryObject>();
 
-        /// <summary>The element's geometry, or null when it has none.</summary>
-        public GeometryElement get_Geometry(Options options) => GeometryObjects.Count == 0 ? null : new GeometryElement(GeometryObjects);
+        /// <summary>The element's geometry, or null when it has none; taken with references, its solids' faces refer to the element.</summary>
+        public GeometryElement get_Geometry(Options options)
+        {
+            if (options.ComputeReferences)
+                foreach (Face face in GeometryObjects.OfType<Solid>().SelectMany(s => s.Faces.Cast<Face>()))
+                    face.Reference = new Reference(this) { GeometryObject = face, ElementReferenceType = ElementReferenceType.REFERENCE_TYPE_SURFACE };
+            return GeometryObjects.Count == 0 ? null : new GeometryElement(GeometryObjects);
+        }
 
         /// <summary>The box around the element's geometry (solids, meshes and curves), or null when it has none.</summary>
         public BoundingBoxXYZ get_BoundingBox(View view)

@@ -142,13 +142,21 @@ namespace Autodesk.Revit.DB
                         next.Remove(cur);
                         XYZ p0 = _mesh.Vertices[cur], p1 = _mesh.Vertices[to];
                         if (p0.DistanceTo(p1) > 1.0e-9)
-                            loop.Append(new Edge(Line.CreateBound(p0, p1), this));
+                            loop.Append(makeEdge(Line.CreateBound(p0, p1)));
                         cur = to;
                     } while (cur != start && next.ContainsKey(cur));
                     loops.Append(loop);
                 }
                 return loops;
             }
+        }
+
+        /// <summary>An edge of the face; a face with a reference to its element gives its edges references to the element's edges.</summary>
+        private Edge makeEdge(Curve curve)
+        {
+            var edge = new Edge(curve, this);
+            edge.Reference = Reference == null ? null : new Reference(Reference.Element) { GeometryObject = edge, ElementReferenceType = ElementReferenceType.REFERENCE_TYPE_LINEAR };
+            return edge;
         }
 
         private static XYZ closestOnTriangle(XYZ p, XYZ a, XYZ b, XYZ c)

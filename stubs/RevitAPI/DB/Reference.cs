@@ -24,7 +24,17 @@ namespace Autodesk.Revit.DB
     /// <summary>The geometry object the reference points at, if any.</summary>
     internal GeometryObject GeometryObject { get; set; }
 
-    public string ConvertToStableRepresentation(Document document) => Element.UniqueId + (GeometryObject == null ? "" : ":" + ElementReferenceType);
+    /// <summary>The element's unique id; an edge adds its number in the element and LINEAR, other geometry its reference type.</summary>
+    public string ConvertToStableRepresentation(Document document) =>
+      Element.UniqueId + (GeometryObject is Edge edge ? ":" + edgeNumber(edge) + ":LINEAR" : GeometryObject == null ? "" : ":" + ElementReferenceType);
+
+    /// <summary>Where the edge (either way round) first comes among the edges of the faces of the element's solids.</summary>
+    private int edgeNumber(Edge edge)
+    {
+      XYZ a = edge.AsCurve().GetEndPoint(0), b = edge.AsCurve().GetEndPoint(1);
+      return Element.GeometryObjects.OfType<Solid>().SelectMany(s => s.Faces.Cast<Face>()).SelectMany(f => f.EdgeLoops.SelectMany(l => l)).Select(e => e.AsCurve()).ToList()
+        .FindIndex(c => c.GetEndPoint(0).IsAlmostEqualTo(a) && c.GetEndPoint(1).IsAlmostEqualTo(b) || c.GetEndPoint(0).IsAlmostEqualTo(b) && c.GetEndPoint(1).IsAlmostEqualTo(a));
+    }
 
     /// <summary>The reference to the element a stable representation names (the stand-in keeps no geometry in it); null when the document has no such element.</summary>
     public static Reference ParseFromStableRepresentation(Document document, string representation)
