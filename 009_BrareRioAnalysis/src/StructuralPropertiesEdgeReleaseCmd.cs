@@ -431,10 +431,8 @@ namespace BrareRio.Analysis
                                             skipElement = true;
                                             break;
                                         }
-                                        // The properties are filled in below. An edge with no
-                                        // stored entry keeps null, and later aux line styling
-                                        // dereferences it.
-                                        validEdges.Add(identifiedKey, new Tuple<XYZ, ESAreaEdgeProperties>(startPoint, null));
+                                        // The properties are filled in below.
+                                        validEdges.Add(identifiedKey, new Tuple<XYZ, ESAreaEdgeProperties>(startPoint, new ESAreaEdgeProperties()));
                                     } // foreach (Edge edgeInFace in edgeLoop)
 
                                     if (skipElement)
