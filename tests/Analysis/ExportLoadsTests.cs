@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
 using BrareRio.Analysis;
 using Xunit;
 
@@ -17,8 +18,8 @@ namespace BrareRio.Tests.Analysis
         private static double kN(double v) => UnitUtils.ConvertToInternalUnits(v, UnitTypeId.Kilonewtons);
         private static double m(double v) => UnitUtils.ConvertToInternalUnits(v, UnitTypeId.Meters);
 
-        [Fact]
-        public void TheExplorerListsEveryLoadWithItsCaseExtentAndDownwardForce()
+        /// <summary>A dead load case with a point load at (6, 2, 3) m, a line load and a 5 m x 4 m area load at 3 m.</summary>
+        private static Document Loads(out PointLoad point, out LineLoad line, out AreaLoad area)
         {
             var doc = new Document();
             Level level = Level.Create(doc, m(3));
@@ -26,14 +27,14 @@ namespace BrareRio.Tests.Analysis
             LoadNature nature = LoadNature.Create(doc, "Dead");
             LoadCase deadLoad = LoadCase.Create(doc, "DL", nature.Id, LoadCaseCategory.Dead);
 
-            var point = new PointLoad { LoadCaseId = deadLoad.Id, LevelId = level.Id, ForceVector = new XYZ(0, 0, kN(-10)) };
-            var line = new LineLoad
+            point = new PointLoad { LoadCaseId = deadLoad.Id, LevelId = level.Id, Point = new XYZ(m(6), m(2), m(3)), ForceVector = new XYZ(0, 0, kN(-10)) };
+            line = new LineLoad
             {
                 LoadCaseId = deadLoad.Id,
                 Curve = Line.CreateBound(new XYZ(0, 0, m(3)), new XYZ(m(4), 0, m(3))),
                 ForceVector1 = new XYZ(0, 0, UnitUtils.ConvertToInternalUnits(-2, UnitTypeId.KilonewtonsPerMeter)),
             };
-            var area = new AreaLoad
+            area = new AreaLoad
             {
                 LoadCaseId = deadLoad.Id,
                 ForceVector1 = new XYZ(0, 0, UnitUtils.ConvertToInternalUnits(-3, UnitTypeId.KilonewtonsPerSquareMeter)),
@@ -42,7 +43,13 @@ namespace BrareRio.Tests.Analysis
             area.Loops.Add(CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(corners[i], corners[(i + 1) % 4])).ToList()));
             foreach (Element load in new Element[] { point, line, area })
                 doc.AddElement(load);
+            return doc;
+        }
 
+        [Fact]
+        public void TheExplorerListsEveryLoadWithItsCaseExtentAndDownwardForce()
+        {
+            Document doc = Loads(out PointLoad point, out LineLoad line, out AreaLoad area);
             var view = new View3D();
             doc.AddElement(view);
             view.HideElements(new List<ElementId> { area.Id });
@@ -68,6 +75,33 @@ namespace BrareRio.Tests.Analysis
             Assert.Equal(3.0, a.Force_Z, 6);
             Assert.Equal(60.0, a.Force_Z_Total, 6);
             Assert.False(a.IsVisibleInView);
+        }
+
+        [Fact]
+        public void HighlightingTheChosenLoadsSetsTheSectionBoxAroundThem()
+        {
+            Document doc = Loads(out PointLoad point, out _, out AreaLoad area);
+            var view = new View3D();
+            doc.AddElement(view);
+            var uiDoc = new UIDocument(doc) { ActiveView = view };
+
+            // ExploreLoads' steps around its WPF window: the marker of the active view, the grid
+            // rows, and the marker's highlighting of the rows the user chooses (the area and
+            // point loads)
+            DocumentUnitHelper.DockDocument(doc);
+            using (LoadCaseMarker marker = LoadCaseMarker.Create(uiDoc))
+            {
+                List<BrareRio.Analysis.UI.LoadCaseExploredData> rows = new ExploreLoads().ExploreLoadCases(doc, uiDoc.ActiveGraphicalView);
+                BrareRio.Analysis.UI.ILoadCaseService service = marker;
+                service.ExposeElements(rows.Where(r => r.LoadCategory != "Line").Select(r => r.LoadId).ToList());
+
+                // the box around the area's outline and the point, 2 ft beyond on every side
+                BoundingBoxXYZ box = view.GetSectionBox();
+                Assert.True(view.IsSectionBoxActive);
+                Assert.True(box.Min.IsAlmostEqualTo(new XYZ(-2, -2, m(3) - 2)));
+                Assert.True(box.Max.IsAlmostEqualTo(new XYZ(m(6) + 2, m(4) + 2, m(3) + 2)));
+                Assert.Equal(new[] { point.Id, area.Id }, uiDoc.Selection.GetElementIds().OrderBy(id => id.IntegerValue));
+            }
         }
 
         [Fact]

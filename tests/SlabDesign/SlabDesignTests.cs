@@ -16,8 +16,8 @@ namespace BrareRio.Tests.SlabDesign
 {
     /// <summary>
     /// The slab design module of part 009: job 32 (SlabDesignCmd, from the step after its WPF
-    /// dialog) and the design assignment rules it rests on. Job 34 does not run under Mono:
-    /// CustomDesignViewCmd builds its WPF dialog in its only method (job 33: tests/Export).
+    /// dialog) and the design assignment rules it rests on; job 34 (CustomDesignViewCmd builds its
+    /// WPF dialog in its only method) through the dialog's step (job 33: tests/Export).
     /// </summary>
     [Collection("ProgramStandIns")]
     public class SlabDesignTests
@@ -143,6 +143,33 @@ namespace BrareRio.Tests.SlabDesign
                 Thread.Sleep(100);
             Assert.EndsWith("sps.exe", task.Program);
             Assert.StartsWith("\"slab_Slab A.dat\"", task.Options);
+        }
+
+        [Fact]
+        public void TheDesignGroupViewsFilterHoldsTheColumnsOfTheChosenGroup()
+        {
+            SubsystemTests.NewProject(out Document doc);
+            string[] groups = { "G1", "G2", "G1" };
+            var columns = groups.Select(g => new FamilyInstance { Category = doc.Settings.Categories.get_Item(BuiltInCategory.OST_StructuralColumns) }).ToList();
+            using (var t = new Transaction(doc, "design groups"))
+            {
+                t.Start();
+                ProjectParameterFactory.CreateDesignGroupParameter(doc);
+                for (int i = 0; i < groups.Length; i++)
+                {
+                    doc.AddElement(columns[i]);
+                    Assert.True(BrareRio.DBUtils.Parameters.setParameter(columns[i], SharedParameter.Parameter.BrareRio_DesignGroup, groups[i]));
+                }
+                t.Commit();
+            }
+
+            // CustomDesignViewDlg's step when the user chooses group G1 (the dialog is a WPF
+            // window, which Mono cannot load): the columns by a rule on the shared parameter's element
+            var param = SharedParameterElement.Lookup(doc, SharedParameter.getParameterGUID(SharedParameter.Parameter.BrareRio_DesignGroup));
+            var rule = new FilterStringRule(new ParameterValueProvider(param.Id), new FilterStringEquals(), "G1", true);
+            var ids = new FilteredElementCollector(doc).OfCategory(BuiltInCategory.OST_StructuralColumns).WherePasses(new ElementParameterFilter(rule)).ToElementIds();
+
+            Assert.Equal(new[] { columns[0].Id, columns[2].Id }, ids);
         }
 
         [Fact]

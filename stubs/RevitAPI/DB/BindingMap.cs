@@ -42,9 +42,9 @@ namespace Autodesk.Revit.DB
       var entry = new KeyValuePair<Definition, Binding>(internalDefinition, item);
       m_items.Add(entry);
       m_document.RecordUndo(() => m_items.Remove(entry));
-      // A shared parameter gets its element in the document.
-      if (key is ExternalDefinition shared && SharedParameterElement.Lookup(m_document, shared.GUID) == null)
-        m_document.AddElement(new SharedParameterElement((InternalDefinition)internalDefinition, shared.GUID));
+      // A shared parameter gets its element in the document; the element's id is the definition's id.
+      if (key is ExternalDefinition shared)
+        ((InternalDefinition)internalDefinition).Id = SharedParameterElement.Lookup(m_document, shared.GUID)?.Id ?? m_document.AddElement(new SharedParameterElement((InternalDefinition)internalDefinition, shared.GUID));
       return true;
     }
 

@@ -156,7 +156,7 @@ namespace Autodesk.Revit.DB
         // Geometry and materials of the element.
 
         /// <summary>The stand-in's way to give an element geometry: what get_Geometry returns.</summary>
-        public List<GeometryObject> GeometryObjects { get; } = new List<GeometryObject>();
+        public virtual List<GeometryObject> GeometryObjects { get; } = new List<GeometryObject>();
 
         /// <summary>The element's geometry, or null when it has none.</summary>
         public GeometryElement get_Geometry(Options options) => GeometryObjects.Count == 0 ? null : new GeometryElement(GeometryObjects);

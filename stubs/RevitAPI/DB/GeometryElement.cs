@@ -48,7 +48,7 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>
-        /// The box around all points of the solids, meshes and curves of this geometry, axis-aligned
+        /// The box around all points of the solids, meshes, points and curves of this geometry, axis-aligned
         /// in its coordinates; null when there are none.
         /// </summary>
         public BoundingBoxXYZ GetBoundingBox()
@@ -64,7 +64,7 @@ namespace Autodesk.Revit.DB
             };
         }
 
-        /// <summary>All points of the solids and meshes, in the coordinates of this geometry.</summary>
+        /// <summary>All points of the solids, meshes and points, in the coordinates of this geometry.</summary>
         internal IEnumerable<XYZ> Points()
         {
             foreach (GeometryObject geometry in _objects)
@@ -83,6 +83,9 @@ namespace Autodesk.Revit.DB
                     case Mesh mesh:
                         foreach (XYZ p in mesh.Vertices)
                             yield return p;
+                        break;
+                    case Point point:
+                        yield return point.Coord;
                         break;
                     case GeometryInstance instance:
                         foreach (XYZ p in instance.GetInstanceGeometry().Points())

@@ -19,7 +19,7 @@ namespace Autodesk.Revit.DB
       Id = builtInParameter != BuiltInParameter.INVALID ? new ElementId(builtInParameter) : new ElementId(s_nextId++);
     }
 
-    /// <summary>The document's copy of a shared (external) definition.</summary>
+    /// <summary>The document's copy of a shared (external) definition; the binding map gives it its element's id.</summary>
     internal InternalDefinition(ExternalDefinition external)
       : base(external.Name, external.GetDataType())
     {
@@ -27,11 +27,10 @@ namespace Autodesk.Revit.DB
       BuiltInParameter = BuiltInParameter.INVALID;
       SharedGuid = external.GUID;
       ParameterGroup = external.ParameterGroup;
-      Id = new ElementId(s_nextId++);
     }
 
     public BuiltInParameter BuiltInParameter { get; }
-    public ElementId Id { get; }
+    public ElementId Id { get; internal set; }
     public bool IsValidObject { get; internal set; } = true;
     internal Guid? SharedGuid { get; }
     public override StorageType StorageType => m_storageType;

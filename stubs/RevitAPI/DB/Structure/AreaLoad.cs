@@ -10,6 +10,9 @@ namespace Autodesk.Revit.DB.Structure
 
         public IList<CurveLoop> GetLoops() => new List<CurveLoop>(Loops);
 
+        /// <summary>The load's geometry: the curves of its outline.</summary>
+        public override List<GeometryObject> GeometryObjects => new List<GeometryObject>(System.Linq.Enumerable.SelectMany(Loops, loop => loop));
+
         /// <summary>The reference points of a varying load (none for a uniform one).</summary>
         public IList<XYZ> RefPoints { get; } = new List<XYZ>();
 

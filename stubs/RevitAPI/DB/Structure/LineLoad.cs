@@ -8,6 +8,9 @@ namespace Autodesk.Revit.DB.Structure
 
         public Curve GetCurve() => Curve;
 
+        /// <summary>The load's geometry: its curve.</summary>
+        public override System.Collections.Generic.List<GeometryObject> GeometryObjects => new System.Collections.Generic.List<GeometryObject> { Curve };
+
         public XYZ StartPoint => Curve?.GetEndPoint(0);
 
         public XYZ EndPoint => Curve?.GetEndPoint(1);

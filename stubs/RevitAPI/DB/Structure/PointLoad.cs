@@ -10,6 +10,9 @@ namespace Autodesk.Revit.DB.Structure
 
         public XYZ MomentVector { get; set; } = XYZ.Zero;
 
+        /// <summary>The load's geometry: its point.</summary>
+        public override System.Collections.Generic.List<GeometryObject> GeometryObjects => new System.Collections.Generic.List<GeometryObject> { DB.Point.Create(Point) };
+
         /// <summary>A new (non-hosted) point load at the point, added to the document.</summary>
         public static PointLoad Create(Document document, XYZ point, XYZ forceVector, XYZ momentVector, PointLoadType symbol, SketchPlane plane)
         {
