@@ -184,7 +184,8 @@ namespace BrareRio
 
     /// <summary>
     /// The main system file of the project: "name.cdb" in the folder "name" beside the project
-    /// file. Empty while the project has not been saved. The folder is created.
+    /// file, or in the working directory override. Empty while the project has not been saved.
+    /// The folder is created.
     /// </summary>
     public string MainSystemPathName(Document doc)
     {
@@ -200,11 +201,20 @@ namespace BrareRio
       return MainSystemPathName(RevitDocument);
     }
 
-    /// <summary>As MainSystemPathName, without creating the folder.</summary>
+    /// <summary>
+    /// As MainSystemPathName, without creating the folder; the folder "name" lies in the project's
+    /// working directory override when one is set.
+    /// </summary>
     public string MainSystemPathNamePreview(Document doc)
     {
-      return MainSystemDefaultPathNamePreview(doc);
+      string pathName = MainSystemDefaultPathNamePreview(doc), directory;
+      if (string.IsNullOrEmpty(pathName) || !new DBUtils.ProjectDictionaryAccess(doc).readFromDictionary(WorkingDirectoryOverrideKey, out directory) || string.IsNullOrWhiteSpace(directory))
+        return pathName;
+      return Path.Combine(directory, Path.GetFileName(Path.GetDirectoryName(pathName)), Path.GetFileName(pathName));
     }
+
+    /// <summary>The project dictionary entry of the working directory override (009's FeaxProjectCommonSettings).</summary>
+    public const string WorkingDirectoryOverrideKey = "BrareRio_FeaxProjectCommonSettings_WorkingDirectoryOverride";
 
     public string MainSystemDefaultPathNamePreview(Document doc)
     {

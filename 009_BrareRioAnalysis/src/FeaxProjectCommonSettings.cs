@@ -11,7 +11,7 @@ namespace BrareRio.Analysis
     /// </summary>
     public class FeaxProjectCommonSettings
     {
-        private const string c_workingDirectoryOverride = "BrareRio_FeaxProjectCommonSettings_WorkingDirectoryOverride";
+        private const string c_workingDirectoryOverride = Application.WorkingDirectoryOverrideKey;
         private const string c_coordinateSystemType = "BrareRio_FeaxProjectCommonSettings_CoordinateSystemType";
 
         public string BrarerioWorkingDirectoryOverride { get; set; } = string.Empty;

@@ -1,15 +1,96 @@
 using System;
 using System.IO;
+using System.Linq;
 using Autodesk.Revit.DB;
 using BrareRio.DB;
 using BrareRio.Analysis;
+using BrareRio.DBUtils;
 using Xunit;
 
 namespace BrareRio.Tests.Analysis
 {
     /// <summary>Job 2: the project settings the command stores in the document and reads back.</summary>
+    [Collection("ProgramStandIns")]
     public class SettingsTests
     {
+        /// <summary>
+        /// ProjectSettingsCmd's steps after its dialog was confirmed with a new working directory
+        /// override: the work data kept, the database released, the override stored and the
+        /// database of the new place opened and brought up to date.
+        /// </summary>
+        [Fact]
+        public void WithAWorkingDirectoryOverrideTheNextGenerationIsWrittenThere()
+        {
+            Document doc = SystemGenerateTests.ProjectWithPoint(out View3D view);
+            string log = CommandsAcTests.UseStandIns();
+            string dir = Path.Combine(Path.GetTempPath(), "override_" + Guid.NewGuid().ToString("N"));
+            var settings = new FeaxProjectCommonSettings();
+            settings.ReadFromDocument(doc);
+            settings.BrarerioWorkingDirectoryOverride = dir;
+
+            using (var tg = new TransactionGroup(doc))
+            {
+                tg.Start("Store Settings");
+                CDBaseIntegration.StoreSdbToCdbDataInDocument(doc);
+                BrarerioDB.ReleaseInstance(doc);
+                AnalysisDesignUtil.CleanUpProjectDirectory(doc);
+                using (var trans = new Autodesk.Revit.DB.Transaction(doc))
+                {
+                    trans.Start("Store Common Settings");
+                    Assert.True(settings.WriteToDocumentConditionally(doc));
+                    trans.Commit();
+                }
+                ICdb sdb = BrarerioDB.Instance(doc)?.Work;
+                CDBaseIntegration.CheckAndUpdateActiveSdb(doc, false);
+                if (!CdbHelper.hasSystemInfoData(sdb))
+                    Assert.True(new BrarerioCdbInitializer(sdb).Initialize(DesignCodeProvider.Create(DesignCodeCountry.Germany), GravityDirectionEnum.AxisZ));
+                tg.Assimilate();
+            }
+            string dat = SystemGenerateTests.Generate(doc, view, out bool result);
+
+            // the solver (whose stand-in writes no results) is started there to write its .cdb beside
+            // the .dat, where the main system's database is then read
+            Assert.True(result);
+            Assert.Equal(Path.Combine(dir, "frame", "frame.dat"), dat);
+            Assert.Contains("SPT 1001", File.ReadAllText(dat));
+            Assert.Equal(new[] { "sps", Path.GetDirectoryName(dat), dat }, SystemGenerateTests.Calls(log).Single().Take(3));
+            Assert.Equal(Path.ChangeExtension(dat, ".cdb"), BrareRio.Application.Instance.MainSystemPathName(doc));
+        }
+
+        /// <summary>
+        /// ProjectSettingsRXACmd's steps after its dialog was confirmed with another design code and
+        /// the switch accepted: the project's CDB data and mappings leave the document in one undo
+        /// step, and the work database is initialized with the new code.
+        /// </summary>
+        [Fact]
+        public void ADesignCodeChangeRemovesTheCdbDataAndTheMappingsFromTheDocument()
+        {
+            Document doc = SystemGenerateTests.ProjectWithPoint(out _);
+            ICdb sdb = BrarerioDB.Instance(doc).Work;
+            Assert.True(new BrarerioCdbInitializer(sdb).Initialize(DesignCodeProvider.Create(DesignCodeCountry.Germany), GravityDirectionEnum.AxisZ));
+            Assert.True(CDBaseIntegration.StoreSdbToCdbDataInDocument(doc));
+            var materials = new MappedBrarerioMaterialDictionary();
+            materials.AddMapping("C30/37", 1);
+            Assert.NotEqual(ElementId.InvalidElementId, StorableDataHelper<MappedBrarerioMaterialDictionary>.Write(doc, materials));
+            var sections = new MappedBrarerioSectionDictionary();
+            sections.AddMapping("R 30/50", new BrarerioSectionReference { BrarerioSectionNumberStart = 1, BrarerioSectionNumberEnd = 1 });
+            Assert.NotEqual(ElementId.InvalidElementId, StorableDataHelper<MappedBrarerioSectionDictionary>.Write(doc, sections));
+            Assert.NotEmpty(StorableDataHelper<CDBaseEntity>.Read(doc));
+
+            using (var tg = new TransactionGroup(doc))
+            {
+                tg.Start("Store Settings");
+                Assert.True(CDBaseIntegration.RemoveCdbDataFromDocumentAndSdb(doc));
+                Assert.True(new BrarerioCdbInitializer(sdb).Initialize(DesignCodeProvider.Create(DesignCodeCountry.US_ACI_318_14), GravityDirectionEnum.AxisZ));
+                tg.Assimilate();
+            }
+
+            Assert.Empty(StorableDataHelper<CDBaseEntity>.Read(doc));
+            Assert.Empty(StorableDataHelper<MappedBrarerioMaterialDictionary>.Read(doc));
+            Assert.Empty(StorableDataHelper<MappedBrarerioSectionDictionary>.Read(doc));
+            Assert.Equal(DesignCodeCountry.US_ACI_318_14, DesignCodeProvider.Create(sdb).Country);
+        }
+
         [Fact]
         public void ProjectSettingsAreStoredOnlyWhenChangedAndReadBack()
         {

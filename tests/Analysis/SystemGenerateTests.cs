@@ -32,7 +32,7 @@ namespace BrareRio.Tests.Analysis
         }
 
         /// <summary>Generates the main system of the view as SystemGenerateCmd does once its dialog is confirmed (to be processed at once); returns the .dat path.</summary>
-        private static string Generate(Document doc, View3D view, out bool result)
+        internal static string Generate(Document doc, View3D view, out bool result)
         {
             SystemGenerateData data = SystemGenerateCmd.CreateData(doc, view);
             data.ViewData.IsProcessImmediately = true;
@@ -41,7 +41,7 @@ namespace BrareRio.Tests.Analysis
         }
 
         /// <summary>The calls the program stand-ins logged: program, working folder, arguments.</summary>
-        private static string[][] Calls(string log) =>
+        internal static string[][] Calls(string log) =>
             File.Exists(log) ? File.ReadAllLines(log).Select(l => l.Split('\t')).ToArray() : new string[0][];
 
         [Fact]

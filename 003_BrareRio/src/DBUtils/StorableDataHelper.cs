@@ -525,6 +525,29 @@ namespace BrareRio.DBUtils
             return false;
         }
         /// <summary>
+        /// Method to delete a list of stored data items from a Revit document, in the caller's open transaction.
+        /// </summary>
+        /// <param name="doc">The Revit Document</param>
+        /// <param name="items">The storage data objects to be deleted. Their ElementIds are set to an invalid ElementId.</param>
+        /// <returns>True if successful, else false</returns>
+        public static bool Delete(Document doc, List<T> items)
+        {
+            try
+            {
+                foreach (T item in items)
+                {
+                    doc.Delete(new ElementId(Math.Abs(item.ElementId)));
+                    item.ElementId = ElementId.InvalidElementId.IntegerValue;
+                }
+                return true;
+            }
+            catch(System.Exception e)
+            {
+                Debug.rvt_assert(false, e.Message);
+            }
+            return false;
+        }
+        /// <summary>
         /// Method to explore a Revit Element and check whether it is a storage element containing an object of type T 
         /// </summary>
         /// <param name="elem">The Element to be checked</param>

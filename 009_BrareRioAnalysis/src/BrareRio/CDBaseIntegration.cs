@@ -345,25 +345,25 @@ namespace BrareRio
           if (trans.Start() == Autodesk.Revit.DB.TransactionStatus.Started)
           {
             var entities = StorableDataHelper<CDBaseEntity>.Read(doc);
-            if (entities != null && entities.All(e => StorableDataHelper<CDBaseEntity>.Delete(doc, e)))
+            if (entities != null && StorableDataHelper<CDBaseEntity>.Delete(doc, entities))
             {
               Application.Instance.logMessage(string.Format("Removed {0} CDBase entries from Revit Document.", entities.Count));
             }
 
             var material_mappings = StorableDataHelper<MappedBrarerioMaterialDictionary>.Read(doc);
-            if (material_mappings != null && material_mappings.All(e => StorableDataHelper<MappedBrarerioMaterialDictionary>.Delete(doc, e)))
+            if (material_mappings != null && StorableDataHelper<MappedBrarerioMaterialDictionary>.Delete(doc, material_mappings))
             {
               Application.Instance.logMessage(string.Format("Removed {0} Material Mapping entries from Revit Document.", material_mappings.Count));
             }
 
             var section_mappings = StorableDataHelper<MappedBrarerioSectionDictionary>.Read(doc);
-            if (section_mappings != null && section_mappings.All(e => StorableDataHelper<MappedBrarerioSectionDictionary>.Delete(doc, e)))
+            if (section_mappings != null && StorableDataHelper<MappedBrarerioSectionDictionary>.Delete(doc, section_mappings))
             {
               Application.Instance.logMessage(string.Format("Removed {0} Section Mapping entries from Revit Document.", section_mappings.Count));
             }
 
             var load_nature_mappings = StorableDataHelper<MappedBrarerioLoadNatureDictionary>.Read(doc);
-            if (load_nature_mappings != null && load_nature_mappings.All(e => StorableDataHelper<MappedBrarerioLoadNatureDictionary>.Delete(doc, e)))
+            if (load_nature_mappings != null && StorableDataHelper<MappedBrarerioLoadNatureDictionary>.Delete(doc, load_nature_mappings))
             {
               Application.Instance.logMessage(string.Format("Removed {0} Load Nature Mapping entries from Revit Document.", load_nature_mappings.Count));
             }
