@@ -23,6 +23,18 @@ namespace BrareRio.Analysis
         private static readonly Guid s_schemaGuid = new Guid("9c3e5a71-2f4b-4d86-b0e9-6a1d3c8f2e54");
         private const string s_fieldName = "ResultsDisplayConfig";
 
+        public ResultsDisplayConfigContentDlgData()
+            : this(CaseType.Loadcase)
+        {
+        }
+
+        /// <summary>New settings start as the built-in template of their case mode.</summary>
+        public ResultsDisplayConfigContentDlgData(CaseType caseMode)
+        {
+            _caseMode = caseMode;
+            Displayed.AddRange(ResultsDisplayConfigTemplate.GetBuiltInResults(caseMode));
+        }
+
         [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -169,16 +181,23 @@ namespace BrareRio.Analysis
     /// <summary>The combo box items of the display settings (kept apart so the settings class names no WPF type).</summary>
     public static class ResultsDisplayConfigContentDlgDataItems
     {
-        /// <summary>The systems, and the cases of the selected system for the case mode.</summary>
-        public static void FillComboBoxes(this ResultsDisplayConfigContentDlgData data, List<ComboBoxItem> systemItems, Dictionary<int, Dictionary<CaseType, List<ComboBoxItem>>> caseItems)
+        /// <summary>
+        /// The systems, and the cases of the selected system for the case mode; where no system or
+        /// case is chosen, the first is taken.
+        /// </summary>
+        public static void FillComboBoxes<T>(this ResultsDisplayConfigContentDlgData data, List<T> systemItems, Dictionary<int, Dictionary<CaseType, List<T>>> caseItems)
         {
             data.Systems.Clear();
             foreach (var item in systemItems)
                 data.Systems.Add(item);
+            if (data.SelectedSystemIndex == -1 && data.Systems.Count > 0)
+                data.SelectedSystemIndex = 0;
             data.LoadCases.Clear();
             if (caseItems.TryGetValue(data.SelectedSystemIndex, out var cases) && cases.TryGetValue(data.CaseMode, out var items))
                 foreach (var item in items)
                     data.LoadCases.Add(item);
+            if (data.SelectedLoadCaseIndex == -1 && data.LoadCases.Count > 0)
+                data.SelectedLoadCaseIndex = 0;
         }
 
         public static ComboBoxItem GetSelectedLoadCaseItem(this ResultsDisplayConfigContentDlgData data)

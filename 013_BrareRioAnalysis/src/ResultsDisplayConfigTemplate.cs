@@ -1,6 +1,7 @@
 using BrareRio.DBUtils;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BrareRio.Analysis
 {
@@ -35,8 +36,24 @@ namespace BrareRio.Analysis
         /// </summary>
         public static IEnumerable<ResultsDisplayConfigTemplate> GetBuiltInTemplates()
         {
-            yield return new ResultsDisplayConfigTemplate { Name = "PROPS_FORCES_TEMPLATES", IsBuiltInTemplate = true, Data = new ResultsDisplayConfigContentDlgData { CaseMode = CaseType.Loadcase } };
-            yield return new ResultsDisplayConfigTemplate { Name = "PROPS_REINFORCEMENT_TEMPLATES", IsBuiltInTemplate = true, Data = new ResultsDisplayConfigContentDlgData { CaseMode = CaseType.Designcase } };
+            yield return new ResultsDisplayConfigTemplate { Name = "PROPS_FORCES_TEMPLATES", IsBuiltInTemplate = true, Data = new ResultsDisplayConfigContentDlgData(CaseType.Loadcase) };
+            yield return new ResultsDisplayConfigTemplate { Name = "PROPS_REINFORCEMENT_TEMPLATES", IsBuiltInTemplate = true, Data = new ResultsDisplayConfigContentDlgData(CaseType.Designcase) };
+        }
+
+        /// <summary>
+        /// The results of the built-in template of a case mode: for load cases the forces of members
+        /// (beams, columns) and areas (slabs, walls), for design cases their reinforcement; each as
+        /// scalar nodal results, with the display values named after its kind.
+        /// </summary>
+        public static IEnumerable<(CategoryType, ResultType, DisplayType, DisplayValue)> GetBuiltInResults(CaseType caseMode)
+        {
+            var kinds = caseMode == CaseType.Loadcase
+                ? new[] { (CategoryType.beam, "member_"), (CategoryType.column, "member_"), (CategoryType.slab, "area_"), (CategoryType.wall, "area_") }
+                : new[] { (CategoryType.reinforcement_beam, "reinforcement_beam_"), (CategoryType.reinforcement_column, "reinforcement_column_"), (CategoryType.reinforcement_slab, "reinforcement_area_"), (CategoryType.reinforcement_wall, "reinforcement_area_") };
+            return from kind in kinds
+                   from DisplayValue dv in Enum.GetValues(typeof(DisplayValue))
+                   where dv.ToString().StartsWith(kind.Item2) && dv != DisplayValue.area_MESH
+                   select (kind.Item1, ResultType.Nodal, DisplayType.scalar, dv);
         }
     }
 }

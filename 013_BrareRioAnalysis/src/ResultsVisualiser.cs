@@ -548,6 +548,7 @@ namespace BrareRio.Analysis
                 // This runs after the group is closed, because Revit does not allow changing the
                 // active view while the document is modifiable.
                 BrareRio.Application.Instance.RevitUIDocument.ActiveView = newView;
+                Instance.raiseTriggerResVisEvent(newView);
             }
 
             return success;

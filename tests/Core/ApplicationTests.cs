@@ -19,8 +19,13 @@ namespace BrareRio.Tests.Core
         }
     }
 
-    public class ApplicationTests
+    public class ApplicationTests : System.IDisposable
     {
+        public void Dispose()
+        {
+            BrareRio.Tests.Results.ResultsTests.DropDisplayTriggerSubscribers();
+        }
+
         [Fact]
         public void StartupRunsTheInitializersAndForwardsViewsAndDocumentSwitches()
         {

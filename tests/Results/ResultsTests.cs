@@ -131,5 +131,104 @@ namespace BrareRio.Tests.Results
             Assert.False(restored.IsEnabled);
             Assert.False(restored.ShowLegend);
         }
+
+        /// <summary>
+        /// The start-up's (009's initializer's) subscribers to the result display triggers outlive the
+        /// application started in a test; dropped, so a later toggle or import here does not run the
+        /// update of the result views, which draws through WPF, at once.
+        /// </summary>
+        internal static void DropDisplayTriggerSubscribers()
+        {
+            typeof(ResultsVisualiser).GetField("OnTriggerResultVisualisation", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ResultsVisualiser.Instance, null);
+            typeof(ResultsImporter).GetField("OnTriggerResultImport", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>
+        /// Job 41: the toggle command still succeeds in the host; with the add-ins started as the host
+        /// starts them, it leaves the update of the visible result views queued for the Revit context.
+        /// </summary>
+        [Fact]
+        public void TheToggleSucceedsInTheHostAndQueuesTheUpdateOfTheVisibleResultViews()
+        {
+            var (exitCode, output) = BrareRio.Tests.Start.StartTests.host(Path.Combine("..", "..", "example.model"), "run", "VisualiseAnalysisResultsActiveViewCmd");
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("Result: Succeeded", output);
+
+            var doc = new Document();
+            var view = new View3D { Name = "3D" };
+            doc.AddElement(view);
+            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) { ActiveView = view } };
+            var controlled = new UIControlledApplication(uiApp);
+            var app = new BrareRio.Application();
+            DropDisplayTriggerSubscribers();
+            Assert.Equal(Result.Succeeded, app.OnStartup(controlled));
+            try
+            {
+                string message = string.Empty;
+                Assert.Equal(Result.Succeeded, new VisualiseAnalysisResultsActiveViewCmd().Execute(new ExternalCommandData(uiApp), ref message, new ElementSet()));
+                var queue = (Queue<KeyValuePair<BrareRio.Application.RevitContextHandler, object>>)typeof(BrareRio.Application)
+                    .GetField("m_revitContextQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app);
+                var queued = Assert.Single(queue);
+                Assert.Equal(nameof(ResultsDisplayWorker.UpdateVisibleResultViews), queued.Key.Method.Name);
+                Assert.Same(view, queued.Value);
+            }
+            finally
+            {
+                app.OnShutdown(controlled);
+                DropDisplayTriggerSubscribers();
+                ResultsVisualiser.Instance.Cleanup(doc);
+            }
+        }
+
+        /// <summary>
+        /// A new display (as both commands make it) starts as the forces template: the forces of the
+        /// members and areas, which is what the view's drawing reads; the reinforcement template shows
+        /// the design cases' reinforcement.
+        /// </summary>
+        [Fact]
+        public void ANewDisplayStartsAsTheForcesTemplate()
+        {
+            var templates = new DocumentResultsDisplayConfigTemplateManager().GetTemplates().ToDictionary(t => t.Name, t => t.Data);
+            var config = new ResultsDisplayConfigContentDlgData();
+
+            Assert.Equal(templates["PROPS_FORCES_TEMPLATES"].Displayed, config.Displayed);
+            Assert.Equal<DisplayValue>(new[] { DisplayValue.member_N, DisplayValue.member_VY, DisplayValue.member_VZ, DisplayValue.member_MY, DisplayValue.member_MZ },
+                config.GetConfig().GetDisplayConfig(CategoryType.column).Select(r => r.DisplayValue).ToArray());
+            Assert.Contains(config.GetConfig().GetDisplayConfig(CategoryType.wall), r => r.DisplayValue == DisplayValue.area_MXX && r.ResultType == ResultType.Nodal && r.DisplayType == DisplayType.scalar);
+            Assert.DoesNotContain(config.Displayed, r => r.Item4 == DisplayValue.area_MESH || r.Item1 == CategoryType.support);
+
+            var reinforcement = templates["PROPS_REINFORCEMENT_TEMPLATES"];
+            Assert.Equal(CaseType.Designcase, reinforcement.CaseMode);
+            Assert.Equal<CategoryType>(new[] { CategoryType.reinforcement_beam, CategoryType.reinforcement_column, CategoryType.reinforcement_slab, CategoryType.reinforcement_wall },
+                reinforcement.Displayed.Select(r => r.Item1).Distinct().ToArray());
+            Assert.Contains((CategoryType.reinforcement_slab, ResultType.Nodal, DisplayType.scalar, DisplayValue.reinforcement_area_LowerTransverse), reinforcement.Displayed);
+        }
+
+        /// <summary>
+        /// The update of the result views hands each display the systems and their cases; where none
+        /// is chosen the first system and its first case are taken, a system chosen by the view stays.
+        /// </summary>
+        [Fact]
+        public void WithNoChoiceTheFirstSystemAndItsFirstCaseAreTaken()
+        {
+            var systems = new List<string> { "Frame", "Deck" };
+            var cases = new Dictionary<int, Dictionary<CaseType, List<string>>>
+            {
+                { 0, new Dictionary<CaseType, List<string>> { { CaseType.Loadcase, new List<string> { "1 : Dead load - LC", "2 : Live load - LC" } }, { CaseType.Designcase, new List<string>() } } },
+                { 1, new Dictionary<CaseType, List<string>> { { CaseType.Loadcase, new List<string> { "7 : Wind - LC" } }, { CaseType.Designcase, new List<string>() } } },
+            };
+
+            var config = new ResultsDisplayConfigContentDlgData();
+            config.FillComboBoxes(systems, cases);
+            Assert.Equal(0, config.SelectedSystemIndex);
+            Assert.Equal(new object[] { "1 : Dead load - LC", "2 : Live load - LC" }, config.LoadCases);
+            Assert.Equal(0, config.SelectedLoadCaseIndex);
+
+            var chosen = new ResultsDisplayConfigContentDlgData { SelectedSystemIndex = 1 };
+            chosen.FillComboBoxes(systems, cases);
+            Assert.Equal(1, chosen.SelectedSystemIndex);
+            Assert.Equal(new object[] { "7 : Wind - LC" }, chosen.LoadCases);
+            Assert.Equal(0, chosen.SelectedLoadCaseIndex);
+        }
     }
 }

@@ -74,6 +74,8 @@ namespace BrareRio
                 Application.Instance.DocumentSwitched += new Application.DocumentSwitchedHandler(OnDocumentSwitched);
                 Application.Instance.ViewActivated += new EventHandler<Autodesk.Revit.UI.Events.ViewActivatedEventArgs>(OnViewActivated);
                 Application.Instance.ApplicationClosing += new EventHandler<Autodesk.Revit.UI.Events.ApplicationClosingEventArgs>(OnApplicationClosing);
+                ResultsVisualiser.Instance.OnTriggerResultVisualisation += new EventHandler<TriggerResultVisualisationEventArgs>(OnTriggerResultVisualisation);
+                ResultsImporter.OnTriggerResultImport += new EventHandler<TriggerResultVisualisationEventArgs>(OnTriggerResultVisualisation);
 
                 // Metrics are stopped again in OnApplicationClosing.
                 DllInitializer.InitMetrics("revit_rxa");
@@ -433,6 +435,15 @@ namespace BrareRio
                 bool isVisualizerEnabled = viewVisualiser?.ConfigData.IsEnabled ?? false;
                 // The results button is shown only when this view has no enabled visualiser.
                 RevitRibbonHelper.setShowResultsButton(!isVisualizerEnabled, app);
+            }
+
+            /// <summary>
+            /// A result display switched on or off, or results imported: the visible result views
+            /// are updated in the Revit context.
+            /// </summary>
+            private void OnTriggerResultVisualisation(object sender, TriggerResultVisualisationEventArgs e)
+            {
+                Application.Instance.executeInRevitContext(ResultsDisplayWorker.UpdateVisibleResultViews, e.View);
             }
 
             private void OnApplicationClosing(object sender, Autodesk.Revit.UI.Events.ApplicationClosingEventArgs eargs)
