@@ -20,14 +20,14 @@ namespace BrareRio.Tests.Analysis
             _ = System.IO.Packaging.PackUriHelper.UriSchemePack;
         }
 
-        /// <summary>A saved project frame.rvt in a new folder, active in a new session.</summary>
+        /// <summary>A saved project frame.rvt in a new folder, active in its new session.</summary>
         internal static UIApplication NewProject(out Document doc)
         {
             string dir = Path.Combine(Path.GetTempPath(), "subsystem_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             doc = new Autodesk.Revit.ApplicationServices.Application().NewProjectDocument(UnitSystem.Metric);
             doc.PathName = Path.Combine(dir, "frame.rvt");
-            var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) };
+            var uiApp = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
             BrareRio.Application.Instance.RevitUIApplication = uiApp;
             return uiApp;
         }

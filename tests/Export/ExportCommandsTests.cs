@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -43,9 +44,7 @@ namespace BrareRio.Tests.Export
             Assert.True(TendonDuctBusiness.ModelCurveIsTendonDuct(line));
             Assert.Equal(new[] { line.Id }, uiApp.ActiveUIDocument.Selection.GetElementIds());
 
-            // a line of that style is exported as a tendon duct (its geometry is its curve, which
-            // the stand-in's model curve is given here)
-            line.GeometryObjects.Add(line.GeometryCurve);
+            // a line of that style is exported as a tendon duct
             ICollection<IExportable> exportables = new StructuralExportablesFactory(doc).createExportables(new MainSystemElementCollector(doc).collectElements());
             BrareRio.Analysis.Export.ExportManager.InitializeConverterFromSdb(doc);
             string dat = Path.Combine(Path.GetDirectoryName(BrareRio.Application.Instance.MainSystemPathName(doc)), "tendon.dat");
@@ -56,6 +55,52 @@ namespace BrareRio.Tests.Export
             Assert.StartsWith("GAX \"T001\" TYPE TEND ", lines[0]);
             Assert.Equal("GAXB X1     0.000000 Y1     0.000000 Z1     0.000000 X2     0.304800 Y2     0.000000 Z2     0.000000", lines[1].TrimEnd());
             Assert.Contains(lines, l => l.StartsWith("SLAB NOT 1 REFS \"T001\" "));
+        }
+
+        /// <summary>What the user draws after a model line command: a model curve in the style, in a committed transaction.</summary>
+        private static ModelCurve Draw(Document doc, Curve curve, GraphicsStyle style)
+        {
+            using (var trx = new Transaction(doc, "Model Line"))
+            {
+                trx.Start();
+                ModelCurve line = doc.Create.NewModelCurve(curve, SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero)));
+                line.LineStyle = style;
+                trx.Commit();
+                return line;
+            }
+        }
+
+        [Fact]
+        public void ATendonLineDrawnInItsStyleIsCheckedAndFindsItsStationsASplineIsWarnedOf()
+        {
+            Document doc = NewProject(out UIApplication uiApp);
+            BrareRio.Application app = BrareRio.Tests.Start.AnalysisStartTests.StartAddIn(uiApp);
+            string warned = null;
+            RvtUIBulletin saved = MessageBox.warning;
+            MessageBox.warning = s => { warned = s; return true; };
+            try
+            {
+                // the station input leaves a line in its style; the duct input then starts from a line in the duct's own style
+                Assert.Equal(Result.Succeeded, Run(new TendonStationCmd(), uiApp));
+                Assert.Equal(Result.Succeeded, Run(new TendonDuctCmd(), uiApp));
+                var template = (ModelCurve)doc.GetElement(uiApp.ActiveUIDocument.Selection.GetElementIds().Single());
+                Assert.True(TendonDuctBusiness.ModelCurveIsTendonDuct(template));
+
+                GraphicsStyle station = TendonDuctBusiness.GetTendonDuctStationCurveStyle(doc), duct = TendonDuctBusiness.GetTendonDuctCurveStyle(doc);
+                ModelCurve crossing = Draw(doc, Line.CreateBound(P(2, 0, 0), P(2, 2, 0)), station);
+                ModelCurve line = Draw(doc, Line.CreateBound(P(0, 1, 0), P(6, 1, 0)), duct);
+                Assert.Null(warned);
+                Assert.Equal(new[] { (int.MinValue, 0.0), (crossing.Id.IntegerValue, 2.0), (int.MaxValue, 6.0) },
+                    TendonDuctBusiness.GetCurrentTendonDuctStations(doc, line).Select(s => (s.MarkingElementId, Math.Round(s.Location, 6))));
+
+                Draw(doc, HermiteSpline.Create(new[] { P(0, 3, 0), P(3, 4, 0), P(6, 3, 0) }, false), duct);
+                Assert.Equal("Dieser Kurventyp kann nicht als Spannglied exportiert werden.", warned);
+            }
+            finally
+            {
+                MessageBox.warning = saved;
+                app.OnShutdown(new UIControlledApplication(uiApp));
+            }
         }
 
         /// <summary>An isolated footing F1 of 2 m x 1.5 m x 0.6 m whose support lies at (4 m, 5 m, -1 m).</summary>

@@ -15,7 +15,7 @@ namespace BrareRio.Tests.Start
     /// Part 009's start-up (its AssemblyInitializer, run by BrareRio.Application in the host), the
     /// design browser pane it registers (job 37), its ribbon tab: the system combobox (job 22) and
     /// the structural properties palette button (job 21), and the design catalogue everything
-    /// design-related rests on (AnalysisDesignManager).
+    /// design-related rests on (AnalysisDesignManager), which its document-change handler keeps up to date.
     /// </summary>
     public class AnalysisStartTests
     {
@@ -144,6 +144,39 @@ namespace BrareRio.Tests.Start
             Assert.Contains(c1, manager.GetTypedGarbageDesignItems<ColumnDesignItem>());
             Assert.Equal(new[] { "uid-1", "uid-2" }, c2.Followers.Select(f => f.UniqueId).OrderBy(u => u));
             manager.EmptyDesignGarbageCan();
+            manager.ReleaseDocument(manager.CurrentDocumentHashCode);
+        }
+
+        /// <summary>Starts the add-in in the session, as Revit does: the parts' initializers subscribe their handlers to its events.</summary>
+        internal static BrareRio.Application StartAddIn(UIApplication uiApp)
+        {
+            var app = new BrareRio.Application();
+            Assert.Equal(Result.Succeeded, app.OnStartup(new UIControlledApplication(uiApp)));
+            return app;
+        }
+
+        [Fact]
+        public void ACalculatedDesignWhoseColumnIsChangedInATransactionIsOutOfDate()
+        {
+            UIApplication uiApp = SubsystemTests.NewProject(out Document doc);
+            BrareRio.Application app = StartAddIn(uiApp);
+            Element column = BrareRio.Tests.Core.CoreModel.AddElement(doc, BuiltInCategory.OST_StructuralColumns);
+            Parameter mark = column.AddParameter(BuiltInParameter.ALL_MODEL_MARK, StorageType.String, "C1");
+            var manager = AnalysisDesignManager.Instance;
+            manager.CurrentDocumentHashCode = new object().GetHashCode();
+            Assert.True(manager.Add<ColumnDesignItem>("C1", new List<DesignFollower> { follower(column.Id.IntegerValue) }));
+            DesignItemBase design = manager.GetDesignItems().Single();
+            design.CalculationState = DesignCalculationState.Calculated;
+
+            using (var trx = new Transaction(doc, "Edit column"))
+            {
+                trx.Start();
+                mark.Set("C2");
+                trx.Commit();
+            }
+            app.OnShutdown(new UIControlledApplication(uiApp));
+
+            Assert.Equal(DesignCalculationState.CalculationOutOfDate, design.CalculationState);
             manager.ReleaseDocument(manager.CurrentDocumentHashCode);
         }
 

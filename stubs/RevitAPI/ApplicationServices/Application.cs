@@ -15,6 +15,9 @@ namespace Autodesk.Revit.ApplicationServices
 
     public Autodesk.Revit.Creation.Application Create { get; }
 
+    /// <summary>The session's events, which the document raises.</summary>
+    internal ControlledApplication ControlledApplication { get; set; }
+
     /// <summary>Path of the shared parameter file OpenSharedParameterFile reads.</summary>
     public string SharedParametersFilename { get; set; } = "";
 

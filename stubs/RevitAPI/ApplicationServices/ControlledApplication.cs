@@ -14,6 +14,7 @@ namespace Autodesk.Revit.ApplicationServices
         public ControlledApplication(Application application)
         {
             Application = application;
+            application.ControlledApplication = this;
         }
 
         /// <summary>The session behind it.</summary>
@@ -41,6 +42,7 @@ namespace Autodesk.Revit.ApplicationServices
         public void RaiseDocumentOpening(DocumentOpeningEventArgs e) => DocumentOpening?.Invoke(Application, e);
         public void RaiseDocumentOpened(DocumentOpenedEventArgs e) => DocumentOpened?.Invoke(Application, e);
         public void RaiseDocumentClosing(DocumentClosingEventArgs e) => DocumentClosing?.Invoke(Application, e);
+        internal void RaiseDocumentChanged(DocumentChangedEventArgs e) => DocumentChanged?.Invoke(Application, e);
         public void RaiseApplicationInitialized() => ApplicationInitialized?.Invoke(Application, new ApplicationInitializedEventArgs());
     }
 }

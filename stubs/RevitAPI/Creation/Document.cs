@@ -36,6 +36,7 @@ namespace Autodesk.Revit.Creation
       m_document.CheckModifiable();
       var modelCurve = new ModelCurve(curve, sketchPlane) { Category = m_document.Settings.Categories.get_Item(BuiltInCategory.OST_Lines) };
       m_document.AddElement(modelCurve);
+      modelCurve.GeometryObjects.Add(curve);
       return modelCurve;
     }
 

@@ -10,7 +10,7 @@ namespace Autodesk.Revit.DB
   {
     private readonly Dictionary<int, Category> m_items = new Dictionary<int, Category>();
 
-    internal Categories()
+    internal Categories(Document document)
     {
       foreach (BuiltInCategory builtIn in Enum.GetValues(typeof(BuiltInCategory)))
       {
@@ -18,7 +18,7 @@ namespace Autodesk.Revit.DB
           continue;
         string name = builtIn.ToString().Substring("OST_".Length);
         CategoryType type = name.EndsWith("Analytical") || name.StartsWith("Analytical") || name.EndsWith("Loads") ? CategoryType.AnalyticalModel : CategoryType.Model;
-        m_items[(int)builtIn] = new Category(new ElementId(builtIn), name, type);
+        m_items[(int)builtIn] = new Category(new ElementId(builtIn), name, type) { Document = document };
       }
     }
 
@@ -40,7 +40,7 @@ namespace Autodesk.Revit.DB
     {
       if (parentCategory.SubCategories.Contains(name))
         throw new Autodesk.Revit.Exceptions.ArgumentException("The category already has a sub-category " + name + ".");
-      var category = new Category(new ElementId(m_nextSubcategoryId--), name, parentCategory.CategoryType) { Parent = parentCategory };
+      var category = new Category(new ElementId(m_nextSubcategoryId--), name, parentCategory.CategoryType) { Parent = parentCategory, Document = parentCategory.Document };
       parentCategory.SubCategories.Insert(name, category);
       return category;
     }

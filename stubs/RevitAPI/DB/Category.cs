@@ -18,6 +18,7 @@ namespace Autodesk.Revit.DB
     public string Name { get; set; }
     public CategoryType CategoryType { get; }
     public Category Parent { get; internal set; }
+    internal Document Document { get; set; }
     public bool IsValidObject => true;
     public Color LineColor { get; set; } = new Color(0, 0, 0);
     /// <summary>The material elements of the category show when they have none, or null.</summary>
@@ -43,11 +44,11 @@ namespace Autodesk.Revit.DB
     public void set_Visible(View view, bool visible) { if (visible) m_hiddenInViews.Remove(view.Id.IntegerValue); else m_hiddenInViews.Add(view.Id.IntegerValue); }
 
     private readonly Dictionary<GraphicsStyleType, GraphicsStyle> m_graphicsStyles = new Dictionary<GraphicsStyleType, GraphicsStyle>();
-    /// <summary>The category's graphics style of the kind (one per kind, made on first use).</summary>
+    /// <summary>The category's graphics style of the kind (one per kind, made on first use), an element of the document.</summary>
     public GraphicsStyle GetGraphicsStyle(GraphicsStyleType graphicsStyleType)
     {
       if (!m_graphicsStyles.TryGetValue(graphicsStyleType, out GraphicsStyle style))
-        m_graphicsStyles[graphicsStyleType] = style = new GraphicsStyle { Name = Name, GraphicsStyleCategory = this };
+        Document.AddElement(m_graphicsStyles[graphicsStyleType] = style = new GraphicsStyle { Name = Name, GraphicsStyleCategory = this });
       return style;
     }
 

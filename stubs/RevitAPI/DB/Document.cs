@@ -35,13 +35,13 @@ namespace Autodesk.Revit.DB
             element.UniqueId = Guid.NewGuid().ToString() + "-" + element.Id.IntegerValue.ToString("x8");
             _elements.Add(element.Id.IntegerValue, element);
             int addedId = element.Id.IntegerValue;
-            RecordUndo(() => _elements.Remove(addedId));
+            RecordUndo(() => _elements.Remove(addedId), element.Id, true);
             return element.Id;
         }
 
         // Transactions, undo and the other document services used by the add-ins.
 
-        private readonly List<Action> _undoLog = new List<Action>();
+        private readonly List<(Action Undo, ElementId Changed, bool Added)> _undoLog = new List<(Action Undo, ElementId Changed, bool Added)>();
 
         internal int OpenTransactions { get; set; }
 
@@ -83,17 +83,27 @@ namespace Autodesk.Revit.DB
         internal int UndoMark => _undoLog.Count;
 
         /// <summary>Changes made while a transaction is open can be rolled back.</summary>
-        internal void RecordUndo(Action undo)
+        internal void RecordUndo(Action undo, ElementId changed = null, bool added = false)
         {
             if (IsModifiable)
-                _undoLog.Add(undo);
+                _undoLog.Add((undo, changed, added));
+        }
+
+        /// <summary>Raises DocumentChanged with the elements added, changed and deleted since the mark.</summary>
+        internal void RaiseDocumentChanged(int mark, string transactionName)
+        {
+            var changes = _undoLog.Skip(mark).Where(c => c.Changed != null).ToList();
+            var added = changes.Where(c => c.Added).Select(c => c.Changed).Distinct().ToList();
+            var touched = changes.Select(c => c.Changed).Distinct().Except(added).ToList();
+            Application?.ControlledApplication?.RaiseDocumentChanged(new Events.DocumentChangedEventArgs(this, UndoOperation.TransactionCommitted, new List<string> { transactionName },
+                added.Where(id => GetElement(id) != null).ToList(), touched.Where(id => GetElement(id) != null).ToList(), touched.Where(id => GetElement(id) == null).ToList()));
         }
 
         internal void UndoTo(int mark)
         {
             for (int i = _undoLog.Count - 1; i >= mark; i--)
             {
-                _undoLog[i]();
+                _undoLog[i].Undo();
                 _undoLog.RemoveAt(i);
             }
         }
@@ -125,7 +135,7 @@ namespace Autodesk.Revit.DB
                 if (id is null || !_elements.TryGetValue(id.IntegerValue, out Element element))
                     continue;
                 _elements.Remove(id.IntegerValue);
-                RecordUndo(() => _elements[element.Id.IntegerValue] = element);
+                RecordUndo(() => _elements[element.Id.IntegerValue] = element, id);
                 deleted.Add(id);
             }
             return deleted;

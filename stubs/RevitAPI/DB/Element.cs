@@ -138,7 +138,7 @@ namespace Autodesk.Revit.DB
             Guid guid = entity.SchemaGUID;
             _entities.TryGetValue(guid, out Entity previous);
             _entities[guid] = entity.Copy();
-            Document?.RecordUndo(() => { if (previous == null) _entities.Remove(guid); else _entities[guid] = previous; });
+            Document?.RecordUndo(() => { if (previous == null) _entities.Remove(guid); else _entities[guid] = previous; }, Id);
         }
 
         public bool DeleteEntity(Schema schema)
@@ -147,7 +147,7 @@ namespace Autodesk.Revit.DB
             if (!_entities.TryGetValue(schema.GUID, out Entity previous))
                 return false;
             _entities.Remove(schema.GUID);
-            Document?.RecordUndo(() => _entities[schema.GUID] = previous);
+            Document?.RecordUndo(() => _entities[schema.GUID] = previous, Id);
             return true;
         }
 

@@ -69,7 +69,7 @@ namespace Autodesk.Revit.DB
         throw new Autodesk.Revit.Exceptions.InvalidOperationException("The parameter is read-only.");
       object previous = m_value;
       m_value = value;
-      Element?.Document?.RecordUndo(() => m_value = previous);
+      Element?.Document?.RecordUndo(() => m_value = previous, Element.Id);
       return true;
     }
   }

@@ -7,7 +7,7 @@ namespace Autodesk.Revit.DB
 {
   public class Settings
   {
-    internal Settings(Document document) { Categories = new Categories(); }
+    internal Settings(Document document) { Categories = new Categories(document); }
     public Categories Categories { get; }
   }
 }

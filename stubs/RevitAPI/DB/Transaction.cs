@@ -52,6 +52,7 @@ namespace Autodesk.Revit.DB
         throw new Autodesk.Revit.Exceptions.InvalidOperationException("The transaction has not been started.");
       m_document.OpenTransactions--;
       m_status = TransactionStatus.Committed;
+      m_document.RaiseDocumentChanged(m_undoMark, m_name);
       return m_status;
     }
 

@@ -42,7 +42,7 @@ namespace Autodesk.Revit.DB
     public TransactionStatus GetStatus() => m_status;
     public bool HasStarted() => m_status == TransactionStatus.Started;
 
-    public TransactionStatus Assimilate() => end(TransactionStatus.Committed);
+    public TransactionStatus Assimilate() { end(TransactionStatus.Committed); m_document.RaiseDocumentChanged(m_undoMark, m_name); return m_status; }
     public TransactionStatus Commit() => end(TransactionStatus.Committed);
 
     public TransactionStatus RollBack()
