@@ -138,7 +138,7 @@ namespace Autodesk.Revit.DB
             Guid guid = entity.SchemaGUID;
             _entities.TryGetValue(guid, out Entity previous);
             _entities[guid] = entity.Copy();
-            Document?.RecordUndo(() => { if (previous == null) _entities.Remove(guid); else _entities[guid] = previous; });
+            Document?.RecordUndo(() => { if (previous == null) _entities.Remove(guid); else _entities[guid] = previous; }, Id);
         }
 
         public bool DeleteEntity(Schema schema)
@@ -147,7 +147,7 @@ namespace Autodesk.Revit.DB
             if (!_entities.TryGetValue(schema.GUID, out Entity previous))
                 return false;
             _entities.Remove(schema.GUID);
-            Document?.RecordUndo(() => _entities[schema.GUID] = previous);
+            Document?.RecordUndo(() => _entities[schema.GUID] = previous, Id);
             return true;
         }
 
@@ -156,7 +156,7 @@ namespace Autodesk.Revit.DB
         // Geometry and materials of the element.
 
         /// <summary>The stand-in's way to give an element geometry: what get_Geometry returns.</summary>
-        public List<GeometryObject> GeometryObjects { get; } = new List<GeometryObject>();
+        public virtual List<GeometryObject> GeometryObjects { get; } = new List<GeometryObject>();
 
         /// <summary>The element's geometry, or null when it has none; taken with references, its solids' faces refer to the element.</summary>
         public GeometryElement get_Geometry(Options options)
