@@ -518,19 +518,7 @@ namespace BrareRio.Analysis
                     // end.
                     if (FailureHandler.CountMessages() > 0)
                     {
-                        WarningBox warning = new WarningBox(LocalResources.Instance.GetString("STR_WARNING"),
-                                                            LocalResources.Instance.GetString("FEAX_ALERT_EDGE_RELEASES_IMPOSSIBLE"),
-                                                            true)
-                        {
-                            ContinueButtonText = LocalResources.Instance.GetString("STR_IGNORE"),
-                            AbortButtonText = LocalResources.Instance.GetString("STR_SHOW")
-                        };
-
-                        // Window owner should be the main window and it need to be positioned freely
-                        RevitProcess.instance().setMainWindowAsOwner(warning);
-                        WindowPlacingManager.Instance.Manage(warning);
-
-                        var result2 = warning.ShowDialog();
+                        var result2 = ShowEdgeReleasesImpossibleWarning();
                         if (!(result2 == true))
                         {
                             // set variable to show the errors to the user afterwards
@@ -637,42 +625,10 @@ namespace BrareRio.Analysis
 
                                     DocumentUnitHelper.DockDocument(revitdoc);
 
-                                    System.Windows.Window winProperties = new System.Windows.Window();
-                                    winProperties.Width = winwidth;
-                                    winProperties.Height = winheight;
-                                    winProperties.Left = winxpos;
-                                    winProperties.Top = winypos;
-                                    winProperties.Title = LocalResources.Instance.GetString("STR_PROPS_EDGE_TITLE");
-                                    System.Windows.Controls.Frame frame = new System.Windows.Controls.Frame();
-                                    frame.IsTabStop = false;
-                                    winProperties.Content = frame;
-                                    // The dialog is fed the merged arrays, so -1 entries appear as
-                                    // undetermined fields.
-                                    StructuralPropertiesEdgeReleaseDlg propertiesPage = new StructuralPropertiesEdgeReleaseDlg(commonreleases, commonspringcoeff);
-                                    frame.Navigate(propertiesPage);
-
-                                    // Window owner should be the main window and it need to be positioned freely
-                                    RevitProcess.instance().setMainWindowAsOwner(winProperties);
-
-                                    bool? dialog = winProperties.ShowDialog();
-
-                                    // Again decides whether another pick round follows, and it is
-                                    // read whether or not the dialog was confirmed.
-                                    again = propertiesPage.Again;
-
-                                    // Size and position are stored back into the static fields, so
-                                    // the next dialog, in this or a later command run, reopens
-                                    // where the user left it.
-                                    winwidth = winProperties.Width;
-                                    winheight = winProperties.Height;
-                                    winxpos = winProperties.Left;
-                                    winypos = winProperties.Top;
+                                    bool? dialog = ShowEdgeReleaseDialog(commonreleases, commonspringcoeff, out again, out int[] newProperties, out double[] newCoefficients);
 
                                     if (dialog.HasValue && dialog.Value)
                                     {
-                                        int[] newProperties = propertiesPage.PropertyValues.AsArray();
-                                        double[] newCoefficients = propertiesPage.SpringCoefficients.AsArray();
-
                                         // The release and coefficient arrays are indexed together
                                         // below, so their lengths have to match.
                                         if (newProperties.Count() != newCoefficients.Count())
@@ -873,6 +829,68 @@ namespace BrareRio.Analysis
             }
 
             return result;
+        }
+
+        /// <summary>
+        /// The warning that the edge releases of some elements cannot be changed: true to continue
+        /// with the others (a window of its own, so the command's other steps need no WPF).
+        /// </summary>
+        private static bool? ShowEdgeReleasesImpossibleWarning()
+        {
+            WarningBox warning = new WarningBox(LocalResources.Instance.GetString("STR_WARNING"),
+                                                LocalResources.Instance.GetString("FEAX_ALERT_EDGE_RELEASES_IMPOSSIBLE"),
+                                                true)
+            {
+                ContinueButtonText = LocalResources.Instance.GetString("STR_IGNORE"),
+                AbortButtonText = LocalResources.Instance.GetString("STR_SHOW")
+            };
+
+            // Window owner should be the main window and it need to be positioned freely
+            RevitProcess.instance().setMainWindowAsOwner(warning);
+            WindowPlacingManager.Instance.Manage(warning);
+
+            return warning.ShowDialog();
+        }
+
+        /// <summary>
+        /// The properties window for the picked lines' releases and spring coefficients, fed the
+        /// merged arrays; gives its result, whether another pick round follows and the new values.
+        /// </summary>
+        private static bool? ShowEdgeReleaseDialog(int[] commonreleases, double[] commonspringcoeff, out bool again, out int[] newProperties, out double[] newCoefficients)
+        {
+            System.Windows.Window winProperties = new System.Windows.Window();
+            winProperties.Width = winwidth;
+            winProperties.Height = winheight;
+            winProperties.Left = winxpos;
+            winProperties.Top = winypos;
+            winProperties.Title = LocalResources.Instance.GetString("STR_PROPS_EDGE_TITLE");
+            System.Windows.Controls.Frame frame = new System.Windows.Controls.Frame();
+            frame.IsTabStop = false;
+            winProperties.Content = frame;
+            // The dialog is fed the merged arrays, so -1 entries appear as
+            // undetermined fields.
+            StructuralPropertiesEdgeReleaseDlg propertiesPage = new StructuralPropertiesEdgeReleaseDlg(commonreleases, commonspringcoeff);
+            frame.Navigate(propertiesPage);
+
+            // Window owner should be the main window and it need to be positioned freely
+            RevitProcess.instance().setMainWindowAsOwner(winProperties);
+
+            bool? dialog = winProperties.ShowDialog();
+
+            // Again decides whether another pick round follows, and it is
+            // read whether or not the dialog was confirmed.
+            again = propertiesPage.Again;
+
+            // Size and position are stored back into the static fields, so
+            // the next dialog, in this or a later command run, reopens
+            // where the user left it.
+            winwidth = winProperties.Width;
+            winheight = winProperties.Height;
+            winxpos = winProperties.Left;
+            winypos = winProperties.Top;
+            newProperties = propertiesPage.PropertyValues.AsArray();
+            newCoefficients = propertiesPage.SpringCoefficients.AsArray();
+            return dialog;
         }
 
         /// <summary>

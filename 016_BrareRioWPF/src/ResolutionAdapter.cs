@@ -1,5 +1,4 @@
 using System.Reflection;
-using System.Windows;
 
 namespace BrareRio.WPF
 {
@@ -18,12 +17,12 @@ namespace BrareRio.WPF
             DpiY = SystemDpi("DpiY");
         }
 
-        /// <summary>The system DPI WPF runs with; 96 where it cannot be read.</summary>
+        /// <summary>The system DPI WPF runs with; 96 where it cannot be read (or where WPF is not there).</summary>
         private static double SystemDpi(string name)
         {
             try
             {
-                var p = typeof(SystemParameters).GetProperty(name, BindingFlags.NonPublic | BindingFlags.Static);
+                var p = System.Type.GetType("System.Windows.SystemParameters, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35")?.GetProperty(name, BindingFlags.NonPublic | BindingFlags.Static);
                 if (p?.GetValue(null) is int dpi && dpi > 0)
                     return dpi;
             }

@@ -1,61 +1,53 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
 using BrareRio.Analysis;
 using BrareRio.Analysis.Properties;
-using BrareRio.DBUtils;
 using Xunit;
-using Transaction = Autodesk.Revit.DB.Transaction;
 
 namespace BrareRio.Tests.Analysis
 {
     using Resources = BrareRio.Analysis.Resources;
 
     /// <summary>
-    /// The edge releases of analytical surfaces (job 17, StructuralPropertiesEdgeReleaseCmd). Its
-    /// subExecute makes the WPF properties window (and a WPF warning box) itself, so Mono cannot
-    /// compile it; the step it calls before the window runs here: the temporary lines of a face.
+    /// The edge releases of analytical surfaces (job 17, StructuralPropertiesEdgeReleaseCmd), run
+    /// behind its licence check through subExecute up to the pick of the temporary lines; the
+    /// properties window after the pick is WPF and is followed in code.
     /// </summary>
     public class EdgeReleaseTests
     {
         [Fact]
-        public void EachEdgeOfAFreshSlabsFacesGetsARigidTemporaryLine()
+        public void AFreshSlabGetsOneRigidTemporaryLinePerEdgeAndKeepsNone()
         {
-            Document doc = BrareRio.Tests.Core.CoreModel.NewDocument();
+            UIApplication uiApp = SubsystemTests.NewProject(out Document doc);
+            var view = new View3D();
+            doc.AddElement(view);
+            doc.ActiveView = view;
             var floor = new Floor();
             doc.AddElement(floor);
             var surface = new AnalyticalModelSurface(floor.Id);
             surface.GeometryObjects.Add(BrareRio.Tests.Export.ExportModel.Box((3, 2), 6, 4, 2.8, 3.0));
             doc.AddElement(surface);
-            var cmd = new StructuralPropertiesEdgeReleaseCmd();
-            Category rigid = CategoryHelper.GetLineCategory(Resources.AuxLineRegidStyleName, Resources.AuxLineRegidColor(), 6, doc);
-            typeof(StructuralPropertiesEdgeReleaseCmd).GetField("auxLineRegidCategory", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cmd, rigid);
-            MethodInfo preparePlaneFace = typeof(StructuralPropertiesEdgeReleaseCmd).GetMethod("PreparePlaneFace", BindingFlags.NonPublic | BindingFlags.Instance);
             Assert.Empty(((ESAreaProperties)new PropertyManager(doc).getProperties(surface)).edges);
-
-            using (var t = new Transaction(doc, Resources.CreateAuxLineTransactionName))
+            var made = new List<ModelCurve>();
+            var deleted = new List<ElementId>();
+            new ControlledApplication(doc.Application).DocumentChanged += (s, e) =>
             {
-                t.Start();
-                foreach (Face face in ((Solid)surface.get_Geometry(new Options { ComputeReferences = true }).Single()).Faces)
-                {
-                    // the face's edges by their stable references, as subExecute collects them on a fresh slab (default properties)
-                    List<Edge> edges = face.EdgeLoops.SelectMany(l => l).ToList();
-                    var validEdges = edges.ToDictionary(e => e.Reference.ConvertToStableRepresentation(doc),
-                        e => Tuple.Create(e.AsCurve().GetEndPoint(0), new ESAreaEdgeProperties()));
-                    var lines = new Dictionary<ElementId, Tuple<string, ESAreaEdgeProperties>>();
+                made.AddRange(e.GetAddedElementIds().Select(doc.GetElement).OfType<ModelCurve>());
+                deleted.AddRange(e.GetDeletedElementIds());
+            };
 
-                    Assert.True((bool)preparePlaneFace.Invoke(cmd, new object[] { doc, face, Resources.AuxLineOffet, validEdges, lines }));
+            // the user escapes the pick (the stand-in's pick queue is empty), so the window is not shown
+            BrareRio.Tests.Export.ExportCommandsTests.Run(new StructuralPropertiesEdgeReleaseCmd(), uiApp);
 
-                    Assert.Equal(edges.Count, lines.Count);
-                    Assert.Equal(validEdges.Keys.OrderBy(k => k), lines.Values.Select(v => v.Item1).OrderBy(k => k));
-                    Assert.All(lines.Keys, id => Assert.True(new HingeEdgeReleasesFilter().AllowElement(doc.GetElement(id))));
-                    Assert.All(lines.Values, v => Assert.Same(surface, doc.GetElement(v.Item1.Split(':')[0])));
-                }
-                t.Commit();
-            }
+            // a box's six faces of four edges each, every line in the rigid style of an edge without stored releases
+            Assert.Equal(24, made.Count);
+            Assert.All(made, line => Assert.Equal(Resources.AuxLineRegidStyleName, line.LineStyle.Name));
+            Assert.Equal(made.Select(l => l.Id).OrderBy(id => id.IntegerValue), deleted.Intersect(made.Select(l => l.Id)).OrderBy(id => id.IntegerValue));
+            Assert.Empty(new FilteredElementCollector(doc).OfClass(typeof(CurveElement)));
         }
     }
 }
