@@ -99,7 +99,7 @@ namespace BrareRio.Tests.Export
             finally
             {
                 MessageBox.warning = saved;
-                app.OnShutdown(new UIControlledApplication(uiApp));
+                BrareRio.Tests.Start.AnalysisStartTests.StopAddIn(app, uiApp);
             }
         }
 

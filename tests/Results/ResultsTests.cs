@@ -158,10 +158,7 @@ namespace BrareRio.Tests.Results
             var view = new View3D { Name = "3D" };
             doc.AddElement(view);
             var uiApp = new UIApplication { ActiveUIDocument = new UIDocument(doc) { ActiveView = view } };
-            var controlled = new UIControlledApplication(uiApp);
-            var app = new BrareRio.Application();
-            DropDisplayTriggerSubscribers();
-            Assert.Equal(Result.Succeeded, app.OnStartup(controlled));
+            BrareRio.Application app = BrareRio.Tests.Start.AnalysisStartTests.StartAddIn(uiApp);
             try
             {
                 string message = string.Empty;
@@ -174,8 +171,7 @@ namespace BrareRio.Tests.Results
             }
             finally
             {
-                app.OnShutdown(controlled);
-                DropDisplayTriggerSubscribers();
+                BrareRio.Tests.Start.AnalysisStartTests.StopAddIn(app, uiApp);
                 ResultsVisualiser.Instance.Cleanup(doc);
             }
         }

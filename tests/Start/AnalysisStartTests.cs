@@ -155,6 +155,13 @@ namespace BrareRio.Tests.Start
             return app;
         }
 
+        /// <summary>Shuts the add-in down; its result display triggers' subscribers, which outlive it in the test process, are dropped.</summary>
+        internal static void StopAddIn(BrareRio.Application app, UIApplication uiApp)
+        {
+            app.OnShutdown(new UIControlledApplication(uiApp));
+            BrareRio.Tests.Results.ResultsTests.DropDisplayTriggerSubscribers();
+        }
+
         [Fact]
         public void ACalculatedDesignWhoseColumnIsChangedInATransactionIsOutOfDate()
         {
@@ -174,7 +181,7 @@ namespace BrareRio.Tests.Start
                 mark.Set("C2");
                 trx.Commit();
             }
-            app.OnShutdown(new UIControlledApplication(uiApp));
+            StopAddIn(app, uiApp);
 
             Assert.Equal(DesignCalculationState.CalculationOutOfDate, design.CalculationState);
             manager.ReleaseDocument(manager.CurrentDocumentHashCode);
