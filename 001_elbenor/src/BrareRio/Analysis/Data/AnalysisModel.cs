@@ -32,18 +32,21 @@ namespace BrareRio.Analysis.Data
                 AnalysisResults* pAr = _pAnalysisResults;
                 Module1.ary(pAr);
                 Module1.delete(pAr, 144);
+                _pAnalysisResults = null;
             }
             if (_pStructuralUserModel != null)
             {
                 StructuralUserModel* pStrModel = _pStructuralUserModel;
                 Module1.are(pStrModel);
                 Module1.delete(pStrModel, 8);
+                _pStructuralUserModel = null;
             }
             if (_pTransformation != null)
             {
                 Xform* pTrafo = _pTransformation;
                 Module1.app(pTrafo);
                 Module1.delete(pTrafo, 128);
+                _pTransformation = null;
             }
         }
 
