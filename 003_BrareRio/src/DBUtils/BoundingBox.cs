@@ -113,8 +113,8 @@ namespace BrareRio.DBUtils
         {
             get
             {
-                // This is the midpoint of local Min and Max; it does not apply the Transform.
-                return 0.5 * (m_box.Min + m_box.Max);
+                // This is the midpoint of local Min and Max, mapped to world by the Transform.
+                return m_box.Transform.OfPoint(0.5 * (m_box.Min + m_box.Max));
             }
         }
 
@@ -139,12 +139,12 @@ namespace BrareRio.DBUtils
         ///</summary>
         public void extendBy(XYZ p)
         {
+            p = m_box.Transform.Inverse.OfPoint(p);
             // A box at most 1e-8 in every direction counts as empty, so the first point resets it
             // instead of being merged with the origin.
             if (m_box.Max.X - m_box.Min.X > 0.00000001 || m_box.Max.Y - m_box.Min.Y > 0.00000001 || m_box.Max.Z - m_box.Min.Z > 0.00000001)
             {
-                // The point is compared directly with local Min/Max and the Transform is not
-                // applied, so this is correct only for an identity transform.
+                // The point is compared with local Min/Max after being mapped into the box frame.
                 m_box.Min = new XYZ(System.Math.Min(m_box.Min.X, p.X), System.Math.Min(m_box.Min.Y, p.Y), System.Math.Min(m_box.Min.Z, p.Z));
                 m_box.Max = new XYZ(System.Math.Max(m_box.Max.X, p.X), System.Math.Max(m_box.Max.Y, p.Y), System.Math.Max(m_box.Max.Z, p.Z));
             }
@@ -166,14 +166,17 @@ namespace BrareRio.DBUtils
         ///</summary>
         public void extendBy(BoundingBoxXYZ box)
         {
-            // Empty or inverted input boxes are ignored; only the two transformed corners Min and
-            // Max are added, not all eight.
+            // Empty or inverted input boxes are ignored; all eight transformed corners are added.
             if (box.Max.X - box.Min.X > 0.00000001 || box.Max.Y - box.Min.Y > 0.00000001 || box.Max.Z - box.Min.Z > 0.00000001)
             {
                 XYZ min = box.Transform.OfPoint(box.Min);
                 XYZ max = box.Transform.OfPoint(box.Max);
                 extendBy(min);
                 extendBy(max);
+                for (int i = 1; i < 7; i++)
+                {
+                    extendBy(box.Transform.OfPoint(new XYZ((i & 1) == 0 ? box.Min.X : box.Max.X, (i & 2) == 0 ? box.Min.Y : box.Max.Y, (i & 4) == 0 ? box.Min.Z : box.Max.Z)));
+                }
             }
         }
 
@@ -279,18 +282,21 @@ namespace BrareRio.DBUtils
              */
             for (int i = 0; i < 7; i++)
             {
-                creator.newModelLine(corners[i], corners[i + 1]);
+                if (i != 3)
+                {
+                    creator.newModelLine(corners[i], corners[i + 1]);
+                }
             }
 
             // sides
-            for (int i = 0; i < 5; i += 2)
+            for (int i = 0; i < 4; i++)
             {
-                creator.newModelLine(corners[i], corners[i + 3]);
+                creator.newModelLine(corners[i], corners[i + 4]);
             }
 
             // missing ones
-            creator.newModelLine(corners[1], corners[6]);
-            creator.newModelLine(corners[0], corners[7]);
+            creator.newModelLine(corners[0], corners[3]);
+            creator.newModelLine(corners[4], corners[7]);
 
             // illustrate transformation
             Transform world2Local;
@@ -326,15 +332,8 @@ namespace BrareRio.DBUtils
         public IList<XYZ> getCornerPoints(bool modelCoordinates)
         {
             XYZ min, max;
-            if (modelCoordinates)
-            {
-                getMinMaxInModelCoordinates(out min, out max);
-            }
-            else
-            {
-                min = m_box.Min;
-                max = m_box.Max;
-            }
+            min = m_box.Min;
+            max = m_box.Max;
 
             // bottom
             /*
@@ -366,6 +365,14 @@ namespace BrareRio.DBUtils
 
             XYZ sixthEdge = new XYZ(max.X, max.Y, min.Z);
             corners.Add(sixthEdge);
+
+            if (modelCoordinates)
+            {
+                for (int i = 0; i < corners.Count; i++)
+                {
+                    corners[i] = m_box.Transform.OfPoint(corners[i]);
+                }
+            }
 
             return corners;
         }
@@ -431,14 +438,14 @@ namespace BrareRio.DBUtils
             XYZ min = null, max = null;
             getMinMaxInModelCoordinates(out min, out max);
 
-            // The planes are axis-aligned in model space through the world min and max corners, so
-            // they match the box faces only when the box is not rotated.
-            planes.Add(Plane.CreateByNormalAndOrigin(XYZ.BasisX, min));
-            planes.Add(Plane.CreateByNormalAndOrigin(XYZ.BasisY, min));
-            planes.Add(Plane.CreateByNormalAndOrigin(XYZ.BasisZ, min));
-            planes.Add(Plane.CreateByNormalAndOrigin(XYZ.BasisX, max));
-            planes.Add(Plane.CreateByNormalAndOrigin(XYZ.BasisY, max));
-            planes.Add(Plane.CreateByNormalAndOrigin(XYZ.BasisZ, max));
+            // The planes follow the box axes through the world min and max corners, so they match
+            // the box faces.
+            planes.Add(Plane.CreateByNormalAndOrigin(m_box.Transform.BasisX, min));
+            planes.Add(Plane.CreateByNormalAndOrigin(m_box.Transform.BasisY, min));
+            planes.Add(Plane.CreateByNormalAndOrigin(m_box.Transform.BasisZ, min));
+            planes.Add(Plane.CreateByNormalAndOrigin(m_box.Transform.BasisX, max));
+            planes.Add(Plane.CreateByNormalAndOrigin(m_box.Transform.BasisY, max));
+            planes.Add(Plane.CreateByNormalAndOrigin(m_box.Transform.BasisZ, max));
             Debug.rvt_assert(planes.Count == 6);
             foreach (Plane plane in planes)
             {
