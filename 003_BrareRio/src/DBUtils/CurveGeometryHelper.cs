@@ -942,17 +942,23 @@ namespace BrareRio.DBUtils {
          } else
          if (curve is NurbSpline) {
             NurbSpline nurbSpline = curve as NurbSpline;
-            // The control points are reversed. Weights and knots are passed in their existing
-            // order.
+            // The control points and weights are reversed. The knots are reversed and mirrored
+            // within the same parameter range.
             List<XYZ> revPts = new List<XYZ>(nurbSpline.CtrlPoints);
             revPts.Reverse();
             List<double> weights = new List<double>();
             foreach (double w in nurbSpline.Weights) {
                weights.Add(w);
             }
+            weights.Reverse();
             List<double> ks = new List<double>();
             foreach (double k in nurbSpline.Knots) {
                ks.Add(k);
+            }
+            ks.Reverse();
+            double kSum = ks[0] + ks[ks.Count - 1];
+            for (int i = 0; i < ks.Count; i++) {
+               ks[i] = kSum - ks[i];
             }
             NurbSpline revNurbs = NurbSpline.CreateCurve(nurbSpline.Degree, ks, revPts, weights) as NurbSpline;
             reversed = revNurbs;
