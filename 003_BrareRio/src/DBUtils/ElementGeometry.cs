@@ -235,9 +235,21 @@ namespace BrareRio.DBUtils
 					CurvePrimitiv otherCurve = other as CurvePrimitiv;
 					if (m_curve == null || otherCurve == null || otherCurve.m_curve == null)
 						return false;
-					// Only the lengths are compared, within the isEqual tolerance, so two curves
-					// of equal length in different places count as equal.
-					return m_curve.Length.isEqual(otherCurve.m_curve.Length);
+					// Lengths and, for bound curves, the start, middle and end points are compared
+					// within the isEqual tolerance, so position and direction both count.
+					if (m_curve.IsBound != otherCurve.m_curve.IsBound || !m_curve.Length.isEqual(otherCurve.m_curve.Length))
+						return false;
+					if (m_curve.IsBound)
+					{
+						for (double t = 0.0d; t <= 1.0d; t += 0.5d)
+						{
+							GeometryPrimitiv pt = GeometryPrimitiv.createPrimitiv(m_curve.Evaluate(t, true));
+							GeometryPrimitiv otherPt = GeometryPrimitiv.createPrimitiv(otherCurve.m_curve.Evaluate(t, true));
+							if (!pt.isGeometricallyEqual(otherPt))
+								return false;
+						}
+					}
+					return true;
 				}
 				public override double angleTo(Autodesk.Revit.DB.XYZ vector)
 				{
