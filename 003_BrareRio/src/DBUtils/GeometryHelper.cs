@@ -510,7 +510,7 @@ namespace BrareRio.DBUtils
 
       System.Collections.Generic.IList<System.Collections.Generic.IList<Edge>> edgeLoops = makeEdgeLoops(foundEdgeLoops, doc);
 
-      outerEdges = removeDuplicatedEdges(derermineOuterEdgeLoop(edgeLoops), doc);
+      outerEdges = removeDuplicatedEdges(derermineOuterEdgeLoop(edgeLoops) ?? new System.Collections.Generic.List<Edge>(), doc);
 
       return outerEdges;
     }
@@ -1361,6 +1361,11 @@ namespace BrareRio.DBUtils
 
       System.Collections.Generic.List<CurveLoop> innerLoops = new System.Collections.Generic.List<CurveLoop>(curveLoops.Count);
       Tuple<CurveLoop, System.Collections.Generic.List<XYZ>> repBiggestArea = findBiggestCurveLoop(curveLoops, loopsFace, ref innerLoops);
+      if (repBiggestArea == null)
+      {
+        outer.AddRange(curveLoops);
+        return;
+      }
       outer.Add(repBiggestArea.Item1);
 
       System.Collections.Generic.List<System.Collections.Generic.List<XYZ>> addedOuterBoundaries = new System.Collections.Generic.List<System.Collections.Generic.List<XYZ>>() { repBiggestArea.Item2 };
@@ -1453,7 +1458,7 @@ namespace BrareRio.DBUtils
         if (!project2face(loopsFace, vertices, out points2D))
         {
           // A single loop that cannot be fully projected onto the face makes the whole search
-          // return null, and classifyCurveLoops then fails on Item1.
+          // return null, and classifyCurveLoops then keeps every loop as outer.
           return null;
         }
 
