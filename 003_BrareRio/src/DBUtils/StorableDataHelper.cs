@@ -640,7 +640,7 @@ namespace BrareRio.DBUtils
             BinaryFormatter bf = new BinaryFormatter();
             // set the assembly version free binder for serialization and deserialization
             // you need to implement IStorableData to get this working for your custom classes
-            SerializationBinder binder = items.First()?.Binder;
+            SerializationBinder binder = items.FirstOrDefault()?.Binder;
             if (binder != null)
             {
                 bf.Binder = binder;
