@@ -240,6 +240,8 @@ namespace BrareRio.FileSystem
             System.Uri uriToPath = new System.Uri(toPath, System.UriKind.Absolute);
 
             System.Uri relativeUri = uriToPath.MakeRelativeUri(uri);
+            // paths on different drives or shares cannot be made relative; keep the absolute path
+            if (relativeUri.IsAbsoluteUri) { return path; }
 
             // MakeRelativeUri escapes characters such as spaces and uses forward slashes;
             // unescaping restores the characters, but the slashes stay forward.
