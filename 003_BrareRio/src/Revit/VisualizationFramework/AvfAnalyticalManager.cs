@@ -65,6 +65,10 @@ namespace BrareRio.Revit.VisualizationFramework
             int schemaId = resultsSchemaIndex("ELBENOR_Curve_" + getConfiguration(bc), analysisDisplayStyle.Id);
 
             List<Face> curveFaces = createHingeConditionGeometry(bc, tCurve);
+            if (curveFaces == null)
+            {
+                return false;
+            }
 
             bool res = true;
             // Using &= instead of && keeps every face processed even after one returns false.
@@ -102,6 +106,10 @@ namespace BrareRio.Revit.VisualizationFramework
             }
 
             List<Face> curveFaces = createFacesOnPath(new List<Curve> { tCurve }, normalDev, 1);
+            if (curveFaces == null)
+            {
+                return false;
+            }
 
             bool res = true;
 
@@ -175,8 +183,8 @@ namespace BrareRio.Revit.VisualizationFramework
         */
         private List<Face> createHingeConditionGeometry(HingeCondition bc, Curve tCurve)
         {
-            // The normal picked here is not crossed with the tangent, so for a straight curve it
-            // is a world axis.
+            // For a straight curve the world axis picked here is projected perpendicular to the
+            // tangent, so on a horizontal curve it stays that world axis.
             Transform a = tCurve.ComputeDerivatives(0, true);
 
             XYZ normalDev;
@@ -184,6 +192,7 @@ namespace BrareRio.Revit.VisualizationFramework
             if (BrareRio.Utils.Math.isEqual(a.Determinant, 0))
             {
                 normalDev = (XYZ.BasisZ.isParallel(a.BasisX.Normalize())) ? XYZ.BasisY : XYZ.BasisZ;
+                normalDev = a.BasisX.Normalize().CrossProduct(normalDev.CrossProduct(a.BasisX.Normalize())).Normalize();
             }
             else
             {
