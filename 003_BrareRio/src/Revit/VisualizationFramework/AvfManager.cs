@@ -388,8 +388,8 @@ namespace BrareRio.Revit.VisualizationFramework
             {
                 AnalysisResultSchema resultSchema = new AnalysisResultSchema(name, "AnalysisResultSchema");
                 List<string> unitNames = new List<string> { "-" };
-                List<double> unitFactors = new List<double> { 1 };
-                double sc = 1;
+                List<double> unitFactors = new List<double> { unitScale };
+                double sc = scale;
 
                 resultSchema.SetUnits(unitNames, unitFactors);
                 resultSchema.Scale = sc;
