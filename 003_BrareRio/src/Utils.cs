@@ -169,7 +169,7 @@ namespace BrareRio
       try
       {
         String keyPath = String.Format("Software\\BrareRio\\" + Definitions.FeaMajorRelease + "\\General\\Konfiguration");
-        RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(keyPath);
+        RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(keyPath, true);
         if (regKey == null)
         {
           regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(keyPath);
@@ -202,7 +202,7 @@ namespace BrareRio
       try
       {
         String keyPath = String.Format("Software\\BrareRio\\" + Definitions.FeaMajorRelease + "\\General\\Konfiguration");
-        RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(keyPath);
+        RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(keyPath, true);
         if (regKey == null)
         {
           regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(keyPath);
