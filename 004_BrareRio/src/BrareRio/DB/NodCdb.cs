@@ -384,8 +384,8 @@ namespace BrareRio.DB
                     }
                 }
 
-                // An empty cache leaves the stored entity untouched rather than writing an empty
-                // list.
+                // An empty cache of an open database deletes the stored entity rather than
+                // writing an empty list; one that failed to open leaves the entity untouched.
                 if (recordList.Count > 0)
                 {
                     SchemaProvider schemaProvider = SchemaProvider.instance();
@@ -395,6 +395,13 @@ namespace BrareRio.DB
 
                     Element info = getEntityElement();
                     info.SetEntity(entity);
+                }
+                else if (m_isOpen)
+                {
+                    SchemaProvider schemaProvider = SchemaProvider.instance();
+                    Schema revitSchema = schemaProvider.getSchema(SchemaProvider.Schema.NOD);
+                    Element info = getEntityElement();
+                    info.DeleteEntity(revitSchema);
                 }
 
                 return true;
