@@ -116,7 +116,7 @@ namespace BrareRio.Analysis.Context3d
                 (3, 1, 0),      // basis xy ..-
                 (3, 2, 1),
                 (4, 5, 7),      // basis xy +-+
-                (5, 7, 6),
+                (5, 6, 7),
                 (3, 0, 4),      // basis xz ..-
                 (3, 4, 7),
                 (1, 2, 5),      // basis xz .-+
