@@ -166,13 +166,11 @@ namespace BrareRio.Analysis.Context3d
             {
                 newPrimitive = Duplicate();
 
-                // Only the two corners are mapped; the box is not recomputed from the vertices.
-                newPrimitive.BoundingBox.MinimumPoint = tx.OfPoint(BoundingBox.MinimumPoint);
-                newPrimitive.BoundingBox.MaximumPoint = tx.OfPoint(BoundingBox.MaximumPoint);
-
+                // The box is recomputed from the transformed vertices.
                 List<XYZ> newVertices = new List<XYZ>();
                 foreach ( XYZ vertex in _vertices ) newVertices.Add(tx.OfPoint(vertex));
                 newPrimitive._vertices = newVertices;
+                newPrimitive.setBoundingBox();
 
                 List<XYZ> newNormals = new List<XYZ>();
                 // OfVector ignores translation, which normals must not receive.
