@@ -124,15 +124,18 @@ namespace BrareRio.Analysis.Context3d
             List<RenderPrimitive> transformedPrimitives = new List<RenderPrimitive>();
             foreach (var primitive in _primitives)
             {
-                transformedPrimitives.Add(primitive.Transform(tx));
+                // An invalid primitive has no box and transforms to null; it is kept as it is.
+                transformedPrimitives.Add(primitive.Transform(tx) ?? primitive);
             }
             _primitives.Clear();
             _primitives.AddRange(transformedPrimitives);
 
-            // Only the two corners are transformed. Under rotation or mirroring the result no
-            // longer bounds the geometry, and min and max can swap.
-            BoundingBox.MinimumPoint = tx.OfPoint(BoundingBox.MinimumPoint);
-            BoundingBox.MaximumPoint = tx.OfPoint(BoundingBox.MaximumPoint);
+            // The box is rebuilt from the boxes of the transformed primitives.
+            BoundingBox = null;
+            foreach (var primitive in _primitives)
+            {
+                appendBoundingBox(primitive);
+            }
             
         }
         #endregion
