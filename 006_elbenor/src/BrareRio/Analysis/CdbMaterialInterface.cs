@@ -50,6 +50,7 @@ namespace BrareRio.Analysis
             elbenor.cdb.RVTMaterialInterface* cdbMaterial = this.m_cdb_material;
             if (cdbMaterial == null)
                 return;
+            this.m_cdb_material = null;
             NativeModule.delete((void*)cdbMaterial, 4UL);
         }
 
