@@ -29,6 +29,7 @@ namespace elbenor.desi.wrapper
                 elbenor.desi.DesignElementManager* pThis = _pData;
                 DesignElementManager_delete(pThis);
                 delete(pThis);
+                _pData = null;
             }
         }
         #endregion
