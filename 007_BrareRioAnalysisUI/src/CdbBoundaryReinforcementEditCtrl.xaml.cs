@@ -357,13 +357,13 @@ namespace BrareRio.Analysis.UI
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is bool?)
+            if (value == null || value is bool?)
             {
                 if(!(value as bool?).HasValue)
                 {
-                    return RebarLinePlacingSpec.TorsionalContributionType.None;
+                    return RebarLinePlacingSpec.TorsionalContributionType.Partially;
                 }
-                return (bool)(value as bool?) ? RebarLinePlacingSpec.TorsionalContributionType.Full : RebarLinePlacingSpec.TorsionalContributionType.Partially;                
+                return (bool)(value as bool?) ? RebarLinePlacingSpec.TorsionalContributionType.Full : RebarLinePlacingSpec.TorsionalContributionType.None;                
             }
             // Any non-bool input maps to None.
             return RebarLinePlacingSpec.TorsionalContributionType.None;
