@@ -67,6 +67,8 @@ namespace BrareRio.Analysis.UI
 
             #region Prepare distribution data
 
+            if (spec != null)
+            {
             var line = spec.Line;
             var lc = line.Direction.Angle;
             lc = lc.Normalized();
@@ -99,13 +101,14 @@ namespace BrareRio.Analysis.UI
             {
                 DistributionComboBox.SelectedIndex = 3;
             }
+            }
 
             #endregion
 
             NumberLayerComboBox.ItemsSource = new int[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9 };
             // The layer is clamped to 0..9, the only values the layer combo offers.
-            spec.LayerNumber = Math.Max(0, Math.Min(9, spec.LayerNumber)); // clip to valid area
-            _placementProposals = spec.GetLayoutProposals(_policies);
+            if (spec != null) spec.LayerNumber = Math.Max(0, Math.Min(9, spec.LayerNumber)); // clip to valid area
+            _placementProposals = spec?.GetLayoutProposals(_policies);
             AsComboBox.ItemsSource = _placementProposals;
             RebarAreaCombo_UpdateSelected();
 
@@ -435,7 +438,7 @@ namespace BrareRio.Analysis.UI
                     }
                     else if (_marginIndex == 1)
                     {
-                        var p = _edgeDistanceAgent.GetClosestEdge(editingSpec.Line.Start,editingSpec.Line.Direction);
+                        var p = _edgeDistanceAgent.GetClosestEdge(editingSpec.Line.Start,editingSpec.Line.Direction.Reversed());
                         // The trim length is the change plus the current gap to the closest edge
                         // behind that end.
                         diff += p.Item1.Length;
@@ -444,7 +447,7 @@ namespace BrareRio.Analysis.UI
                     }
                     else if (_marginIndex == 2)
                     {
-                        var p = _edgeDistanceAgent.GetClosestEdge(editingSpec.Line.GetEndPoint(1), editingSpec.Line.Direction.Reversed());
+                        var p = _edgeDistanceAgent.GetClosestEdge(editingSpec.Line.GetEndPoint(1), editingSpec.Line.Direction);
                         diff += p.Item1.Length;
                         editingSpec.Line =
                             editingSpec.Line.TrimmedAtEnd(diff);
