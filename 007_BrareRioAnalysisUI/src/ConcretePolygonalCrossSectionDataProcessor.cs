@@ -98,9 +98,8 @@ public class ConcretePolygonalCrossSectionDataProcessor : ReinforcedCrossSection
          var holeGroup = new GeometryGroup();
          foreach (var ib in _geoProxies.Skip(1))
          {
-             // Holes are added without the dx, dy shift, while the outer boundary is shifted by
-             // the base class.
-             holeGroup.Children.Add(ib.GetPathGeometry());
+             // Holes are moved by dx, dy the same way as the outer boundary.
+             holeGroup.Children.Add(ib.GetPathGeometry(dx, dy));
          }
          // Xor removes hole areas from the outer shape where they overlap it.
          return new CombinedGeometry(GeometryCombineMode.Xor, outer, holeGroup);
