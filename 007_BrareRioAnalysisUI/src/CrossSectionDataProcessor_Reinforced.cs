@@ -226,7 +226,7 @@ namespace BrareRio.Analysis.UI
                 YE              = yE,
                 ZE              = zE,
                 BarDiameter     = lrspec.Diameter,
-                BarDistance     = lrspec.Spacing * 0.99,
+                BarDistance     = lrspec.Spacing,
                 LayerId         = lrspec.LayerNumber,
                 MaterialId      = materialId,
                 TorsionalContribution = lrspec.TorsionalContribution.ToDataType(),
