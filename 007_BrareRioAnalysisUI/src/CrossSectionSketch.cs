@@ -714,13 +714,13 @@ namespace BrareRio.Analysis.UI
 
 			for (int i = 1, n = pts.Length; i < n; i++)
 			{
-				// A point within 0.005 of the previous distinct point along the sort axis is
-				// dropped, so chains never get near-zero segments. The check is against pts[i-1],
-				// not the last kept point, so a run of points 0.004 apart collapses entirely onto
-				// its first point.
+				// A point within 0.005 of the last kept point along the sort axis is
+				// dropped, so chains never get near-zero segments. The check is against the last
+				// kept point, so a run of closely spaced points is thinned rather than collapsed.
+				Point2D last = filtered[filtered.Count - 1];
 				bool discard = eqComparer.CompareMode == Point2DEqualityComparerMode.CompareY_X ?
-							   Math.Abs(pts[i].X - pts[i-1].X) < 0.005 :
-							   Math.Abs(pts[i].Y - pts[i-1].Y) < 0.005;
+							   Math.Abs(pts[i].X - last.X) < 0.005 :
+							   Math.Abs(pts[i].Y - last.Y) < 0.005;
 				if (!discard) filtered.Add(pts[i]); 
 			}
 
