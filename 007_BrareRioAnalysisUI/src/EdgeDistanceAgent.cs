@@ -138,6 +138,16 @@ namespace BrareRio.Analysis.UI
                     closest = edge;
                 }
             }
+
+            if (closest_dist > 1e14)
+            {
+                // Return an empty line as an indicator for a problem that doesn't stop 
+                // all the rest to work fine.
+                return (
+                    new Line2D(ptCenter, Vector2D.BasisX, 0.0),
+                    closest);
+            }
+
             // When the midpoint sits on the edge, the distance has no sign to give a side. A point
             // one unit along the normal is tested for inclusion in the polygon of edge start
             // points, and the line is pointed toward the inside.
