@@ -64,6 +64,7 @@ namespace BrareRio.Analysis.UI
                     return;
                 _bookable = value;
                 NotifyPropertyChanged("Bookable");
+                NotifyPropertyChanged("Reserved");
             }
         }
 
