@@ -73,13 +73,16 @@ public static class MediaGeometryExtensions
             if (segment is ArcSegment)
             {
                 var segment2 = segment as ArcSegment;
-                // Arc radii are passed through the point transform, so translation and rotation
-                // also affect the size values.
-                var size =  Transform(new System.Windows.Point(segment2.Size.Width, segment2.Size.Height));
+                // Arc radii are measured as transformed axis vectors relative to the transformed origin,
+                // so translation and rotation do not affect the size values.
+                var origin = Transform(new System.Windows.Point(0.0, 0.0));
+                var size = new System.Windows.Size(
+                    (Transform(new System.Windows.Point(segment2.Size.Width, 0.0)) - origin).Length,
+                    (Transform(new System.Windows.Point(0.0, segment2.Size.Height)) - origin).Length);
                 pathFigure2.Segments.Add(
                     new ArcSegment(
                     Transform(segment2.Point),
-                    new System.Windows.Size(size.X, size.Y),
+                    size,
                     segment2.RotationAngle,
                     segment2.IsLargeArc,
                     segment2.SweepDirection,
