@@ -101,6 +101,7 @@ namespace BrareRio.Analysis.UI
     {
       // Checked can fire during InitializeComponent for the radio button that is checked by
       // default, before ItemsGrid is assigned.
+      _hierarchyOrder = 0;
       if (ItemsGrid == null) return;
 
       // clear grouping and set hierarchy to first category and second reference
