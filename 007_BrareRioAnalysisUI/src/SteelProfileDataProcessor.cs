@@ -119,10 +119,14 @@ namespace BrareRio.Analysis.UI
                     var th = cs.Value3 * 0.002;
 
                     // Example: Value1 200 and Value3 10 give ro = 0.2 and th = 0.02, so scale =
-                    // 0.18 * 0.18 / 0.04 = 0.81.
-                    double scale = (ro - th) * (ri - th) / (ro * ri);
+                    // 0.18 / 0.2 = 0.9.
+                    double scale = (ro - th) / ro;
                     var sctf = Transform2D.CreateScale(scale);
-                    var egInner = GetGeometryOfPathGeometry(sctf);
+                    var egInner = new System.Windows.Media.GeometryGroup()
+                    {
+                        Children = new System.Windows.Media.GeometryCollection { GetGeometryOfPathGeometry(sctf) },
+                        Transform = new System.Windows.Media.TranslateTransform(-dx, -dy)
+                    };
 
                     return new System.Windows.Media.CombinedGeometry(System.Windows.Media.GeometryCombineMode.Xor, eg, egInner);
                 }
@@ -174,7 +178,7 @@ namespace BrareRio.Analysis.UI
                     var th = cs.Value3 * 0.002;
 
 
-                    double scale = (ro - th) * (ri - th) / (ro * ri);
+                    double scale = (ro - th) / ro;
                     var sctf = Transform2D.CreateScale(scale);
                     var tfi = tf2D * sctf;
 
