@@ -189,10 +189,9 @@ namespace BrareRio.Analysis
                     bool res = SystemGenerateWorker.GenerateSubsystemModel(doc, subsystem, subsystemGenerationData);
                     if (res)
                     {
-                        // The reported path is always built in the "_subsystems" folder next to
-                        // the main file and from the cleaned view name, even when the view stores
-                        // its own System Directory.
-                        string outPath = System.IO.Path.GetDirectoryName(output) + @"\" + System.IO.Path.GetFileNameWithoutExtension(output) + "_subsystems\\" + viewNameClean + ".dat";
+                        // The reported path is built in the subsystem directory used for
+                        // generation and from the cleaned view name.
+                        string outPath = System.IO.Path.Combine(dirSubsystem, viewNameClean + ".dat");
                         outputFiles.Add(outPath);
                     }
                     else
