@@ -140,12 +140,13 @@ namespace BrareRio.Analysis
                                                 // displayed text, in project units, not as a number.
                                                 IList<Parameter> parameters = level.GetParameters("Elevation at Top");
 
-                                                if (parameters != null)
+                                                if (parameters.Count > 0)
                                                 {
-                                                    dict_level_elevation.Add(parameters.First().AsValueString());
+                                                    level_elevation.Add(parameters.First().AsValueString());
                                                 }
                                             }
 
+                                            dict_level_elevation.Add(string.Join(", ", level_elevation));
                                             corr_revit_elements.Add(corr_elements);
                                         }
                                     }
@@ -159,10 +160,9 @@ namespace BrareRio.Analysis
                                 foreach (KeyValuePair<string, string> kvp in dict_view_level_search)
                                 {
                                     string elevation = "";
-                                    // Level elevations are collected per level element in each
-                                    // view, not per view, so the list may be longer or shorter
-                                    // than the view count; a missing entry leaves the elevation
-                                    // cell blank.
+                                    // Level elevations are collected per view, one entry each; a
+                                    // view with several level elements lists all their elevations,
+                                    // and a view without any leaves the elevation cell blank.
                                     if (level_index < dict_level_elevation.Count)
                                     {
                                         elevation = dict_level_elevation[level_index];
