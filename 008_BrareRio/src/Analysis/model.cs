@@ -874,13 +874,14 @@ namespace BrareRio.Analysis
 
                             foreach (StructuralArea area in areas)
                             {
+                                uint offset = Convert.ToUInt32(pts.Count);
 
                                 foreach (int[] idc in area.Indices)
                                 {
-                                    // Indices are copied exactly as stored and refer to positions
-                                    // in that area's own Points list. No offset is added when
-                                    // several areas share a guid.
-                                    indcs.Add(IndexGroup.ByIndices(Convert.ToUInt32(idc[0]), Convert.ToUInt32(idc[1]), Convert.ToUInt32(idc[2]), Convert.ToUInt32(idc[3])));
+                                    // Stored indices refer to positions in that area's own Points
+                                    // list. They are offset by the number of points already added
+                                    // from earlier areas that share the guid.
+                                    indcs.Add(IndexGroup.ByIndices(offset + Convert.ToUInt32(idc[0]), offset + Convert.ToUInt32(idc[1]), offset + Convert.ToUInt32(idc[2]), offset + Convert.ToUInt32(idc[3])));
                                 }
 
                                 foreach (Analysis.Data.Point p in area.Points)
