@@ -161,17 +161,20 @@ namespace BrareRio.Dynamo
                                             .WhereElementIsNotElementType();
                                         IList<Element> viewLevel = floors.WherePasses(levelFilter)
                                             .ToElements();
+                                        string levelElevation = "";
                                         foreach (Element level in viewLevel)
                                         {
-                                            // One elevation is added for every element found in
-                                            // this view, so this list is not one-per-view. The
-                                            // output loop indexes it by view position.
+                                            // Exactly one elevation is added for this view, taken
+                                            // from the first element that has one. The output loop
+                                            // indexes it by view position.
                                             IList<Parameter> elevationParams = level.GetParameters("Elevation at Top");
-                                            if (elevationParams != null)
+                                            if (elevationParams != null && elevationParams.Count > 0)
                                             {
-                                                levelElevations_str.Add(elevationParams.First().AsValueString());
+                                                levelElevation = elevationParams.First().AsValueString();
+                                                break;
                                             }
                                         }
+                                        levelElevations_str.Add(levelElevation);
                                         allStructuralRevitMembersPerLevelView.Add(structural_members);
                                     }
                                 }
