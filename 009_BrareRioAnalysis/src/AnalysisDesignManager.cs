@@ -329,7 +329,7 @@ namespace BrareRio.Analysis
             {
                 foreach (ObservableCollection<DesignTopic> cabinet in _designCabinetRepository.Values)
                 {
-                    if (cabinet != DesignCabinet)
+                    if (cabinet != DesignCabinet && item == null)
                     {
                         foreach (DesignTopic topic in cabinet)
                         {
@@ -807,6 +807,7 @@ namespace BrareRio.Analysis
         public List<DesignItemBase> Remove(List<DesignFollower> followers)
         {
             List<DesignItemBase> bin = new List<DesignItemBase>(20);
+            List<DesignItemBase> dropped = new List<DesignItemBase>();
             if (DesignCabinet != null)
             {
                 foreach (DesignTopic dt in DesignCabinet)
@@ -814,13 +815,14 @@ namespace BrareRio.Analysis
                     bin.Clear();
                     foreach (DesignItemBase item in dt.Members)
                     {
+                        bool lost = false;
                         foreach (DesignFollower follower in followers)
                         {
                             DesignFollower match =
                                 item.Followers.FirstOrDefault(f => { return f.UniqueId == follower.UniqueId; });
                             if (match != null)
                             {
-                                item.Followers.Remove(match);
+                                lost |= item.Followers.Remove(match);
                             }
                         }
 
@@ -830,7 +832,7 @@ namespace BrareRio.Analysis
                         }
                         else
                         {
-                            if (item.CalculationState == DesignCalculationState.Calculated)
+                            if (lost && item.CalculationState == DesignCalculationState.Calculated)
                             {
                                 item.CalculationState = DesignCalculationState.CalculationOutOfDate;
                             }
@@ -838,6 +840,7 @@ namespace BrareRio.Analysis
                     }
 
                     DesignGarbageCan.AddRange(bin);
+                    dropped.AddRange(bin);
                     // Removed after the member loop to avoid changing Members while it is being
                     // enumerated.
                     bin.ForEach(d => { dt.Members.Remove(d); });
@@ -845,7 +848,7 @@ namespace BrareRio.Analysis
                 }
             }
 
-            return bin;
+            return dropped;
         }
 
         /// <summary>
