@@ -410,6 +410,7 @@ namespace BrareRio.Analysis
                         }
                         catch (Exception e)
                         {
+                            result = false;
                             Debug.rvt_assert(false, e.Message);
                         }
                         finally
