@@ -98,9 +98,22 @@ namespace BrareRio.Analysis
 
         public IDesignEchoSet DeepCopy(string new_name)
         {
-            // MemberwiseClone copies the reference to the same echo data object, so the copy and
-            // the source share one set of output flags until either replaces it.
+            // MemberwiseClone copies the reference to the same echo data object, so the copy gets
+            // its own echo data object with the source's output flags.
             var retVal = (BeamDesignEchoSet)this.MemberwiseClone();
+            retVal._echoData = new Beam.ECHO();
+            DatItemAttribute.SetDefaultValues(retVal._echoData);
+            retVal._echoData.mat = EchoData.mat;
+            retVal._echoData.ncs = EchoData.ncs;
+            retVal._echoData.syst = EchoData.syst;
+            retVal._echoData.uls = EchoData.uls;
+            retVal._echoData.sls = EchoData.sls;
+            retVal._echoData.fact = EchoData.fact;
+            retVal._echoData.comb = EchoData.comb;
+            retVal._echoData.forc = EchoData.forc;
+            retVal._echoData.rfc = EchoData.rfc;
+            retVal._echoData.crck = EchoData.crck;
+            retVal._echoData.defl = EchoData.defl;
             if (string.IsNullOrWhiteSpace(new_name))
             {
                 retVal.Name = this.Name;
