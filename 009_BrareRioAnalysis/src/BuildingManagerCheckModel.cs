@@ -587,7 +587,7 @@ namespace BrareRio.Analysis
     private Boolean WallHitsElement(AnalyticalModel analytical, View3D view3D, HitDirection updown)
     {
       var geometry = analytical.get_Geometry(new Options { ComputeReferences = true, DetailLevel = ViewDetailLevel.Fine });
-      var solid = ((geometry?.First(g => ((g as Solid)?.Faces.Size ?? 0) > 0)) as Solid);
+      var solid = ((geometry?.FirstOrDefault(g => ((g as Solid)?.Faces.Size ?? 0) > 0)) as Solid);
       var face = solid?.Faces.get_Item(0);
       if (null == face)
         return false;
