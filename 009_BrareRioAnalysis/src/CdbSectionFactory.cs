@@ -58,7 +58,7 @@ namespace BrareRio.Analysis {
             { "HE-M", "HEM" },
             { "U", "U" },
             { "UPE", "UPE" },
-            { "UPN", "UPE" },
+            { "UPN", "U" },
             { "UAP", "UAP" },
             { "UAP-A", "UAP" },
             { "T", "T" },
