@@ -82,8 +82,8 @@ namespace BrareRio.Analysis
             // Caution:
             // Change of psi to approx. zero (1E-6) leads to the creep cases inadvertently calculated as fire cases
             // Therefore, the code was adapted accordingly
-            var relevant_comb = _dlg.AllCombinations.Where(c => c.ActionType != CT.comb_fi ||
-                                                                c.ActionType != CT.ac_fi ||
+            var relevant_comb = _dlg.AllCombinations.Where(c => c.ActionType != CT.comb_fi &&
+                                                                c.ActionType != CT.ac_fi &&
                                                                 c.ActionType != CT.comb_fi_lim);
             
             foreach(var comb in relevant_comb)
@@ -178,11 +178,10 @@ namespace BrareRio.Analysis
                 dw.WriteLine("PAGE UNII 0 LANO {0}", ilang.ToString());
                 dw.WriteLine();
 
-                // All selected combinations are listed here, including ones whose creep case was
-                // skipped above because no load case had a positive psi2.
+                // Only selected combinations whose creep case was written above are listed here.
                 foreach(var comb in _dlg.AllCombinations)
                 {
-                    if(!comb.Selected) continue;
+                    if(!comb.Selected || !_creep_lc.ContainsKey(comb.Number)) continue;
 
                     dw.WriteLine("CTRL II 20");
                     dw.WriteLine("GRP FACS 1/1.5");
@@ -201,7 +200,7 @@ namespace BrareRio.Analysis
 
                 foreach(var comb in _dlg.AllCombinations)
                 {
-                    if(!comb.Selected) continue;
+                    if(!comb.Selected || !_creep_lc.ContainsKey(comb.Number)) continue;
 
                     dw.WriteLine("TASK 'FEA' PHYS 'LINE' GEOM 'TH3'");
                     dw.WriteLine("CONV IMAX 30"); // see new convergence check (other.py (2863))
