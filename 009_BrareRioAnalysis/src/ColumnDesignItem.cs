@@ -155,13 +155,14 @@ namespace BrareRio.Analysis
                     dataVersion = _currentVersion;
                     loadLegacy = true;
                 }
-                // Data older than 2018 keeps no column fields, so defaults are set and the
-                // remaining parts stay null.
+                // Data older than 2018 keeps no column fields, so defaults are set.
                 if (dataVersion.CompareTo(new Version(2018, 0, 0, 0)) < 0)
                 {
                     DesignFixationDegreeAtTop = new Column.FixationDegree();
                     DesignFixationDegreeAtBottom = new Column.FixationDegree();
                     DesignProperties = new Column.DesignProperties();
+                    ReinforcementDesign = new ReinforcementDesign();
+                    FireProtectionProof = new FireProtectionProof();
                     return;
                 }
                 DesignProperties = (DesignProperties)info.GetValue("DesignProperties", typeof(DesignProperties));
