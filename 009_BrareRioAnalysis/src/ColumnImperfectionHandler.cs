@@ -137,7 +137,7 @@ namespace BrareRio.Analysis
             {
                 // Forces for load cases that are not mapped are skipped; columns must all be in
                 // _sln_map or the lookup throws.
-                if(!_lc_map.ContainsKey(fi.LoadCaseId)) continue;
+                if(!_lc_map.ContainsKey(fi.LoadCaseId) || fi.DesignOption != _dlg.SelectedDesignOption) continue;
 
                 var lc = _lc_map[fi.LoadCaseId];
                 var sln = _sln_map[fi.StructuralLineId];
