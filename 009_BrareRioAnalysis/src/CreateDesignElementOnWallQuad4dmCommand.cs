@@ -155,7 +155,7 @@ namespace BrareRio.Analysis
                     de_data.pend = de_data.pstart + (end_local.X - start_local.X) * tf.BasisX;
                     // The in-plane length of the wall becomes the section height H, and the wall
                     // thickness becomes the width B.
-                    de_data.section_height = end_local.Y - start_local.Y;
+                    de_data.section_height = Math.Abs(end_local.Y - start_local.Y);
                     de_data.section_width = wall.Width;
                     de_data.local_Z = tf.BasisY;
 
