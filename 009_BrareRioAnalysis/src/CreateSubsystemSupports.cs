@@ -90,7 +90,7 @@ namespace BrareRio.Analysis
                             // made for this wall.
                             if (xyz1 != (XYZ)null && element.GetAnalyticalModel() is AnalyticalModelSurface analyticalModelSurface)
                             {
-                                IList<CurveLoop> loops = analyticalModelSurface.GetLoops(AnalyticalLoopType.Internal);
+                                IList<CurveLoop> loops = analyticalModelSurface.GetLoops(AnalyticalLoopType.External);
 
                                 foreach (CurveLoop curveLoop in (IEnumerable<CurveLoop>)loops)
                                 {
@@ -98,13 +98,13 @@ namespace BrareRio.Analysis
                                     {
                                         double num = curve.Distance(xyz1);
                                         // Distance is in Revit internal units (feet), so 1E-3 is
-                                        // about 0.3 mm. Every internal edge within that distance
+                                        // about 0.3 mm. Every outer boundary edge within that distance
                                         // of the bearing midpoint gets its own line support, so
                                         // two edges meeting at that point both receive one.
                                         if (num < 1E-3)
                                         {
                                             AnalyticalModelSelector analyticalModelSelector = new AnalyticalModelSelector(curve);
-                                            analyticalModelSelector.CurveSelector = AnalyticalCurveSelector.EndPoint;
+                                            analyticalModelSelector.CurveSelector = AnalyticalCurveSelector.WholeCurve;
                                             Reference reference = analyticalModelSurface.GetReference(analyticalModelSelector);
 
                                             if (reference != (Reference)null)
