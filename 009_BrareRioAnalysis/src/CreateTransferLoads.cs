@@ -156,9 +156,9 @@ namespace BrareRio.Analysis
             }
 
             // The first load case with a dead load factor above 0.001 in magnitude becomes the
-            // self-weight case of its nature.
+            // self-weight case of its nature, when that nature is listed.
             var deadLoadNature = subsystemLcInfo.FirstOrDefault(lc => Math.Abs(lc.FactorDeadLoad) > 0.001);
-            if (deadLoadNature != null) {
+            if (deadLoadNature != null && loadNaturesDict.ContainsKey(deadLoadNature.Action)) {
                 loadNaturesDict[deadLoadNature.Action].LcSelfWeightWallColumns = deadLoadNature.Id;
             }
 
