@@ -68,7 +68,7 @@ namespace BrareRio.Analysis
                     return;
 
                 _convertToPolygonal = value;
-                NotifyPropertyChanged("Dissolve");
+                NotifyPropertyChanged(nameof(ConvertToPolygonal));
             }
         }
 
