@@ -127,8 +127,11 @@ namespace BrareRio.Analysis
                     selectionFilter = SelectionFilterElement.Create(RevitDocument, "BrareRio Design Group Filter");
                 }
 
-                // AddFilter runs even when the filter is already on an existing view.
-                data.View.AddFilter(selectionFilter.Id);
+                // AddFilter runs only when the filter is not already on the view.
+                if (!data.View.GetFilters().Contains(selectionFilter.Id))
+                {
+                    data.View.AddFilter(selectionFilter.Id);
+                }
 
                 // With an empty selection, the filter keeps its earlier contents and overrides.
                 if (selectionSetIds.Count > 0)
