@@ -250,7 +250,7 @@ namespace BrareRio.Analysis
                     path_nature = 1;
                     dsp_type = Path.Combine(Path.GetDirectoryName(datafile_fullname), Path.GetFileNameWithoutExtension(datafile_fullname) + "_subsystems");
                     dsp_fullname = Path.Combine(dsp_type, dsp) + ".cdb";
-                    dsp_relpath = Path.Combine("..", Path.GetFileName(Path.GetDirectoryName(dsp_fullname)), Path.GetFileName(dsp_fullname));
+                    dsp_relpath = Path.Combine("..", Path.GetFileName(dsp_type), dsp + ".cdb");
                     dsp_taggedpath = CreateRelativeSubsystemPath(dsp_fullname);
                 }
                 else
@@ -330,9 +330,9 @@ namespace BrareRio.Analysis
                         // Plain concatenation: rest has to start with a separator, for example
                         // "\a.cdb".
                         dsp_fullname = dsp_path + rest;
-                        // GetFileName drops any subfolder in rest, so "\folder1\b.cdb" gives the
-                        // relative path "..\M_subsystems\b.cdb".
-                        dsp_relpath = Path.Combine("..", Path.GetFileName(dsp_path), Path.GetFileName(rest));
+                        // The leading separator of rest is trimmed, so "\folder1\b.cdb" gives the
+                        // relative path "..\M_subsystems\folder1\b.cdb".
+                        dsp_relpath = Path.Combine("..", Path.GetFileName(dsp_path), rest.TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
                     }
                     else if (is_main)
                     {
@@ -379,7 +379,7 @@ namespace BrareRio.Analysis
                         string dsp_path = Path.Combine(Path.GetDirectoryName(datafile_fullname), Path.GetFileNameWithoutExtension(datafile_fullname) + "_subsystems");
                         string rest = dsp.Substring(_idx + 1);
                         dsp_fullname = Path.Combine(dsp_path, rest);
-                        dsp_relpath = Path.Combine("..", Path.GetFileName(dsp_path), Path.GetFileName(rest));
+                        dsp_relpath = Path.Combine("..", Path.GetFileName(dsp_path), rest);
                     }
                 }
             }
@@ -409,7 +409,10 @@ namespace BrareRio.Analysis
 
         private static string CreateRelativeSubsystemPath(string cdb_source_file)
         {
-            return ".." + Path.DirectorySeparatorChar + "<subsystems>" + Path.DirectorySeparatorChar + Path.GetFileName(cdb_source_file);
+            string marker = "_subsystems" + Path.DirectorySeparatorChar;
+            int idx = cdb_source_file.LastIndexOf(marker);
+            string rest = idx >= 0 ? cdb_source_file.Substring(idx + marker.Length) : Path.GetFileName(cdb_source_file);
+            return ".." + Path.DirectorySeparatorChar + "<subsystems>" + Path.DirectorySeparatorChar + rest;
         }
 
         public static string TaggedMainSystemPath()
