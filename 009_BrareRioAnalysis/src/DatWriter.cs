@@ -22,8 +22,8 @@ namespace BrareRio.Analysis
         public NumberFormatInfo NF { get; private set; } = new CultureInfo("en-US", useUserOverride: false).NumberFormat;
 
         /// <summary>
-        /// Only the .dat variant of the name is deleted before writing, but the stream opens the
-        /// name as given; both match only when the name already ends in .dat.
+        /// The .dat variant of the name is deleted before writing, and the stream opens that same
+        /// .dat variant.
         /// </summary>
         public DatWriter(string datfilename)
         {
@@ -46,7 +46,7 @@ namespace BrareRio.Analysis
             if (fi.Exists) fi.Delete();
 
             // append false truncates an existing file.
-            _sw = new StreamWriter(datfilename, false, Encoding.UTF8);
+            _sw = new StreamWriter(dat_file, false, Encoding.UTF8);
             if (_sw == null)
                 throw new OperationCanceledException("DatFileWriter was not able to open StreamWriter!");
         }
