@@ -38,9 +38,8 @@ namespace BrareRio.Analysis {
             if (!string.IsNullOrWhiteSpace(position)) {
                 WriteChapterLine(position);
             }
-            // Here the flag is part of the program string itself and false is passed separately,
-            // which differs from the standalone constructor.
-            WritePROG("DECREATOR, true", false);
+            // The program header is written the same way as in the standalone constructor.
+            WritePROG("DECREATOR", true);
         }
 
         public void Write(CTRL data) {
