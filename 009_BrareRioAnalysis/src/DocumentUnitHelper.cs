@@ -129,7 +129,7 @@ namespace BrareRio.Analysis
             unit_labels_dict.Add("N", ustring_force);
             unit_labels_dict.Add("Q", ustring_force);
             unit_labels_dict.Add("M", ustring_moment);
-            unit_labels_dict.Add("P ", ustring_section);
+            unit_labels_dict.Add("P", UnitFormatUtils.Format(this.doc_units, SpecTypeId.AreaForce, 0, true, format_value_options).Trim(strip_chars));
             unit_labels_dict.Add("CF", ustring_pspc); //CF = spring coefficient, CM = rotational spring coefficient
             unit_labels_dict.Add("CFL", ustring_lspc);
             unit_labels_dict.Add("CM", ustring_rpspc);
@@ -353,16 +353,16 @@ namespace BrareRio.Analysis
 
             
 
-            // A code ending in "_" was formatted with its symbol, so the symbol and the one
-            // character before it are cut off here. For example, "12.50 mm" with the label "mm"
-            // (length 2) becomes Remove(8 - 2 - 1 = 5), giving "12.50". This only happens for
+            // A code ending in "_" was formatted with its symbol, so the symbol is cut off here
+            // and any space before it is trimmed. For example, "12.50 mm" with the label "mm"
+            // (length 2) becomes Remove(8 - 2 = 6), trimmed to "12.50". This only happens for
             // codes that have a label entry.
             if (remove_unit_symbol && unit_labels_dict.ContainsKey(utype))
             {
                 int length = unit_labels_dict[utype].Length;
                 if (length > 0)
                 {
-                    return output.Remove(output.Length - length - 1);
+                    return output.Remove(output.Length - length).TrimEnd();
                 }
             }
 
