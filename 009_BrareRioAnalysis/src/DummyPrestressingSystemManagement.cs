@@ -25,9 +25,9 @@ namespace BrareRio.Analysis
 
         public bool CreatePrestressingSystem(out int number, out string name)
         {
-            // The post-increment returns the old value, so the stored number and the name both use
-            // the incremented one; the first call returns number 1 while storing and naming 2.
-            number = _number++;
+            // The counter advances first, so the returned number, the stored number and the name all use
+            // the incremented one; the first call returns, stores and names 2.
+            number = ++_number;
             name = String.Format("{0} ({1})", _name, _number);
 
             _systems.Add((_number, _name));
