@@ -126,14 +126,16 @@ namespace BrareRio.Analysis
       set 
       {
         SetValue ( ListItemsProperty, value ); 
-        // The list is bound here rather than in the change callback, so setting ListItems through
-        // SetValue or a binding does not update PART_NameList.
+        // The change callback also binds the list, so setting ListItems through SetValue or a
+        // binding updates PART_NameList too.
         PART_NameList.ItemsSource = ListItems as System.Collections.IEnumerable;
       }
     }
     static void OnListItemsPropertyChanged ( DependencyObject obj, DependencyPropertyChangedEventArgs args )
     {
       EchoSetCollectionEditCtrl me = obj as EchoSetCollectionEditCtrl;
+      if ( me != null && me.PART_NameList != null )
+        me.PART_NameList.ItemsSource = args.NewValue as System.Collections.IEnumerable;
     }
     static object ListItemsPropertyCoerceValue ( DependencyObject obj, object value )
     {
@@ -144,7 +146,7 @@ namespace BrareRio.Analysis
     }
     static bool ValidateListItemsProperty ( object data )
     {
-      return data is ObservableCollection<IDesignEchoSet>;
+      return data == null || data is ObservableCollection<IDesignEchoSet>;
     }
     #endregion
 
