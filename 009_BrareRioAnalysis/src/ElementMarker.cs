@@ -214,7 +214,7 @@ namespace BrareRio.Analysis
                         {
                             View3D view3D = view as View3D;
                             // 3D views get a section box. Other views get a crop box made from the
-                            // same bounds, which ignores the crop box's own transform.
+                            // same bounds, expressed in the crop box's own coordinates.
                             if (view3D != null)
                             {
                                 view3D.SetSectionBox(targetBB);
@@ -222,7 +222,15 @@ namespace BrareRio.Analysis
                             }
                             else
                             {
-                                view.CropBox = targetBB;
+                                BoundingBoxXYZ cropBB = view.CropBox;
+                                Transform toView = cropBB.Transform.Inverse.Multiply(targetBB.Transform);
+                                var pts = (from x in new[] { targetBB.Min.X, targetBB.Max.X }
+                                           from y in new[] { targetBB.Min.Y, targetBB.Max.Y }
+                                           from z in new[] { targetBB.Min.Z, targetBB.Max.Z }
+                                           select toView.OfPoint(new XYZ(x, y, z))).ToList();
+                                cropBB.Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z));
+                                cropBB.Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z));
+                                view.CropBox = cropBB;
                                 view.CropBoxActive = true;
                             }
                             // The filter is hidden inside the same transaction as the crop, so
