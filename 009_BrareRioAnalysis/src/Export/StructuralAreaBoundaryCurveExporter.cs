@@ -35,9 +35,9 @@ namespace BrareRio.Analysis.Export
 
                 StringBuilder builder = new StringBuilder("FIX ", 64);
 
-                // State 1 means fixed. For MX only, any state of 1 or more adds MX, so spring
-                // state 2 also writes MX here.
-                if (pinStates[0] >= 1) builder.Append("MX");
+                // State 1 means fixed. Only state 1 adds a fixity code, so spring state 2
+                // writes no fixity here.
+                if (pinStates[0] == 1) builder.Append("MX");
                 if (pinStates[1] == 1) builder.Append("MY");
                 if (pinStates[2] == 1) builder.Append("MZ");
                 if (pinStates[3] == 1) builder.Append("PX");
