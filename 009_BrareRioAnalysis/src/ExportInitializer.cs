@@ -131,11 +131,11 @@ namespace BrareRio.Analysis {
         return s_nature2KnownAction[nature_lower];
       }
 
-      // The substring pass follows dictionary enumeration order, so when a name contains keys of
-      // two kinds, the entry enumerated first decides. For example, "dead and wind" contains both
-      // "dead" and "wind", and the result depends on which of the two is reached first. An empty
+      // The substring pass tries longer keys first, so when a name contains keys of two kinds, the
+      // longest contained key decides. Among keys of equal length, such as "dead" and "wind" in
+      // "dead and wind", the one reached first in dictionary order decides. An empty
       // name matches no key and falls through to None.
-      foreach (KeyValuePair<string, KnownAction> pair in s_nature2KnownAction) {
+      foreach (KeyValuePair<string, KnownAction> pair in s_nature2KnownAction.OrderByDescending(p => p.Key.Length)) {
         if (nature_lower.Contains(pair.Key)) {
           return pair.Value;
         }
@@ -458,10 +458,12 @@ namespace BrareRio.Analysis {
 
           if (need_material) {
             brarerio_material_id = mfact.GetFreeMaterialNumber();
-            // When creation fails, the element still receives the newly allocated number, but no
-            // mapping is stored for it.
+            // When creation fails, the element receives 0 and no mapping is stored for it.
             if (mfact.CreateMaterial(exp.Material, brarerio_material_id)) {
               mat_mapping_stored.AddMapping(material_key, brarerio_material_id);
+            }
+            else {
+              brarerio_material_id = 0;
             }
           }
           exp.BrarerioMaterialId = brarerio_material_id;
