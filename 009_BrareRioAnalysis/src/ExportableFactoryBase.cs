@@ -110,6 +110,9 @@ namespace BrareRio.Analysis
                 }
 				catch (Exception ex)
 				{
+                    var expEx = ex as ExportableException;
+                    if (expEx != null)
+                        m_exceptions.Add(expEx);
                     Debug.rvt_assert(false);
 					Application.Instance.logError("Exception during Exportable creation of element:"
                         + id + "\n" + ex);
@@ -155,7 +158,7 @@ namespace BrareRio.Analysis
                 // An exportable's own transform is applied first and then the link transform; the
                 // setter stores a copy.
                 exp.Transform = exp.Transform == null ? trans
-                    : exp.Transform.Multiply(trans);
+                    : trans.Multiply(exp.Transform);
             }
 		}
 
