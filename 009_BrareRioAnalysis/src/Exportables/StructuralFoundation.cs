@@ -321,7 +321,7 @@ namespace BrareRio.Analysis.Exportables
                 return null;
             // With several candidates, the chosen column is the one whose analytical curve starts
             // at the footing's location point. This can give null.
-            var conn_column = ret.Count() == 1 ? ret.First() : ret.FirstOrDefault(el => (el.GetAnalyticalModel() as AnalyticalModelColumn).GetCurve().GetEndPoint(0).IsAlmostEqualTo(loc.Point));
+            var conn_column = ret.Count() == 1 ? ret.First() : ret.FirstOrDefault(el => (el.GetAnalyticalModel() as AnalyticalModelColumn)?.GetCurve()?.GetEndPoint(0).IsAlmostEqualTo(loc.Point) == true);
             return conn_column;  //column from the housmodell
         }
 
