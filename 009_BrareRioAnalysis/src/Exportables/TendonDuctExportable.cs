@@ -227,11 +227,11 @@ namespace BrareRio.Analysis.Exportables
             sr.Write(" ANWS {0}", PrestressingProcedure.ToShortString());
 
             // Forces are written only in user-defined mode; code mode leaves them to the analysis
-            // program. They are formatted without nf.
+            // program. They are formatted with nf.
             if (PrestressingStressLimits == PrestressingStressLimitsMode.UserDefinedMaxAndMean)
             {
-                sr.Write(" K1 {0} ", MaxStressingForce);
-                sr.Write(" K3 {0} KAPA 0", MeanPrestressForce);
+                sr.Write(" K1 {0} ", MaxStressingForce.ToString(nf));
+                sr.Write(" K3 {0} KAPA 0", MeanPrestressForce.ToString(nf));
             }
             sr.WriteLine();
 
