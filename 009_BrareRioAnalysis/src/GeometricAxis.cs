@@ -140,13 +140,17 @@ namespace BrareRio.Analysis
 
             // Z is zeroed after the switch to cdb coordinates, so the flattening happens in the
             // output frame. For example, (3.50, 2.00, 7.10) becomes (3.50, 2.00, 0.00). The normal
-            // is flattened the same way, and the radius is left as it is.
+            // is flattened the same way unless that leaves it zero, and the radius is left as it is.
             if (this.ExportToSlabSystem)
             {
                 start = new XYZ(start.X, start.Y, 0.0);
                 end   = new XYZ(end.X, end.Y, 0.0);
                 cen   = new XYZ(cen.X, cen.Y, 0.0);
-                nrm   = new XYZ(nrm.X, nrm.Y, 0.0);
+                var flatNrm = new XYZ(nrm.X, nrm.Y, 0.0);
+                if (!flatNrm.IsZeroLength())
+                {
+                    nrm = flatNrm;
+                }
             }
 
             // The identifier is cut to at most 4 characters after cleaning, so "A101X" is written
