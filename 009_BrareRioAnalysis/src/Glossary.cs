@@ -23,7 +23,7 @@ namespace BrareRio.Analysis {
                 // becomes "Wall (6)".
                 if (proposal.EndsWith(")")) {
                     int num_pos = proposal.LastIndexOf('(');
-                    sb.Remove(num_pos + 1, proposal.Length - num_pos - 1);
+                    sb.Clear().Append(proposal, 0, num_pos + 1);
                 } else {
                     sb.Append(" (");
                 }
