@@ -121,10 +121,16 @@ namespace BrareRio.Analysis
                     var factory = new Export.DatExporterFactory(Application.Instance.RevitDocument, datWriter);
                     var manager = new Export.ExportManager(factory);
 
-                    // A new handler is added on each print call and never removed, so the
-                    // forwarder is attached again every time.
-                    Export.ExportManager.ItemExported += (IExportable exportable) => { if (ItemExported != null) ItemExported(exportable); };
-                    manager.export(this);
+                    // The forwarder is attached for this print call only and removed afterwards.
+                    Export.ExportManager.ItemExported += forwardItemExported;
+                    try
+                    {
+                        manager.export(this);
+                    }
+                    finally
+                    {
+                        Export.ExportManager.ItemExported -= forwardItemExported;
+                    }
                 }
             }
             catch (ExportableException)
@@ -137,6 +143,11 @@ namespace BrareRio.Analysis
                 Application.Instance.logError("Unhandled Exportable Exception.", ex);
                 throw new ExportableException(ex.Message, Element?.Id);
             }
+        }
+
+        private static void forwardItemExported(IExportable exportable)
+        {
+            ItemExported?.Invoke(exportable);
         }
 
         public DB.ISystemConverter getConverter()
