@@ -174,9 +174,10 @@ namespace BrareRio.Analysis
             {
                 // Expects names of the form "Dead (1)". Splitting on the parentheses gives ["Dead
                 // ", "1"], so the number is 1. A name without parentheses gives 0 and is skipped.
-                // A non-numeric part makes int.Parse throw.
+                // A non-numeric part also gives 0.
                 var temp = lc.Split(new char[] { '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
-                var lcnumber = temp.Count() > 1 ?  int.Parse(temp[1]) : 0;
+                var lcnumber = 0;
+                if (temp.Count() > 1) int.TryParse(temp[1], out lcnumber);
 
                 if (lcnumber != 0)
                 {
@@ -433,7 +434,7 @@ namespace BrareRio.Analysis
                         {
                             elbenor_filters.ForEach(fid =>
                             {
-                                var pf = _doc.GetElement(fid) as ParameterFilterElement;
+                                var pf = _doc.GetElement(fid) as FilterElement;
                                 bool treatCategories = (iCategory >= 0);
                                 // Removes only own filters of the same kind, either category or
                                 // load case. This lets one filter of each kind stay on the view
@@ -453,7 +454,7 @@ namespace BrareRio.Analysis
                     {
                         elbenor_filters.ForEach(fid =>
                         {
-                            var pf = _doc.GetElement(fid) as ParameterFilterElement;
+                            var pf = _doc.GetElement(fid) as FilterElement;
                             bool treatCategories = (iCategory >= 0);
                             if ( pf.Name.ToUpper().Contains("CATEGORY=")  ? treatCategories : !treatCategories)
                                 current_view.RemoveFilter(fid);
