@@ -291,7 +291,7 @@ namespace BrareRio.Analysis
             {
                 int idFromName;
                 int.TryParse(combination.Name, out idFromName);
-                int availableId = GetNextAvailableId(idFromName);
+                int availableId = idFromName;
                 ElementDictionaryAccess dictAccess = new ElementDictionaryAccess(combination);
                 LoadCombinationSupplement supple2;
 
