@@ -231,13 +231,12 @@ namespace BrareRio.Analysis.LoadDivision
                 Debug.rvt_assert(false);
                 if (subT.HasStarted())
                   subT.RollBack();
-                continue;
+                throw;
               }
             }
           }
 
-          // The picked load is marked as original even if some or all faces failed inside the
-          // loop.
+          // The picked load is marked as original once every face has been divided.
           Parameter parameter = getLoadDivisionParameter(load);
           if (parameter != null)
             parameter.Set("original");
