@@ -355,6 +355,11 @@ namespace BrareRio.Analysis
                 }
             }
 
+            if (rcListAbove != null)
+            {
+                return rcListAbove.GetReference().GlobalPoint.IsAlmostEqualTo(rayEmitter, _spanDist.Value);
+            }
+
             return false;
         }
         /// <summary>
