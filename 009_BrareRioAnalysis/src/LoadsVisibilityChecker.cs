@@ -28,7 +28,7 @@ namespace BrareRio.Analysis
             }
 
             // When a view template controls load case visibility, the template is used to check
-            // that settings exist. The visibility itself is still read from the view passed in.
+            // that settings exist. The visibility itself is then read from the template as well.
             View v = ViewHelper.isVisibilityControlledByTemplate(view, BuiltInCategory.OST_LoadCases) ? doc.GetElement(view.ViewTemplateId) as View : view;
             Category systemLoadCases = Category.GetCategory(doc, BuiltInCategory.OST_LoadCases);
 
@@ -40,7 +40,7 @@ namespace BrareRio.Analysis
                     Category current = cni.Current as Category;
                     if (current != null)
                     {
-                        bool bValue = current.get_Visible(view);
+                        bool bValue = current.get_Visible(v);
 
                         if (bValue && !this._visibleLoadCases.Contains(current.Name))
                         {
