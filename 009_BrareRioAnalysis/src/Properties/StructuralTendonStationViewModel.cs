@@ -280,6 +280,7 @@ namespace BrareRio.Analysis.Properties
                 // gives 0.0 whatever distance is shown.
                 stationProps.AxisEdgeDistance = _axisEdgeReference == 0 ? 0.0
                                               : _axisEdgeReference == 2 ? -_axisEdgeDistance
+                                              : _axisEdgeReference == VariousValue.ComboVaries && stationProps.AxisEdgeDistance < 0.0 ? -_axisEdgeDistance
                                               : _axisEdgeDistance;
             }
             if (_inclination != VariousValue.ComboVaries)
