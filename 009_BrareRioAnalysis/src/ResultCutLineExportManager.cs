@@ -95,7 +95,7 @@ namespace BrareRio.Analysis
                } else if (curve is Arc) {
                   Arc crv = curve as Arc;
                   if (CurveGeometryHelper.isCircle(crv)) {
-                     axis = GeometricAxis.FromCircle(result_cut_modelcurve, identifier, crv.Center, XYZ.BasisZ, crv.Radius);
+                     axis = GeometricAxis.FromCircle(result_cut_modelcurve, identifier, crv.Center, crv.Normal, crv.Radius);
                   } else {
                      axis = GeometricAxis.FromArc(result_cut_modelcurve, identifier, crv.GetEndPoint(0), crv.GetEndPoint(1), crv.Center);
                   }
