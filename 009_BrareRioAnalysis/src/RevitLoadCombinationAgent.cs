@@ -133,7 +133,7 @@ namespace BrareRio.Analysis
 								var totFactor = comp.Factor * outerFactors.Peek ();
 
 								// add load case to load combination
-								factors.Add(new CombinationFactor(lc.Number, comp.Factor, 1.0));
+								factors.Add(new CombinationFactor(lc.Number, totFactor, 1.0));
 								lcsb.Append(action, totFactor, lc.Number);
 							}
 							else if (rev_comp is LoadCombination nestedComb)
