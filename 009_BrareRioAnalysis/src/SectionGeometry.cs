@@ -89,8 +89,8 @@ namespace BrareRio.Analysis
                 // packs to 4 + (0<<4) + (4<<8) + (3<<12) = 0x3404.
                 bits += (str[i++] - mumberDigit) << bit;
                 bit += 4;
-                // A tail of fewer than four characters is never emitted, so the last one to three
-                // characters of the input do not appear in the result.
+                // A tail of fewer than four characters is emitted after the loop with its unused
+                // high bits left at zero.
                 if (bit >= 16)
                 {
                     sb += ((char)bits).ToString();
@@ -98,6 +98,8 @@ namespace BrareRio.Analysis
                     bits = 0;
                 }
             }
+            if (bit > 0)
+                sb += ((char)bits).ToString();
             return sb;
         }
 
