@@ -47,9 +47,9 @@ namespace BrareRio.Analysis
             Transform xt_line_1 = null;
             Transform xt_line_2 = null;
 
-            // In this code, elements with a swept profile are handled as columns, and their second
+            // In this code, elements without a swept profile are handled as columns, and their second
             // end face is never compared.
-            bool is_column = fi.HasSweptProfile();
+            bool is_column = !fi.HasSweptProfile();
 
             // get position on analytical linear curve - in middle for swept profile, at start for prismatics
             if (fi.Location is LocationCurve location_curve)
