@@ -21,8 +21,8 @@ namespace BrareRio.Analysis
             if ( value.Length == 3 && value[1] is int?
                 && value[2] is CrossSectionDictionary )
             {
-                // A locked dialog disables editing before any lookup. value[0] must be a bool.
-                if ( !( value[0] as bool? ).Value )
+                // A locked dialog disables editing before any lookup. A value[0] that is not a true bool counts as locked.
+                if ( ( value[0] as bool? ) != true )
                 {
                     return false;
                 }
