@@ -179,8 +179,8 @@ namespace BrareRio.Analysis
 		}
 
 		/// <summary>
-		/// The constructor already adds the four default layers, so cloned layers are appended
-		/// after them and the replica ends up holding eight. Name and IsExpanded come from the
+		/// The constructor's four default layers are replaced by clones of this item's layers.
+		/// Name and IsExpanded come from the
 		/// constructor instead of this item.
 		/// </summary>
 		public override DesignItemBase Replicate(string newname)
@@ -189,6 +189,7 @@ namespace BrareRio.Analysis
 				replica = new SlabDesignItem(newname);
 			replica.SourceDatabase = string.Copy(SourceDatabase);
 
+			replica.Layers.Clear();
 			Layers.ForEach(l => replica.Layers.Add((SlabDesignLayerItem)l.Clone()));
 
 			replica.CompressionStrutAngleMethod = CompressionStrutAngleMethod;
