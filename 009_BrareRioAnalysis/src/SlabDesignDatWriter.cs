@@ -51,10 +51,12 @@ namespace BrareRio.Analysis
 			_cdbProjectFile = Path.GetFileNameWithoutExtension( _cdbFullPath );
 
 			string dir = Path.GetDirectoryName( _cdbFullPath );
-			int len = Path.GetDirectoryName( Application.Instance.MainSystemPathName( _doc ) ).Length;
-			if( dir.Length > len )
+			string sysDir = Path.GetDirectoryName( Application.Instance.MainSystemPathName( _doc ) );
+			int len = sysDir.Length;
+			if( dir.Length > len && dir.StartsWith( sysDir, StringComparison.OrdinalIgnoreCase )
+				&& ( dir[ len ] == Path.DirectorySeparatorChar || dir[ len ] == Path.AltDirectorySeparatorChar ) )
 			{
-				// Only the length of the main system directory is compared, not its text. The cdb
+				// The cdb directory must lie below the main system directory. The cdb
 				// directory is then cut after that length plus one separator character. Example: a
 				// system directory "C:\p" (length 4) and a cdb in "C:\p\sub" give "sub", so the
 				// project file becomes "sub\name".
