@@ -250,7 +250,7 @@ namespace BrareRio.Analysis
 
             // When setup failed, _previewControl stays null and UserControl returns null. Callers
             // must handle that.
-            if (_viewPlan != null)
+            if (_viewPlan != null && _viewPlan.IsValidObject)
             {
                 _previewControl = new PreviewControl(_doc, _viewPlan.Id);
             }
@@ -584,7 +584,7 @@ namespace BrareRio.Analysis
 
                 if (elements.Last() is DetailCurve)
                 {
-                    var elem = _doc.Settings.Categories[BuiltInCategory.OST_HiddenLines];
+                    var elem = _doc.Settings.Categories[BuiltInCategory.OST_LinesHiddenLines];
 
                     if (elem != null)
                     {
@@ -758,9 +758,9 @@ namespace BrareRio.Analysis
                 var dimensionTypes = new FilteredElementCollector(_doc);
                 dimensionTypes.OfClass(typeof(DimensionType));
                 var dimesionType = dimensionTypes.Cast<DimensionType>().ToList().FirstOrDefault(s => s.StyleType == DimensionStyleType.Linear);
-                // A new linear dimension type is duplicated on each call, so every floor adds its
-                // own type. All of them are removed when the group rolls back.
-                var newdimesionType = dimesionType?.Duplicate("new dimesionType") as DimensionType;
+                // A new linear dimension type is duplicated on the first call and reused by later
+                // floors. It is removed when the group rolls back.
+                var newdimesionType = dimensionTypes.Cast<DimensionType>().FirstOrDefault(s => s.Name == "new dimesionType") ?? dimesionType?.Duplicate("new dimesionType") as DimensionType;
                 newdimesionType.get_Parameter(BuiltInParameter.LINE_COLOR)?.Set(15532032);
 
                 var hiddenLineStyle = _doc.Settings.Categories[BuiltInCategory.OST_LinesHiddenLines];
