@@ -251,10 +251,9 @@ namespace BrareRio.Analysis
                     data.Results = results;
                 }
 
-            } catch (Exception) {
-                // With DataContext cleared, later Export and Apply clicks return at once, and the
-                // grids lose their binding.
-                this.DataContext = null;
+            } catch (Exception ex) {
+                // The previous rows and settings stay bound, so Export and Apply remain usable.
+                MessageBox.warning(ex.Message);
             }
         }
 
