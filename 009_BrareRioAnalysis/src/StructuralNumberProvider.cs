@@ -83,7 +83,7 @@ namespace BrareRio.Analysis
                             if (id > 0)
                             {
                                 _pointNumbersReserved.Add(id);
-                                _pointNumbers.Add(an_model_or_point.Id.IntegerValue, id);
+                                if (!doc.IsLinked) { _pointNumbers.Add(an_model_or_point.Id.IntegerValue, id); }
                             }
                         }
                         else if (stick_model.IsSingleCurve())
@@ -94,7 +94,7 @@ namespace BrareRio.Analysis
                             if (id > 0)
                             {
                                 _lineNumbersReserved.Add(id);
-                                _lineNumbers.Add(an_model_or_point.Id.IntegerValue, id);
+                                if (!doc.IsLinked) { _lineNumbers.Add(an_model_or_point.Id.IntegerValue, id); }
                             }
                         }
                         break;
@@ -105,7 +105,7 @@ namespace BrareRio.Analysis
                         if (id > 0)
                         {
                             _areaNumbersReserved.Add(id);
-                            _areaNumbers.Add(an_model_or_point.Id.IntegerValue, id);
+                            if (!doc.IsLinked) { _areaNumbers.Add(an_model_or_point.Id.IntegerValue, id); }
                         }
                         break;
                     case ReferencePoint ref_point:
@@ -115,12 +115,12 @@ namespace BrareRio.Analysis
                         if (id > 0)
                         {
                             _pointNumbersReserved.Add(id);
-                            _pointNumbers.Add(an_model_or_point.Id.IntegerValue, id);
+                            if (!doc.IsLinked) { _pointNumbers.Add(an_model_or_point.Id.IntegerValue, id); }
                         }
 
                         // Only the first reference point found on a hub is kept for that hub.
                         ElementId hub_id = ref_point.GetHubId();
-                        if (hub_id != ElementId.InvalidElementId && doc.GetElement(hub_id) is Hub)
+                        if (!doc.IsLinked && hub_id != ElementId.InvalidElementId && doc.GetElement(hub_id) is Hub)
                         {
                             if (!_pointHubRefs.ContainsKey(hub_id.IntegerValue))
                             {
