@@ -677,10 +677,16 @@ namespace BrareRio.Analysis
                                                     // so later picks of the same line in this session
                                                     // start from the edited values.
                                                     auxModelCurvesDictionary[re.ElementId].Item2.HingeCondition = n.Item2.HingeCondition;
-                                                    // All spring coefficients are replaced by the dialog
-                                                    // values, including positions the dialog returned as
-                                                    // -1. Only the release array is merged per position.
-                                                    auxModelCurvesDictionary[re.ElementId].Item2.SpringCoefficientFromArray(newCoefficients);
+                                                    // Spring coefficients are merged per position as well,
+                                                    // so a position the dialog returned as -1 keeps each
+                                                    // line's own coefficient.
+                                                    double[] oldcoefficients = n.Item2.SpringCoefficientToArray();
+                                                    for (int index = 0, indexv = newCoefficients.Length; index < indexv; index++)
+                                                    {
+                                                        if (newCoefficients[index] != -1)
+                                                            oldcoefficients[index] = newCoefficients[index];
+                                                    }
+                                                    auxModelCurvesDictionary[re.ElementId].Item2.SpringCoefficientFromArray(oldcoefficients);
 
                                                     //select aux Line
                                                     ModelCurve element = revitdoc.GetElement(re) as ModelCurve;
@@ -707,7 +713,7 @@ namespace BrareRio.Analysis
                                                                 continue;
 
                                                             pair.Value.HingeCondition = n.Item2.HingeCondition;
-                                                            pair.Value.SpringCoefficientFromArray(newCoefficients);
+                                                            pair.Value.SpringCoefficientFromArray(oldcoefficients);
                                                         }
 
                                                         propMgr.StoreProperties(edief, esareaproperties);
@@ -1298,6 +1304,11 @@ namespace BrareRio.Analysis
                     foreach (Curve curve in fileloop)
                     {
                         Tuple<string, ESAreaEdgeProperties> tempstring = auxLinesInformation.Dequeue();
+                        if (tempstring.Item2 == null)
+                        {
+                            result = false;
+                            continue;
+                        }
 
                         ModelCurve auxline = doc.Create.NewModelCurve(curve, ske);
                         auxline.LineStyle = GetCurveStyleByHingeCondition(tempstring.Item2.HingeCondition);
