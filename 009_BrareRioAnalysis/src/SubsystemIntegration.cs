@@ -452,7 +452,7 @@ namespace BrareRio.Analysis
                 }
 
                 string currentItem = system_box.Current.ItemText ?? string.Empty;
-                string currentItemPath = system_box.Current.LongDescription?.Substring(SubsystemLongDescriptionIntro.Length + Environment.NewLine.Length) ?? string.Empty;
+                string currentItemPath = string.IsNullOrWhiteSpace(system_box.Current.LongDescription) ? string.Empty : system_box.Current.LongDescription.Substring(SubsystemLongDescriptionIntro.Length + Environment.NewLine.Length);
 
                 // Nothing is changed when both name and path already match, which avoids needless
                 // reassignment.
@@ -473,7 +473,7 @@ namespace BrareRio.Analysis
                     gotit = string.IsNullOrWhiteSpace(subsystemPath);
                     if (!gotit)
                     {
-                        string matchPath = match.LongDescription?.Substring(SubsystemLongDescriptionIntro.Length + Environment.NewLine.Length) ?? string.Empty;
+                        string matchPath = string.IsNullOrWhiteSpace(match.LongDescription) ? string.Empty : match.LongDescription.Substring(SubsystemLongDescriptionIntro.Length + Environment.NewLine.Length);
                         gotit = (matchPath == subsystemPath);
                     }
                     if (gotit)
