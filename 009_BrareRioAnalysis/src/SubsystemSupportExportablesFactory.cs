@@ -372,9 +372,10 @@ namespace BrareRio.Analysis {
                 double gxy = 7000;
 
                 // height
-                if(Parameters.readParameter(e_target, BuiltInParameter.WALL_USER_HEIGHT_PARAM, out wall_height))
+                double read_height;
+                if(Parameters.readParameter(e_target, BuiltInParameter.WALL_USER_HEIGHT_PARAM, out read_height))
                 {
-                    wall_height = Utils.Units.ft2m(wall_height);
+                    wall_height = Utils.Units.ft2m(read_height);
                 }
 
                 // local transform
