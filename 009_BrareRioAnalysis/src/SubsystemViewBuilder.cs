@@ -134,10 +134,10 @@ namespace BrareRio.Analysis
             var loadCollector = new LoadCollector(_doc, true);
             var loads = loadCollector?.collectElements().Select(l => _doc.GetElement(l.ElementUniqueId) as LoadBase).Where(l => l.IsHosted);
             // The ids in adjacent_columns are already analytical model ids, so
-            // GetAnalyticalModelId is called on the analytical element itself.
+            // they are used directly as host ids.
             foreach (var member_element in adjacent_columns)
             {
-                ElementId analyticalId = _doc.GetElement(member_element).GetAnalyticalModelId();
+                ElementId analyticalId = member_element;
                 visible_loads.AddRange(loads
                     .Where(l => l.HostElementId == analyticalId)
                     .Select(l => l.Id));
