@@ -117,10 +117,10 @@ namespace BrareRio.Analysis
             }
 
             // The user is asked to define a system only when none exists. If the user declines,
-            // the method still returns true.
-            if (GetPrestressingSystemsFromCDB(cdb_name.Index).Count() == 0 &&
-                MessageBox.question("STR_TENDON", "MSG_MISSING_DEF_PRESTRESSING_SYSTEM"))
+            // the method returns false.
+            if (GetPrestressingSystemsFromCDB(cdb_name.Index).Count() == 0)
             {
+                if (!MessageBox.question("STR_TENDON", "MSG_MISSING_DEF_PRESTRESSING_SYSTEM")) return false;
                 {
                     // export in advance
                     var exportResult = ExportInitializer.InitCDBSystemData(cdb_name);
@@ -222,9 +222,9 @@ namespace BrareRio.Analysis
                 }
 
                 // When no station lines exist, they are created from grids once, cropped to the
-                // floors' combined box. This uses floors.First() and so needs at least one floor
-                // in the filter box.
-                if (stationInfos.Count() == 0)
+                // floors' combined box. This uses floors.First() and so runs only when at least
+                // one floor lies in the filter box.
+                if (stationInfos.Count() == 0 && floors.Count > 0)
                 {
                     var opt = new Options { DetailLevel = ViewDetailLevel.Medium };
                     var bbox = floors.First().get_Geometry(opt).GetBoundingBox();
