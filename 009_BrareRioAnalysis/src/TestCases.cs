@@ -290,7 +290,7 @@ namespace BrareRio.Analysis
 						if (activeView is ViewPlan)
 						{
 							ViewPlan plan = activeView as ViewPlan;
-							var plane = plan.SketchPlane.GetPlane();
+							var plane = plan.SketchPlane?.GetPlane();
 							if (plane != null)
 							{
 								// In a plan, both ends collapse to one point 0.5 ft below the
@@ -347,10 +347,10 @@ namespace BrareRio.Analysis
 						label2.Scale = 0.3;
 
 						node.Add(label2);
-						scene.Add(topNode);
 					}
 				}
 			}
+			scene.Add(topNode);
 			return Result.Succeeded;
 		}
 	}
