@@ -75,7 +75,7 @@ namespace BrareRio.Analysis
                 outlineOfSlab.MinimumPoint = outlineOfSlab.MinimumPoint.Subtract(eps3D);
 
                 BoundingBoxIntersectsFilter bbIntersections = new BoundingBoxIntersectsFilter(outlineOfSlab);
-                SelectableInViewFilter selectionFilter = new SelectableInViewFilter(this._doc, this._uidoc.ActiveGraphicalView.Id);
+                SelectableInViewFilter selectionFilter = new SelectableInViewFilter(this._doc, this._view3D.Id);
                 // The filter stays unset when the element has no box, and a later collect then
                 // returns the whole category in the view.
                 this._geoFilter = new LogicalAndFilter(bbIntersections, selectionFilter);
