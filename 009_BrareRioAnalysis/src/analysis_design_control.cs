@@ -230,8 +230,11 @@ namespace BrareRio.Analysis
                             {
                                 Element elem = doc.GetElement(eid);
                                 Properties.ESProperties properties = pmgr.getProperties(elem);
-                                properties.Design = new_name;
-                                pmgr.StoreProperties(elem, properties);
+                                if (null != properties)
+                                {
+                                    properties.Design = new_name;
+                                    pmgr.StoreProperties(elem, properties);
+                                }
                                 Element an_elem = doc.GetElement((elem as AnalyticalModel)?.GetElementId() ?? ElementId.InvalidElementId);
                                 if (null != an_elem)
                                 {
