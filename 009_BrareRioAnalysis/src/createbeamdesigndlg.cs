@@ -255,6 +255,8 @@ namespace BrareRio.Analysis
             d.DesiDataWeb.teta_var = this.DesiDataWeb.teta_var;
             d.DesiDataWeb.teta = this.DesiDataWeb.teta;
             d.DeflData.Set(this.DeflData);
+            d.CrckData.wk = this.CrckData.wk;
+            d.CrckData.fcte = this.CrckData.fcte;
 
             d.UtilizedEchoSet = string.Copy(this.UtilizedEchoSet);
 
