@@ -66,8 +66,12 @@ namespace BrareRio.Analysis
 
       MappedBrarerioMaterialDictionary mapped_materials =
         StorableDataHelper<MappedBrarerioMaterialDictionary>.Read(RevitDocument)?.FirstOrDefault();
-      // This is only an assertion. The code below dereferences mapped_materials without a check.
+      // This is only an assertion. A missing mapping table ends the command below.
       Debug.rvt_assert(mapped_materials != null);
+      if (mapped_materials == null)
+      {
+        return Result.Failed;
+      }
 
       if (RevitDocument.IsWorkshared)
       {
@@ -99,13 +103,13 @@ namespace BrareRio.Analysis
 
             dlgData.Materials.Add(item);
           }
+        }
 
-          // Checked only for the first exportable of each key. The last positive id wins, but it
-          // serves only as a flag below.
-          if (ema.BrarerioReinforcementMaterialId > 0)
-          {
-            reinforcement_material_id = ema.BrarerioReinforcementMaterialId;
-          }
+        // Checked for every exportable. The last positive id wins, but it
+        // serves only as a flag below.
+        if (ema.BrarerioReinforcementMaterialId > 0)
+        {
+          reinforcement_material_id = ema.BrarerioReinforcementMaterialId;
         }
       }
 
@@ -156,28 +160,31 @@ namespace BrareRio.Analysis
           // if the group is rolled back below.
           if (dlgData.ResetMapping)
           {
+            commit_changes =
+              StorableDataHelper<MappedBrarerioMaterialDictionary>.Delete(RevitDocument, mapped_materials);
+
             // destroy all material mappings
             foreach (var item in mapped_materials.Items)
             {
               // 0 means unmapped, which is what the dialog's Reset buttons set.
-              if (item.Value > 0)
+              if (commit_changes && item.Value > 0)
               {
-                // delete in SDB first
+                // delete in SDB
                 sdb.del((int) KW_TYPE.WING_MAT, item.Value);
               }
             }
 
-            if (mapped_materials.ReinforcementMaterial.Value > 0)
+            if (commit_changes && mapped_materials.ReinforcementMaterial.Value > 0)
             {
-              // delete in SDB first
+              // delete in SDB
               sdb.del((int)KW_TYPE.WING_MAT, mapped_materials.ReinforcementMaterial.Value);
             }
 
             // flush deletion to SDB
-            sdb.flush();
-
-            commit_changes =
-              StorableDataHelper<MappedBrarerioMaterialDictionary>.Delete(RevitDocument, mapped_materials);
+            if (commit_changes)
+            {
+              sdb.flush();
+            }
           }
           else
           {
