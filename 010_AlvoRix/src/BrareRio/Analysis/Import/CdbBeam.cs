@@ -51,7 +51,7 @@ namespace BrareRio.Analysis.Import
 		/// </summary>
 		public AlvoRix.cs_beam_sct section(int i)
 		{
-			if (i >= 0 && i < m_csections.Length)
+			if (m_csections != null && i >= 0 && i < m_csections.Length)
 			{
 				return m_csections[i];
 			}
