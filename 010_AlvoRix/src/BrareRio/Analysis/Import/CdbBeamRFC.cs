@@ -134,7 +134,7 @@ namespace BrareRio.Analysis.Import
 		{
 			get
 			{
-				return m_data.m_aswy;
+				return checkRfcValue(m_data.m_aswy);
 			}
 		}
 
@@ -184,7 +184,7 @@ namespace BrareRio.Analysis.Import
 		{
 			get
 			{
-				return m_data.m_aswy;
+				return checkRfcValue(m_data.m_aswy);
 			}
 		}
 
