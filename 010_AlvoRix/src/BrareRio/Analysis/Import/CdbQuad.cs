@@ -284,6 +284,7 @@ namespace BrareRio.Analysis.Import
 
 			for (int i = 0; i < 4; ++i)
 			{
+				if (nodeRFC[i] == null) { continue; }
 				result.Aso += CdbQuadRFC.checkRfcValue(nodeRFC[i].Aso) * w[i];
 				result.Asoq += CdbQuadRFC.checkRfcValue(nodeRFC[i].Asoq) * w[i];
 				result.Asu += CdbQuadRFC.checkRfcValue(nodeRFC[i].Asu) * w[i];
