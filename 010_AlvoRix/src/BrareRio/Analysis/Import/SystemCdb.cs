@@ -1176,7 +1176,7 @@ namespace BrareRio.Analysis.Import
             int high = m_beams.Count - 1;
             // Upper middle: three entries give (0 + 2 + 1) / 2 = 1.
             int mid = (low + high + 1) / 2;
-            if (mid < 0) return null;
+            if (high < low) return null;
             while (true)
             {
                 if (ibeam > m_beams[mid].Id)
@@ -1202,7 +1202,7 @@ namespace BrareRio.Analysis.Import
             int low = 0;
             int high = m_dslns.Count - 1;
             int mid = (low + high + 1) / 2;
-            if (mid < 0) return null;
+            if (high < low) return null;
             while (true)
             {
                 if (idsln > m_dslns[mid].Id)
