@@ -344,11 +344,11 @@ namespace BrareRio.Revit.Geometry
       }
       try
       {
-        // With explicit knots the degree is fixed at 3.
+        // With explicit knots the degree follows from the knot and control point counts.
         if (knots is null)
           return NurbSpline.CreateCurve(controlPoints, weight);
         else
-          return NurbSpline.CreateCurve(3, knots, controlPoints, weight);
+          return NurbSpline.CreateCurve(knots.Count - controlPoints.Count - 1, knots, controlPoints, weight);
       }
       catch (Exception ex)
       {
