@@ -244,7 +244,8 @@ namespace BrareRio.Revit.Geometry {
 			// Closing the figure makes WPF fill and area treat the points as a polygon even
 			// without a repeated end point.
 			pf.IsClosed = true;
-			for (int i = 0; i < set.Count; i++) {
+			pf.StartPoint = new Point(set[0].U, set[0].V);
+			for (int i = 1; i < set.Count; i++) {
 				LineSegment l = new LineSegment();
 				l.Point = new Point(set[i].U, set[i].V);
 				pf.Segments.Add(l);
@@ -262,6 +263,7 @@ namespace BrareRio.Revit.Geometry {
 		{
 			IList<UV> uvList = new List<UV>();
 			foreach (PathFigure pf in g.Figures) {
+				uvList.Add(new UV(pf.StartPoint.X, pf.StartPoint.Y));
 				foreach (PathSegment s in pf.Segments) {
 					if (s is LineSegment) {
 						Point pt = (s as LineSegment).Point;
