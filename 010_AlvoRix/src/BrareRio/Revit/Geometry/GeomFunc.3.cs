@@ -393,10 +393,10 @@ namespace BrareRio.Revit.Geometry
 					num3 = num4;
 				}
 			}
-			// Maximum chord deviation shrunk by relTol, never below 0.001. A deviation of 0.5 with
-			// relTol 0.1 gives 0.45. With nSeg below 3 no point is sampled and the result is
+			// Maximum chord deviation scaled by relTol, never below 0.001. A deviation of 0.5 with
+			// relTol 0.1 gives 0.05. With nSeg below 3 no point is sampled and the result is
 			// 0.001.
-			double num5 = Math.Max(num3 * (1.0 - relTol), 0.001);
+			double num5 = Math.Max(num3 * relTol, 0.001);
 			return num5;
 		}
 
