@@ -132,6 +132,8 @@ namespace BrareRio.Revit.Geometry
         public static bool Isclockwise(CurveArray curves, XYZ normal)
         {
             IList<Curve> pCurves = CurveGeometryHelper.makeContiguous(curveArray2curveSet(curves), 1e-09);
+            if (pCurves == null)
+                pCurves = curveArray2curveSet(curves); // fallback
             IList<XYZ> ptsVec = CurveGeometryHelper.toPolygon(curveSet2curveArray(pCurves));
             double shounC = GeometryHelper.calculateSignedAreaOf3DPlanarPolygon(ptsVec, normal);
             if (shounC < 0) //clockwise
@@ -439,7 +441,7 @@ namespace BrareRio.Revit.Geometry
             if (hmaxPt == null)
             {
                 BoundingBoxXYZ hBbox = tElem.get_BoundingBox(serachView);
-                hmaxPt = 2 * hBbox.Max;
+                hmaxPt = hBbox.Max + (hBbox.Max - hBbox.Min);
             }
             Line tmpCurve = Line.CreateBound(pt, hmaxPt);
             int intersetCounter = 0;
@@ -488,12 +490,12 @@ namespace BrareRio.Revit.Geometry
             double cos = System.Math.Cos(ang);
             // A line running parallel to the plane has a cosine near zero. Setting it to 1 avoids
             // dividing by zero.
-            if (cos < GeomFunc_EPS2)
+            if (System.Math.Abs(cos) < GeomFunc_EPS2)
                 cos = 1.0;
-            // Moves from the start point along the line by |d| / cos(angle to the normal).
+            // Moves from the start point along the line by d / cos(angle to the normal), towards the plane.
             // Example: distance 2 to the plane at 60° gives cos 0.5 and a step of 4 units. The
-            // absolute value means the step always follows the line direction.
-            XYZ retVal = tLine.GetEndPoint(0) + ldir * (System.Math.Abs(d2t) / cos);
+            // signed distance sets whether the step follows or opposes the line direction.
+            XYZ retVal = tLine.GetEndPoint(0) - ldir * (d2t / cos);
             return retVal;
         }
 
@@ -624,7 +626,7 @@ namespace BrareRio.Revit.Geometry
                     // A cross product of the endpoint positions is zero when both lie on a line
                     // through the origin. A vertical curve then needs a horizontal normal, so
                     // BasisY is used.
-                    if (IsSameDirection(p1 - p2, XYZ.BasisZ))
+                    if (IsParallel(p1 - p2, XYZ.BasisZ))
                     {
                         norm = XYZ.BasisY;
                     }
@@ -681,7 +683,7 @@ namespace BrareRio.Revit.Geometry
                     norm = (p1.CrossProduct(p2)).Normalize();
                     if (norm.IsZeroLength())
                     {
-                        norm = IsSameDirection(p1 - p2, XYZ.BasisZ) ? XYZ.BasisY : XYZ.BasisZ;
+                        norm = IsParallel(p1 - p2, XYZ.BasisZ) ? XYZ.BasisY : XYZ.BasisZ;
                     }
                 }
                 else
