@@ -217,7 +217,7 @@
                 case CdbLoadCase.ActionType.ACTION_MAXLIVE:
                 case CdbLoadCase.ActionType.ACTION_MINLIVE:
                     {
-                        return LoadCaseCategory.Dead;
+                        return LoadCaseCategory.Live;
                     }
                 case CdbLoadCase.ActionType.ACTION_TEMPERATURE:
                     {
