@@ -948,8 +948,9 @@ namespace BrareRio.Analysis.Import
                     beams.Add(m_elbenorSys.beamByInr(i));
                 }
             }
-            // The layer count comes only from the first line's cross section at index 0.
-            var cs = m_elbenorSys.getCrossSection( lines.First().crossSectionId(0));
+            // The layer count comes only from the first non-null line's cross section at index 0.
+            var firstLine = lines.FirstOrDefault(l => l != null);
+            var cs = (firstLine == null) ? null : m_elbenorSys.getCrossSection( firstLine.crossSectionId(0));
             nLayers = 0;
             if( cs != null)
             {
@@ -1100,8 +1101,8 @@ namespace BrareRio.Analysis.Import
 
         /// <summary>
         /// Maps each node id to its position, keeping the first occurrence. The coordinate domains
-        /// and the reinforcement values are each read by enumerating this same unmodified
-        /// dictionary, which keeps their order matching.
+        /// and the reinforcement values are each read by enumerating the same dictionary, which
+        /// keeps their order matching.
         /// </summary>
         private Dictionary<int, XYZ> mapQuadNodes(Dictionary<int, CdbQuad> FEitems)
         {
@@ -1376,6 +1377,7 @@ namespace BrareRio.Analysis.Import
                 Element tElement,
                 Dictionary<int, XYZ> node2xyz)
         {
+            node2xyz = node2xyz.Where(n => m_elbenorSys.getQuadReinforcement(n.Key, m_dcReinforcement) != null).ToDictionary(n => n.Key, n => n.Value);
             m_resBuilder.SetSurfaceResult(
                 tElement.Id,
                 null,
