@@ -329,6 +329,8 @@ namespace BrareRio.Analysis.Import
                     catch (Exception e)
                     {
                         Debug.rvt_assert(false, e.Message);
+                        errorElem.Add(m_elementSet[i].Id);
+                        bSuccessful = false;
                         tra.RollBack();
                     }
                 }
