@@ -141,10 +141,11 @@ namespace BrareRio.Analysis.Import
             }
 
             var p = m_curve.GetEndPoint(0);
+            var dir = m_direction ?? (m_curve.GetEndPoint(1) - m_curve.GetEndPoint(0)).Normalize();
 
-            var prfCurves = getProfileFaceCurves(p);
+            var prfCurves = getProfileFaceCurves(p, dir);
 
-            var projPlane = Plane.CreateByNormalAndOrigin(m_direction, p);
+            var projPlane = Plane.CreateByNormalAndOrigin(dir, p);
 
             if (!m_isValid)
             {
