@@ -616,12 +616,12 @@ for (var i=0; i < meshesInScene; i++)
 ";
 
         /// <summary>
-        /// Format arguments: {0} is the element id, matched as a substring of the mesh name, and
+        /// Format arguments: {0} is the element id, matched as a whole number within the mesh name, and
         /// {1} to {3} are the offset's X, Y, Z. The "continue" means only the first matching block
         /// applies to a mesh.
         /// </summary>
         static string js_setExConfig_format = @"
-         if(mesh.name.indexOf(""{0}"") !== -1)
+         if(/(^|\D){0}(\D|$)/.test(mesh.name))
 			{{
 				var explodedVector = new Vector3();
 				explodedVector.set({1},{2},{3}); 
