@@ -90,8 +90,8 @@ namespace BrareRio.Rvt2pdf
                 if ( element.Category.Id.IntegerValue == -2001327 || element.Category.Id.IntegerValue == -2001336 || element.Category.Id.IntegerValue == -2009000 ||
                      geometry != null && geometry.Any() )
                 {
-                    // For those three categories geometry may be null, and this check then throws.
-                    if ( geometry.IsElementGeometry )
+                    // For those three categories geometry may be null, and such elements pass this check.
+                    if ( geometry == null || geometry.IsElementGeometry )
                     {
                         int key = element.Category.Id.IntegerValue;
                         // Only the first element seen of each category decides its parameter list;
