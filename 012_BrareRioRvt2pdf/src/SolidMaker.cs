@@ -158,7 +158,7 @@ namespace BrareRio.Rvt2pdf
             {
                 getGeometryInstance(geoElement, rvtObject);
 
-                // Sub-components are walked recursively with no transform, and their names go into
+                // Sub-components are walked recursively with the same transform, and their names go into
                 // m_parentName after their own geometry is collected.
                 ICollection<ElementId> subComponetIds = (rvtObject as FamilyInstance).GetSubComponentIds();
                 if (subComponetIds.Count != 0)
@@ -168,7 +168,7 @@ namespace BrareRio.Rvt2pdf
                         Element subElem = DBB.DocumentHelper.getElement(m_baseElem.Document, eId);
                         // A recursive call collects geometry into the same lists, so the
                         // sub-component's solids merge into this element's solid.
-                        getGeometry(subElem);
+                        getGeometry(subElem, xForm);
                     }
                 }
                 m_parentName.Add(rvtObject.Name);
@@ -529,10 +529,12 @@ namespace BrareRio.Rvt2pdf
             List<GeometryElement> subGeoElements = new List<GeometryElement>();
             foreach (GeometryObject geomObj in geoElement)
             {
-                // Each GeometryInstance at the top level expands the whole geoElement again, so
-                // several instances add the same sub-elements more than once.
+                // The first GeometryInstance at the top level expands the whole geoElement once.
                 if (geomObj.GetType() == typeof(GeometryInstance))
+                {
                     subGeoElements.AddRange(getSubGeoElements(geoElement));
+                    break;
+                }
             }
             foreach (GeometryElement subElement in subGeoElements)
             {
@@ -1230,8 +1232,8 @@ namespace BrareRio.Rvt2pdf
         }
 
         /// <summary>
-        /// Output looks like &lt;namespace name="id"&gt; items… &lt;/namespace&gt;. Values are
-        /// written without XML escaping.
+        /// Output looks like &lt;namespace name="id"&gt; items… &lt;/namespace&gt;. Parameter
+        /// values are XML-escaped.
         /// </summary>
         private string createInfo(Element elemInstance)
         {
@@ -1318,7 +1320,7 @@ namespace BrareRio.Rvt2pdf
                             writtenPropertie = sop.AsValueString();
                             break;
                     }
-                    info.Write(str_02, itm, writtenPropertie);
+                    info.Write(str_02, itm, System.Security.SecurityElement.Escape(writtenPropertie));
                 }
             }
 
@@ -1327,7 +1329,7 @@ namespace BrareRio.Rvt2pdf
                 string url = HyperlinksHandler.tryGetElementURL(m_baseElem);
                 if (!string.IsNullOrWhiteSpace(url))
                 {
-                    info.Write(str_02, "URL", url);
+                    info.Write(str_02, "URL", System.Security.SecurityElement.Escape(url));
                 }
             }
         }
@@ -2291,7 +2293,7 @@ namespace BrareRio.Rvt2pdf
 
                 foreach (DB.Visual.Asset asset in rebarAsset)
                 {
-                    if (asset.Name == asset.Name)
+                    if (asset.Name == assetMat.Name)
                     {
                         assetMat = asset;
                         break;
