@@ -94,8 +94,8 @@ namespace BrareRio.Analysis
     }
     /// <summary>
     /// Rotates a plane tensor by angle phi in radians. Example: phi = 90 degrees swaps sxx and syy
-    /// and flips the sign of sxy. Passing sxy = 0 also turns a vector pair (vx, vy) into its
-    /// rotated components, as the cut-line shear code does.
+    /// and flips the sign of sxy. A vector pair (vx, vy) is not a tensor; the cut-line shear code
+    /// rotates it with cos and sin directly.
     /// </summary>
     protected static void calcMohrTransform(double phi, double sxx, double syy, double sxy, out double rSxx, out double rSyy, out double rSxy)
     {
@@ -129,8 +129,8 @@ namespace BrareRio.Analysis
       var Phi = Math.Atan(2 * tau / (sx - sy)) / 2;
 
       // Rounding to 8 places treats near-equal normal values as equal, so tiny float differences
-      // still take the pure-shear branch with Phi = 90 degrees.
-      if (Math.Round((sx - sy), 8) == 0) Phi = Math.PI / 2; // singularity for pure shear (corner/edges must be calculated unsing the limit)
+      // still take the pure-shear branch with Phi = 45 degrees.
+      if (Math.Round((sx - sy), 8) == 0) Phi = Math.PI / 4; // singularity for pure shear (corner/edges must be calculated unsing the limit)
 
       // Atan only covers ±90 degrees, so Phi may point at either principal axis; evaluating the
       // transformed normal value at Phi tells which one it hit.
@@ -640,12 +640,12 @@ namespace BrareRio.Analysis
                   {
                   }
 
-                  var line0 = Line.CreateBound(p0m, p1m);
                   // Zero-length edges are skipped because Line.CreateBound cannot build them.
-                  if (line0.Length > 1e-8)
+                  if (p0m.DistanceTo(p1m) > 1e-8)
                   {
                     try
                     {
+                      var line0 = Line.CreateBound(p0m, p1m);
 
                       IList<ClosestPointsPairBetweenTwoCurves> cppbc = new List<ClosestPointsPairBetweenTwoCurves>();
                       lineC0.ComputeClosestPoints(line0, true, true, false, out cppbc);
@@ -862,9 +862,9 @@ namespace BrareRio.Analysis
                   local_x = local_x.Normalize();
                   var local_z = new XYZ(interpolateValue(ar0.localZ.X, ar1.localZ.X, eta), interpolateValue(ar0.localZ.Y, ar1.localZ.Y, eta), interpolateValue(ar0.localZ.Z, ar1.localZ.Z, eta));
                   local_z = local_z.Normalize();
-                  // ComputeDerivatives is called with normalized false, so xi, a normalized
-                  // parameter, is read as a raw one. BasisX is the tangent at that point.
-                  var curveXi = modelCurve.GeometryCurve.ComputeDerivatives(xi, false);
+                  // ComputeDerivatives is called with normalized true, since xi is a normalized
+                  // parameter. BasisX is the tangent at that point.
+                  var curveXi = modelCurve.GeometryCurve.ComputeDerivatives(xi, true);
                   var zC = curveXi.BasisX;
                   zC = zC.Normalize();
 
@@ -873,7 +873,8 @@ namespace BrareRio.Analysis
                   var projAngle = local_x.AngleOnPlaneTo(zC, local_z);
 
                   calcMohrTransform(projAngle, Nxx, Nyy, Nxy, out double rnxi, out double rnyi, out double rnxiyi);
-                  calcMohrTransform(projAngle, vx, vy, 0, out double rvx, out double rvy, out double rvxiyi);
+                  var rvx = vx * Math.Cos(projAngle) + vy * Math.Sin(projAngle);
+                  var rvy = -vx * Math.Sin(projAngle) + vy * Math.Cos(projAngle);
                   calcMohrTransform(projAngle, mxx, myy, mxy, out double rmxi, out double rmyi, out double rmxiyi);
 
 
