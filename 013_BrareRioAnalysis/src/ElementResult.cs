@@ -264,17 +264,24 @@ namespace BrareRio.Analysis
 
                 XYZ[] firstControlPoints = new XYZ[_knots.Count];
                 XYZ[] secondControlPoints = new XYZ[_knots.Count];
-                // This needs at least 2 segments: with fewer than 2 the p0[1] access fails.
-                getControlPts(_knots.ToArray(), _knots2.ToArray(), out firstControlPoints, out secondControlPoints);
-                for (int i = 0; i < _knots.Count; i++)
+                // The control point solver needs at least 2 segments; with fewer the knots are kept.
+                if (_knots.Count < 2)
                 {
-                    for (int j = 0; j <= resolution; j++)
+                    lsXYZ.AddRange(knots);
+                }
+                else
+                {
+                    getControlPts(_knots.ToArray(), _knots2.ToArray(), out firstControlPoints, out secondControlPoints);
+                    for (int i = 0; i < _knots.Count; i++)
                     {
-                        // The rounding makes t hit exactly 1.0 at the end.
-                        double t = Math.Round(((double)j / resolution), 8);
-                        double X = getBezier(t, _knots[i].X, firstControlPoints[i].X, secondControlPoints[i].X, _knots2[i].X);
-                        double Y = getBezier(t, _knots[i].Y, firstControlPoints[i].Y, secondControlPoints[i].Y, _knots2[i].Y);
-                        lsXYZ.Add(new XYZ(X, Y, 0));
+                        for (int j = 0; j <= resolution; j++)
+                        {
+                            // The rounding makes t hit exactly 1.0 at the end.
+                            double t = Math.Round(((double)j / resolution), 8);
+                            double X = getBezier(t, _knots[i].X, firstControlPoints[i].X, secondControlPoints[i].X, _knots2[i].X);
+                            double Y = getBezier(t, _knots[i].Y, firstControlPoints[i].Y, secondControlPoints[i].Y, _knots2[i].Y);
+                            lsXYZ.Add(new XYZ(X, Y, 0));
+                        }
                     }
                 }
             }
