@@ -337,7 +337,7 @@ namespace BrareRio.Analysis
             getComboboxItem(sourceName, out ritem, out redot);
 
             _systemItems.Add(ritem);
-            _systemDots.Add(cdbPathResPackGuid, redot);
+            _systemDots[cdbPathResPackGuid] = redot;
 
             Dictionary<CaseType, List<ComboBoxItem>> caseItems = new Dictionary<CaseType, List<ComboBoxItem>>();
             // An errored source gets a red dot and an empty case dictionary, so its index still
@@ -358,8 +358,8 @@ namespace BrareRio.Analysis
                 {
                     redot.Fill = IsLoadingBrush;
                 }
-                // These Add calls throw if the provider returns the same case id twice for one
-                // source, because _caseDots keys must be unique.
+                // A repeated key in _caseDots replaces the earlier dot, so only the last dot with
+                // that key is recoloured by the loading callbacks.
                 List<ComboBoxItem> loadCaseItemsCdb = new List<ComboBoxItem>();//fill with LC
                 foreach (var lc in ResultsProvider.Instance.GetLoadCases(Doc, resultSource, cdbPathResPackGuid))
                 {
@@ -367,7 +367,7 @@ namespace BrareRio.Analysis
                     Ellipse dotLC;
                     getComboboxItem(getLoadCaseString(lc.Key, lc.Value.Item1, lc.Value.Item2), out itemLC, out dotLC);
                     loadCaseItemsCdb.Add(itemLC);
-                    _caseDots.Add((cdbPathResPackGuid, CaseType.Loadcase, lc.Key), dotLC);
+                    _caseDots[(cdbPathResPackGuid, CaseType.Loadcase, lc.Key)] = dotLC;
                     if (ResultsProvider.Instance.IsResultAvailableInRvt(Doc, resultSource, cdbPathResPackGuid, GlobalResultType.Loadcase, lc.Key))
                     {
                         dotLC.Fill = IsLoadedBrush;
@@ -382,7 +382,7 @@ namespace BrareRio.Analysis
                     Ellipse dotDC;
                     getComboboxItem(getDesignCaseString(dc.Key, dc.Value), out itemDC, out dotDC);
                     designCaseItemsCdb.Add(itemDC);
-                    _caseDots.Add((cdbPathResPackGuid, CaseType.Designcase, dc.Key), dotDC);
+                    _caseDots[(cdbPathResPackGuid, CaseType.Designcase, dc.Key)] = dotDC;
                     if (ResultsProvider.Instance.IsResultAvailableInRvt(Doc, resultSource, cdbPathResPackGuid, GlobalResultType.Designcase, dc.Key))
                     {
                         dotDC.Fill = IsLoadedBrush;
