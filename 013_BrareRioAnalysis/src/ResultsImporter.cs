@@ -51,6 +51,7 @@ namespace BrareRio.Analysis
             try
             {
                 importer.import();
+                return true;
             }
             catch (Exception)
             {
@@ -81,8 +82,8 @@ namespace BrareRio.Analysis
             var designcaseDicts = new List<Dictionary<int, string>>();
             var loadcaseInfo = new List<List<(int Nr, string Name)>>();
             var designcaseInfo = new List<List<(int Nr, string Name)>>();
-            // Only systems whose cases could be read add entries to the four lists. Each list
-            // holds one entry per system that was read, in map order.
+            // Systems whose cases could not be read add empty entries to the four lists. Each list
+            // holds one entry per system, in map order.
             foreach (var resPair in resultsPathOfCdb)
             {
                 if (readCases(resPair.Value, out var lcDict, out var dcDict))
@@ -98,6 +99,13 @@ namespace BrareRio.Analysis
                     foreach (var item in dcDict)
                         dcItems.Add((item.Key, item.Value));
                     designcaseInfo.Add(dcItems);
+                }
+                else
+                {
+                    loadcaseDicts.Add(new Dictionary<int, (string Title, ElementId ElementId)>());
+                    loadcaseInfo.Add(new List<(int Nr, string Name)>());
+                    designcaseDicts.Add(new Dictionary<int, string>());
+                    designcaseInfo.Add(new List<(int Nr, string Name)>());
                 }
             }
 
@@ -912,7 +920,7 @@ namespace BrareRio.Analysis
         }
 
         /// <summary>
-        /// Top takes As1 and bottom takes As2. Each element written here is recorded so
+        /// Top takes As2 and bottom takes As1. Each element written here is recorded so
         /// createBeamReinforcement does not overwrite it.
         /// </summary>
         private void createDesignReinforcement(ResultsPackageBuilder rvtResBuilder, List<DesignElementReinforcement> designReinforcement, HashSet<ElementId> alreadySetDict)
@@ -929,8 +937,8 @@ namespace BrareRio.Analysis
                         continue;
 
                     rvtResBuilder.SetBarResult(currentElement.Id, null, DomainResultType.Location_X, desReinEle.Value.Select(e => Units.ft2m(e.Xi * crv.Length)));
-                    rvtResBuilder.SetBarResult(currentElement.Id, null, LinearResultType.LongitudinalBottom, desReinEle.Value.Select(e => e.LongitudinalAs2));
-                    rvtResBuilder.SetBarResult(currentElement.Id, null, LinearResultType.LongitudinalTop, desReinEle.Value.Select(e => e.LongitudinalAs1));
+                    rvtResBuilder.SetBarResult(currentElement.Id, null, LinearResultType.LongitudinalBottom, desReinEle.Value.Select(e => e.LongitudinalAs1));
+                    rvtResBuilder.SetBarResult(currentElement.Id, null, LinearResultType.LongitudinalTop, desReinEle.Value.Select(e => e.LongitudinalAs2));
                     rvtResBuilder.SetArbitraryResult(currentElement.Id, null, "beam_Shear", desReinEle.Value.Select(e => e.TransverseStirrupAsw));
                     rvtResBuilder.SetArbitraryResult(currentElement.Id, null, "beam_ShearFlange", desReinEle.Value.Select(e => e.TransverseStirrupFlange));
 
@@ -954,8 +962,8 @@ namespace BrareRio.Analysis
                         continue;
 
                     rvtResBuilder.SetBarResult(currentElement.Id, null, DomainResultType.Location_X, beamRein.Value.Select(e => Units.ft2m(e.Xi * crv.Length)));
-                    rvtResBuilder.SetBarResult(currentElement.Id, null, LinearResultType.LongitudinalBottom, beamRein.Value.Select(e => e.LongitudinalUpperAs));
-                    rvtResBuilder.SetBarResult(currentElement.Id, null, LinearResultType.LongitudinalTop, beamRein.Value.Select(e => e.LongitudinalLowerAs));
+                    rvtResBuilder.SetBarResult(currentElement.Id, null, LinearResultType.LongitudinalBottom, beamRein.Value.Select(e => e.LongitudinalLowerAs));
+                    rvtResBuilder.SetBarResult(currentElement.Id, null, LinearResultType.LongitudinalTop, beamRein.Value.Select(e => e.LongitudinalUpperAs));
                     rvtResBuilder.SetArbitraryResult(currentElement.Id, null, "beam_LongitudinalLateral", beamRein.Value.Select(e => e.LongitudinalLateralAs));
                     rvtResBuilder.SetArbitraryResult(currentElement.Id, null, "beam_Shear", beamRein.Value.Select(e => e.TransverseStirrupAsw));
                     rvtResBuilder.SetArbitraryResult(currentElement.Id, null, "beam_ShearFlange", beamRein.Value.Select(e => e.TransverseStirrupFlange));
