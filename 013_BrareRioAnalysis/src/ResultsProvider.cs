@@ -642,7 +642,9 @@ namespace BrareRio.Analysis
       // Every per-document store in this class is keyed by this hash code rather than by the
       // Document object.
       int docHash = doc.GetHashCode();
-      if (!_srcResults.TryGetValue((docHash, resultSource, cdbPathResPackGuid), out var result))
+      SourceResults result;
+      lock (_srcResults)
+      if (!_srcResults.TryGetValue((docHash, resultSource, cdbPathResPackGuid), out result))
       {
         // A CDB entry is only created when the file exists. Only non-null results are cached, so a
         // missing file is checked again on every call, and any other ResultSource value always
@@ -686,14 +688,17 @@ namespace BrareRio.Analysis
       // Keys are collected first because removing from a Dictionary while enumerating its Keys
       // throws.
       var deleteKeys = new List<(int DocHash, ResultSource ResultType, string CdbPathResPackGuid)>();
-      foreach (var k in _srcResults.Keys)
+      lock (_srcResults)
       {
-        if (k.DocHash.Equals(docHash))
-          deleteKeys.Add(k);
-      }
-      foreach (var k in deleteKeys)
-      {
-        _srcResults.Remove(k);
+        foreach (var k in _srcResults.Keys)
+        {
+          if (k.DocHash.Equals(docHash))
+            deleteKeys.Add(k);
+        }
+        foreach (var k in deleteKeys)
+        {
+          _srcResults.Remove(k);
+        }
       }
     }
 
@@ -860,6 +865,7 @@ namespace BrareRio.Analysis
 
     public void ReadingQueueClear()
     {
+      lock (_readingQueue)
       while (_readingQueue.Count > 0)
         _readingQueue.Pop();
     }
@@ -870,6 +876,7 @@ namespace BrareRio.Analysis
     /// </summary>
     public void ReadingQueueClear(Document doc)
     {
+      lock (_readingQueue)
       foreach (var i in _readingQueue.ToList())
       {
         if (i.Doc.GetHashCode() == doc.GetHashCode())
@@ -879,6 +886,7 @@ namespace BrareRio.Analysis
 
     public void ReadingQueueClear(Document doc, ResultSource resultSource, string cdbPathResPackGuid)
     {
+      lock (_readingQueue)
       foreach (var i in _readingQueue.ToList())
       {
         if (i.Doc.GetHashCode() == doc.GetHashCode()
@@ -895,6 +903,7 @@ namespace BrareRio.Analysis
     public void ReadingQueueAdd(Document doc, ResultSource resultSource, string cdbPathResPackGuid, GlobalResultType type, int caseId)
     {
       LoadingItem newItem = new LoadingItem(doc, resultSource, cdbPathResPackGuid, type, caseId);
+      lock (_readingQueue)
       if (!_readingQueue.ContainsItem(newItem))
         _readingQueue.Push(3, newItem);
     }
@@ -902,6 +911,7 @@ namespace BrareRio.Analysis
     public void ReadingQueueAddSetPrio(Document doc, ResultSource resultSource, string cdbPathResPackGuid, GlobalResultType type, int caseId, int priority)
     {
       LoadingItem newItem = new LoadingItem(doc, resultSource, cdbPathResPackGuid, type, caseId);
+      lock (_readingQueue)
       if (!_readingQueue.ContainsItem(newItem))
         _readingQueue.Push(priority, newItem);
       else
@@ -986,9 +996,16 @@ namespace BrareRio.Analysis
 
           // Estimates each item's share of the bar before the pop. With 3 loaded and 5 queued, the
           // step is 1/8 = 0.125. Items added during the run make the later steps smaller.
-          double progressStep = 1.0 / (_readingQueue.Count + countLoaded);
+          double progressStep;
+          LoadingItem item;
+          lock (_readingQueue)
+          {
+            if (_readingQueue.Count == 0)
+              break;
+            progressStep = 1.0 / (_readingQueue.Count + countLoaded);
 
-          var item = _readingQueue.Pop();
+            item = _readingQueue.Pop();
+          }
           // An item whose source can no longer be resolved is popped and skipped without being
           // counted.
           var res = GetResultsForDoc(item.Doc, item.ResultSourceType, item.CdbPathResPackGuid);
