@@ -170,7 +170,10 @@ namespace BrareRio.Analysis
                 ResultsDisplayConfigContentDlgData config = ResultsDisplayConfigContentDlgData.DeserializeFromElement(view);
                 // Null means the view holds no stored configuration. Callers then build a new one.
                 if (config == null)
+                {
+                    _visualisers.Remove((view.Document.GetHashCode(), view.UniqueId));
                     return null;
+                }
 
                 viewVisualiser = AddReinitViewVisualiser(view, config, viewVisualiser);
             }
