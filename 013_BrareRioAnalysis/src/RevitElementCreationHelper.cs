@@ -526,7 +526,7 @@ namespace BrareRio.Analysis
             var new_params = new List<ElementId>();
             foreach (var param in param_ids)
             {
-                if (!params_not_controlled.Contains(param)) new_params.Add(param);
+                if (params_not_controlled.Contains(param)) new_params.Add(param);
             }
             viewTemplate.SetNonControlledTemplateParameterIds(new_params);
 
