@@ -86,9 +86,9 @@ namespace BrareRio.WPF
 
 			// Loaded can fire more than once, for example when the grid is re-parented, so the
 			// flag stops filters and items from being added twice. It is set only when headers
-			// were found, so a Loaded that runs before the headers exist is retried on the next
-			// Loaded.
-			if( this.Equals( DGo ) && !_filterCombosInitialized )
+			// were found, so a Loaded that runs before the headers or the item source exist is
+			// retried on the next Loaded.
+			if( this.Equals( DGo ) && !_filterCombosInitialized && DGo.ItemsSource != null )
 			{
 				var cdheader = VisualHelper.GetDataGridColumnHeaders( DGo );
 				if( cdheader.Count > 0 )
