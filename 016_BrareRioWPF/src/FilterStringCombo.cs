@@ -275,6 +275,7 @@ namespace BrareRio.WPF
                 _partFilterAllSelect.IsChecked = true;
                 _partFilterAllSelect.IsThreeState = false;
             }
+            _isFilterAllSelectIndeterminate = _partFilterAllSelect.IsChecked == null;
             _suspendFilterAllCheckedCallback = false;
         }
 
