@@ -146,7 +146,7 @@ public override bool Equals (object obj)
     
     Angle? ang = obj as Angle?;
 
-    return base.Equals (obj) && System.Math.Abs( _val - ang.Value._val) <= Precision.TolAngle;
+    return System.Math.Abs( _val - ang.Value._val) <= Precision.TolAngle;
 }
 
 
