@@ -51,6 +51,8 @@ namespace BrareRio.WPF.Math.Geo
             b._u = vec1 / System.Math.Sqrt(len2V1);
 
             b._v = vec2 - vec1 * (dotProd / len2V1);
+            if (b._v.Length <= Precision.DEps)
+                return null; // 2nd is a null-vector or parallel to the 1st
             b._v.Normalize();
 
             // The third vector is x cross y
