@@ -108,7 +108,7 @@ namespace BrareRio.WPF.Math.Geo
 
       var idx1 = new int[cnt];
       for (int i = 0; i < cnt; i++)
-        idx1[i] = i+cnt;
+        idx1[i] = 2*cnt-1-i;
 
       var faces = new List<Face>
       {
