@@ -47,12 +47,12 @@ namespace BrareRio.WPF.Math.Geo
       }
       
       // points with higher x value are allways set after points with lower x values
-      if (dX < 0.0)
+      if (dX < 0.0 && System.Math.Abs(dX) >= Precision.DEps)
         return 1;
 
       // if the x value is equal then points with higher y values are set after points 
       // with lower y values
-      if (System.Math.Abs(dX) < Precision.DEps && dY < 0.0)
+      if (System.Math.Abs(dX) < Precision.DEps && (dY < 0.0 || (dY == 0.0 && dX < 0.0)))
         return 1;
 
       // Also reached when a is left of b, or when x is equal and a is not above b.
@@ -133,9 +133,9 @@ namespace BrareRio.WPF.Math.Geo
 
     public int GetHashCode(Point2D p)
     {
-      // Uses the point's own hash, which does not follow the tolerance, so points equal here can
-      // land in different hash buckets.
-      return p.GetHashCode();
+      // Equality uses a tolerance, so no coordinate based hash stays consistent with it;
+      // a constant hash keeps points that compare equal in the same bucket.
+      return 0;
     }
     #endregion interface IEqualityComparer
   }
