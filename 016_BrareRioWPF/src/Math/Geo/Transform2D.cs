@@ -99,14 +99,14 @@ namespace BrareRio.WPF.Math.Geo
 
         public Vector2D Transformed(Vector2D v)
         {
-            return new Vector2D(v.X * _m[0] + v.Y * _m[1] + _m[2],
-                                            v.X * _m[3] + v.Y * _m[4] + _m[5]);
+            return new Vector2D(v.X * _m[0] + v.Y * _m[1],
+                                            v.X * _m[3] + v.Y * _m[4]);
         }
 
         public void Transform(ref Vector2D v)
         {
-            double x = v.X * _m[0] + v.Y * _m[1] + _m[2];
-            double y = v.X * _m[3] + v.Y * _m[4] + _m[5];
+            double x = v.X * _m[0] + v.Y * _m[1];
+            double y = v.X * _m[3] + v.Y * _m[4];
             v.X = x; v.Y = y;
         }
 
@@ -196,7 +196,7 @@ namespace BrareRio.WPF.Math.Geo
             }
 
             Transform2D v = obj as Transform2D;
-            return base.Equals(obj) && this == v;
+            return this == v;
         }
 
         public override string ToString()
