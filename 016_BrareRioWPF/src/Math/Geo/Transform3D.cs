@@ -261,7 +261,7 @@ namespace BrareRio.WPF.Math.Geo
             }
 
             Transform3D v = obj as Transform3D;
-            return base.Equals(obj) && this == v;
+            return this == v;
         }
 
         public override string ToString()
