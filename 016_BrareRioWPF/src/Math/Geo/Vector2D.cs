@@ -138,7 +138,7 @@ namespace BrareRio.WPF.Math.Geo
 
 
             Vector2D? v = obj as Vector2D?;
-            return base.Equals(obj) &&
+            return v.HasValue &&
                      (((v.Value.X - X) * (v.Value.X - X)) + ((v.Value.Y - Y) * (v.Value.Y - Y)) <= Precision.DEps2);
         }
 
