@@ -30,9 +30,9 @@ namespace BrareRio.WPF.Math
 
 		public int GetHashCode(double val)
         {
-			// The hash rounds to 7 decimals, so values within the tolerance but on opposite sides
-			// of a rounding step get different hashes.
-			return System.Math.Round(val, 7).GetHashCode();
+			// Equality within a tolerance is not transitive, so no rounding step keeps all equal
+			// values together; every value shares one hash.
+			return 0;
 		}
 	}
 }
