@@ -433,7 +433,7 @@ namespace BrareRio.WPF.Sketch
         /// </summary>
         protected override void OnMouseUp(MouseButtonEventArgs e)
         {
-            if (e.MiddleButton == MouseButtonState.Released && Panning == PanningMode.HardPan && (e.Timestamp - _mouseButtonDownTimestamp) > 300)
+            if (e.ChangedButton == MouseButton.Middle && e.MiddleButton == MouseButtonState.Released && Panning == PanningMode.HardPan && (e.Timestamp - _mouseButtonDownTimestamp) > 300)
             {
                 var p = e.GetPosition(_drawingArea);
                 double dx = p.X - _startPanMousePos.X;
@@ -3365,7 +3365,7 @@ namespace BrareRio.WPF.Sketch
                         orthnormvdir *= 4.0;
                         break;
                     case LabelLocation.TopLeftOutside:
-                        p = _v - normvdir;
+                        p = normvdir.Reversed();
                         anchor = AnchorPointId.RightBottom;
                         orthnormvdir *= 4.0;
                         break;
