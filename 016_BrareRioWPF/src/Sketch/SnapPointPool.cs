@@ -151,10 +151,9 @@ namespace BrareRio.WPF.Sketch
 		/// </summary>
 		public bool HasItems
 		{
-			// The root is assigned once in the constructor and is never null, so this reads as
-			// "the root list is not empty". Once the root has split, it stays non-empty even after
-			// all points are removed, because the four child cells remain.
-			get { return !_root?.IsEmpty ?? false; }
+			// The root is assigned once in the constructor and is never null. Child cells may
+			// remain after all points are removed, so the stored pick points are counted.
+			get { return _root != null && ToList().Count > 0; }
 		}
 
 		/// <summary>
