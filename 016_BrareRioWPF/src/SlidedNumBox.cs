@@ -67,6 +67,8 @@ namespace BrareRio.WPF
         private static char[] _digits = null;
         private static char[] _specialChars = null;
 
+        private Window _window;
+
         public event EventHandler<CurrentValueChanged> OnCurrentValueChanged;
         protected void RaiseOnCurrentValueChanged(CurrentValueChanged eventArgs)
         {
@@ -427,10 +429,12 @@ namespace BrareRio.WPF
             binding.ConverterParameter = this.ValueFormat;
             _partTextBox.SetBinding(TextBox.TextProperty, binding);
 
-            Window window = VisualHelper.GetVisualParent<Window>(_rootGrid);
             // Without a Window ancestor the popup is not re-synced when the window moves.
-            if (null != window)
-                window.LocationChanged += Window_LocationChanged;
+            AttachWindow();
+            this.Loaded -= SlidedNumBox_Loaded;
+            this.Loaded += SlidedNumBox_Loaded;
+            this.Unloaded -= SlidedNumBox_Unloaded;
+            this.Unloaded += SlidedNumBox_Unloaded;
 
             _partTextBox.GotKeyboardFocus += Textbox_SelectAll;
             _partTextBox.MouseDoubleClick += Textbox_SelectAll;
@@ -441,6 +445,28 @@ namespace BrareRio.WPF
             _btnDecrement.Click += DecrementBtn_Click;
 
             this.MouseWheel += SlidedNumBox_MouseWheel;
+        }
+
+        private void AttachWindow()
+        {
+            DetachWindow();
+            _window = null == _rootGrid ? null : VisualHelper.GetVisualParent<Window>(_rootGrid);
+            if (null != _window)
+                _window.LocationChanged += Window_LocationChanged;
+        }
+        private void DetachWindow()
+        {
+            if (null != _window)
+                _window.LocationChanged -= Window_LocationChanged;
+            _window = null;
+        }
+        private void SlidedNumBox_Loaded(object sender, RoutedEventArgs e)
+        {
+            AttachWindow();
+        }
+        private void SlidedNumBox_Unloaded(object sender, RoutedEventArgs e)
+        {
+            DetachWindow();
         }
 
         private void Window_LocationChanged(object sender, EventArgs e)
