@@ -76,6 +76,7 @@ namespace BrareRio.WPF
         private static void OnStepsPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             SlidingSwitch ucCounter = obj as SlidingSwitch;
+            ucCounter.CoerceValue(SwitchSettingProperty);
             // Redraws ticks and the knob for the new step count.
             ucCounter.InvalidateArrange();
         }
