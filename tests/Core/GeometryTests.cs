@@ -48,6 +48,34 @@ namespace BrareRio.Tests.Core
         }
 
         [Fact]
+        public void ABoxTurnedAboutZKeepsItsWorldCentreAndTakesInWorldPointsAndBoxes()
+        {
+            var box = new BoundingBox(new BoundingBoxXYZ { Min = XYZ.Zero, Max = new XYZ(2, 2, 2), Transform = Transform.CreateRotation(XYZ.BasisZ, System.Math.PI / 4) });
+            // The local centre (1, 1, 1) turned by 45 degrees about Z.
+            Assert.True(box.Center.IsAlmostEqualTo(new XYZ(0, System.Math.Sqrt(2), 1), 1e-9));
+            XYZ beside = box.Center + Transform.CreateRotation(XYZ.BasisZ, System.Math.PI / 4).OfVector(new XYZ(-3, 0, 0));
+            box.extendBy(beside);
+            Assert.True(box.isInside(beside));
+
+            // The turned cube reaches sqrt(2) in X at its local corner (1, -1).
+            var enclosing = new BoundingBox();
+            enclosing.extendBy(new BoundingBoxXYZ { Min = new XYZ(-1, -1, -1), Max = new XYZ(1, 1, 1), Transform = Transform.CreateRotation(XYZ.BasisZ, System.Math.PI / 4) });
+            Assert.True(enclosing.isInside(new XYZ(1.4, 0, 0)));
+        }
+
+        [Fact]
+        public void AReversedWeightedNurbsRunsOverTheSamePointsBackwards()
+        {
+            var points = new List<XYZ> { new XYZ(0, 0, 0), new XYZ(1, 2, 0), new XYZ(3, 2, 0), new XYZ(4, 0, 0) };
+            Curve nurbs = NurbSpline.CreateCurve(2, new List<double> { 0, 0, 0, 0.3, 1, 1, 1 }, points, new List<double> { 1, 3, 1, 1 });
+
+            Curve reversed = CurveGeometryHelper.reverseCurve(nurbs);
+
+            foreach (double t in new[] { 0.25, 0.5, 0.8 })
+                Assert.True(reversed.Evaluate(t, true).IsAlmostEqualTo(nurbs.Evaluate(1 - t, true), 1e-9));
+        }
+
+        [Fact]
         public void UnitsConvertMetresAndDegreesToInternalUnits()
         {
             Assert.Equal(10.0, Units.m2ft(3.048), 9);

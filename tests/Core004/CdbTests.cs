@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
 using BrareRio.DB;
 using Xunit;
 
@@ -139,6 +141,45 @@ namespace BrareRio.Tests.Core004
                 Assert.True(CdbActionHelper.createDefaultActionFromName(cdb, "G"));
                 Assert.True(CdbActionHelper.existsAction(cdb, "G"));
                 Assert.False(CdbActionHelper.existsAction(cdb, "Q"));
+            }
+        }
+
+        [Fact]
+        public void KeysAllDeletedFromANodCdbStayDeletedWhenItIsFlushedAndOpenedAgain()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "core004_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Document doc = new Autodesk.Revit.ApplicationServices.Application().NewProjectDocument(UnitSystem.Metric);
+            doc.PathName = Path.Combine(dir, "nod.rvt");
+            BrareRio.Application.Instance.RevitUIApplication = new UIApplication(doc.Application) { ActiveUIDocument = new UIDocument(doc) };
+            string path = BrareRio.Application.Instance.MainSystemPathName(doc);
+            try
+            {
+                using (var trx = new Transaction(doc, "nod"))
+                {
+                    trx.Start();
+                    var cdb = new NodCdb(path);
+                    Assert.Equal(CdbError.NONE, cdb.open(path));
+                    Write(cdb, 12, 3, 1, 1.5, CdbReadWriteMode.kNew);
+                    cdb.flush();
+                    cdb.close();
+
+                    cdb = new NodCdb(path);
+                    cdb.open(path);
+                    Assert.True(cdb.exists(12, 3));
+                    Assert.Equal(CdbError.NONE, cdb.del(12));
+                    cdb.flush();
+                    cdb.close();
+
+                    cdb = new NodCdb(path);
+                    cdb.open(path);
+                    Assert.False(cdb.exists(12, 3));
+                    trx.Commit();
+                }
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
             }
         }
 
