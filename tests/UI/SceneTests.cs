@@ -116,6 +116,19 @@ namespace BrareRio.Tests.UI
         }
 
         [Fact]
+        public void ATurnedShapeKeepsItsBoxAroundTheTurnedGeometry()
+        {
+            // A quarter turn about Z takes the box 0..2 x 0..1 x 0..1 to -1..0 x 0..2 x 0..1.
+            var shape = new RenderShape();
+            shape.Append(new List<XYZ> { new XYZ(0, 0, 0), new XYZ(2, 1, 1) });
+            shape.Transform(Transform.CreateRotation(XYZ.BasisZ, System.Math.PI / 2));
+
+            Outline box = shape.BoundingBox;
+            Assert.True(box.MinimumPoint.IsAlmostEqualTo(new XYZ(-1, 0, 0)));
+            Assert.True(box.MaximumPoint.IsAlmostEqualTo(new XYZ(0, 2, 1)));
+        }
+
+        [Fact]
         public void FontFileGlyphsAreScaledSoThatATakesOneUnit()
         {
             string path = Path.GetTempFileName();
