@@ -58,8 +58,8 @@ namespace BrareRio.Analysis.Context3d
         }
 
         /// <summary>
-        /// Only the two corners are mapped, so with a rotating orientation the result can be an
-        /// outline of those two points rather than of the whole rotated box.
+        /// All eight corners are mapped, so with a rotating orientation the result still holds the
+        /// whole rotated box.
         /// </summary>
         protected Outline transformBoundingBox(Outline boundingBox)
         {
@@ -67,20 +67,18 @@ namespace BrareRio.Analysis.Context3d
             {
                 return null;
             }
-            // Copied so the scaling below does not alter the outline passed in.
-            XYZ minPt = new XYZ(boundingBox.MinimumPoint.X, boundingBox.MinimumPoint.Y, boundingBox.MinimumPoint.Z);
-            XYZ maxPt = new XYZ(boundingBox.MaximumPoint.X, boundingBox.MaximumPoint.Y, boundingBox.MaximumPoint.Z);
+            XYZ minPt = boundingBox.MinimumPoint;
+            XYZ maxPt = boundingBox.MaximumPoint;
 
-            minPt *= Scale;
-            maxPt *= Scale;
+            Outline result = null;
+            foreach (XYZ corner in new[] { minPt, new XYZ(maxPt.X, minPt.Y, minPt.Z), new XYZ(minPt.X, maxPt.Y, minPt.Z), new XYZ(minPt.X, minPt.Y, maxPt.Z),
+                                           new XYZ(maxPt.X, maxPt.Y, minPt.Z), new XYZ(maxPt.X, minPt.Y, maxPt.Z), new XYZ(minPt.X, maxPt.Y, maxPt.Z), maxPt })
+            {
+                XYZ pt = Orientation.OfPoint(corner * Scale) + Position;
+                if (result == null) result = new Outline(pt, pt); else result.AddPoint(pt);
+            }
 
-            minPt = Orientation.OfPoint(minPt);
-            maxPt = Orientation.OfPoint(maxPt);
-
-            minPt += Position;
-            maxPt += Position;
-
-            return new Outline(minPt, maxPt);
+            return result;
 
         }
     }
