@@ -129,6 +129,20 @@ namespace BrareRio.Tests.UI
         }
 
         [Fact]
+        public void ATurnedNodeBoxHoldsItsTurnedShape()
+        {
+            // The shape's box 0..2 x 0..1 x 0..1, turned a quarter about Z, spans -1..0 x 0..2.
+            var shape = new RenderShape();
+            shape.Append(new List<XYZ> { new XYZ(0, 0, 0), new XYZ(2, 1, 1) });
+            var node = new DrawableNode { Name = "n", Orientation = Transform.CreateRotation(XYZ.BasisZ, System.Math.PI / 2) };
+            node.Add(new DrawableShape(shape));
+
+            Outline box = node.GetBoundingBox();
+            Assert.True(box.MinimumPoint.IsAlmostEqualTo(new XYZ(-1, 0, 0)));
+            Assert.True(box.MaximumPoint.IsAlmostEqualTo(new XYZ(0, 2, 1)));
+        }
+
+        [Fact]
         public void FontFileGlyphsAreScaledSoThatATakesOneUnit()
         {
             string path = Path.GetTempFileName();
