@@ -180,5 +180,37 @@ namespace BrareRio.Tests.ColumnDesign
             Assert.False(creep.HasCreepFactorsOfCombination(2));
             Assert.Equal("+I", imperfections.CreateImperfectionString(2));
         }
+
+        [Fact]
+        public void OnlyTheWrittenCreepCasesAreCalculatedAndFireCombinationsGetNone()
+        {
+            Document doc = ColumnProject(out Element column).Application.ActiveUIDocument.Document;
+            ColumnDesignDlgModel data = DialogData(doc, column, withSecondCombination: true);
+            data.UserDefinedCombinations.Add(new DesignCombination(new CombinationRule
+            {
+                Id = 3, ActionType = AT.comb_fi, Designation = "G(1)", Factors = { new CombinationFactor(1, 1.0, 1.0) },
+            }));
+            data.Design.ConsiderCreep = true;
+            data.Design.FinalCreepCoefficient = 2.0;
+            data.Design.GeometricImperfectionXY = 0.005;
+            var imperfections = new ColumnImperfectionHandler(data);
+            imperfections.SetupImperfections();
+            var creep = new ColumnCreepHandler(data);
+
+            string[] lines;
+            using (var stream = new MemoryStream())
+            {
+                using (var writer = new StreamWriter(stream))
+                    creep.WriteStar2CreepCalculation(writer, 0, System.Globalization.CultureInfo.InvariantCulture.NumberFormat, imperfections);
+                lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            }
+
+            // the fire combination 3 gets no creep case, combination 2 (no psi2) none either, and
+            // the calculation asks only for the case that was written, 8001
+            Assert.DoesNotContain(lines, l => l.StartsWith("LC 8003"));
+            Assert.False(creep.HasCreepFactorsOfCombination(3));
+            string[] calculated = lines.SkipWhile(l => !l.StartsWith("+PROG STAR2")).Where(l => l.StartsWith("LC ")).ToArray();
+            Assert.Equal(new[] { "LC 8001" }, calculated);
+        }
     }
 }

@@ -76,5 +76,29 @@ namespace BrareRio.Tests.Dynamo
                 Assert.Empty(model.GetMeshPointsIndices("no-such-guid")["Points"]);
             }
         }
+
+        [Fact]
+        public void TheMeshOfAreasSharingAGuidIndexesEachAreasOwnPoints()
+        {
+            using (var cdb = new DynamoCdb(index =>
+            {
+                foreach (int id in new[] { 10, 11 })
+                {
+                    DynamoCdb.Rows(index, FeaKeys.StructuralMember, id, new StructuralMemberRecord { id = id, type = StructuralMemberRecord.Slab, Guid = "slab-1", Title = "Slab" });
+                    DynamoCdb.Rows(index, FeaKeys.AreaNodes, id,
+                        new AreaNodeRecord { node_id = 1, x = id, y = 0, z = 0 }, new AreaNodeRecord { node_id = 2, x = id + 1, y = 0, z = 0 },
+                        new AreaNodeRecord { node_id = 3, x = id + 1, y = 1, z = 0 }, new AreaNodeRecord { node_id = 4, x = id, y = 1, z = 0 });
+                    DynamoCdb.Rows(index, FeaKeys.AreaQuads, id, new AreaQuadRecord { n0 = 0, n1 = 1, n2 = 2, n3 = 3 });
+                }
+            }))
+            {
+                Dictionary<string, List<object>> mesh = BehindLicenceCheck(cdb).GetMeshPointsIndices("slab-1");
+
+                Assert.Equal(8, mesh["Points"].Count);
+                // the second area's face refers to the second area's points, 4..7
+                var faces = mesh["Indices"].Cast<Autodesk.DesignScript.Geometry.IndexGroup>().ToList();
+                Assert.Equal(new uint[] { 0, 1, 2, 3, 4, 5, 6, 7 }, faces.SelectMany(f => new[] { f.A, f.B, f.C, f.D }));
+            }
+        }
     }
 }

@@ -147,6 +147,25 @@ namespace BrareRio.Tests.Start
             manager.ReleaseDocument(manager.CurrentDocumentHashCode);
         }
 
+        [Fact]
+        public void DeletingADesignsOnlyElementDiscardsItAndLeavesOtherCalculatedDesignsUpToDate()
+        {
+            var manager = AnalysisDesignManager.Instance;
+            manager.CurrentDocumentHashCode = new object().GetHashCode();
+            DesignFollower a = follower(1), b = follower(2);
+            Assert.True(manager.Add<ColumnDesignItem>("C1", new List<DesignFollower> { a }));
+            Assert.True(manager.Add<ColumnDesignItem>("C2", new List<DesignFollower> { b }));
+            ColumnDesignItem c2 = manager.GetTypedDesignItems<ColumnDesignItem>().Single(d => d.Name == "C2");
+            c2.CalculationState = DesignCalculationState.Calculated;
+
+            // a is deleted: C1 is left empty and discarded, C2 lost nothing
+            Assert.Equal(new[] { "C1" }, manager.Remove(new List<DesignFollower> { a }).Select(d => d.Name));
+            Assert.Equal(new[] { "C2" }, manager.GetDesignItems().Select(d => d.Name));
+            Assert.Equal(DesignCalculationState.Calculated, c2.CalculationState);
+            manager.EmptyDesignGarbageCan();
+            manager.ReleaseDocument(manager.CurrentDocumentHashCode);
+        }
+
         /// <summary>Starts the add-in in the session, as Revit does: the parts' initializers subscribe their handlers to its events.</summary>
         internal static BrareRio.Application StartAddIn(UIApplication uiApp)
         {
