@@ -63,5 +63,13 @@ namespace BrareRio.Tests.Analysis
             Assert.Equal("Wall (6)", Glossary.BuildUniqueName("Wall (2)", known));
             Assert.Equal("Found (12)", Glossary.BuildUniqueName("Foundation", known, 10));
         }
+
+        [Fact]
+        public void AKnownNameWithACounterLongerThanTheMaximumLengthIsCountedUpAndShortened()
+        {
+            var known = new[] { "Foundation", "Foundation (11)" };
+
+            Assert.Equal("Found (12)", Glossary.BuildUniqueName("Foundation (11)", known, 10));
+        }
     }
 }

@@ -62,5 +62,30 @@ namespace BrareRio.Tests.Export
             Assert.StartsWith(" AREA TYPE PZZ ", lines[lc + 2]);
             Assert.StartsWith("          P1 2.500000 \tX1 0.000000\tY1 0.000000\tZ1 -3.000000", lines[lc + 3]);
         }
+
+        [Fact]
+        public void ACombinationNamedByANumberIsWrittenUnderThatNumber()
+        {
+            Document doc = new Autodesk.Revit.ApplicationServices.Application().NewProjectDocument(UnitSystem.Metric);
+            LoadCase dead = LoadCase.Create(doc, "Dead", LoadNature.Create(doc, "Dead").Id, ElementId.InvalidElementId);
+            LoadCombination combination = LoadCombination.Create(doc, "5", LoadCombinationType.Combination, LoadCombinationState.Ultimate);
+            combination.SetComponents(new List<LoadComponent> { new LoadComponent(dead.Id, 1.35) });
+
+            var exporter = new LoadCombinationExporter(doc);
+            exporter.Collect();
+            var stream = new MemoryStream();
+            using (var t = new Transaction(doc, "Export"))
+            using (var writer = new StreamWriter(stream))
+            {
+                // editable, as during the export: the id is also stored on the combination
+                t.Start();
+                Assert.True(exporter.Export(new List<int> { dead.Number }, writer));
+                t.Commit();
+            }
+
+            string text = System.Text.Encoding.UTF8.GetString(stream.ToArray());
+            Assert.Contains("\nLC 5 TYPE (D) TITL '5'", text);
+            Assert.Equal(new[] { 5 }, exporter.GetCombinationIds());
+        }
     }
 }
