@@ -37,12 +37,12 @@ namespace BrareRio.Tests.Pdf
                 var handler = new DiplacementsHandler(doc, exported, view);
                 Assert.True(handler.HasDisplacedElements);
                 string js = handler.getDisplacementJS();
-                Assert.Contains("mesh.name.indexOf(\"" + moved.Id.IntegerValue + "\")", js);
+                Assert.Contains("/(^|\\D)" + moved.Id.IntegerValue + "(\\D|$)/.test(mesh.name)", js);
                 Assert.Contains("explodedVector.set(1.5,0,0);", js);
-                Assert.Contains("mesh.name.indexOf(\"" + nested.Id.IntegerValue + "\")", js);
+                Assert.Contains("/(^|\\D)" + nested.Id.IntegerValue + "(\\D|$)/.test(mesh.name)", js);
                 Assert.Contains("explodedVector.set(1.5,2,0);", js);
-                Assert.DoesNotContain("indexOf(\"" + still.Id.IntegerValue + "\")", js);
-                Assert.DoesNotContain("indexOf(\"" + notExported.Id.IntegerValue + "\")", js);
+                Assert.DoesNotContain("\\D)" + still.Id.IntegerValue + "(\\D", js);
+                Assert.DoesNotContain("\\D)" + notExported.Id.IntegerValue + "(\\D", js);
 
                 handler.setSense(-1);
                 Assert.Contains("explodedVector.set(-1.5,0,0);", handler.getDisplacementJS());
