@@ -246,5 +246,27 @@ namespace BrareRio.Tests.Import
                 cdb.remove();
             }
         }
+
+        [Fact]
+        public void EmptyElementListsAndANodeWithoutDesignValuesReadAsNothing()
+        {
+            using (var cdb = TestCdb.Model())
+            {
+                // the quad's fourth node has no design values
+                TestCdb.Put(cdb, 261, 1, Enumerable.Range(1, 3).Select(n => new cs_quad_rfc { m_nr = n, m_aso = 2 }).ToArray());
+                var nodesOnly = new SystemCdb(cdb);
+                nodesOnly.initSystem(SystemCdb.ModelItems.StructuralNodes);
+                Assert.Null(nodesOnly.beamByNr(1));
+
+                var sys = new SystemCdb(cdb);
+                sys.initSystem(SystemCdb.ModelItems.AllStructuralModel);
+                Assert.Null(sys.dslnByNr(1));
+                Assert.True(sys.initResults());
+                Assert.True(sys.getResults(SystemCdb.CdbResults.DesignResults));
+                // bilinear over 2 x 3 with 2 at three corners and none at the fourth
+                Assert.Equal(9.0, sys.quadByInr(0).reinforcementVolumne(1).Aso, 6);
+                cdb.remove();
+            }
+        }
     }
 }

@@ -112,5 +112,37 @@ namespace BrareRio.Tests.Import
             Directory.Delete(Path.GetDirectoryName(doc.PathName), true);
             File.Delete(cdbPath);
         }
+
+        [Fact]
+        public void AFloorNodeWithoutDesignValuesKeepsTheOtherNodesValuesOnTheirPoints()
+        {
+            Document doc = BeamProject(out Element beam, out Element floor, out string cdbPath);
+            using (var cdb = new FileCdb())
+            {
+                Assert.Equal(CdbError.NONE, cdb.open(cdbPath));
+                // node 2 has no design values; each other node carries its own number
+                TestCdb.Put(cdb, 261, 1, new[] { 1, 3, 4 }.Select(n => new cs_quad_rfc { m_nr = n, m_aso = n }).ToArray());
+            }
+            var config = new ImportConfigData(ImportResultsWindow.ImportType.Design) { m_lc = new List<int> { 1 }, m_target = "RFC" };
+
+            ResultsPackage package;
+            using (var t = new Transaction(doc, "import"))
+            {
+                t.Start();
+                using (var resCdb = new ResultsPackageCdb(doc, new List<Element> { floor }, ResultsPackageTypes.Reinforcement, UnitsSystem.Metric, config))
+                {
+                    Assert.True(resCdb.InitCdb(cdbPath, CoordinateSystemType.Internal));
+                    package = resCdb.CreateResultsPackage();
+                }
+                t.Commit();
+            }
+
+            // nodes 1, 3 and 4 at (0, 0), (2, -3) and (0, -3)
+            Assert.Equal(new[] { 0.0, 2.0, 0.0 }, package.GetValues(floor.Id, null, "PointBasedX").Select(v => Math.Round(v, 6)));
+            Assert.Equal(new[] { 0.0, -3.0, -3.0 }, package.GetValues(floor.Id, null, "PointBasedY").Select(v => Math.Round(v, 6)));
+            Assert.Equal(new[] { 1.0, 3.0, 4.0 }, package.GetValues(floor.Id, null, "TopMajorAxisRebar"));
+            Directory.Delete(Path.GetDirectoryName(doc.PathName), true);
+            File.Delete(cdbPath);
+        }
     }
 }
