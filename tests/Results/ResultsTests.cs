@@ -92,6 +92,56 @@ namespace BrareRio.Tests.Results
             File.Delete(cdbPath);
         }
 
+        /// <summary>
+        /// A beam's required reinforcement, as beam (kind 1) or design element (kind 3) results (design
+        /// case 1: lower 12, upper 3 cm2), is imported into a reinforcement package with the upper
+        /// value on top and the lower one at the bottom.
+        /// </summary>
+        [Theory]
+        [InlineData(1)]
+        [InlineData(3)]
+        public void BeamReinforcementIsImportedWithTheUpperValueOnTop(int kind)
+        {
+            Document doc = BeamProject(out Element beam, out _, out string cdbPath);
+            using (var cdb = new FileCdb())
+            {
+                Assert.Equal(CdbError.NONE, cdb.open(cdbPath));
+                CdbRecords.WriteRows(cdb.Index, FeaKeys.Reinforcement, 1, new[] { 0.0, 1.0 }
+                    .Select(xi => new ReinforcementRecord { kind = kind, id = 1, xi = xi, as0 = 12.0, as1 = 3.0, Guid = beam.UniqueId }).ToArray());
+            }
+            var importer = (ResultsImporter)Activator.CreateInstance(typeof(ResultsImporter), true);
+            typeof(ResultsImporter).GetField("_doc", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(importer, doc);
+            typeof(ResultsImporter).GetMethod("importAndCreateResultPackage", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(importer, new object[] { cdbPath, "S1", false, new Dictionary<int, (string, ElementId)>(), new Dictionary<int, string> { { 1, "1: ULS" } } });
+
+            var package = ResultsAccess.CreateResultsAccess(doc).ResultsPackages.Single();
+            Assert.Equal(ResultPackageType.Reinforcement, ResultsImporter.DecodeAnalysisInfo(package.AnalysisInfo, out _, out _));
+            var graphs = package.GetLineGraphs(new[] { beam.Id }, new List<ElementId>(), new[] { LinearResultType.LongitudinalTop, LinearResultType.LongitudinalBottom });
+            Assert.Equal(new[] { 3.0, 3.0 }, graphs.Single(g => g.ResultType == LinearResultType.LongitudinalTop).Points.Select(p => p.V));
+            Assert.Equal(new[] { 12.0, 12.0 }, graphs.Single(g => g.ResultType == LinearResultType.LongitudinalBottom).Points.Select(p => p.V));
+            File.Delete(cdbPath);
+        }
+
+        /// <summary>
+        /// Moments at repeated positions without a shear jump leave one segment to smooth: the
+        /// points are kept as they are. A pure-shear state (sx = sy = 0, tau = 5) has its major
+        /// principal value along the bisector of local x and y.
+        /// </summary>
+        [Fact]
+        public void SmoothingWithOneSegmentKeepsThePointsAndPureShearHasItsPrincipalAxisAt45Degrees()
+        {
+            ElementResultLine.SmootheBendingMoments(new[] { 0.0, 1.0, 1.0 }, new[] { 0.0, 5.0, 5.0 }, new[] { 2.0, 2.0, 2.0 }, out var xi, out var moments);
+            Assert.Equal(new[] { 0.0, 1.0, 1.0 }, xi);
+            Assert.Equal(new[] { 0.0, 5.0, 5.0 }, moments);
+
+            var args = new object[] { 0.0, 0.0, 5.0, XYZ.BasisX, XYZ.BasisY, XYZ.BasisZ, null, null, 0.0, 0.0 };
+            typeof(SourceResults).GetMethod("calcMainValue", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+            var s1 = (XYZ)args[6];
+            Assert.Equal(5.0, (double)args[8], 6);
+            Assert.Equal(5.0 / Math.Sqrt(2), s1.X, 6);
+            Assert.Equal(5.0 / Math.Sqrt(2), s1.Y, 6);
+        }
+
         [Fact]
         public void DesignCaseIsCodedIntoTheAnalysisInfoAndDecodedBack()
         {
