@@ -134,7 +134,7 @@ namespace BrareRio.WPF.Math.Geo
 
 
             Vector3D? v = obj as Vector3D?;
-            return base.Equals(obj) &&
+            return v.HasValue &&
                      (((v.Value._x - _x) * (v.Value._x - _x)) + ((v.Value._y - _y) * (v.Value._y - _y))
                                     + ((v.Value._z - _z) * (v.Value._z - _z)) <= Precision.DEps2);
         }
