@@ -148,10 +148,38 @@ namespace BrareRio.WPF
 
             // Window events let the popup move with the window and close on outside clicks or loss
             // of activation.
-            var win = System.Windows.Window.GetWindow(_partRoot);
-            win.LocationChanged += Win_LocationChanged;
-            win.PreviewMouseDown += Win_PreviewMouseDown;
-            win.Deactivated += Win_Deactivated;
+            AttachWindow();
+            this.Loaded -= FilterStringCombo_Loaded;
+            this.Loaded += FilterStringCombo_Loaded;
+            this.Unloaded -= FilterStringCombo_Unloaded;
+            this.Unloaded += FilterStringCombo_Unloaded;
+        }
+
+        private Window _win;
+        private void AttachWindow()
+        {
+            DetachWindow();
+            _win = System.Windows.Window.GetWindow(_partRoot);
+            _win.LocationChanged += Win_LocationChanged;
+            _win.PreviewMouseDown += Win_PreviewMouseDown;
+            _win.Deactivated += Win_Deactivated;
+        }
+        private void DetachWindow()
+        {
+            if (null == _win)
+                return;
+            _win.LocationChanged -= Win_LocationChanged;
+            _win.PreviewMouseDown -= Win_PreviewMouseDown;
+            _win.Deactivated -= Win_Deactivated;
+            _win = null;
+        }
+        private void FilterStringCombo_Loaded(object sender, RoutedEventArgs e)
+        {
+            AttachWindow();
+        }
+        private void FilterStringCombo_Unloaded(object sender, RoutedEventArgs e)
+        {
+            DetachWindow();
         }
 
         private void Win_LocationChanged(object sender, EventArgs e)
