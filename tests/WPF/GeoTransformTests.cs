@@ -74,6 +74,18 @@ namespace BrareRio.Tests.WPF
         }
 
         [Fact]
+        public void ExtrudedSolidShowsItsFarCapToAPlaneFacingIt()
+        {
+            // Wound like the cuboid's section, so the near cap faces -X and the far cap +X.
+            var section = new[] { new Point2D(0, 0), new Point2D(0, 1), new Point2D(2, 1), new Point2D(2, 0) };
+            var solid = Model3D.CreateExtrudedSolid(10, section);
+
+            var faces = solid.Project(Plane3D.CreateYZ());
+            Assert.Single(faces);
+            Assert.Equal(section.OrderBy(p => p.X).ThenBy(p => p.Y), faces[0].OrderBy(p => p.X).ThenBy(p => p.Y));
+        }
+
+        [Fact]
         public void BoundingBoxesGrowByPointsAndMargins()
         {
             var box = new BoundingBox2D(new Point2D(0, 0), new Point2D(10, 4));
@@ -99,6 +111,14 @@ namespace BrareRio.Tests.WPF
             Assert.False(new Point2DEqualityComparer().Equals(new Point2D(1, 1), new Point2D(1, 2)));
             Assert.True(new Point2DEqualityComparer(Point2DEqualityComparerMode.X).Equals(new Point2D(1, 1), new Point2D(1, 2)));
             Assert.False(new Point2DEqualityComparer(2, Point2DEqualityComparerMode.Y).Equals(new Point2D(1, 1), new Point2D(1, 1.02)));
+        }
+
+        [Fact]
+        public void EqualityComparersMergeTheValuesTheyCallEqual()
+        {
+            // Wall thicknesses within 1 cm count as one section thickness.
+            Assert.Equal(2, new[] { 0.2, 0.205, 0.3 }.Distinct(new BrareRio.WPF.Math.LengthEqualityComparer(1e-2)).Count());
+            Assert.Single(new[] { new Point2D(1, 1), new Point2D(1, 2) }.Distinct(new Point2DEqualityComparer(Point2DEqualityComparerMode.X)));
         }
     }
 }
