@@ -42,5 +42,28 @@ namespace BrareRio.Tests.Resources
             Assert.Equal(1.35, component.Factor, 6);
             Assert.Equal(7, new RevitLoadCombinationAgent(doc).Combinations.Single().Number);
         }
+
+        [Fact]
+        public void ANestedCombinationGivesItsLoadCasesTheOuterFactorTimesTheInner()
+        {
+            Document doc = new Autodesk.Revit.ApplicationServices.Application().NewProjectDocument(UnitSystem.Metric);
+            using (var t = new Autodesk.Revit.DB.Transaction(doc, "cases"))
+            {
+                t.Start();
+                LoadCase dead = LoadCase.Create(doc, "G1", LoadNature.Create(doc, "Dead").Id, ElementId.InvalidElementId);
+                dead.Number = 1;
+                LoadCombination inner = LoadCombination.Create(doc, "inner", LoadCombinationType.Combination, LoadCombinationState.Ultimate);
+                inner.SetComponents(new[] { new LoadComponent(dead.Id, 0.8) });
+                LoadCombination outer = LoadCombination.Create(doc, "outer", LoadCombinationType.Combination, LoadCombinationState.Ultimate);
+                outer.SetComponents(new[] { new LoadComponent(inner.Id, 1.5) });
+                t.Commit();
+            }
+            BrareRio.DBUtils.StorableDataHelper<MappedBrarerioLoadNatureDictionary>.Write(doc, new MappedBrarerioLoadNatureDictionary());
+
+            DesignCombination outerCombination = new RevitLoadCombinationAgent(doc).Combinations.Single(c => c.Name == "outer");
+            CombinationFactor factor = outerCombination.Factors.Single();
+            Assert.Equal(1, factor.LoadCaseNumber);
+            Assert.Equal(1.2, factor.Factor, 6);
+        }
     }
 }

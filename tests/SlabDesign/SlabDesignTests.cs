@@ -216,5 +216,18 @@ namespace BrareRio.Tests.SlabDesign
             Assert.Equal(0.016, restored.Layers[3].BarDiameter);
             Assert.Equal(new[] { "LC 7" }, restored.RevitLoadCombinationBlackList);
         }
+
+        [Fact]
+        public void AReplicatedSlabDesignKeepsTheFourLayersOfItsTemplate()
+        {
+            var template = new SlabDesignItem("S1");
+            template.Layers[3].BarDiameter = 0.016;
+
+            var replica = (SlabDesignItem)template.Replicate("S2");
+
+            Assert.Equal(4, replica.Layers.Count);
+            Assert.Equal(template.Layers.Select(l => l.Name), replica.Layers.Select(l => l.Name));
+            Assert.Equal(0.016, replica.Layers[3].BarDiameter);
+        }
     }
 }
