@@ -211,6 +211,19 @@ namespace BrareRio.Tests.BeamDesign
         }
 
         [Fact]
+        public void AReplicatedBeamDesignKeepsTheCrackWidthDataOfItsTemplate()
+        {
+            var template = new BeamDesignItem("B1", new List<DesignLocation>(), new List<string>());
+            template.CrckData.wk = 0.0002;
+            template.CrckData.fcte = 2.9;
+
+            var replica = (BeamDesignItem)template.Replicate("B2");
+
+            Assert.Equal(0.0002, replica.CrckData.wk);
+            Assert.Equal(2.9, replica.CrckData.fcte);
+        }
+
+        [Fact]
         public void ASecondRunOnBeamsOfOneDesignFindsThatDesign()
         {
             Document doc = BeamProject(out _, out FamilyInstance beam);
