@@ -82,14 +82,14 @@ namespace BrareRio.Analysis
             outlineOfSlab.MinimumPoint = outlineOfSlab.MinimumPoint.Subtract(eps3D);
 
             BoundingBoxIntersectsFilter bbIntersections = new BoundingBoxIntersectsFilter(outlineOfSlab);
-            SelectableInViewFilter selectionFilter = new SelectableInViewFilter(this._doc, _uidoc.ActiveGraphicalView.Id);
+            SelectableInViewFilter selectionFilter = new SelectableInViewFilter(this._doc, this._view3D.Id);
             LogicalAndFilter bboxAndSelectable = new LogicalAndFilter(bbIntersections, selectionFilter);
             LogicalAndFilter filter = new LogicalAndFilter(this._loadTypeFilter, bboxAndSelectable);
 
-            FilteredElementCollector collector = new FilteredElementCollector(this._doc, _uidoc.ActiveGraphicalView.Id);
+            FilteredElementCollector collector = new FilteredElementCollector(this._doc, this._view3D.Id);
             IList<Element> loads = collector.WherePasses(filter).ToElements();
 
-            LoadsVisibilityChecker visibleLC = new LoadsVisibilityChecker(this._doc, this._uidoc.ActiveGraphicalView);
+            LoadsVisibilityChecker visibleLC = new LoadsVisibilityChecker(this._doc, this._view3D);
 
             // Snap distance is how far back along the force a ray starts. For a flat analytical
             // surface it grows by the gap between the physical top and the analytical plane. For
@@ -105,7 +105,7 @@ namespace BrareRio.Analysis
             foreach (Element eachLoad in loads)
             {
                 LoadBase currentLoad = eachLoad as LoadBase;
-                if (currentLoad != null && eachLoad.Category.get_Visible(this._uidoc.ActiveGraphicalView) && visibleLC.IsVisible(currentLoad))
+                if (currentLoad != null && eachLoad.Category.get_Visible(this._view3D) && visibleLC.IsVisible(currentLoad))
                 {
                     // A load hosted on this element's analytical model counts at once; a load
                     // hosted elsewhere is never ray-tested.
