@@ -8,9 +8,14 @@ namespace Autodesk.Revit.DB
 
         public XYZ Max { get; set; } = XYZ.Zero;
 
-        public Transform Transform { get; set; } = Transform.Identity;
+        private Transform m_transform = Transform.Identity;
+
+        /// <summary>A copy each way, as in Revit: changing the transform read does not move the box.</summary>
+        public Transform Transform { get => new Transform(m_transform); set => m_transform = new Transform(value); }
 
         public bool Enabled { get; set; } = true;
+
+        internal BoundingBoxXYZ Copy() => new BoundingBoxXYZ { Min = Min, Max = Max, Transform = m_transform, Enabled = Enabled };
 
         /// <summary>Sets the corner of the given index: 0 is Min, 1 is Max.</summary>
         public void set_Bounds(int bound, XYZ xyz)

@@ -99,7 +99,10 @@ namespace Autodesk.Revit.DB
         /// <summary>The origin of the view plane.</summary>
         public XYZ Origin { get; set; } = XYZ.Zero;
 
-        public BoundingBoxXYZ CropBox { get; set; }
+        private BoundingBoxXYZ m_cropBox;
+
+        /// <summary>A copy each way, as in Revit: a crop box read and changed is set back to take effect.</summary>
+        public BoundingBoxXYZ CropBox { get => m_cropBox?.Copy(); set => m_cropBox = value?.Copy(); }
 
         public bool CropBoxActive { get; set; }
 
