@@ -149,25 +149,29 @@ namespace BrareRio.Tests.ColumnDesign
             }, lines.Skip(sln).Take(6));
         }
 
+        /// <summary>Turns creep on (coefficient 2, imperfection 1/200) and writes the creep calculation.</summary>
+        private static string[] CreepCalculationLines(ColumnDesignDlgModel data, out ColumnCreepHandler creep, out ColumnImperfectionHandler imperfections)
+        {
+            data.Design.ConsiderCreep = true;
+            data.Design.FinalCreepCoefficient = 2.0;
+            data.Design.GeometricImperfectionXY = 0.005;
+            imperfections = new ColumnImperfectionHandler(data);
+            imperfections.SetupImperfections();
+            creep = new ColumnCreepHandler(data);
+            using (var stream = new MemoryStream())
+            {
+                using (var writer = new StreamWriter(stream))
+                    creep.WriteStar2CreepCalculation(writer, 0, System.Globalization.CultureInfo.InvariantCulture.NumberFormat, imperfections);
+                return System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            }
+        }
+
         [Fact]
         public void CreepCasesCopyOnlyLoadCasesWithPsi2AndCarryTheCombinationsImperfection()
         {
             Document doc = ColumnProject(out Element column).Application.ActiveUIDocument.Document;
             ColumnDesignDlgModel data = DialogData(doc, column, withSecondCombination: true);
-            data.Design.ConsiderCreep = true;
-            data.Design.FinalCreepCoefficient = 2.0;
-            data.Design.GeometricImperfectionXY = 0.005;
-            var imperfections = new ColumnImperfectionHandler(data);
-            imperfections.SetupImperfections();
-            var creep = new ColumnCreepHandler(data);
-
-            string[] lines;
-            using (var stream = new MemoryStream())
-            {
-                using (var writer = new StreamWriter(stream))
-                    creep.WriteStar2CreepCalculation(writer, 0, System.Globalization.CultureInfo.InvariantCulture.NumberFormat, imperfections);
-                lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-            }
+            string[] lines = CreepCalculationLines(data, out ColumnCreepHandler creep, out ColumnImperfectionHandler imperfections);
 
             // Combination 1: its creep case 8001 copies G (psi2 1.0) and Q (psi2 0.3) with the
             // column's imperfection, half way up (quam), against the column's deflection (-y).
@@ -190,20 +194,7 @@ namespace BrareRio.Tests.ColumnDesign
             {
                 Id = 3, ActionType = AT.comb_fi, Designation = "G(1)", Factors = { new CombinationFactor(1, 1.0, 1.0) },
             }));
-            data.Design.ConsiderCreep = true;
-            data.Design.FinalCreepCoefficient = 2.0;
-            data.Design.GeometricImperfectionXY = 0.005;
-            var imperfections = new ColumnImperfectionHandler(data);
-            imperfections.SetupImperfections();
-            var creep = new ColumnCreepHandler(data);
-
-            string[] lines;
-            using (var stream = new MemoryStream())
-            {
-                using (var writer = new StreamWriter(stream))
-                    creep.WriteStar2CreepCalculation(writer, 0, System.Globalization.CultureInfo.InvariantCulture.NumberFormat, imperfections);
-                lines = System.Text.Encoding.UTF8.GetString(stream.ToArray()).Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-            }
+            string[] lines = CreepCalculationLines(data, out ColumnCreepHandler creep, out ColumnImperfectionHandler imperfections);
 
             // the fire combination 3 gets no creep case, combination 2 (no psi2) none either, and
             // the calculation asks only for the case that was written, 8001
