@@ -27,7 +27,7 @@ namespace BrareRio.Revit.Geometry
             // that trimming one with MakeBound does not change the other.
             if (p0 < 0)
             {
-                int cnt = (int)arcs.Count;
+                int cnt = arcs.Count;
                 for (int i = 1; i <= cnt; i++)
                 {
                     arcs.Add(arcs[cnt - i].Clone());
@@ -340,7 +340,7 @@ namespace BrareRio.Revit.Geometry
                 // exceptional case of collinear vector
                 if (last is Line && next is Line
                     && GeometryHelper.isParallel((last as Line).Direction, (next as Line).Direction, tol))
-                    res[res.Count - 1] = Line.CreateBound(last.GetEndPoint(0), next.GetEndPoint(1)) as Curve;
+                    res[res.Count - 1] = Line.CreateBound(last.GetEndPoint(0), next.GetEndPoint(1));
 
                 else
                     res.Add(next);

@@ -25,7 +25,7 @@ namespace BrareRio.Revit.Geometry
 				options.ComputeReferences = true;
 				options.IncludeNonVisibleObjects = true;
 				options.DetailLevel = ViewDetailLevel.Fine;
-				GeometryElement geometry = ((Element)dividedSurface).get_Geometry(options);
+				GeometryElement geometry = dividedSurface.get_Geometry(options);
 				foreach (GeometryObject item in geometry)
 				{
 					if (item is Curve)
@@ -35,7 +35,7 @@ namespace BrareRio.Revit.Geometry
 						list.Add((item as Curve).Clone());
 					}
 				}
-				revitDoc.Delete(((Element)dividedSurface).Id);
+				revitDoc.Delete(dividedSurface.Id);
 				subTransaction.RollBack();
 			}
 			return list;
@@ -59,7 +59,7 @@ namespace BrareRio.Revit.Geometry
 				// curves.
 				dividedSurface.VSpacingRule.SetLayoutNone();
 				revitDoc.Regenerate();
-				GeometryElement geometry = ((Element)dividedSurface).get_Geometry(options);
+				GeometryElement geometry = dividedSurface.get_Geometry(options);
 				foreach (GeometryObject item in geometry)
 				{
 					if (item is Curve)
@@ -71,7 +71,7 @@ namespace BrareRio.Revit.Geometry
 				dividedSurface.VSpacingRule.SetLayoutMaximumSpacing(vDist, SpacingRuleJustification.End, 0.0, 0.0);
 				dividedSurface.USpacingRule.SetLayoutNone();
 				revitDoc.Regenerate();
-				geometry = ((Element)dividedSurface).get_Geometry(options);
+				geometry = dividedSurface.get_Geometry(options);
 				foreach (GeometryObject item2 in geometry)
 				{
 					if (item2 is Curve)
@@ -79,7 +79,7 @@ namespace BrareRio.Revit.Geometry
 						list2.Add((item2 as Curve).Clone());
 					}
 				}
-				revitDoc.Delete(((Element)dividedSurface).Id);
+				revitDoc.Delete(dividedSurface.Id);
 				subTransaction.RollBack();
 			}
 			return Tuple.Create(list, list2);
@@ -94,9 +94,9 @@ namespace BrareRio.Revit.Geometry
 			XYZ pt3 = curve.Evaluate(stPm + 0.6667 * num, normalized: true);
 			XYZ pt4 = curve.Evaluate(endPm, normalized: true);
 			Line line = Line.CreateBound(pt, pt4);
-			if (Utils.Math.isLessOrEqual(((Curve)line).Distance(pt2), tol))
+			if (Utils.Math.isLessOrEqual(line.Distance(pt2), tol))
 			{
-				return Utils.Math.isLessOrEqual(((Curve)line).Distance(pt3), tol);
+				return Utils.Math.isLessOrEqual(line.Distance(pt3), tol);
 			}
 			return false;
 		}
@@ -123,14 +123,14 @@ namespace BrareRio.Revit.Geometry
 			// the third argument.
 			Arc arc = Arc.Create(pt, pt2, startPoint);
 			bool flag = true;
-			double num2 = num / (double)nSeg;
+			double num2 = num / nSeg;
 			// Only the nSeg - 1 interior samples are tested. The end points and midpoint lie on
 			// the arc by construction.
 			for (int i = 1; i < nSeg; i++)
 			{
-				double stPm2 = stPm + (double)i * num2;
+				double stPm2 = stPm + i * num2;
 				XYZ pt3 = curve.Evaluate(stPm2, normalized: true);
-				double num3 = ((Curve)arc).Distance(pt3);
+				double num3 = arc.Distance(pt3);
 				if (Utils.Math.isGreater(num3, tol))
 				{
 					flag = false;
@@ -150,9 +150,9 @@ namespace BrareRio.Revit.Geometry
 			// input it is reinserted at index 1, so the end points come first among the candidate
 			// points. For example, p0..p4 becomes p0, p4, p1, p2, p3.
 			List<XYZ> list = poly.Take(poly.Count - 1).ToList();
-			if (!((IEnumerable<XYZ>)poly).First().IsEqual(((IEnumerable<XYZ>)poly).Last(), tol))
+			if (!poly.First().IsEqual(poly.Last(), tol))
 			{
-				list.Insert(1, ((IEnumerable<XYZ>)poly).Last());
+				list.Insert(1, poly.Last());
 			}
 			Tuple<XYZ, XYZ, XYZ> tuple = DBUtils.CurveGeometryHelper.findThreeNoncollinearPoints(list);
 			if (tuple == null)
@@ -164,7 +164,7 @@ namespace BrareRio.Revit.Geometry
 			// The first point is skipped: it is either a fitting point or equal to the last one.
 			foreach (XYZ item in poly.Skip(1))
 			{
-				double num = ((Curve)arc).Distance(item);
+				double num = arc.Distance(item);
 				if (Utils.Math.isGreater(num, tol))
 				{
 					flag = false;
@@ -186,12 +186,12 @@ namespace BrareRio.Revit.Geometry
 			XYZ pt2 = curve.Evaluate(stPm + 0.5 * num, normalized: true);
 			XYZ pt3 = curve.Evaluate(endPm, normalized: true);
 			bool flag = true;
-			double num2 = num / (double)nSeg;
+			double num2 = num / nSeg;
 			Arc arc = Arc.Create(pt, pt2, curve.Evaluate(stPm + 0.25 * num, normalized: true));
 			for (int i = 1; i < nSeg; i++)
 			{
-				double value = stPm + (double)i * num2;
-				XYZ pt4 = ((Curve)arc).Evaluate(value, normalized: true);
+				double value = stPm + i * num2;
+				XYZ pt4 = arc.Evaluate(value, normalized: true);
 				double num3 = curve.Distance(pt4);
 				if (!Utils.Math.isAlmostEqualTo(num3, 0.0, tol))
 				{
@@ -204,8 +204,8 @@ namespace BrareRio.Revit.Geometry
 				Arc arc2 = Arc.Create(pt2, pt3, curve.Evaluate(stPm + 0.75 * num, normalized: true));
 				for (int j = 1; j < nSeg; j++)
 				{
-					double value2 = stPm + (double)j * num2;
-					XYZ pt5 = ((Curve)arc2).Evaluate(value2, normalized: true);
+					double value2 = stPm + j * num2;
+					XYZ pt5 = arc2.Evaluate(value2, normalized: true);
 					double num4 = curve.Distance(pt5);
 					if (!Utils.Math.isAlmostEqualTo(num4, 0.0, tol))
 					{
@@ -235,7 +235,7 @@ namespace BrareRio.Revit.Geometry
 		{
 			List<Curve> list = new List<Curve>();
 			// Exact type test, so only Line itself is passed through unchanged.
-			if (((object)cv).GetType() == typeof(Line))
+			if (cv.GetType() == typeof(Line))
 			{
 				list.Add(cv);
 			}
@@ -245,7 +245,7 @@ namespace BrareRio.Revit.Geometry
 				List<Curve> list2 = simplifyComplexCurve(cv, 0.0, 1.0, extTol, tol, isRelativeTol, arcsAreValid: false);
 				foreach (Curve item in list2)
 				{
-					if (((object)item).GetType() == typeof(Line))
+					if (item.GetType() == typeof(Line))
 					{
 						list.Add(item);
 					}
@@ -277,11 +277,11 @@ namespace BrareRio.Revit.Geometry
 		public static List<Curve> toBasicCurves(Curve cv, double extTol = 0.1, bool isRelativeTol = false)
 		{
 			List<Curve> list = new List<Curve>();
-			if (((object)cv).GetType() == typeof(Line))
+			if (cv.GetType() == typeof(Line))
 			{
 				list.Add(cv);
 			}
-			else if (((object)cv).GetType() == typeof(Arc))
+			else if (cv.GetType() == typeof(Arc))
 			{
 				// An unbound arc is a full circle and is split into bound arcs.
 				if (cv.IsBound)
@@ -302,7 +302,7 @@ namespace BrareRio.Revit.Geometry
 					list.AddRange(DBUtils.CurveGeometryHelper.splitUnboundArc(cv as Arc));
 				}
 			}
-			else if (((object)cv).GetType() == typeof(Ellipse))
+			else if (cv.GetType() == typeof(Ellipse))
 			{
 				list.AddRange(approximateAsArcSegments(cv as Ellipse));
 			}
@@ -381,13 +381,13 @@ namespace BrareRio.Revit.Geometry
 			XYZ pt = curve.Evaluate(stPm, normalized: true);
 			XYZ pt2 = curve.Evaluate(endPm, normalized: true);
 			Line line = Line.CreateBound(pt, pt2);
-			double num2 = num / (double)nSeg;
+			double num2 = num / nSeg;
 			double num3 = double.NegativeInfinity;
 			for (int i = 1; i < nSeg - 1; i++)
 			{
-				double stPm2 = stPm + (double)i * num2;
+				double stPm2 = stPm + i * num2;
 				XYZ pt3 = curve.Evaluate(stPm2, normalized: true);
-				double num4 = ((Curve)line).Distance(pt3);
+				double num4 = line.Distance(pt3);
 				if (Utils.Math.isGreater(num4, num3))
 				{
 					num3 = num4;
@@ -448,20 +448,20 @@ namespace BrareRio.Revit.Geometry
 			// Intersect reports Disjoint and the method returns null.
 			Line curve = Line.CreateBound(origin - direction * num3, origin + direction * num3);
 			Line curve2 = Line.CreateBound(center + xYZ * num3, center - xYZ * num3);
-			SetComparisonResult setComparisonResult = ((Curve)curve).Intersect((Curve)curve2, out var resultArray);
+			SetComparisonResult setComparisonResult = curve.Intersect(curve2, out var resultArray);
 			if (setComparisonResult == SetComparisonResult.Disjoint)
 			{
 				return null;
 			}
 			XYZ xyzPoint = resultArray[0].XYZPoint;
-			IntersectionResult intersectionResult = ((Curve)ellipse).Project(xYZ2);
+			IntersectionResult intersectionResult = ellipse.Project(xYZ2);
 			if (intersectionResult == null)
 			{
 				return null;
 			}
 			double parameter = intersectionResult.Parameter;
 			Line curve3 = Line.CreateBound(xyzPoint - direction * num3, xyzPoint + direction * num3);
-			SetComparisonResult setComparisonResult2 = ((Curve)ellipse).Intersect((Curve)curve3, out var resultArray2);
+			SetComparisonResult setComparisonResult2 = ellipse.Intersect(curve3, out var resultArray2);
 			if (setComparisonResult2 == SetComparisonResult.Disjoint)
 			{
 				return null;
@@ -487,7 +487,7 @@ namespace BrareRio.Revit.Geometry
 			Plane obj = Plane.CreateByNormalAndOrigin(-xdir, center);
 			Transform transform2 = Transform.CreateReflection(obj);
 			XYZ xyzPointByReflection = transform2.OfPoint(xYZ6);
-			IntersectionResult intersectionResult3 = ((Curve)ellipse).Project(xyzPointByReflection);
+			IntersectionResult intersectionResult3 = ellipse.Project(xyzPointByReflection);
 			if (intersectionResult3 == null)
 			{
 				return null;
@@ -495,8 +495,8 @@ namespace BrareRio.Revit.Geometry
 			double num5 = intersectionResult3.Parameter - parameter;
 			double num6 = num5 + num4 * 2.0;
 			double num7 = num6 + num5 - num4;
-			XYZ pointA = ((Curve)ellipse).Evaluate(parameter + num6, normalized: false);
-			XYZ pointB = ((Curve)ellipse).Evaluate(parameter + num7, normalized: false);
+			XYZ pointA = ellipse.Evaluate(parameter + num6, normalized: false);
+			XYZ pointB = ellipse.Evaluate(parameter + num7, normalized: false);
 			Arc arc = Arc.Create(pointB, xYZ6, xYZ2);
 			Arc arc2 = Arc.Create(xYZ6, xyzPointByReflection, xYZ3);
 			Arc arc3 = Arc.Create(xyzPointByReflection, pointA, center - num * xdir);
