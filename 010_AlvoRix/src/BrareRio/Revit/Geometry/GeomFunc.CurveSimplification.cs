@@ -11,7 +11,7 @@ namespace BrareRio.Revit.Geometry
 		[Obsolete("in BrareRio.DBUtils.GeometryHelper verschoben")]
 		public static List<Curve> getSurfaceGridCurves(Document revitDoc, Face aFace, double uDist, double vDist, double angle = 0.0)
 		{
-			List<Curve> list = new List<Curve>();
+			List<Curve> gridCurves = new List<Curve>();
 			// Everything is built inside a subtransaction that is rolled back, so the document is
 			// left unchanged. SubTransaction requires an open Transaction.
 			using (SubTransaction subTransaction = new SubTransaction(revitDoc))
@@ -32,20 +32,20 @@ namespace BrareRio.Revit.Geometry
 					{
 						// Cloned because the source geometry belongs to an element that is deleted
 						// and rolled back below.
-						list.Add((item as Curve).Clone());
+						gridCurves.Add((item as Curve).Clone());
 					}
 				}
 				revitDoc.Delete(dividedSurface.Id);
 				subTransaction.RollBack();
 			}
-			return list;
+			return gridCurves;
 		}
 
 		[Obsolete("in BrareRio.DBUtils.GeometryHelper verschoben")]
 		public static Tuple<List<Curve>, List<Curve>> getSurfaceGridCurvesUV(Document revitDoc, Face aFace, double uDist, double vDist, double angle = 0.0)
 		{
-			List<Curve> list = new List<Curve>();
-			List<Curve> list2 = new List<Curve>();
+			List<Curve> uCurves = new List<Curve>();
+			List<Curve> vCurves = new List<Curve>();
 			using (SubTransaction subTransaction = new SubTransaction(revitDoc))
 			{
 				subTransaction.Start();
@@ -64,7 +64,7 @@ namespace BrareRio.Revit.Geometry
 				{
 					if (item is Curve)
 					{
-						list.Add((item as Curve).Clone());
+						uCurves.Add((item as Curve).Clone());
 					}
 				}
 				// Second pass swaps which rule is empty, yielding only the V-direction curves.
@@ -72,31 +72,31 @@ namespace BrareRio.Revit.Geometry
 				dividedSurface.USpacingRule.SetLayoutNone();
 				revitDoc.Regenerate();
 				geometry = dividedSurface.get_Geometry(options);
-				foreach (GeometryObject item2 in geometry)
+				foreach (GeometryObject item in geometry)
 				{
-					if (item2 is Curve)
+					if (item is Curve)
 					{
-						list2.Add((item2 as Curve).Clone());
+						vCurves.Add((item as Curve).Clone());
 					}
 				}
 				revitDoc.Delete(dividedSurface.Id);
 				subTransaction.RollBack();
 			}
-			return Tuple.Create(list, list2);
+			return Tuple.Create(uCurves, vCurves);
 		}
 
 		public static bool isAlmostLine(Curve curve, double stPm = 0.0, double endPm = 1.0, double tol = 1E-08)
 		{
-			double num = endPm - stPm;
-			XYZ pt = curve.Evaluate(stPm, normalized: true);
+			double range = endPm - stPm;
+			XYZ startPt = curve.Evaluate(stPm, normalized: true);
 			// Only two interior samples, at one and two thirds, are tested against the chord.
-			XYZ pt2 = curve.Evaluate(stPm + 0.3333 * num, normalized: true);
-			XYZ pt3 = curve.Evaluate(stPm + 0.6667 * num, normalized: true);
-			XYZ pt4 = curve.Evaluate(endPm, normalized: true);
-			Line line = Line.CreateBound(pt, pt4);
-			if (Utils.Math.isLessOrEqual(line.Distance(pt2), tol))
+			XYZ oneThirdPt = curve.Evaluate(stPm + 0.3333 * range, normalized: true);
+			XYZ twoThirdsPt = curve.Evaluate(stPm + 0.6667 * range, normalized: true);
+			XYZ endPt = curve.Evaluate(endPm, normalized: true);
+			Line chord = Line.CreateBound(startPt, endPt);
+			if (Utils.Math.isLessOrEqual(chord.Distance(oneThirdPt), tol))
 			{
-				return Utils.Math.isLessOrEqual(line.Distance(pt3), tol);
+				return Utils.Math.isLessOrEqual(chord.Distance(twoThirdsPt), tol);
 			}
 			return false;
 		}
@@ -115,29 +115,29 @@ namespace BrareRio.Revit.Geometry
 
 		public static bool isAlmostArc(Curve curve, double stPm = 0.0, double endPm = 1.0, int nSeg = 10, double tol = 1E-08)
 		{
-			double num = endPm - stPm;
-			XYZ pt = curve.Evaluate(stPm, normalized: true);
-			XYZ startPoint = curve.Evaluate(stPm + 0.5 * num, normalized: true);
-			XYZ pt2 = curve.Evaluate(endPm, normalized: true);
+			double range = endPm - stPm;
+			XYZ startPt = curve.Evaluate(stPm, normalized: true);
+			XYZ midPt = curve.Evaluate(stPm + 0.5 * range, normalized: true);
+			XYZ endPt = curve.Evaluate(endPm, normalized: true);
 			// Arc.Create takes the two end points and then a point on the arc, so the midpoint is
 			// the third argument.
-			Arc arc = Arc.Create(pt, pt2, startPoint);
-			bool flag = true;
-			double num2 = num / nSeg;
+			Arc arc = Arc.Create(startPt, endPt, midPt);
+			bool isArc = true;
+			double step = range / nSeg;
 			// Only the nSeg - 1 interior samples are tested. The end points and midpoint lie on
 			// the arc by construction.
 			for (int i = 1; i < nSeg; i++)
 			{
-				double stPm2 = stPm + i * num2;
-				XYZ pt3 = curve.Evaluate(stPm2, normalized: true);
-				double num3 = arc.Distance(pt3);
-				if (Utils.Math.isGreater(num3, tol))
+				double param = stPm + i * step;
+				XYZ samplePt = curve.Evaluate(param, normalized: true);
+				double dist = arc.Distance(samplePt);
+				if (Utils.Math.isGreater(dist, tol))
 				{
-					flag = false;
+					isArc = false;
 					break;
 				}
 			}
-			return flag;
+			return isArc;
 		}
 
 		public static bool isAlmostArc(List<XYZ> poly, double tol = 1E-08)
@@ -149,29 +149,29 @@ namespace BrareRio.Revit.Geometry
 			// The last point is dropped as a duplicate of the first for closed input. For open
 			// input it is reinserted at index 1, so the end points come first among the candidate
 			// points. For example, p0..p4 becomes p0, p4, p1, p2, p3.
-			List<XYZ> list = poly.Take(poly.Count - 1).ToList();
+			List<XYZ> candidates = poly.Take(poly.Count - 1).ToList();
 			if (!poly.First().IsEqual(poly.Last(), tol))
 			{
-				list.Insert(1, poly.Last());
+				candidates.Insert(1, poly.Last());
 			}
-			Tuple<XYZ, XYZ, XYZ> tuple = DBUtils.CurveGeometryHelper.findThreeNoncollinearPoints(list);
-			if (tuple == null)
+			Tuple<XYZ, XYZ, XYZ> fitPts = DBUtils.CurveGeometryHelper.findThreeNoncollinearPoints(candidates);
+			if (fitPts == null)
 			{
 				return false;
 			}
-			Arc arc = Arc.Create(tuple.Item1, tuple.Item2, tuple.Item3);
-			bool flag = true;
+			Arc arc = Arc.Create(fitPts.Item1, fitPts.Item2, fitPts.Item3);
+			bool isArc = true;
 			// The first point is skipped: it is either a fitting point or equal to the last one.
 			foreach (XYZ item in poly.Skip(1))
 			{
-				double num = arc.Distance(item);
-				if (Utils.Math.isGreater(num, tol))
+				double dist = arc.Distance(item);
+				if (Utils.Math.isGreater(dist, tol))
 				{
-					flag = false;
+					isArc = false;
 					break;
 				}
 			}
-			return flag;
+			return isArc;
 		}
 
 		/// <summary>
@@ -181,105 +181,105 @@ namespace BrareRio.Revit.Geometry
 		/// </summary>
 		private static bool isAlmostTwoArcs(Curve curve, double stPm = 0.0, double endPm = 1.0, int nSeg = 10, double tol = 1E-08)
 		{
-			double num = endPm - stPm;
-			XYZ pt = curve.Evaluate(stPm, normalized: true);
-			XYZ pt2 = curve.Evaluate(stPm + 0.5 * num, normalized: true);
-			XYZ pt3 = curve.Evaluate(endPm, normalized: true);
-			bool flag = true;
-			double num2 = num / nSeg;
-			Arc arc = Arc.Create(pt, pt2, curve.Evaluate(stPm + 0.25 * num, normalized: true));
+			double range = endPm - stPm;
+			XYZ startPt = curve.Evaluate(stPm, normalized: true);
+			XYZ midPt = curve.Evaluate(stPm + 0.5 * range, normalized: true);
+			XYZ endPt = curve.Evaluate(endPm, normalized: true);
+			bool isTwoArcs = true;
+			double step = range / nSeg;
+			Arc firstArc = Arc.Create(startPt, midPt, curve.Evaluate(stPm + 0.25 * range, normalized: true));
 			for (int i = 1; i < nSeg; i++)
 			{
-				double value = stPm + i * num2;
-				XYZ pt4 = arc.Evaluate(value, normalized: true);
-				double num3 = curve.Distance(pt4);
-				if (!Utils.Math.isAlmostEqualTo(num3, 0.0, tol))
+				double param = stPm + i * step;
+				XYZ arcPt = firstArc.Evaluate(param, normalized: true);
+				double dist = curve.Distance(arcPt);
+				if (!Utils.Math.isAlmostEqualTo(dist, 0.0, tol))
 				{
-					flag = false;
+					isTwoArcs = false;
 					break;
 				}
 			}
-			if (flag)
+			if (isTwoArcs)
 			{
-				Arc arc2 = Arc.Create(pt2, pt3, curve.Evaluate(stPm + 0.75 * num, normalized: true));
+				Arc secondArc = Arc.Create(midPt, endPt, curve.Evaluate(stPm + 0.75 * range, normalized: true));
 				for (int j = 1; j < nSeg; j++)
 				{
-					double value2 = stPm + j * num2;
-					XYZ pt5 = arc2.Evaluate(value2, normalized: true);
-					double num4 = curve.Distance(pt5);
-					if (!Utils.Math.isAlmostEqualTo(num4, 0.0, tol))
+					double param = stPm + j * step;
+					XYZ arcPt = secondArc.Evaluate(param, normalized: true);
+					double dist = curve.Distance(arcPt);
+					if (!Utils.Math.isAlmostEqualTo(dist, 0.0, tol))
 					{
-						flag = false;
+						isTwoArcs = false;
 						break;
 					}
 				}
 			}
-			return flag;
+			return isTwoArcs;
 		}
 
 		public static List<Curve> toLines(IEnumerable<Curve> curves, double extTol = 0.1, bool isRelativeTol = false)
 		{
-			List<Curve> list = new List<Curve>();
-			foreach (Curve curf in curves)
+			List<Curve> lines = new List<Curve>();
+			foreach (Curve curve in curves)
 			{
-				List<Curve> collection = toLines(curf, extTol, isRelativeTol);
-				if (collection.Any())
+				List<Curve> curveLines = toLines(curve, extTol, isRelativeTol);
+				if (curveLines.Any())
 				{
-					list.AddRange(collection);
+					lines.AddRange(curveLines);
 				}
 			}
-			return list;
+			return lines;
 		}
 
 		public static List<Curve> toLines(Curve cv, double extTol = 0.1, bool isRelativeTol = false)
 		{
-			List<Curve> list = new List<Curve>();
+			List<Curve> lines = new List<Curve>();
 			// Exact type test, so only Line itself is passed through unchanged.
 			if (cv.GetType() == typeof(Line))
 			{
-				list.Add(cv);
+				lines.Add(cv);
 			}
 			else
 			{
 				double tol = (isRelativeTol ? getAbsoluteTolerance(cv, 0.0, 1.0, extTol) : extTol);
-				List<Curve> list2 = simplifyComplexCurve(cv, 0.0, 1.0, extTol, tol, isRelativeTol, arcsAreValid: false);
-				foreach (Curve item in list2)
+				List<Curve> pieces = simplifyComplexCurve(cv, 0.0, 1.0, extTol, tol, isRelativeTol, arcsAreValid: false);
+				foreach (Curve item in pieces)
 				{
 					if (item.GetType() == typeof(Line))
 					{
-						list.Add(item);
+						lines.Add(item);
 					}
 					else
 					{
 						// Arcs left by the simplification are replaced by their tessellation
 						// polyline.
-						list.AddRange(xyzSet2curveSet(item.Tessellate(), false));
+						lines.AddRange(xyzSet2curveSet(item.Tessellate(), false));
 					}
 				}
 			}
-			return list;
+			return lines;
 		}
 
 		public static List<Curve> toBasicCurves(IEnumerable<Curve> curves, double extTol = 0.1, bool isRelativeTol = false)
 		{
-			List<Curve> list = new List<Curve>();
-			foreach (Curve curf in curves)
+			List<Curve> basicCurves = new List<Curve>();
+			foreach (Curve curve in curves)
 			{
-				List<Curve> collection = toBasicCurves(curf, extTol, isRelativeTol);
-				if (collection.Any())
+				List<Curve> curvePieces = toBasicCurves(curve, extTol, isRelativeTol);
+				if (curvePieces.Any())
 				{
-					list.AddRange(collection);
+					basicCurves.AddRange(curvePieces);
 				}
 			}
-			return list;
+			return basicCurves;
 		}
 
 		public static List<Curve> toBasicCurves(Curve cv, double extTol = 0.1, bool isRelativeTol = false)
 		{
-			List<Curve> list = new List<Curve>();
+			List<Curve> basicCurves = new List<Curve>();
 			if (cv.GetType() == typeof(Line))
 			{
-				list.Add(cv);
+				basicCurves.Add(cv);
 			}
 			else if (cv.GetType() == typeof(Arc))
 			{
@@ -290,85 +290,85 @@ namespace BrareRio.Revit.Geometry
 					// A bound arc whose sagitta is within tolerance becomes its chord.
 					if (isAlmostLine(cv, 0.0, 1.0, tol))
 					{
-						list.Add(Line.CreateBound(cv.GetEndPoint(0), cv.GetEndPoint(1)));
+						basicCurves.Add(Line.CreateBound(cv.GetEndPoint(0), cv.GetEndPoint(1)));
 					}
 					else
 					{
-						list.Add(cv);
+						basicCurves.Add(cv);
 					}
 				}
 				else
 				{
-					list.AddRange(DBUtils.CurveGeometryHelper.splitUnboundArc(cv as Arc));
+					basicCurves.AddRange(DBUtils.CurveGeometryHelper.splitUnboundArc(cv as Arc));
 				}
 			}
 			else if (cv.GetType() == typeof(Ellipse))
 			{
-				list.AddRange(approximateAsArcSegments(cv as Ellipse));
+				basicCurves.AddRange(approximateAsArcSegments(cv as Ellipse));
 			}
 			else
 			{
-				double tol2 = (isRelativeTol ? getAbsoluteTolerance(cv, 0.0, 1.0, extTol) : extTol);
-				list.AddRange(simplifyComplexCurve(cv, 0.0, 1.0, extTol, tol2, isRelativeTol, arcsAreValid: true));
+				double tol = (isRelativeTol ? getAbsoluteTolerance(cv, 0.0, 1.0, extTol) : extTol);
+				basicCurves.AddRange(simplifyComplexCurve(cv, 0.0, 1.0, extTol, tol, isRelativeTol, arcsAreValid: true));
 			}
-			return list;
+			return basicCurves;
 		}
 
 		private static List<Curve> simplifyComplexCurve(Curve cv, double stPm, double endPm, double relTol, double absTol, bool isRelativeTol, bool arcsAreValid)
 		{
-			List<Curve> list = new List<Curve>();
-			double num = endPm - stPm;
-			XYZ pt = cv.Evaluate(stPm, normalized: true);
-			XYZ pt2 = cv.Evaluate(stPm + num * 0.5, normalized: true);
-			XYZ pt3 = cv.Evaluate(endPm, normalized: true);
+			List<Curve> pieces = new List<Curve>();
+			double range = endPm - stPm;
+			XYZ startPt = cv.Evaluate(stPm, normalized: true);
+			XYZ midPt = cv.Evaluate(stPm + range * 0.5, normalized: true);
+			XYZ endPt = cv.Evaluate(endPm, normalized: true);
 			if (isAlmostLine(cv, stPm, endPm, absTol))
 			{
-				list.Add(Line.CreateBound(pt, pt3));
-				return list;
+				pieces.Add(Line.CreateBound(startPt, endPt));
+				return pieces;
 			}
 			if (arcsAreValid)
 			{
 				// Arc.Create needs three non-collinear points, so the chord directions from the
 				// midpoint are checked for parallelism before any arc is tried.
-				bool flag = !DBUtils.GeometryHelper.isParallel((pt2 - pt).Normalize(), (pt2 - pt3).Normalize());
-				if (flag && isAlmostArc(cv, stPm, endPm, 10, absTol))
+				bool canBeArc = !DBUtils.GeometryHelper.isParallel((midPt - startPt).Normalize(), (midPt - endPt).Normalize());
+				if (canBeArc && isAlmostArc(cv, stPm, endPm, 10, absTol))
 				{
-					Arc item = Arc.Create(pt, pt3, pt2);
-					list.Add(item);
-					return list;
+					Arc arc = Arc.Create(startPt, endPt, midPt);
+					pieces.Add(arc);
+					return pieces;
 				}
 			}
 			// Bisects the normalized range until a piece is a line or an arc. Below this span the
 			// piece is tessellated instead, which ends the recursion.
-			if (Utils.Math.isGreaterOrEqual(0.5 * num, 2.0 * GeomFunc.ShortCurveTolerance))
+			if (Utils.Math.isGreaterOrEqual(0.5 * range, 2.0 * GeomFunc.ShortCurveTolerance))
 			{
 				// With a relative tolerance each half gets its own absolute tolerance, measured
 				// against that half's chord.
-				double tol = (isRelativeTol ? getAbsoluteTolerance(cv, stPm, stPm + num * 0.5, relTol) : relTol);
-				List<Curve> list2 = simplifyComplexCurve(cv, stPm, stPm + num * 0.5, relTol, tol, isRelativeTol, arcsAreValid);
-				if (list2.Any())
+				double firstTol = (isRelativeTol ? getAbsoluteTolerance(cv, stPm, stPm + range * 0.5, relTol) : relTol);
+				List<Curve> firstHalf = simplifyComplexCurve(cv, stPm, stPm + range * 0.5, relTol, firstTol, isRelativeTol, arcsAreValid);
+				if (firstHalf.Any())
 				{
-					list.AddRange(list2);
+					pieces.AddRange(firstHalf);
 				}
-				double tol2 = (isRelativeTol ? getAbsoluteTolerance(cv, stPm + num * 0.5, endPm, relTol) : relTol);
-				List<Curve> list3 = simplifyComplexCurve(cv, stPm + num * 0.5, endPm, relTol, tol2, isRelativeTol, arcsAreValid);
-				if (list3.Any())
+				double secondTol = (isRelativeTol ? getAbsoluteTolerance(cv, stPm + range * 0.5, endPm, relTol) : relTol);
+				List<Curve> secondHalf = simplifyComplexCurve(cv, stPm + range * 0.5, endPm, relTol, secondTol, isRelativeTol, arcsAreValid);
+				if (secondHalf.Any())
 				{
-					list.AddRange(list3);
+					pieces.AddRange(secondHalf);
 				}
 			}
 			else
 			{
 				// MakeBound takes raw parameters, hence the conversion from the normalized stPm
 				// and endPm.
-				Curve curve = cv.Clone();
-				curve.MakeBound(cv.ComputeRawParameter(stPm), cv.ComputeRawParameter(endPm));
-				List<XYZ> source = curve.Tessellate().ToList();
-				source = preprocessAccordingRevitCurveTolerance(source, absTol);
-				List<Curve> collection = xyzSet2curveSet(source, false);
-				list.AddRange(collection);
+				Curve boundPiece = cv.Clone();
+				boundPiece.MakeBound(cv.ComputeRawParameter(stPm), cv.ComputeRawParameter(endPm));
+				List<XYZ> piecePts = boundPiece.Tessellate().ToList();
+				piecePts = preprocessAccordingRevitCurveTolerance(piecePts, absTol);
+				List<Curve> pieceLines = xyzSet2curveSet(piecePts, false);
+				pieces.AddRange(pieceLines);
 			}
-			return list;
+			return pieces;
 		}
 
 		/// <summary>
@@ -377,27 +377,27 @@ namespace BrareRio.Revit.Geometry
 		/// </summary>
 		private static double getAbsoluteTolerance(Curve curve, double stPm, double endPm, double relTol, int nSeg = 10)
 		{
-			double num = endPm - stPm;
-			XYZ pt = curve.Evaluate(stPm, normalized: true);
-			XYZ pt2 = curve.Evaluate(endPm, normalized: true);
-			Line line = Line.CreateBound(pt, pt2);
-			double num2 = num / nSeg;
-			double num3 = double.NegativeInfinity;
+			double range = endPm - stPm;
+			XYZ startPt = curve.Evaluate(stPm, normalized: true);
+			XYZ endPt = curve.Evaluate(endPm, normalized: true);
+			Line chord = Line.CreateBound(startPt, endPt);
+			double step = range / nSeg;
+			double maxDeviation = double.NegativeInfinity;
 			for (int i = 1; i < nSeg - 1; i++)
 			{
-				double stPm2 = stPm + i * num2;
-				XYZ pt3 = curve.Evaluate(stPm2, normalized: true);
-				double num4 = line.Distance(pt3);
-				if (Utils.Math.isGreater(num4, num3))
+				double param = stPm + i * step;
+				XYZ samplePt = curve.Evaluate(param, normalized: true);
+				double deviation = chord.Distance(samplePt);
+				if (Utils.Math.isGreater(deviation, maxDeviation))
 				{
-					num3 = num4;
+					maxDeviation = deviation;
 				}
 			}
 			// Maximum chord deviation scaled by relTol, never below 0.001. A deviation of 0.5 with
 			// relTol 0.1 gives 0.05. With nSeg below 3 no point is sampled and the result is
 			// 0.001.
-			double num5 = Math.Max(num3 * relTol, 0.001);
-			return num5;
+			double tolerance = Math.Max(maxDeviation * relTol, 0.001);
+			return tolerance;
 		}
 
 		/// <summary>
@@ -407,109 +407,109 @@ namespace BrareRio.Revit.Geometry
 		/// </summary>
 		private static IList<Curve> approximateAsArcSegmentsUnbound(Ellipse ellipse, out IList<double> param)
 		{
-			List<Curve> list = new List<Curve>(4);
+			List<Curve> arcs = new List<Curve>(4);
 			param = new List<double>();
 			XYZ center = ellipse.Center;
-			double num;
-			double num2;
-			XYZ xdir;
-			XYZ xYZ;
+			double majorRadius;
+			double minorRadius;
+			XYZ majorDir;
+			XYZ minorDir;
 			if (ellipse.RadiusX > ellipse.RadiusY)
 			{
-				num = ellipse.RadiusX;
-				num2 = ellipse.RadiusY;
-				xdir = ellipse.XDirection;
-				xYZ = ellipse.YDirection;
+				majorRadius = ellipse.RadiusX;
+				minorRadius = ellipse.RadiusY;
+				majorDir = ellipse.XDirection;
+				minorDir = ellipse.YDirection;
 			}
 			else
 			{
-				num = ellipse.RadiusY;
-				num2 = ellipse.RadiusX;
-				xdir = ellipse.YDirection;
-				xYZ = ellipse.XDirection;
+				majorRadius = ellipse.RadiusY;
+				minorRadius = ellipse.RadiusX;
+				majorDir = ellipse.YDirection;
+				minorDir = ellipse.XDirection;
 			}
 			// The four-arc construction: major vertex, minor vertex, then a point on the chord
 			// between them lying |a - b| from the minor vertex. For a = 5 and b = 3 that point is
 			// 2 along the chord from the minor vertex.
-			XYZ xYZ2 = center + num * xdir;
-			XYZ xYZ3 = center + num2 * xYZ;
-			XYZ xYZ4 = xYZ2 - xYZ3;
-			XYZ xYZ5 = xYZ3 + (xYZ4.Normalize() * Math.Abs(num - num2));
-			XYZ source = xYZ2 - xYZ5;
-			XYZ origin = xYZ5 + source * 0.5;
-			XYZ vector = (xYZ5 - origin).Normalize();
-			double num3 = 100.0;
+			XYZ majorVertex = center + majorRadius * majorDir;
+			XYZ minorVertex = center + minorRadius * minorDir;
+			XYZ vertexChord = majorVertex - minorVertex;
+			XYZ chordPt = minorVertex + (vertexChord.Normalize() * Math.Abs(majorRadius - minorRadius));
+			XYZ toMajorVertex = majorVertex - chordPt;
+			XYZ bisectorPt = chordPt + toMajorVertex * 0.5;
+			XYZ towardChordPt = (chordPt - bisectorPt).Normalize();
+			double reach = 100.0;
 			// The direction rotated a quarter turn about the normal, taken at the midpoint, is the
 			// perpendicular bisector of that point and the major vertex. Its crossing with the
 			// minor-axis line gives the centre used for the arc through the minor vertex.
-			Transform transform = Transform.CreateRotationAtPoint(ellipse.Normal, Math.PI / 2.0, origin);
-			XYZ direction = transform.OfVector(vector);
+			Transform quarterTurn = Transform.CreateRotationAtPoint(ellipse.Normal, Math.PI / 2.0, bisectorPt);
+			XYZ bisectorDir = quarterTurn.OfVector(towardChordPt);
 			// Construction lines reach only 100 units each way. If the crossing lies farther out,
 			// Intersect reports Disjoint and the method returns null.
-			Line curve = Line.CreateBound(origin - direction * num3, origin + direction * num3);
-			Line curve2 = Line.CreateBound(center + xYZ * num3, center - xYZ * num3);
-			SetComparisonResult setComparisonResult = curve.Intersect(curve2, out var resultArray);
-			if (setComparisonResult == SetComparisonResult.Disjoint)
+			Line bisector = Line.CreateBound(bisectorPt - bisectorDir * reach, bisectorPt + bisectorDir * reach);
+			Line minorAxis = Line.CreateBound(center + minorDir * reach, center - minorDir * reach);
+			SetComparisonResult centreIntersect = bisector.Intersect(minorAxis, out var centreHits);
+			if (centreIntersect == SetComparisonResult.Disjoint)
 			{
 				return null;
 			}
-			XYZ xyzPoint = resultArray[0].XYZPoint;
-			IntersectionResult intersectionResult = ellipse.Project(xYZ2);
-			if (intersectionResult == null)
+			XYZ minorArcCentre = centreHits[0].XYZPoint;
+			IntersectionResult majorVertexProj = ellipse.Project(majorVertex);
+			if (majorVertexProj == null)
 			{
 				return null;
 			}
-			double parameter = intersectionResult.Parameter;
-			Line curve3 = Line.CreateBound(xyzPoint - direction * num3, xyzPoint + direction * num3);
-			SetComparisonResult setComparisonResult2 = ellipse.Intersect(curve3, out var resultArray2);
-			if (setComparisonResult2 == SetComparisonResult.Disjoint)
+			double majorParam = majorVertexProj.Parameter;
+			Line junctionLine = Line.CreateBound(minorArcCentre - bisectorDir * reach, minorArcCentre + bisectorDir * reach);
+			SetComparisonResult junctionIntersect = ellipse.Intersect(junctionLine, out var junctionHits);
+			if (junctionIntersect == SetComparisonResult.Disjoint)
 			{
 				return null;
 			}
-			double num4 = double.PositiveInfinity;
-			XYZ xYZ6 = null;
+			double junctionParam = double.PositiveInfinity;
+			XYZ junctionPt = null;
 			// Of the crossings with the ellipse, the one with the smallest parameter is taken as
 			// the junction point.
-			for (int i = 0; i < resultArray2.Size; i++)
+			for (int i = 0; i < junctionHits.Size; i++)
 			{
-				IntersectionResult intersectionResult2 = resultArray2[i];
-				if (intersectionResult2.UVPoint.U < num4)
+				IntersectionResult hit = junctionHits[i];
+				if (hit.UVPoint.U < junctionParam)
 				{
-					xYZ6 = intersectionResult2.XYZPoint;
-					num4 = intersectionResult2.UVPoint.U;
+					junctionPt = hit.XYZPoint;
+					junctionParam = hit.UVPoint.U;
 				}
 			}
 			// Parameters from here on are offsets from the major vertex's parameter. They are
 			// added back when written to param.
-			num4 -= parameter;
+			junctionParam -= majorParam;
 			// Reflecting through the plane whose normal is the major axis mirrors the junction
 			// point across the minor axis.
-			Plane obj = Plane.CreateByNormalAndOrigin(-xdir, center);
-			Transform transform2 = Transform.CreateReflection(obj);
-			XYZ xyzPointByReflection = transform2.OfPoint(xYZ6);
-			IntersectionResult intersectionResult3 = ellipse.Project(xyzPointByReflection);
-			if (intersectionResult3 == null)
+			Plane mirrorPlane = Plane.CreateByNormalAndOrigin(-majorDir, center);
+			Transform reflection = Transform.CreateReflection(mirrorPlane);
+			XYZ xyzPointByReflection = reflection.OfPoint(junctionPt);
+			IntersectionResult mirroredProj = ellipse.Project(xyzPointByReflection);
+			if (mirroredProj == null)
 			{
 				return null;
 			}
-			double num5 = intersectionResult3.Parameter - parameter;
-			double num6 = num5 + num4 * 2.0;
-			double num7 = num6 + num5 - num4;
-			XYZ pointA = ellipse.Evaluate(parameter + num6, normalized: false);
-			XYZ pointB = ellipse.Evaluate(parameter + num7, normalized: false);
-			Arc arc = Arc.Create(pointB, xYZ6, xYZ2);
-			Arc arc2 = Arc.Create(xYZ6, xyzPointByReflection, xYZ3);
-			Arc arc3 = Arc.Create(xyzPointByReflection, pointA, center - num * xdir);
-			Arc arc4 = Arc.Create(pointA, pointB, center - num2 * xYZ);
-			list.Add(arc);
-			list.Add(arc2);
-			list.Add(arc3);
-			list.Add(arc4);
-			param.Add(num4 + parameter);
-			param.Add(num5 + parameter);
-			param.Add(num6 + parameter);
-			param.Add(num7 + parameter);
-			return list;
+			double mirroredParam = mirroredProj.Parameter - majorParam;
+			double paramA = mirroredParam + junctionParam * 2.0;
+			double paramB = paramA + mirroredParam - junctionParam;
+			XYZ pointA = ellipse.Evaluate(majorParam + paramA, normalized: false);
+			XYZ pointB = ellipse.Evaluate(majorParam + paramB, normalized: false);
+			Arc arc = Arc.Create(pointB, junctionPt, majorVertex);
+			Arc arc2 = Arc.Create(junctionPt, xyzPointByReflection, minorVertex);
+			Arc arc3 = Arc.Create(xyzPointByReflection, pointA, center - majorRadius * majorDir);
+			Arc arc4 = Arc.Create(pointA, pointB, center - minorRadius * minorDir);
+			arcs.Add(arc);
+			arcs.Add(arc2);
+			arcs.Add(arc3);
+			arcs.Add(arc4);
+			param.Add(junctionParam + majorParam);
+			param.Add(mirroredParam + majorParam);
+			param.Add(paramA + majorParam);
+			param.Add(paramB + majorParam);
+			return arcs;
 		}
 	}
 }
