@@ -109,8 +109,7 @@ namespace BrareRio.Revit.Geometry
 			{
 				return true;
 			}
-			List<XYZ> list = removeCollinerarPoints(poly, tol);
-			return list.Count == 2;
+			return removeCollinerarPoints(poly, tol).Count == 2;
 		}
 
 		public static bool isAlmostArc(Curve curve, double stPm = 0.0, double endPm = 1.0, int nSeg = 10, double tol = 1E-08)
@@ -333,8 +332,7 @@ namespace BrareRio.Revit.Geometry
 				bool canBeArc = !DBUtils.GeometryHelper.isParallel((midPt - startPt).Normalize(), (midPt - endPt).Normalize());
 				if (canBeArc && isAlmostArc(cv, stPm, endPm, 10, absTol))
 				{
-					Arc arc = Arc.Create(startPt, endPt, midPt);
-					pieces.Add(arc);
+					pieces.Add(Arc.Create(startPt, endPt, midPt));
 					return pieces;
 				}
 			}
@@ -365,8 +363,7 @@ namespace BrareRio.Revit.Geometry
 				boundPiece.MakeBound(cv.ComputeRawParameter(stPm), cv.ComputeRawParameter(endPm));
 				List<XYZ> piecePts = boundPiece.Tessellate().ToList();
 				piecePts = preprocessAccordingRevitCurveTolerance(piecePts, absTol);
-				List<Curve> pieceLines = xyzSet2curveSet(piecePts, false);
-				pieces.AddRange(pieceLines);
+				pieces.AddRange(xyzSet2curveSet(piecePts, false));
 			}
 			return pieces;
 		}
@@ -396,8 +393,7 @@ namespace BrareRio.Revit.Geometry
 			// Maximum chord deviation scaled by relTol, never below 0.001. A deviation of 0.5 with
 			// relTol 0.1 gives 0.05. With nSeg below 3 no point is sampled and the result is
 			// 0.001.
-			double tolerance = Math.Max(maxDeviation * relTol, 0.001);
-			return tolerance;
+			return Math.Max(maxDeviation * relTol, 0.001);
 		}
 
 		/// <summary>
