@@ -44,17 +44,17 @@ namespace BrareRio.Revit.Geometry
             var ext = ".rfa";
             // A GUID file name in the temp folder keeps concurrent imports from colliding. The
             // file is loaded from disk and deleted once the instance exists.
-            var file2 = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ext);
+            var rfaFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ext);
 
             var opts = new SaveAsOptions();
             opts.OverwriteExistingFile = true;
-            fDoc.SaveAs(file2, opts);
+            fDoc.SaveAs(rfaFile, opts);
             // Closes the family document without saving again, since the .rfa on disk is what gets
             // loaded.
             fDoc.Close(saveChanges: false);
 
             var fh = new FamilyDocumentManager();
-            var family = fh.loadFamily(revitDoc, file2);
+            var family = fh.loadFamily(revitDoc, rfaFile);
             if(family == null) {
                 Application.Instance.logError($"Cannot load family in document.");
                 return null;
@@ -76,8 +76,8 @@ namespace BrareRio.Revit.Geometry
                 symInstance.Activate();
             }
             var inst = revitDoc.Create.NewFamilyInstance(XYZ.Zero, symInstance, StructuralType.UnknownFraming);
-            if(File.Exists(file2)) {
-                File.Delete(file2);
+            if(File.Exists(rfaFile)) {
+                File.Delete(rfaFile);
             }
             return inst;
         }

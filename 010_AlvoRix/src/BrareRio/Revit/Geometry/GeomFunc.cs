@@ -115,10 +115,10 @@ namespace BrareRio.Revit.Geometry
             if (curStSet == null)
                 curStSet = curves; // fallback
             IList<XYZ> pList = CurveGeometryHelper.toPolyline(curStSet);
-            double dirMe = GeometryHelper.calculateSignedAreaOf3DPlanarPolygon(pList, normal);
+            double signedArea = GeometryHelper.calculateSignedAreaOf3DPlanarPolygon(pList, normal);
             // A negative signed area relative to normal is taken as clockwise. A zero area is not
             // clockwise.
-            if (dirMe < 0) //clockwise
+            if (signedArea < 0) //clockwise
                 return true;
             return false;
         }
@@ -135,8 +135,8 @@ namespace BrareRio.Revit.Geometry
             if (pCurves == null)
                 pCurves = curveArray2curveSet(curves); // fallback
             IList<XYZ> ptsVec = CurveGeometryHelper.toPolygon(curveSet2curveArray(pCurves));
-            double shounC = GeometryHelper.calculateSignedAreaOf3DPlanarPolygon(ptsVec, normal);
-            if (shounC < 0) //clockwise
+            double signedArea = GeometryHelper.calculateSignedAreaOf3DPlanarPolygon(ptsVec, normal);
+            if (signedArea < 0) //clockwise
                 return true;
             return false;
         }
@@ -150,17 +150,17 @@ namespace BrareRio.Revit.Geometry
                 // XYZ.BasisZ it follows the XY winding.
                 outerPts.Add(new XYZ(pt.U, pt.V, 0));
             }
-            double shoun2 = GeometryHelper.calculateSignedAreaOf3DPlanarPolygon(outerPts, normal);
-            if (shoun2 < 0)
+            double signedArea = GeometryHelper.calculateSignedAreaOf3DPlanarPolygon(outerPts, normal);
+            if (signedArea < 0)
                 return true;
             return false;
         }
 
         public static bool IsClockwise(IList<XYZ> polygon, XYZ normal)
         {
-            double rResult = GeometryHelper.calculateSignedAreaOf3DPlanarPolygon(polygon, normal);
+            double signedArea = GeometryHelper.calculateSignedAreaOf3DPlanarPolygon(polygon, normal);
             // Unlike the Isclockwise overloads, a zero or near-zero area counts as clockwise here.
-            return Math.isLessOrEqual(rResult, 0); //defined as clock wise
+            return Math.isLessOrEqual(signedArea, 0); //defined as clock wise
         }
 
         public static CurveArray uvSet2curveArr(List<UV> pts2d, double z = 0)
@@ -582,16 +582,16 @@ namespace BrareRio.Revit.Geometry
         {
             // An empty list throws here. On equal distances the earlier endpoint is kept.
             XYZ closePoint = hCurves[0].GetEndPoint(0);
-            double closeInd = closePoint.DistanceTo(tPoint);
-            foreach (Curve tmpSCU in hCurves)
+            double closestDist = closePoint.DistanceTo(tPoint);
+            foreach (Curve curve in hCurves)
             {
                 for (int i = 0; i < 2; i++)
                 {
-                    double tryCL = tmpSCU.GetEndPoint(i).DistanceTo(tPoint);
-                    if (tryCL < closeInd)
+                    double endDist = curve.GetEndPoint(i).DistanceTo(tPoint);
+                    if (endDist < closestDist)
                     {
-                        closeInd = tryCL;
-                        closePoint = tmpSCU.GetEndPoint(i);
+                        closestDist = endDist;
+                        closePoint = curve.GetEndPoint(i);
                     }
                 }
             }
@@ -616,10 +616,10 @@ namespace BrareRio.Revit.Geometry
         {
             if (curves.Count == 0)
                 return;
-            foreach (Curve surp in curves)
+            foreach (Curve curve in curves)
             {
-                XYZ p1 = surp.GetEndPoint(0);
-                XYZ p2 = surp.GetEndPoint(1);
+                XYZ p1 = curve.GetEndPoint(0);
+                XYZ p2 = curve.GetEndPoint(1);
                 XYZ norm = (p1.CrossProduct(p2)).Normalize();
                 if (norm.IsZeroLength())
                 {
@@ -647,7 +647,7 @@ namespace BrareRio.Revit.Geometry
                 SketchPlane skPlane = SketchPlane.Create(revitDoc, tmpPlane);
                 // Family documents create model curves through FamilyCreate, project documents
                 // through Create.
-                ModelCurve tCurve = revitDoc.IsFamilyDocument ? revitDoc.FamilyCreate.NewModelCurve(surp, skPlane) : revitDoc.Create.NewModelCurve(surp, skPlane);
+                ModelCurve tCurve = revitDoc.IsFamilyDocument ? revitDoc.FamilyCreate.NewModelCurve(curve, skPlane) : revitDoc.Create.NewModelCurve(curve, skPlane);
                 if (color != null)
                 {
                     GraphicsStyle gss = tCurve.LineStyle as GraphicsStyle;
