@@ -21,7 +21,7 @@ namespace BrareRio.Analysis
 		/// Masks the code down to its error, warning and information bits, dropping any other
 		/// flags.
 		/// </summary>
-		public FailureHandler.FailureCode FailureLevel { get { FailureHandler.FailureCode StatusCode = this.FailureCode & (FailureHandler.FailureCode.Error | FailureHandler.FailureCode.Warning | FailureHandler.FailureCode.Information); return StatusCode; } }
+		public FailureHandler.FailureCode FailureLevel { get { return this.FailureCode & (FailureHandler.FailureCode.Error | FailureHandler.FailureCode.Warning | FailureHandler.FailureCode.Information); } }
 		/// <summary>
 		/// Lists at most the first two ids, then ", ..." when more follow; with no ids it shows
 		/// twenty spaces and "!".
