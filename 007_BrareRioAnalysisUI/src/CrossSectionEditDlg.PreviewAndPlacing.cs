@@ -505,7 +505,7 @@ namespace BrareRio.Analysis.UI
                 // InvokeAction is not called on this path.
                 if (e.PlacingLine.Length > 2.0 * dia)
                 {
-                    CdbLineReinforcementSpec pointSpec = new CdbLineReinforcementSpec
+                    CdbLineReinforcementSpec lineSpec = new CdbLineReinforcementSpec
                     {
                         Line = e.PlacingLine,
                         LayerNumber = LastSession.LayerNumber >= 0 ? LastSession.LayerNumber : 0,
@@ -519,15 +519,15 @@ namespace BrareRio.Analysis.UI
                     // diameters. The same rule of at least 2 bars applies.
                     if (LastSession.BarSpacing > 2.0 * dia)
                     {
-                        pointSpec.Count = Math.Max((int)(e.PlacingLine.Length / LastSession.BarSpacing) + 1, 2);
+                        lineSpec.Count = Math.Max((int)(e.PlacingLine.Length / LastSession.BarSpacing) + 1, 2);
                     }
 
                     DlgLogic.BeginEditMode();
-                    pointSpec.PropertyChanged += WorkReinforcementSpecification_PropertyChanged;
+                    lineSpec.PropertyChanged += WorkReinforcementSpecification_PropertyChanged;
 
                     EditLock = new object();
                     _editPlacementThumb = new EditPlacementThumb(CrossSectionSketchArea,
-                        new CdbLineReinforcementEditCtrl(pointSpec, ReinforcementPolicies, CreateEdgeAgent(_csdp)),
+                        new CdbLineReinforcementEditCtrl(lineSpec, ReinforcementPolicies, CreateEdgeAgent(_csdp)),
                         null);
                     _editPlacementThumb.OnClose += CreatePlacing_OnClose<CdbLineReinforcementSpec>;
                 }
