@@ -72,7 +72,7 @@ public partial class CrossSectionEditDlg : Window, IDisposable
    CrossSectionSketchArea.DrawPreview();
  }
 
- void OnCloseRotation(object to, SketchConstructionLine.CloseEventArgs eargs2)
+ void OnCloseRotation(object to, SketchConstructionLine.CloseEventArgs eargs)
  {
   DlgLogic.PropertyChanged -= new PropertyChangedEventHandler(TraceReplicationCount_PropertyChanged);
   (_placingLinePreview as SketchConstructionPoint).OnPointMove -= new EventHandler<SketchConstructionPoint.PointMoveEventArgs>(PreviewRotationEndLine);
@@ -81,7 +81,7 @@ public partial class CrossSectionEditDlg : Window, IDisposable
   _placingLinePreview = null;
   CrossSectionSketchArea.DrawPreview();
 
-  if (eargs2.OK)
+  if (eargs.OK)
   {
    SketchConstructionPoint scp = to as SketchConstructionPoint;
    if (scp != null)
@@ -91,7 +91,7 @@ public partial class CrossSectionEditDlg : Window, IDisposable
      Angle deltaAngle = (ev.Angle - sv.Angle).Normalized_2Pi();
 
      // Edit properties of created copies
-     if (eargs2.ExtraButtonReturnCode == _continueWithEditProperties)
+     if (eargs.ExtraButtonReturnCode == _continueWithEditProperties)
      {
       var rotatedplacements = CreateRotatedTracePlacements(_selectedPlacements, _rotationFixPoint, deltaAngle);
       _selectedPlacements.ForEach(spec => spec.Rotate(_rotationFixPoint, deltaAngle));
@@ -134,7 +134,7 @@ public partial class CrossSectionEditDlg : Window, IDisposable
    });
  }
 
- void PreviewRotationBaseLine(object senderOfMove, SketchConstructionPoint.PointMoveEventArgs eargs2)
+ void PreviewRotationBaseLine(object senderOfMove, SketchConstructionPoint.PointMoveEventArgs eargs)
  {
   var x = CrossSectionSketchArea.ScaledX(_rotationFixPoint.X);
   var y = CrossSectionSketchArea.ScaledY(_rotationFixPoint.Y);
@@ -173,8 +173,8 @@ public partial class CrossSectionEditDlg : Window, IDisposable
   {
    l2.X1 = x;
    l2.Y1 = y;
-   l2.X2 = CrossSectionSketchArea.ScaledX(eargs2.NewLocation.X);
-   l2.Y2 = CrossSectionSketchArea.ScaledY(eargs2.NewLocation.Y);
+   l2.X2 = CrossSectionSketchArea.ScaledX(eargs.NewLocation.X);
+   l2.Y2 = CrossSectionSketchArea.ScaledY(eargs.NewLocation.Y);
   }
   CrossSectionSketchArea.DrawPreviewShape(_rotationBaseLine);
  }
@@ -192,7 +192,7 @@ public partial class CrossSectionEditDlg : Window, IDisposable
    });
  }
 
- void PreviewRotationEndLine(object senderOfMove, SketchConstructionPoint.PointMoveEventArgs eargs2)
+ void PreviewRotationEndLine(object senderOfMove, SketchConstructionPoint.PointMoveEventArgs eargs)
  {
   // Start preview with finsihed base line
   PreviewRotationBaseLine(senderOfMove, new SketchConstructionPoint.PointMoveEventArgs() { NewLocation = _rotationStartPoint });
@@ -205,8 +205,8 @@ public partial class CrossSectionEditDlg : Window, IDisposable
   {
    l2.X1 = x;
    l2.Y1 = y;
-   l2.X2 = CrossSectionSketchArea.ScaledX(eargs2.NewLocation.X);
-   l2.Y2 = CrossSectionSketchArea.ScaledY(eargs2.NewLocation.Y);
+   l2.X2 = CrossSectionSketchArea.ScaledX(eargs.NewLocation.X);
+   l2.Y2 = CrossSectionSketchArea.ScaledY(eargs.NewLocation.Y);
   }
   CrossSectionSketchArea.DrawPreviewShape(_rotationEndLine);
  }
@@ -217,10 +217,10 @@ public partial class CrossSectionEditDlg : Window, IDisposable
    CrossSectionSketchArea.DrawPreviewShape(preview);
  }
 
- void PreviewRotatedObjects(object senderOfMove, SketchConstructionPoint.PointMoveEventArgs eargs2)
+ void PreviewRotatedObjects(object senderOfMove, SketchConstructionPoint.PointMoveEventArgs eargs)
  {
   var sv = new Vector2D(_rotationFixPoint, _rotationStartPoint);
-  var ev = new Vector2D(_rotationFixPoint, eargs2.NewLocation);
+  var ev = new Vector2D(_rotationFixPoint, eargs.NewLocation);
   Angle a = (ev.Angle - sv.Angle).Normalized_2Pi();
 
   // Origin element
@@ -236,8 +236,8 @@ public partial class CrossSectionEditDlg : Window, IDisposable
   // Span and preview multiplications
   if (DlgLogic.TraceReplicationCount > 0)
   { 
-   Angle cosumAngle = a / (DlgLogic.TraceReplicationCount + 1);
-   Angle delta = cosumAngle;
+   Angle stepAngle = a / (DlgLogic.TraceReplicationCount + 1);
+   Angle delta = stepAngle;
 
    foreach (var previewCopy in MultipliedPreviewObjects)
    {
@@ -249,7 +249,7 @@ public partial class CrossSectionEditDlg : Window, IDisposable
      shape.RenderTransform = rotablePreview;
      CrossSectionSketchArea.DrawPreviewShape(shape);
     }
-    delta += cosumAngle;
+    delta += stepAngle;
    }
   }
  }
