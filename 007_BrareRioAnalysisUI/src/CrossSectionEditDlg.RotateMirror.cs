@@ -32,9 +32,7 @@ public partial class CrossSectionEditDlg : Window, IDisposable
 
     // Create copies of the selected placements when copy mode is selected
     if (_isCopyMode)
-     _selectedPlacements = _selectedPlacements.Select(spec => { 
-      var rspec = spec.Clone() as RebarPlacingSpecification;
-      return rspec; }).ToList();
+     _selectedPlacements = _selectedPlacements.Select(spec => spec.Clone() as RebarPlacingSpecification).ToList();
     // Remove selected placements when not in copy mode
     // This way they can be edited instead of being copied when the options dialo with "Edit properties" button is shown
     else
