@@ -179,9 +179,9 @@ namespace BrareRio.Analysis.Import
 				CdbBeam beam = byNr(rfc.Value.m_nr);
 				if (beam == null)
 					continue;
-				CdbBeamRFC retVal = new CdbBeamRFC(dc);
-				retVal.setData(rfc.Value);
-				beam.insertReinforcement(retVal);
+				CdbBeamRFC beamRfc = new CdbBeamRFC(dc);
+				beamRfc.setData(rfc.Value);
+				beam.insertReinforcement(beamRfc);
 			}
 		}
 	}
