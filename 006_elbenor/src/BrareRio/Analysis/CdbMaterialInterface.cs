@@ -17,30 +17,30 @@ namespace BrareRio.Analysis
             // The native object takes 4 bytes; delete is called with the same size here and in
             // ReleaseMaterial.
             elbenor.cdb.RVTMaterialInterface* obj = (elbenor.cdb.RVTMaterialInterface*)NativeModule.@new(4UL);
-            bool flag = false;
-            elbenor.cdb.RVTMaterialInterface* ptr1;
+            bool constructed = false;
+            elbenor.cdb.RVTMaterialInterface* material;
             try
             {
                 // If allocation returned null, m_cdb_material stays null and every create method
                 // does nothing.
                 if (obj != null)
                 {
-                    ptr1 = NativeModule.ConstructMaterialInterface(obj, cdb_index);
+                    material = NativeModule.ConstructMaterialInterface(obj, cdb_index);
                 }
                 else
                 {
-                    ptr1 = null;
+                    material = null;
                 }
                 // Set only after construction returns; if ConstructMaterialInterface throws,
                 // finally frees the raw allocation and the exception still leaves the constructor.
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                     NativeModule.delete((void*)obj, 4UL);
             }
-            this.m_cdb_material = ptr1;
+            this.m_cdb_material = material;
         }
 
         private void Destroy() => this.ReleaseMaterial();
@@ -103,10 +103,10 @@ namespace BrareRio.Analysis
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(
-          [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+          [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
             // Both branches free the native object the same way.
-            if (A_0)
+            if (disposing)
             {
                 this.ReleaseMaterial();
             }
