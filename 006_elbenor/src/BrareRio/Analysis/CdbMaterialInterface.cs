@@ -38,7 +38,7 @@ namespace BrareRio.Analysis
             finally
             {
                 if (!constructed)
-                    NativeModule.delete((void*)obj, 4UL);
+                    NativeModule.delete(obj, 4UL);
             }
             this.m_cdb_material = material;
         }
@@ -51,7 +51,7 @@ namespace BrareRio.Analysis
             if (cdbMaterial == null)
                 return;
             this.m_cdb_material = null;
-            NativeModule.delete((void*)cdbMaterial, 4UL);
+            NativeModule.delete(cdbMaterial, 4UL);
         }
 
         public unsafe void createDefaultMaterial(
@@ -119,7 +119,7 @@ namespace BrareRio.Analysis
         public void Dispose()
         {
             this.Dispose(true);
-            System.GC.SuppressFinalize((object)this);
+            System.GC.SuppressFinalize(this);
         }
 
         /// <summary>
