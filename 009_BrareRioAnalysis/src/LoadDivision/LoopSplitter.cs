@@ -28,9 +28,9 @@ namespace BrareRio.Analysis.LoadDivision
 
             int loopSelfIntersectionId = 0;
 
-            // True when the loop is closed, despite the name. It only controls whether the
-            // neighbour lookups below wrap from the last curve to the first.
-            bool isOpen = !loop.IsOpen();
+            // Only controls whether the neighbour lookups below wrap from the last curve to the
+            // first.
+            bool isClosed = !loop.IsOpen();
 
             // find self intersections
             int idx = 0;
@@ -161,7 +161,7 @@ namespace BrareRio.Analysis.LoadDivision
                                     double prevParam = 0;
                                     if (Math.Abs(param_1 - curve1.GetEndParameter(0)) < LoadDivisionUtilities.CURVE_PARAM_TOLERANCE) // first param
                                     {
-                                        if (prevIdx == -1 && isOpen)
+                                        if (prevIdx == -1 && isClosed)
                                         {
                                             prevIdx = loopCount - 1;
                                         }
@@ -182,7 +182,7 @@ namespace BrareRio.Analysis.LoadDivision
                                         // nextIdx equal to loopCount means past the last curve.
                                         // This wraps to curve 0 only for closed loops and
                                         // otherwise leaves the neighbour unavailable.
-                                        if (nextIdx == loopCount && isOpen)
+                                        if (nextIdx == loopCount && isClosed)
                                         {
                                             nextIdx = 0;
                                         }
@@ -198,7 +198,7 @@ namespace BrareRio.Analysis.LoadDivision
                                     double prevInnerParam = 0;
                                     if (Math.Abs(param_2 - curve2.GetEndParameter(0)) < LoadDivisionUtilities.CURVE_PARAM_TOLERANCE) // first param
                                     {
-                                        if (prevInnerIdx == -1 && isOpen)
+                                        if (prevInnerIdx == -1 && isClosed)
                                         {
                                             prevInnerIdx = loopCount - 1;
                                         }
@@ -214,7 +214,7 @@ namespace BrareRio.Analysis.LoadDivision
                                     double nextInnerParam = 0;
                                     if (Math.Abs(param_2 - curve2.GetEndParameter(1)) < LoadDivisionUtilities.CURVE_PARAM_TOLERANCE) // second param
                                     {
-                                        if (nextInnerIdx == loopCount && isOpen)
+                                        if (nextInnerIdx == loopCount && isClosed)
                                         {
                                             nextInnerIdx = 0;
                                         }
