@@ -287,8 +287,7 @@ namespace BrareRio.Analysis {
 
 		private bool CreateSection(StructuralLine sln, int cdb_section_id, SectionGeometry geometry) {
 
-			var fam_inst = sln.FamilyInstance 
-				as Autodesk.Revit.DB.FamilyInstance; 
+			var fam_inst = sln.FamilyInstance; 
 			if (fam_inst == null) {
                 return false;
 			}
