@@ -390,7 +390,7 @@ namespace BrareRio.WPF.Sketch
                 if (ContainsPickPoints)
                 {
                     return _objects.Cast<SnapPointObject>()
-                        .Where(ppo => comparer.Compare(ppo.Point, point) == 0).Select(ppo => (object)ppo.Object)
+                        .Where(ppo => comparer.Compare(ppo.Point, point) == 0).Select(ppo => ppo.Object)
                         .ToArray();
                 }
 
