@@ -133,8 +133,7 @@ namespace BrareRio.Analysis.UI
                     newOne.IsNew = true;
 
                     // The copy goes straight into the list without opening the editor.
-                    DesignCombination referenceCopy = newOne;
-                    data.LoadCombinations.Add (referenceCopy);
+                    data.LoadCombinations.Add (newOne);
                 }
             }
         }
@@ -239,12 +238,10 @@ namespace BrareRio.Analysis.UI
                 newOne.Name = "BrareRio " + num.ToString ();
                 newOne.IsNew = true;
 
-                DesignCombination referenceCopy = newOne;
-
                 DesignCombination editedResult;
                 // The combination is added only if the editor is confirmed. Cancelling leaves the
                 // list unchanged and the number free for the next request.
-                if (DesignCombination.InvokeEditor (referenceCopy, data.LoadCaseStock, _lcUIService, this, out editedResult))
+                if (DesignCombination.InvokeEditor (newOne, data.LoadCaseStock, _lcUIService, this, out editedResult))
                 {
                     data.LoadCombinations.Add (editedResult);
                 }
