@@ -176,11 +176,11 @@ namespace BrareRio.Analysis.Data
 		{
 			// Release tears down the native object before its block is freed. The size passed to
 			// delete must match the 128 bytes allocated in the constructor.
-			fea.CrossSectionWriter *ptr2 = _pData;
-			if (ptr2 != null)
+			fea.CrossSectionWriter *pData = _pData;
+			if (pData != null)
 			{
-				fea.CrossSectionWriter.Release(ptr2);
-				std.delete.Invoke(ptr2, 128uL);
+				fea.CrossSectionWriter.Release(pData);
+				std.delete.Invoke(pData, 128uL);
 				// Clearing the field makes a second Dispose a no-op.
 				_pData = null;
 			}
@@ -206,7 +206,7 @@ namespace BrareRio.Analysis.Data
 			_pData = null;
 			fea.CrossSectionReader *pData;
 			fea.CrossSectionReader *ptr = (fea.CrossSectionReader *) std.@new.Invoke(8uL);
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				if (ptr != null)
@@ -219,11 +219,11 @@ namespace BrareRio.Analysis.Data
 				}
 				// Set only after Create returns. If Create throws, the finally block frees the raw
 				// 8-byte block, and Release is not called on an object that was never built.
-				flag = true;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					std.delete.Invoke(ptr, 8uL);
 				}
@@ -251,13 +251,13 @@ namespace BrareRio.Analysis.Data
 
 		private unsafe void ReleaseNative()
 		{
-			fea.CrossSectionReader *ptr2 = _pData;
-			if (ptr2 != null)
+			fea.CrossSectionReader *pData = _pData;
+			if (pData != null)
 			{
 				// Teardown comes before the 8-byte block is freed. A repeat call sees null and
 				// skips both.
-				fea.CrossSectionReader.Release(ptr2);
-				std.delete.Invoke(ptr2, 8uL);
+				fea.CrossSectionReader.Release(pData);
+				std.delete.Invoke(pData, 8uL);
 				_pData = null;
 			}
 		}
@@ -279,7 +279,7 @@ namespace BrareRio.Analysis.Data
 			// The size here must match the 4 passed to delete in ReleaseNative and in the failure
 			// path below.
 			fea.MaterialReader *ptr = (fea.MaterialReader *) std.@new.Invoke(4uL);
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				if (ptr != null)
@@ -290,11 +290,11 @@ namespace BrareRio.Analysis.Data
 				{
 					pData = null;
 				}
-				flag = true;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					std.delete.Invoke(ptr, 4uL);
 				}
@@ -340,7 +340,7 @@ namespace BrareRio.Analysis.Data
 			_pReader = null;
 			fea.PrestressingSystemDataReader *pReader;
 			fea.PrestressingSystemDataReader *ptr = (fea.PrestressingSystemDataReader *) std.@new.Invoke(4uL);
-			bool flag = false;
+			bool constructed = false;
 			try
 			{
 				if (ptr != null)
@@ -351,11 +351,11 @@ namespace BrareRio.Analysis.Data
 				{
 					pReader = null;
 				}
-				flag = true;
+				constructed = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!constructed)
 				{
 					std.delete.Invoke(ptr, 4uL);
 				}
@@ -381,10 +381,10 @@ namespace BrareRio.Analysis.Data
 			// The alias writes through to _pReader, so the field is cleared even when it was
 			// already null.
 			ref fea.PrestressingSystemDataReader *ptr = ref _pReader;
-			fea.PrestressingSystemDataReader *ptr2 = ptr;
-			if (ptr2 != null)
+			fea.PrestressingSystemDataReader *pReader = ptr;
+			if (pReader != null)
 			{
-				std.delete.Invoke(ptr2, 4uL);
+				std.delete.Invoke(pReader, 4uL);
 			}
 			ptr = null;
 		}
