@@ -428,14 +428,14 @@ namespace BrareRio.Analysis
 			// Non-imperial documents scale by 0.0393701, the inch-per-millimetre ratio; imperial
 			// documents use 1.0.
 			double smallerFactor = _viewVisualiser.View.Document.DisplayUnitSystem == DisplayUnit.IMPERIAL ? 1.0 : 0.0393701;
-			ScaleType xxx = ResultsProvider.MapPathToScaleType(path);
-			if( xxx != ScaleType.noScale )
+			ScaleType scaleType = ResultsProvider.MapPathToScaleType(path);
+			if( scaleType != ScaleType.noScale )
 			{
 				if (caseResults != null)
 				{
 					// Example: ScaleFactor 2, style scale 1.5, case scale 10, metric document
 					// gives 2 * 1.5 * 10 * 0.0393701 = about 1.18.
-					ret = _viewVisualiser.ConfigData.ScaleFactor * resultTypeStyle.Scale * caseResults.GetScale(xxx) * smallerFactor;
+					ret = _viewVisualiser.ConfigData.ScaleFactor * resultTypeStyle.Scale * caseResults.GetScale(scaleType) * smallerFactor;
 					// A non-positive or overflowed product falls back to 1 so the schema never
 					// gets an unusable scale.
 					if (ret <= 0 || ret == double.MaxValue)
