@@ -17,36 +17,36 @@ namespace BrareRio.Analysis
           ref string message,
           ElementSet elements)
         {
-            BuildingManager initializedInstance = BuildingManager.GetInitializedInstance(this.RevitDocument);
+            BuildingManager buildingManager = BuildingManager.GetInitializedInstance(this.RevitDocument);
             // A manager that exists but whose graph has no nodes is treated as a failure too,
             // because support relations can only be found from the graph.
-            if ((initializedInstance != null ? (initializedInstance.BuildingGraph != null ? (initializedInstance.BuildingGraph.CountNodes >= 1 ? 1 : 0) : 0) : 0) == 0)
+            if ((buildingManager != null ? (buildingManager.BuildingGraph != null ? (buildingManager.BuildingGraph.CountNodes >= 1 ? 1 : 0) : 0) : 0) == 0)
             {
                 MessageBox.error("FEAX_STR_BUILDING_MANAGER_FAILS_ALERT");
                 return Result.Failed;
             }
-            List<ElementId> list1 = ((IEnumerable<ElementId>)this.RevitUIDocument.Selection.GetElementIds()).ToList<ElementId>();
-            if (list1.Count == 0)
+            List<ElementId> elementIds = ((IEnumerable<ElementId>)this.RevitUIDocument.Selection.GetElementIds()).ToList<ElementId>();
+            if (elementIds.Count == 0)
             {
                 try
                 {
                     // Used only when nothing was preselected; cancelling the pick leaves the list
                     // empty, so the command ends as cancelled rather than failed.
-                    list1 = this.RevitUIDocument.Selection.PickObjects(ObjectType.Element, "Pick Elements").Select<Reference, ElementId>((Func<Reference, ElementId>)(e => e.ElementId)).ToList<ElementId>();
+                    elementIds = this.RevitUIDocument.Selection.PickObjects(ObjectType.Element, "Pick Elements").Select<Reference, ElementId>((Func<Reference, ElementId>)(e => e.ElementId)).ToList<ElementId>();
                 }
                 catch (Autodesk.Revit.Exceptions.OperationCanceledException)
                 {
-                    list1.Clear();
+                    elementIds.Clear();
                 }
             }
-            if (list1.Count == 0)
+            if (elementIds.Count == 0)
                 return Result.Cancelled;
-            List<BuildingGraph.Relation> list2 = initializedInstance.BuildingGraph.SupportRelations(list1);
+            List<BuildingGraph.Relation> supportRelations = buildingManager.BuildingGraph.SupportRelations(elementIds);
             using (Transaction transaction = new Transaction(this.RevitDocument))
             {
                 transaction.Start("Creating Support Conditions");
                 Autodesk.Revit.Creation.Document create = this.RevitDocument.Create;
-                foreach (BuildingGraph.Relation relation in list2)
+                foreach (BuildingGraph.Relation relation in supportRelations)
                 {
                     // Relations whose target member no longer resolves to an element are skipped
                     // without notice.
@@ -73,7 +73,7 @@ namespace BrareRio.Analysis
                         }
                         else if (relation.Target.MemberType == BuildingGraph.Node.MemberTypeEnum.Wall)
                         {
-                            XYZ xyz1 = (XYZ)null;
+                            XYZ bearingMidpoint = (XYZ)null;
                             foreach (BuildingGraph.Connector connector in relation.Connectors)
                             {
                                 if (connector is BuildingGraph.ConnectorLinear)
@@ -81,14 +81,14 @@ namespace BrareRio.Analysis
                                     BuildingGraph.ConnectorLinear connectorLinear = connector as BuildingGraph.ConnectorLinear;
                                     // The parameter 0.5 is normalized, so this is the midpoint of
                                     // the connector curve whatever its length.
-                                    xyz1 = connectorLinear.Geometry.Evaluate(0.5, true);
+                                    bearingMidpoint = connectorLinear.Geometry.Evaluate(0.5, true);
                                 }
                             }
                             // Only the last linear connector's midpoint is kept, so when a
                             // relation has several linear connectors the bearing line is
                             // represented by the final one alone. With none, no line support is
                             // made for this wall.
-                            if (xyz1 != (XYZ)null && element.GetAnalyticalModel() is AnalyticalModelSurface analyticalModelSurface)
+                            if (bearingMidpoint != (XYZ)null && element.GetAnalyticalModel() is AnalyticalModelSurface analyticalModelSurface)
                             {
                                 IList<CurveLoop> loops = analyticalModelSurface.GetLoops(AnalyticalLoopType.External);
 
@@ -96,12 +96,12 @@ namespace BrareRio.Analysis
                                 {
                                     foreach (Autodesk.Revit.DB.Curve curve in curveLoop)
                                     {
-                                        double num = curve.Distance(xyz1);
+                                        double distance = curve.Distance(bearingMidpoint);
                                         // Distance is in Revit internal units (feet), so 1E-3 is
                                         // about 0.3 mm. Every outer boundary edge within that distance
                                         // of the bearing midpoint gets its own line support, so
                                         // two edges meeting at that point both receive one.
-                                        if (num < 1E-3)
+                                        if (distance < 1E-3)
                                         {
                                             AnalyticalModelSelector analyticalModelSelector = new AnalyticalModelSelector(curve);
                                             analyticalModelSelector.CurveSelector = AnalyticalCurveSelector.WholeCurve;
