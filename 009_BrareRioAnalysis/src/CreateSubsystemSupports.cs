@@ -25,14 +25,14 @@ namespace BrareRio.Analysis
                 MessageBox.error("FEAX_STR_BUILDING_MANAGER_FAILS_ALERT");
                 return Result.Failed;
             }
-            List<ElementId> elementIds = ((IEnumerable<ElementId>)this.RevitUIDocument.Selection.GetElementIds()).ToList<ElementId>();
+            List<ElementId> elementIds = this.RevitUIDocument.Selection.GetElementIds().ToList<ElementId>();
             if (elementIds.Count == 0)
             {
                 try
                 {
                     // Used only when nothing was preselected; cancelling the pick leaves the list
                     // empty, so the command ends as cancelled rather than failed.
-                    elementIds = this.RevitUIDocument.Selection.PickObjects(ObjectType.Element, "Pick Elements").Select<Reference, ElementId>((Func<Reference, ElementId>)(e => e.ElementId)).ToList<ElementId>();
+                    elementIds = this.RevitUIDocument.Selection.PickObjects(ObjectType.Element, "Pick Elements").Select<Reference, ElementId>(e => e.ElementId).ToList<ElementId>();
                 }
                 catch (Autodesk.Revit.Exceptions.OperationCanceledException)
                 {
@@ -67,13 +67,13 @@ namespace BrareRio.Analysis
                                 // released, which makes a pinned support; the 0.0 values are
                                 // spring stiffnesses that are not used because no axis is set to
                                 // spring.
-                                if (reference != (Reference)null)
+                                if (reference != null)
                                     create.NewPointBoundaryConditions(reference, TranslationRotationValue.Fixed, 0.0, TranslationRotationValue.Fixed, 0.0, TranslationRotationValue.Fixed, 0.0, TranslationRotationValue.Release, 0.0, TranslationRotationValue.Release, 0.0, TranslationRotationValue.Release, 0.0);
                             }
                         }
                         else if (relation.Target.MemberType == BuildingGraph.Node.MemberTypeEnum.Wall)
                         {
-                            XYZ bearingMidpoint = (XYZ)null;
+                            XYZ bearingMidpoint = null;
                             foreach (BuildingGraph.Connector connector in relation.Connectors)
                             {
                                 if (connector is BuildingGraph.ConnectorLinear)
@@ -88,11 +88,11 @@ namespace BrareRio.Analysis
                             // relation has several linear connectors the bearing line is
                             // represented by the final one alone. With none, no line support is
                             // made for this wall.
-                            if (bearingMidpoint != (XYZ)null && element.GetAnalyticalModel() is AnalyticalModelSurface analyticalModelSurface)
+                            if (bearingMidpoint != null && element.GetAnalyticalModel() is AnalyticalModelSurface analyticalModelSurface)
                             {
                                 IList<CurveLoop> loops = analyticalModelSurface.GetLoops(AnalyticalLoopType.External);
 
-                                foreach (CurveLoop curveLoop in (IEnumerable<CurveLoop>)loops)
+                                foreach (CurveLoop curveLoop in loops)
                                 {
                                     foreach (Autodesk.Revit.DB.Curve curve in curveLoop)
                                     {
@@ -107,7 +107,7 @@ namespace BrareRio.Analysis
                                             analyticalModelSelector.CurveSelector = AnalyticalCurveSelector.WholeCurve;
                                             Reference reference = analyticalModelSurface.GetReference(analyticalModelSelector);
 
-                                            if (reference != (Reference)null)
+                                            if (reference != null)
                                                 create.NewLineBoundaryConditions(reference, TranslationRotationValue.Fixed, 0.0, TranslationRotationValue.Fixed, 0.0, TranslationRotationValue.Fixed, 0.0, TranslationRotationValue.Release, 0.0);
                                         }
                                     }
