@@ -229,10 +229,10 @@ namespace BrareRio.WPF.Math.Geo
           _pnts[face.PntRefs[1]].Z - _pnts[face.PntRefs[0]].Z);
 
         
-        int num = face.CountPoints - 1;
-        Vector3D b = new Vector3D(_pnts[face.PntRefs[num]].X - _pnts[face.PntRefs[0]].X,
-          _pnts[face.PntRefs[num]].Y - _pnts[face.PntRefs[0]].Y,
-          _pnts[face.PntRefs[num]].Z - _pnts[face.PntRefs[0]].Z);
+        int lastIndex = face.CountPoints - 1;
+        Vector3D b = new Vector3D(_pnts[face.PntRefs[lastIndex]].X - _pnts[face.PntRefs[0]].X,
+          _pnts[face.PntRefs[lastIndex]].Y - _pnts[face.PntRefs[0]].Y,
+          _pnts[face.PntRefs[lastIndex]].Z - _pnts[face.PntRefs[0]].Z);
 
         return a.CrossProduct(b);
       }
