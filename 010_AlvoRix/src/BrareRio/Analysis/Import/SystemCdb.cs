@@ -618,7 +618,7 @@ namespace BrareRio.Analysis.Import
 			int sys_struct_size = Marshal.SizeOf(sysInfo);
 			int name_size = Math.Min((sys_struct_size - 4) / 4 - 1, 256);
 			// Reads UTF-16 text from m_txt up to the first null character.
-			string name = Marshal.PtrToStringUni(new IntPtr((void*)sysInfo.m_txt));
+			string name = Marshal.PtrToStringUni(new IntPtr(sysInfo.m_txt));
 			return name;
 		}
 
@@ -1118,7 +1118,7 @@ namespace BrareRio.Analysis.Import
 		public static unsafe int[] intPtr2intArr(int* val, int packlen)
 		{
 			int[] data = new int[packlen];
-			Marshal.Copy(new IntPtr((void*)val), data, 0, packlen);
+			Marshal.Copy(new IntPtr(val), data, 0, packlen);
 			return data;
 		}
 
@@ -1130,7 +1130,7 @@ namespace BrareRio.Analysis.Import
 		public static unsafe UInt32[] intPtr2int32Arr(int* val, int packlen)
         {
             int[] data = new int[packlen];
-            Marshal.Copy(new IntPtr((void*)val), data, 0, packlen);
+            Marshal.Copy(new IntPtr(val), data, 0, packlen);
             UInt32[] data32 = new UInt32[packlen];
             for (int i = 0; i < packlen; ++i)
                 data32[i] = BitConverter.ToUInt32(BitConverter.GetBytes(data[i]), 0);
@@ -1146,12 +1146,12 @@ namespace BrareRio.Analysis.Import
         /// </summary>
         public CdbNode nodeByNr(Int32 i)
         {
-            if (i < 0 || i >= (int)m_inrx.Length)
+            if (i < 0 || i >= m_inrx.Length)
                 return null;
             // Subtract the one added in readNodes, so an entry of 0 becomes -1 and returns null.
             // m_inrx is only built by readNodes, so nodes must be read before this lookup is used.
             int n = m_inrx[i] - 1;
-            if (n < 0 || n >= (int)m_nodes.Count)
+            if (n < 0 || n >= m_nodes.Count)
                 return null;
             return m_nodes[n];
         }
@@ -1160,7 +1160,7 @@ namespace BrareRio.Analysis.Import
         /// </summary>
         public CdbNode nodeByInr(Int32 i)
         {
-            if (i < 0 || i >= (int)m_nodes.Count)
+            if (i < 0 || i >= m_nodes.Count)
                 return null;
             return m_nodes[i];
         }
@@ -1223,7 +1223,7 @@ namespace BrareRio.Analysis.Import
         /// </summary>
         public CdbBeam beamByInr(Int32 i)
         {
-            if (i < 0 || i >= (int)m_beams.Count)
+            if (i < 0 || i >= m_beams.Count)
                 return null;
             return m_beams[i];
         }
@@ -1268,7 +1268,7 @@ namespace BrareRio.Analysis.Import
         /// </summary>
         public CdbQuad quadByInr(Int32 i)
         {
-            if (i < 0 || i >= (int)m_quads.Count)
+            if (i < 0 || i >= m_quads.Count)
                 return null;
             return m_quads[i];
         }
@@ -1664,7 +1664,7 @@ namespace BrareRio.Analysis.Import
                     if (dcBeamDslns.Value.m_nr == 0)
                     {
                         cs_beam_rf0 dcBeam = dcBeamDslns.Value;
-                        dcName = Marshal.PtrToStringUni(new IntPtr((void*)dcBeam.m_text));
+                        dcName = Marshal.PtrToStringUni(new IntPtr(dcBeam.m_text));
                     }
                 }
             }
@@ -1676,7 +1676,7 @@ namespace BrareRio.Analysis.Import
                     if (dc_para.Value.m_nr == 0)
                     {
                         cs_quad_ric quadPara = dc_para.Value;
-                        dcName = Marshal.PtrToStringUni(new IntPtr((void*)quadPara.m_text));
+                        dcName = Marshal.PtrToStringUni(new IntPtr(quadPara.m_text));
                     }
                 }
             }
