@@ -168,8 +168,7 @@ namespace BrareRio.Analysis.Import
         /// </summary>
         internal static int getVersionCdb(ICdb icdb)
         {
-            var vers = icdb.getVersion();
-            return vers;
+            return icdb.getVersion();
         }
         /// <summary>
         /// Initialization of data manager objects
