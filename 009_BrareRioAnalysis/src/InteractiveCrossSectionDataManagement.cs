@@ -100,7 +100,7 @@ namespace BrareRio.Analysis
                 = new CrossSectionCopyIntroDlg(csCopyIntroData);
 
             RevitProcess.instance().setMainWindowAsOwner(csCopyIntroDlg);
-            WindowPlacingManager.Instance.Manage(csCopyIntroDlg as Window);
+            WindowPlacingManager.Instance.Manage(csCopyIntroDlg);
 
             if (csCopyIntroDlg.ShowDialog() != true)
                 return false;
