@@ -429,8 +429,7 @@ namespace BrareRio.Analysis
         {
             public bool Equals(double a, double b)
             {
-                bool equals = Math.Abs(a - b) < 1e-5;
-                return equals;
+                return Math.Abs(a - b) < 1e-5;
             }
 
             public int Compare(double a, double b)
