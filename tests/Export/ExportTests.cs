@@ -12,7 +12,7 @@ using static BrareRio.Tests.Export.ExportModel;
 namespace BrareRio.Tests.Export
 {
     /// <summary>
-    /// Issue 10: the structural elements of the model become exportables (the exportable
+    /// The structural elements of the model become exportables (the exportable
     /// factories), get their materials, sections and actions (ExportInitializer) and are written
     /// to the solver's .dat by the system generation.
     /// </summary>
