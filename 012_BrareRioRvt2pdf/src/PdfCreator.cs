@@ -428,15 +428,18 @@ namespace BrareRio.Rvt2pdf
             Tuple<Element, Transform> source = createdElements.First();
 
             BoundingBoxXYZ box = source.Item1.get_BoundingBox(view);
-            Outline outline = new Outline(source.Item2.OfPoint(box.Min), source.Item2.OfPoint(box.Max));
+            Outline outline = new Outline(source.Item2.OfPoint(box.Min), source.Item2.OfPoint(box.Min));
 
-            foreach (var tuple in createdElements.Skip(1))
+            foreach (var tuple in createdElements)
             {
                 BoundingBoxXYZ otherBox = tuple.Item1.get_BoundingBox(view);
                 if (!tuple.Item2.IsIdentity)
                 {
-                    outline.AddPoint(tuple.Item2.OfPoint(otherBox.Max));
-                    outline.AddPoint(tuple.Item2.OfPoint(otherBox.Min));
+                    // A turned link moves all eight corners, so each is taken in.
+                    for (int i = 0; i < 8; i++)
+                    {
+                        outline.AddPoint(tuple.Item2.OfPoint(new XYZ((i & 1) == 0 ? otherBox.Min.X : otherBox.Max.X, (i & 2) == 0 ? otherBox.Min.Y : otherBox.Max.Y, (i & 4) == 0 ? otherBox.Min.Z : otherBox.Max.Z)));
+                    }
                 }
                 else
                 {
