@@ -320,6 +320,7 @@ namespace BrareRio.DBUtils
                             bf.Binder = new SerializationAssemblyRenameDefaultBinder<T>();
                         }
 
+                        bf.Binder = new StorableDataTypeBinder<T>(bf.Binder);
                         T stored_obj = (T)bf.Deserialize(ms);
                         // the deserialized object does not have a valid element Id, but this is essential
                         // to compare the object with the serialized data. The ElementId _is_ part of the serialized data
@@ -404,6 +405,7 @@ namespace BrareRio.DBUtils
                                     bf.Binder = new SerializationAssemblyRenameDefaultBinder<T>();
                                 }
 
+                                bf.Binder = new StorableDataTypeBinder<T>(bf.Binder);
                                 ret_val = (T)bf.Deserialize(ms);
                                 ret_val.ElementId = elem.Id.IntegerValue;
                                 break;
@@ -467,6 +469,7 @@ namespace BrareRio.DBUtils
                                     bf.Binder = new SerializationAssemblyRenameDefaultBinder<T>();
                                 }
 
+                                bf.Binder = new StorableDataTypeBinder<T>(bf.Binder);
                                 temp = (T)bf.Deserialize(ms);
                                 temp.ElementId = elem.Id.IntegerValue;
                                 if (temp != null)
@@ -733,6 +736,71 @@ namespace BrareRio.DBUtils
                 }
             }
             return string.Empty;
+        }
+    }
+
+    /// <summary>
+    /// Binds, through the given binder, only the types an instance of T holds: T, the types of its
+    /// serialized fields, their element and generic argument types, and for a dictionary its key
+    /// comparer and pairs. Any other type in the stored data is refused, so reading the data of a
+    /// document builds no other object.
+    /// </summary>
+    internal class StorableDataTypeBinder<T> : SerializationBinder where T : class
+    {
+        private static readonly HashSet<Type> s_types = collect(typeof(T), new HashSet<Type>());
+        private readonly SerializationBinder m_binder;
+
+        public StorableDataTypeBinder(SerializationBinder binder)
+        {
+            m_binder = binder;
+        }
+
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = m_binder.BindToType(assemblyName, typeName);
+            if (type == null || !s_types.Contains(type))
+            {
+                throw new SerializationException("The data of " + typeof(T).FullName + " holds no " + typeName);
+            }
+            return type;
+        }
+
+        public override void BindToName(Type serializedType, out string assemblyName, out string typeName)
+        {
+            m_binder.BindToName(serializedType, out assemblyName, out typeName);
+        }
+
+        private static HashSet<Type> collect(Type type, HashSet<Type> types)
+        {
+            if (!types.Add(type))
+            {
+                return types;
+            }
+            if (type.HasElementType)
+            {
+                collect(type.GetElementType(), types);
+            }
+            foreach (Type arg in type.GetGenericArguments())
+            {
+                collect(arg, types);
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+            {
+                Type[] args = type.GetGenericArguments();
+                collect(typeof(EqualityComparer<>).MakeGenericType(args[0]).GetProperty("Default").GetValue(null).GetType(), types);
+                collect(typeof(KeyValuePair<,>).MakeGenericType(args), types);
+            }
+            for (Type t = type; t != null; t = t.BaseType)
+            {
+                foreach (System.Reflection.FieldInfo field in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsNotSerialized)
+                    {
+                        collect(field.FieldType, types);
+                    }
+                }
+            }
+            return types;
         }
     }
 }
