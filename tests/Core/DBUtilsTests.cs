@@ -51,5 +51,27 @@ namespace BrareRio.Tests.Core
             Assert.Empty(StorableDataHelper<MappedBrarerioMaterialDictionary>.Read(doc));
             Assert.False(OtherData.Built);
         }
+
+        [Fact]
+        public void AnElementOfALinkNestedInALinkWithoutMatchesKeepsBothLinksOnItsPath()
+        {
+            // the host links A, A has no walls and links B, B has one wall
+            var host = new Document();
+            var docA = new Document();
+            var docB = new Document();
+            var wall = new Wall();
+            docB.AddElement(wall);
+            var linkB = new RevitLinkInstance { LinkDocument = docB };
+            docA.AddElement(linkB);
+            var linkA = new RevitLinkInstance { LinkDocument = docA };
+            host.AddElement(linkA);
+
+            HashSet<ElementIdentifier> ids = Filtering.getElementsIncludingLinkedProjects(host,
+                d => new FilteredElementCollector(d).OfClass(typeof(Wall)).ToElements());
+
+            ElementIdentifier id = Assert.Single(ids);
+            Assert.Equal(wall.UniqueId, id.ElementUniqueId);
+            Assert.Equal(new[] { linkA.UniqueId, linkB.UniqueId }, id.LinkUniqueIds);
+        }
     }
 }

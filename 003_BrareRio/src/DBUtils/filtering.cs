@@ -359,11 +359,6 @@ namespace BrareRio.DBUtils
                 DocumentHelper.applyForThisAndLinkedDocuments(baseDoc, delegate(Document doc, RevitLinkInstance currentLink)
                     {
                         ICollection<Element>    tmpCollection = m_collectionFn(doc);
-                        // Empty results return early, before the path is updated. The update below
-                        // then relies on whatever path an earlier document with results left
-                        // behind.
-                        if(tmpCollection.Count == 0)
-                            return;
 
                         // A null link means the base document itself, whose elements carry no link
                         // path.
@@ -395,6 +390,11 @@ namespace BrareRio.DBUtils
                             }
                             m_linkPath.Add(currentLink);
                         }
+
+                        // Empty results return only after the path is updated, so links nested in
+                        // this document find it on the path.
+                        if(tmpCollection.Count == 0)
+                            return;
 
                         foreach(Element item in tmpCollection)
                         {
