@@ -73,5 +73,35 @@ namespace BrareRio.Tests.Core
             Assert.Equal(wall.UniqueId, id.ElementUniqueId);
             Assert.Equal(new[] { linkA.UniqueId, linkB.UniqueId }, id.LinkUniqueIds);
         }
+
+        [Fact]
+        public void ASectionEdgeCrossingTheElementsEdgesInTheViewPlanePassesOnlyInsideTheCropBox()
+        {
+            // the section plane is x = 0, its crop box spans y and z from 0 to 1
+            var view = new ViewSection { ViewDirection = XYZ.BasisX, Origin = XYZ.Zero, CropBoxActive = true };
+            view.CropBox = new BoundingBoxXYZ { Min = new XYZ(-0.5, 0, 0), Max = new XYZ(0.5, 1, 1) };
+            // a box from x = 0 to 2 whose edges (given here, as its maker does) include the four of
+            // its face at x = 0, which lie in the plane
+            var profile = CurveLoop.Create(new List<Curve>
+            {
+                Line.CreateBound(new XYZ(0, 0, 0), new XYZ(2, 0, 0)),
+                Line.CreateBound(new XYZ(2, 0, 0), new XYZ(2, 1, 0)),
+                Line.CreateBound(new XYZ(2, 1, 0), new XYZ(0, 1, 0)),
+                Line.CreateBound(new XYZ(0, 1, 0), new XYZ(0, 0, 0)),
+            });
+            Solid box = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { profile }, XYZ.BasisZ, 1);
+            var corners = new[] { new XYZ(0, 0, 0), new XYZ(0, 1, 0), new XYZ(0, 1, 1), new XYZ(0, 0, 1) };
+            for (int i = 0; i < 4; i++)
+                box.Edges.Append(new Edge(Line.CreateBound(corners[i], corners[(i + 1) % 4])));
+            box.Edges.Append(new Edge(Line.CreateBound(new XYZ(0, 0, 0), new XYZ(2, 0, 0))));
+            var wall = new Wall();
+            wall.GeometryObjects.Add(box);
+            var filter = new SectionViewEdgeFilter(view);
+            filter.setElement(wall);
+
+            // two vertical edges whose projections cross the box's edges in the plane
+            Assert.True(filter.passesFilter(new Edge(Line.CreateBound(new XYZ(0.2, 0.5, -5), new XYZ(0.2, 0.5, 5)))));
+            Assert.False(filter.passesFilter(new Edge(Line.CreateBound(new XYZ(0.2, 5, -5), new XYZ(0.2, 5, 5)))));
+        }
     }
 }

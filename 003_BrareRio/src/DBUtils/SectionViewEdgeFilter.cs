@@ -82,8 +82,8 @@ namespace BrareRio.DBUtils
             try
             {
                 // With no comparison curves (setElement not called, or no edge in the plane) only
-                // the crop box test applies. With comparison curves the crop box is not checked at
-                // all.
+                // the crop box test applies. With comparison curves an edge that crosses one of them
+                // must also pass the crop box test.
                 if (m_edgesInViewPlane.Count > 0)
                 {
                     // Attempts to orthogonally project the curve into the current sections' view plane.
@@ -119,7 +119,7 @@ namespace BrareRio.DBUtils
                             // Overlap indicates that the edges intersect or overlap.
                             if (setCompRes == SetComparisonResult.Overlap)
                             {
-                                return true;
+                                return m_cropFilter.passesFilter(geo);
                             }
                         }
                         catch (Exception)
