@@ -376,15 +376,25 @@ namespace BrareRio.WPF.Sketch
             }
 
             /// <summary>
+            /// True if the point lies inside this box or the comparer matches it with the box's
+            /// nearest point, so a point stored here may match it.
+            /// </summary>
+            private bool IsWithinReach(Point2D point, Point2DComparer comparer)
+            {
+                return _box.Contains(point) || comparer.Compare(new Point2D(
+                    System.Math.Min(System.Math.Max(point.X, _box.MinX), _box.MaxX),
+                    System.Math.Min(System.Math.Max(point.Y, _box.MinY), _box.MaxY)), point) == 0;
+            }
+
+            /// <summary>
             /// Get an array of objects on a given point.
             /// </summary>
             /// <param name="point">point to find objects</param>
             /// <returns>array of objects or null</returns>
             public object[] GetObjects(Point2D point, Point2DComparer comparer)
             {
-                // The query point must lie inside this box. At the first leaf that contains it,
-                // that leaf's result is returned, even if the result is an empty array.
-                if (!_box.Contains(point))
+                // The query point must lie inside this box or within the comparer's radius of it.
+                if (!IsWithinReach(point, comparer))
                     return null;
 
                 if (ContainsPickPoints)
@@ -394,15 +404,17 @@ namespace BrareRio.WPF.Sketch
                         .ToArray();
                 }
 
-                // Only the first child whose box contains the point is searched. This is enough
-                // because overlapping children hold copies of the points near their borders.
+                // Every child within reach is searched: a radius wider than the small overlap can
+                // match points that only the neighbouring child holds. Copies held by several
+                // children count once.
+                object[] found = null;
                 foreach (Cell child in _objects.Cast<Cell>())
                 {
                     var result = child.GetObjects(point, comparer);
-                    if (result != null) { return result; }
+                    if (result != null) { found = found == null ? result : found.Union(result).ToArray(); }
                 }
 
-                return null;
+                return found;
             }
 
             /// <summary>
@@ -422,7 +434,7 @@ namespace BrareRio.WPF.Sketch
             /// <returns>array of pick points or null</returns>
             public SnapPointObject[] GetPointObjects(Point2D point, Point2DComparer comparer)
             {
-                if (!_box.Contains(point))
+                if (!IsWithinReach(point, comparer))
                     return null;
 
                 if (ContainsPickPoints)
@@ -430,13 +442,14 @@ namespace BrareRio.WPF.Sketch
                     return _objects.Cast<SnapPointObject>().Where(ppo => (comparer.Compare(ppo.Point, point) == 0)).ToArray();
                 }
 
+                SnapPointObject[] found = null;
                 foreach (Cell child in _objects.Cast<Cell>())
                 {
                     var result = child.GetPointObjects(point, comparer);
-                    if (result != null) { return result; }
+                    if (result != null) { found = found == null ? result : found.Union(result).ToArray(); }
                 }
 
-                return null;
+                return found;
             }
 
             /// <summary>
@@ -465,9 +478,9 @@ namespace BrareRio.WPF.Sketch
             /// <param name="comparer">compares two geometries</param>
             public void Remove(Point2D point, object refobj, Point2DComparer comparer)
             {
-                // The point's box check limits removal to the matching branch. Every overlapping
-                // child that contains the point is visited, so duplicate copies are removed too.
-                if (!_box.Contains(point))
+                // The reach check limits removal to the matching branch. Every child within reach is
+                // visited, so duplicate copies are removed too.
+                if (!IsWithinReach(point, comparer))
                     return;
 
                 if (ContainsPickPoints)
