@@ -501,8 +501,8 @@ namespace BrareRio.Analysis.UI
             if (e.OK)
             {
                 double dia = LastSession.BarDiameter > 0.001 ? LastSession.BarDiameter : 0.012;
-                // Lines no longer than two bar diameters are dropped silently. In that case
-                // InvokeAction is not called on this path.
+                // Lines no longer than two bar diameters are dropped, and the command ends as on
+                // cancel.
                 if (e.PlacingLine.Length > 2.0 * dia)
                 {
                     CdbLineReinforcementSpec lineSpec = new CdbLineReinforcementSpec
@@ -530,6 +530,10 @@ namespace BrareRio.Analysis.UI
                         new CdbLineReinforcementEditCtrl(lineSpec, ReinforcementPolicies, CreateEdgeAgent(_csdp)),
                         null);
                     _editPlacementThumb.OnClose += CreatePlacing_OnClose<CdbLineReinforcementSpec>;
+                }
+                else
+                {
+                    InvokeAction(null);
                 }
             }
             else
