@@ -1065,8 +1065,8 @@ namespace BrareRio.WPF.Sketch
         
         public double UIToModelDeltaX(double dx) { return dx / ViewportScaleX; }
         /// <summary>
-        /// Inverse of ScaledDY, so a canvas drag downward is a negative model dy unless FlipYAxis
-        /// is set.
+        /// Scales a canvas length to model units. Unlike ScaledDY the sign is kept unless FlipYAxis
+        /// is set; dimension row offsets and label placement rest on that.
         /// </summary>
         public double UIToModelDeltaY(double dy) { var d = dy / ViewportScaleY; return FlipYAxis ? -d : d; }
 
