@@ -748,9 +748,9 @@ namespace BrareRio.Analysis
                 }
             }
 
-            // Bar area per unit length is taken as d²/4 divided by the spacing. For example,
-            // 0.012² × 0.25 / 0.15 = 0.00024.
-            double area = 0.25 * reinf_diameter * reinf_diameter / reinf_distance;
+            // Bar area per unit length is taken as πd²/4 divided by the spacing. For example,
+            // π × 0.012² × 0.25 / 0.15 = 0.000754.
+            double area = 0.25 * Math.PI * reinf_diameter * reinf_diameter / reinf_distance;
 
             if (experimentalMode)
             {

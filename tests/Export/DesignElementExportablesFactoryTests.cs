@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using BrareRio.Analysis;
+using BrareRio.Analysis.Data;
+using BrareRio.Analysis.Exportables;
+using Xunit;
+using static BrareRio.Tests.Export.ExportModel;
+
+namespace BrareRio.Tests.Export
+{
+    /// <summary>
+    /// The design element of a wall core (walls 3 m high on one level, assigned to one core as the
+    /// wall export reads it from the walls) and the section geometry built at its base, as the
+    /// section mapping and the export take them, with the experimental line reinforcement or the
+    /// default peripheral one.
+    /// </summary>
+    [Collection("ProgramStandIns")]
+    public class DesignElementExportablesFactoryTests
+    {
+        private static SectionGeometry CoreSection(bool experimental, double thickness, params ((double x, double y) a, (double x, double y) b)[] walls)
+        {
+            Document doc = NewProject(out _);
+            Autodesk.Revit.DB.Material concrete = AddMaterial(doc, "C30/37", StructuralAssetClass.Concrete, 30);
+            Level level = Level.Create(doc, 0);
+            foreach (var w in walls)
+            {
+                Wall wall = AddWall(doc, concrete, thickness, w.a, w.b, 0, 3);
+                wall.LevelId = level.Id;
+                wall.AddParameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM, StorageType.Double, m(3));
+            }
+            ICollection<IExportable> exportables = new StructuralExportablesFactory(doc).createExportables(new MainSystemElementCollector(doc, true, false).collectElements());
+            foreach (StructuralWallExportable wxe in exportables.OfType<StructuralWallExportable>())
+                wxe.CoreWallAssignment = "Core 1";
+
+            // the experimental mode is read once from the registry; the test sets it and puts it back
+            FieldInfo mode = typeof(DesignElementExportablesFactory).GetField("_experimentalModeEnabled", BindingFlags.NonPublic | BindingFlags.Static);
+            object saved = mode.GetValue(null);
+            mode.SetValue(null, (bool?)experimental);
+            try
+            {
+                return new DesignElementExportablesFactory(doc).CreateExportables(exportables).OfType<DesignElementCoreExportable>().Single().SectionGeometryAtStart;
+            }
+            finally
+            {
+                mode.SetValue(null, saved);
+            }
+        }
+
+        [Fact]
+        public void TheWallReinforcementAreaIsThatOfRoundBarsPerMetre()
+        {
+            SectionGeometry section = CoreSection(false, 0.25, ((0, 0), (4, 0)));
+
+            // bars of 12 mm every 15 cm: pi * 0.012² / 4 / 0.15 = 7.54 cm²/m
+            CrossSectionPeriphericReinforcement bars = section.PeripheralReinforcements.First();
+            Assert.Equal(Math.PI * 0.012 * 0.012 / 4 / 0.15, bars.As, 9);
+        }
+    }
+}
