@@ -670,15 +670,15 @@ namespace BrareRio.Analysis
                     outline_ndfs.Add(current_ndfs);
                     current_ndfs = new List<UV>();
 
-                    // When a loop begins at a corner entry flagged 3, that entry is split into a
-                    // start (1) and an appended end (2). This lets the loop's final reinforcement
-                    // segment close back onto its first point.
+                    // When a loop begins at an entry that may end a line (flagged 2 or 3), that
+                    // entry keeps only its start flag and an end (2) is appended. This lets the
+                    // loop's final reinforcement segment close back onto its first point.
                     if (peripheral_reinf.Count > last_wall_bottom)
                     {
                         var a = peripheral_reinf[last_wall_bottom];
-                        if (a.Item3 == 3)
+                        if ((a.Item3 & 2) == 2)
                         {
-                            peripheral_reinf[last_wall_bottom] = (a.Item1, a.Item2, 1);
+                            peripheral_reinf[last_wall_bottom] = (a.Item1, a.Item2, a.Item3 & 1);
                             peripheral_reinf.Add((a.Item1, a.Item2, 2));
                             last_wall_bottom = peripheral_reinf.Count;
                         }

@@ -59,5 +59,29 @@ namespace BrareRio.Tests.Export
             CrossSectionPeriphericReinforcement bars = section.PeripheralReinforcements.First();
             Assert.Equal(Math.PI * 0.012 * 0.012 / 4 / 0.15, bars.As, 9);
         }
+
+        [Fact]
+        public void EachLoopOfACoreSectionIsClosedByItsOwnReinforcementLine()
+        {
+            // a wall on its own, then an L of a wall along x and one along y: two loops, the first
+            // starting at the wall's end, the second at the L's corner
+            SectionGeometry section = CoreSection(true, 0.25, ((0, 5), (4, 5)), ((0, 0), (4, 0)), ((4, 0), (4, 3)));
+
+            List<CrossSectionLineReinforcement> lines = section.LineReinforcements.Where(l => l.LayerId == 0).ToList();
+            // no line runs across from the lone wall to the L, and the L's wall along y (constant
+            // local Z) carries a line on each face, the last closing the L's loop
+            Assert.All(lines, l => Assert.True(Math.Abs(l.YA - l.YE) < 1e-6 || Math.Abs(l.ZA - l.ZE) < 1e-6));
+            Assert.Equal(2, lines.Count(l => Math.Abs(l.ZA - l.ZE) < 1e-6));
+        }
+
+        [Fact]
+        public void AStraightWallIsReinforcedAlongBothFaces()
+        {
+            SectionGeometry section = CoreSection(true, 0.25, ((0, 0), (4, 0)));
+
+            // the loop runs round the wall from its end: one line on each face, 5 cm inside it
+            List<CrossSectionLineReinforcement> lines = section.LineReinforcements.Where(l => l.LayerId == 0).ToList();
+            Assert.Equal(new[] { -0.075, 0.075 }, lines.Select(l => Math.Round(l.YA, 6)).OrderBy(y => y));
+        }
     }
 }
