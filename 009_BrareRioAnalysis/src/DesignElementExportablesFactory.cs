@@ -834,7 +834,7 @@ namespace BrareRio.Analysis
                                 });
 
                                 YA = YA_new;
-                                distTypeE_Base = distTypeE_Base & (~CrossSectionReinforcementLayout.DistributionTypeEnum.ActuallyReinforcedToEnd);
+                                distTypeE_Base = distTypeE_Base & (~CrossSectionReinforcementLayout.DistributionTypeEnum.ActuallyReinforcedFromStart);
                             }
 
                             if ((YE_new - YE).GetLength() > line_reinf_distance)
@@ -854,7 +854,7 @@ namespace BrareRio.Analysis
                                 });
 
                                 YE = YE_new;
-                                distTypeE_Base = distTypeE_Base & (~CrossSectionReinforcementLayout.DistributionTypeEnum.ActuallyReinforcedFromStart);
+                                distTypeE_Base = distTypeE_Base & (~CrossSectionReinforcementLayout.DistributionTypeEnum.ActuallyReinforcedToEnd);
                             }
 
                             sg.LineReinforcements.Add(new CrossSectionLineReinforcement

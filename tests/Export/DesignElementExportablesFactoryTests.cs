@@ -83,5 +83,26 @@ namespace BrareRio.Tests.Export
             List<CrossSectionLineReinforcement> lines = section.LineReinforcements.Where(l => l.LayerId == 0).ToList();
             Assert.Equal(new[] { -0.075, 0.075 }, lines.Select(l => Math.Round(l.YA, 6)).OrderBy(y => y));
         }
+
+        [Fact]
+        public void EveryBarPointOfAThickCoreIsReinforcedOnce()
+        {
+            // an L of two 0.9 m walls: at the inner corner the line reaches the corner without an
+            // end piece, at the free ends it gets one
+            SectionGeometry section = CoreSection(true, 0.9, ((0, 0), (4, 0)), ((4, 0), (4, 3)));
+
+            var points = new List<(double, double)>();
+            foreach (CrossSectionLineReinforcement l in section.LineReinforcements)
+            {
+                if ((l.DistributionType & CrossSectionReinforcementLayout.DistributionTypeEnum.ActuallyReinforcedFromStart) != 0)
+                    points.Add((Math.Round(l.YA, 3), Math.Round(l.ZA, 3)));
+                if ((l.DistributionType & CrossSectionReinforcementLayout.DistributionTypeEnum.ActuallyReinforcedToEnd) != 0)
+                    points.Add((Math.Round(l.YE, 3), Math.Round(l.ZE, 3)));
+            }
+            // each bar point once, the inner corner (x 3.60 m, y 0.40 m: 0.243 m, 0.743 m from the
+            // section's centroid) among them
+            Assert.Equal(points.Distinct().Count(), points.Count);
+            Assert.Contains((0.243, 0.743), points);
+        }
     }
 }
