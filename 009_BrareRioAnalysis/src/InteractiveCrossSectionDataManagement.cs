@@ -241,20 +241,14 @@ namespace BrareRio.Analysis
                         if (++iFirst < count)
                             continue;
                     }
-                    // A run of a single bar stays a point bar. The check tests the current pr, not
-                    // the segment's element, so after a diameter change it is the breaking bar
-                    // that gets added here.
-                    if (segmentPoints.Count == 1)
-                    {
-                        pointReinforcements.Add(pr);
-                        continue;
-                    }
-
                     leftOverPoints.Clear();
+                    // A run of a single bar stays a point bar.
+                    if (segmentPoints.Count == 1)
+                        leftOverPoints.Add(segmentPoints[0]);
                     // When there is only one layer, bars are tried first as rows sorted by z and
                     // then y. If more than three are left over, they are tried again sorted by y
                     // and then z, to catch columns.
-                    if (hasOneLayer)
+                    else if (hasOneLayer)
                     {
                         CrossSectionPointReinforcement[] segmentPointsSortedByY
                             = segmentPoints.OrderBy(p => p, yzComparer).ToArray();
@@ -377,9 +371,12 @@ namespace BrareRio.Analysis
                     pointReinforcements.AddRange(leftOverPoints);
                     segmentPoints.Clear();
                     // The bar that broke the run starts the next segment, and its diameter becomes
-                    // the new reference.
+                    // the new reference. It is counted here; when it is the last bar, it is a run
+                    // of a single bar and stays a point bar.
                     segmentPoints.Add(pr);
                     d = pr.BarDiameter;
+                    if (++iFirst == count)
+                        pointReinforcements.Add(pr);
                 }
             }
 
