@@ -112,6 +112,7 @@ namespace BrareRio.Analysis
             if (UserDefinedLoadcaseCombinations.Count > 0) retVal.UserDefinedLoadcaseCombinations.AddRange(UserDefinedLoadcaseCombinations.Select(s => string.Copy(s)));
             retVal.UseRevitDefinedLoadcaseCombinations = UseRevitDefinedLoadcaseCombinations;
             retVal.RevitLoadCombinationBlackList.AddRange(RevitLoadCombinationBlackList.Select(s => string.Copy(s)));
+            retVal.UserDefinedForces.AddRange(UserDefinedForces);
             return retVal;
         }
 
