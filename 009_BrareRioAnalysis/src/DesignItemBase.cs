@@ -166,6 +166,7 @@ namespace BrareRio.Analysis
             info.AddValue("SourceCDB", SourceDatabase);
         }
 
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public bool ChangeName(string newname)
         {
             //Only allow name changes from UI!
