@@ -625,7 +625,7 @@ namespace BrareRio.Analysis
                 // A cross-section import can bring in materials, so the material list is rebuilt
                 // as well.
                 pData.Materials.Clear();
-                _matManagement.ListMaterials().ForEach(s => pData.Materials.Add(new MaterialListItem { Name = s.Name, Number = s.Number }));
+                _matManagement?.ListMaterials().ForEach(s => pData.Materials.Add(new MaterialListItem { Name = s.Name, Number = s.Number }));
                 CheckCrossSections();
             }
         }
