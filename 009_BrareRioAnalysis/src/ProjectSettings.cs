@@ -189,8 +189,8 @@ namespace BrareRio.Analysis
             {
               // The earlier sdb reference belongs to the released instance, so it is fetched again
               // now that the new override is in the document.
-              sdb = BrarerioDB.Instance(document)?.Work;
               CDBaseIntegration.CheckAndUpdateActiveSdb(document, false);
+              sdb = BrarerioDB.Instance(document)?.Work;
             }
 
             // A database without system info is initialized with the selected code and no prompt.

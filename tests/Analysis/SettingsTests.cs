@@ -40,8 +40,8 @@ namespace BrareRio.Tests.Analysis
                     Assert.True(settings.WriteToDocumentConditionally(doc));
                     trans.Commit();
                 }
-                ICdb sdb = BrarerioDB.Instance(doc)?.Work;
                 CDBaseIntegration.CheckAndUpdateActiveSdb(doc, false);
+                ICdb sdb = BrarerioDB.Instance(doc)?.Work;
                 if (!CdbHelper.hasSystemInfoData(sdb))
                     Assert.True(new BrarerioCdbInitializer(sdb).Initialize(DesignCodeProvider.Create(DesignCodeCountry.Germany), GravityDirectionEnum.AxisZ));
                 tg.Assimilate();
