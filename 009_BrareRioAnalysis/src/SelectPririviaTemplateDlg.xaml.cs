@@ -181,10 +181,10 @@ namespace BrareRio.Analysis
                 if (index < 0)
                 {
                     dataContext.ZentaRelTemplates.Add(dialog.FileName);
-                    TemplateList.SelectedIndex = dataContext.ZentaRelTemplates.Count - 1;
 
                     // NotifyPropertyChanged (see above method!)
                     dataContext.NotifyZentaRelTemplatesChanged();
+                    TemplateList.SelectedIndex = dataContext.ZentaRelTemplates.Count - 1;
                 }
                 else
                 {
