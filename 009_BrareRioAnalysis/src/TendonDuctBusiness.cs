@@ -186,8 +186,8 @@ namespace BrareRio.Analysis
                 .Cast<CurveElement>()
                 .Where(l => l.LineStyle.Id == ductStationLinestyle.Id)
                 .ToList();
-            // Item3 counts how many of the new ducts each station line crosses. Station lines that
-            // no duct crosses are deleted afterwards.
+            // Item3 counts how many of the new ducts each station line crosses. Station lines made
+            // from the grids that no duct crosses are deleted afterwards.
             var stationInfos = allExistingStationLines
                 .Select(c => (c.Id.IntegerValue, CreateGroundViewCurve(c.GeometryCurve), 0))
                 .ToArray();
@@ -262,9 +262,9 @@ namespace BrareRio.Analysis
                 newDuctsWithStationLocations.Add((c, props, curve));
             }
 
-            // This runs even when some ducts failed. A station line crossed by none of the
-            // selected ducts is deleted, even if other ducts elsewhere use it.
-            var staleStations = stationInfos.Where(s => s.Item3 == 0).Select(s => new ElementId(s.Item1)).ToList();
+            // This runs even when some ducts failed. A station line made from the grids above and
+            // crossed by none of the selected ducts is deleted; existing ones may serve other ducts.
+            var staleStations = stationInfos.Where(s => s.Item3 == 0 && !allExistingStationLines.Any(l => l.Id.IntegerValue == s.Item1)).Select(s => new ElementId(s.Item1)).ToList();
             if (staleStations.Count > 0)
             {
                 using (var t = new Transaction(doc, "Tendon Station Cleanup"))

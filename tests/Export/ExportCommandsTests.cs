@@ -103,6 +103,24 @@ namespace BrareRio.Tests.Export
             }
         }
 
+        [Fact]
+        public void ConvertingALineToADuctKeepsTheStationLinesOfOtherDucts()
+        {
+            Document doc = NewProject(out UIApplication uiApp);
+            GraphicsStyle station = TendonDuctBusiness.GetTendonDuctStationCurveStyle(doc), duct = TendonDuctBusiness.GetTendonDuctCurveStyle(doc);
+            // a duct beside the new one, with a station line at 4 m that the new one does not cross
+            ModelCurve other = Draw(doc, Line.CreateBound(P(0, 2.5, 0), P(6, 2.5, 0)), duct);
+            ModelCurve otherStation = Draw(doc, Line.CreateBound(P(4, 1.2, 0), P(4, 3, 0)), station);
+            Draw(doc, Line.CreateBound(P(2, 0, 0), P(2, 2, 0)), station);
+            ModelCurve line = Draw(doc, Line.CreateBound(P(0, 1, 0), P(6, 1, 0)), doc.Settings.Categories.get_Item(BuiltInCategory.OST_Lines).GetGraphicsStyle(GraphicsStyleType.Projection));
+
+            Assert.True(TendonDuctBusiness.ConvertModelineToDuct(doc, new[] { line }));
+
+            Assert.True(TendonDuctBusiness.ModelCurveIsTendonDuct(line));
+            Assert.NotNull(doc.GetElement(otherStation.Id));
+            Assert.Contains(TendonDuctBusiness.GetCurrentTendonDuctStations(doc, other), s => s.MarkingElementId == otherStation.Id.IntegerValue);
+        }
+
         /// <summary>An isolated footing F1 of 2 m x 1.5 m x 0.6 m whose support lies at (4 m, 5 m, -1 m).</summary>
         private static FamilyInstance AddFooting(Document doc)
         {
