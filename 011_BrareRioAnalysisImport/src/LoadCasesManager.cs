@@ -226,14 +226,14 @@
                 case CdbLoadCase.ActionType.ACTION_WIND:
                 case CdbLoadCase.ActionType.ACTION_MAXWIND:
                 case CdbLoadCase.ActionType.ACTION_MINWIND:
+                    {
+                        return LoadCaseCategory.Wind;
+                    }
+                case CdbLoadCase.ActionType.ACTION_SNOW:
                 case CdbLoadCase.ActionType.ACTION_MAXSNOW:
                 case CdbLoadCase.ActionType.ACTION_MINSNOW:
                     {
-                        return LoadCaseCategory.Live;
-                    }
-                case CdbLoadCase.ActionType.ACTION_SNOW:
-                    {
-                        return LoadCaseCategory.Seismic;
+                        return LoadCaseCategory.Snow;
                     }
                 case CdbLoadCase.ActionType.ACTION_DEAD:
                 default:
