@@ -221,7 +221,7 @@
                     }
                 case CdbLoadCase.ActionType.ACTION_TEMPERATURE:
                     {
-                        return LoadCaseCategory.Accidental;
+                        return LoadCaseCategory.Temperature;
                     }
                 case CdbLoadCase.ActionType.ACTION_WIND:
                 case CdbLoadCase.ActionType.ACTION_MAXWIND:

@@ -27,5 +27,11 @@ namespace BrareRio.Tests.Import
             Assert.Equal(LoadCaseCategory.Snow, CategoryOf(CdbLoadCase.ActionType.ACTION_MAXSNOW));
             Assert.Equal(LoadCaseCategory.Snow, CategoryOf(CdbLoadCase.ActionType.ACTION_SNOW));
         }
+
+        [Fact]
+        public void ATemperatureLoadCaseIsImportedInTheTemperatureCategory()
+        {
+            Assert.Equal(LoadCaseCategory.Temperature, CategoryOf(CdbLoadCase.ActionType.ACTION_TEMPERATURE));
+        }
     }
 }
