@@ -128,6 +128,14 @@ namespace BrareRio.Analysis
                                                 }
                                             }
 
+                                            ElementCategoryFilter walls = new ElementCategoryFilter(BuiltInCategory.OST_Walls);
+
+                                            collector = new FilteredElementCollector(document, v3.Id).WhereElementIsNotElementType();
+
+                                            // Walls are listed themselves: their resultants carry
+                                            // the wall's own UniqueId as Guid.
+                                            corr_elements.AddRange(collector.WherePasses(walls).ToElements());
+
                                             ElementCategoryFilter levels = new ElementCategoryFilter(BuiltInCategory.OST_Levels);
 
                                             collector = new FilteredElementCollector(document, v3.Id).WhereElementIsNotElementType();
