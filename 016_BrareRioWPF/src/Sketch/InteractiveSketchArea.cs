@@ -378,7 +378,8 @@ namespace BrareRio.WPF.Sketch
                     _moved = true;
                 if (!_moved)
                     return;
-                var newPos = new Point2D(_dragStartPos.X + Area.UIToModelDeltaX(px), _dragStartPos.Y + Area.UIToModelDeltaY(py));
+                // UIToModelDeltaY gives the opposite of the model y change in both axis modes, so it is subtracted.
+                var newPos = new Point2D(_dragStartPos.X + Area.UIToModelDeltaX(px), _dragStartPos.Y - Area.UIToModelDeltaY(py));
                 var snapped = Snapped(newPos);
                 double dx = newPos.X - _pos.X, dy = newPos.Y - _pos.Y;
                 CurrentPos = newPos;
