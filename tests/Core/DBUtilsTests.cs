@@ -5,6 +5,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
+using Autodesk.Revit.DB.Structure;
 using BrareRio.Analysis;
 using BrareRio.DBUtils;
 using Xunit;
@@ -49,6 +50,25 @@ namespace BrareRio.Tests.Core
             OtherData.Built = false;
 
             Assert.Empty(StorableDataHelper<MappedBrarerioMaterialDictionary>.Read(doc));
+            Assert.False(OtherData.Built);
+        }
+
+        [Fact]
+        public void ReadingAnElementsStoredSupplementBuildsNoObjectOfAClassTheSupplementDoesNotHold()
+        {
+            Document doc = CoreModel.NewDocument();
+            LoadCombination combination;
+            using (var t = new Autodesk.Revit.DB.Transaction(doc, "Other data"))
+            {
+                t.Start();
+                combination = LoadCombination.Create(doc, "1", LoadCombinationType.Combination, LoadCombinationState.Ultimate);
+                // the combination's supplement entry holds the bytes another class wrote
+                new ElementDictionaryAccess(combination).serializeToDictionary(LoadCombinationSupplement.Key, new OtherData());
+                t.Commit();
+            }
+            OtherData.Built = false;
+
+            Assert.False(new ElementDictionaryAccess(combination).deserializeFromDictionary(LoadCombinationSupplement.Key, out LoadCombinationSupplement supplement));
             Assert.False(OtherData.Built);
         }
 

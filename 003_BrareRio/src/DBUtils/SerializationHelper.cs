@@ -27,8 +27,7 @@ namespace BrareRio.DBUtils
       using (var stream = new MemoryStream(Convert.FromBase64String(base64)))
       {
         var formatter = new BinaryFormatter();
-        if (binder != null)
-          formatter.Binder = binder;
+        formatter.Binder = new StorableDataTypeBinder<T>(binder ?? new SerializationAssemblyRenameDefaultBinder<object>());
         object obj = formatter.Deserialize(stream);
         if (!(obj is T))
           return false;

@@ -740,14 +740,15 @@ namespace BrareRio.DBUtils
     }
 
     /// <summary>
-    /// Binds, through the given binder, only the types an instance of T holds: T, the types of its
-    /// serialized fields, their element and generic argument types, and for a dictionary its key
-    /// comparer and pairs. Any other type in the stored data is refused, so reading the data of a
-    /// document builds no other object.
+    /// Binds, through the given binder, only the types an instance of T holds: T or a class derived
+    /// from it in its assembly, the types of their serialized fields, their element and generic
+    /// argument types, the list or dictionary a generic collection interface holds, and for a
+    /// dictionary its key comparer and pairs. Any other type in the stored data is refused, so
+    /// reading the data of a document builds no other object.
     /// </summary>
-    internal class StorableDataTypeBinder<T> : SerializationBinder where T : class
+    internal class StorableDataTypeBinder<T> : SerializationBinder
     {
-        private static readonly HashSet<Type> s_types = collect(typeof(T), new HashSet<Type>());
+        private readonly HashSet<Type> m_types = collect(typeof(T), new HashSet<Type>());
         private readonly SerializationBinder m_binder;
 
         public StorableDataTypeBinder(SerializationBinder binder)
@@ -758,7 +759,11 @@ namespace BrareRio.DBUtils
         public override Type BindToType(string assemblyName, string typeName)
         {
             Type type = m_binder.BindToType(assemblyName, typeName);
-            if (type == null || !s_types.Contains(type))
+            if (type != null && type.IsSubclassOf(typeof(T)) && type.Assembly == typeof(T).Assembly)
+            {
+                collect(type, m_types);
+            }
+            if (type == null || !m_types.Contains(type))
             {
                 throw new SerializationException("The data of " + typeof(T).FullName + " holds no " + typeName);
             }
@@ -789,6 +794,15 @@ namespace BrareRio.DBUtils
                 Type[] args = type.GetGenericArguments();
                 collect(typeof(EqualityComparer<>).MakeGenericType(args[0]).GetProperty("Default").GetValue(null).GetType(), types);
                 collect(typeof(KeyValuePair<,>).MakeGenericType(args), types);
+            }
+            if (type.IsInterface && type.IsGenericType && type.GetGenericArguments().Length <= 2)
+            {
+                Type[] args = type.GetGenericArguments();
+                Type collection = (args.Length == 1 ? typeof(List<>) : typeof(Dictionary<,>)).MakeGenericType(args);
+                if (type.IsAssignableFrom(collection))
+                {
+                    collect(collection, types);
+                }
             }
             for (Type t = type; t != null; t = t.BaseType)
             {
