@@ -262,9 +262,10 @@ namespace BrareRio.Analysis
                 newDuctsWithStationLocations.Add((c, props, curve));
             }
 
-            // This runs even when some ducts failed. A station line made from the grids above and
-            // crossed by none of the selected ducts is deleted; existing ones may serve other ducts.
-            var staleStations = stationInfos.Where(s => s.Item3 == 0 && !allExistingStationLines.Any(l => l.Id.IntegerValue == s.Item1)).Select(s => new ElementId(s.Item1)).ToList();
+            // This runs even when some ducts failed. When the station lines were made from the grids
+            // above, one crossed by none of the selected ducts is deleted; existing ones may serve
+            // other ducts.
+            var staleStations = stationInfos.Where(s => s.Item3 == 0 && allExistingStationLines.Count == 0).Select(s => new ElementId(s.Item1)).ToList();
             if (staleStations.Count > 0)
             {
                 using (var t = new Transaction(doc, "Tendon Station Cleanup"))
